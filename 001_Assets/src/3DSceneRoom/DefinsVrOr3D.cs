@@ -1,0 +1,15 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class DefineVrOr3D : MonoBehaviour
+{
+	void Start ()
+    {
+	
+	}
+	
+	void Update ()
+    {
+	
+    }
+}

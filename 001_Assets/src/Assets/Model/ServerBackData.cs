@@ -1,0 +1,9 @@
+namespace Oblavel
+{
+	class ServerBackData
+	{
+		public string error;
+		public string message;
+		public object result;
+	}
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class AnimationCompleteEvent : MonoBehaviour
+{
+    void CompleteAnimation(string animationName)
+    {
+    }
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+using Oblavel;
+
+public class ShareManager : MonoBehaviour
+{
+    public void OpenShareP(ShareType shareType, string ID)
+    {
+
+    }
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class EntityID : MonoBehaviour
+{
+    public string ID = string.Empty;
+}

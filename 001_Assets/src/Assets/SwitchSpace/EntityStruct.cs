@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class EntityStruct : MonoBehaviour
+{
+    public string text = string.Empty;
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class GlobalCallBackFunction
+{ 
+    public static PreDestroyEntityCallBack preDestroyCB;
+}

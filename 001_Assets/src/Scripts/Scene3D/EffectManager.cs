@@ -1,0 +1,10 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class EffectManager : MonoBehaviour
+{
+    void OnEnable()//MonoBehaviour默认的函数
+    {
+        
+    }
+}

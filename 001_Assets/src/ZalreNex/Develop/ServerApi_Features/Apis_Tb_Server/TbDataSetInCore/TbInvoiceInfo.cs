@@ -1,0 +1,12 @@
+namespace Oblavel
+{
+    public struct TbInvoiceInfo
+    {
+        public string InvoiceNumber;
+
+        public TbInvoiceInfo(string number)
+        {
+            InvoiceNumber = number;
+        }
+    }
+}
