@@ -415,20 +415,20 @@ namespace Oblavel
                         if (err == TbAbsoluteData.ErrType.Ignored)
                         {
                             JSONNode resultNode = node["result"];
-                            if (this._onGet_AB_Detail_MaterialOrTexture_Json != null)
+                            if (_onGet_AB_Detail_MaterialOrTexture_Json != null)
                                 _onGet_AB_Detail_MaterialOrTexture_Json(RequestState.Succeed, err, "get_ab_detail : Return Json Success", resultNode.ToString(), callFromWhich);
 
-                            if (this._onGet_AB_Detail_MaterialOrTexture != null)
+                            if (_onGet_AB_Detail_MaterialOrTexture != null)
                                 _onGet_AB_Detail_MaterialOrTexture(RequestState.Succeed, err, "get_ab_detail : Return Json Success", TbUtils.Get_AB_DataObj(resultNode, _forceAssetPlatform), callFromWhich);
                         }
                         else
                         {
                             string hintStr = "get_ab_detail : Server Return Error Code: " + err;
 
-                            if (this._onGet_AB_Detail_MaterialOrTexture_Json != null)
+                            if (_onGet_AB_Detail_MaterialOrTexture_Json != null)
                                 _onGet_AB_Detail_MaterialOrTexture_Json(RequestState.Succeed, err, hintStr, null, callFromWhich);
 
-                            if (this._onGet_AB_Detail_MaterialOrTexture != null)
+                            if (_onGet_AB_Detail_MaterialOrTexture != null)
                                 _onGet_AB_Detail_MaterialOrTexture(RequestState.Succeed, err, hintStr, null, callFromWhich);
                         }
                     }
@@ -436,10 +436,10 @@ namespace Oblavel
                     {
                         string hintStr = "get_ab_detail parse return json error: " + e.Message;
 
-                        if (this._onGet_AB_Detail_MaterialOrTexture_Json != null)
+                        if (_onGet_AB_Detail_MaterialOrTexture_Json != null)
                             _onGet_AB_Detail_MaterialOrTexture_Json(RequestState.RetValParseError, TbAbsoluteData.ErrType.Ignored, hintStr, null, callFromWhich);
 
-                        if (this._onGet_AB_Detail_MaterialOrTexture != null)
+                        if (_onGet_AB_Detail_MaterialOrTexture != null)
                             _onGet_AB_Detail_MaterialOrTexture(RequestState.RetValParseError, TbAbsoluteData.ErrType.Ignored, hintStr, null, callFromWhich);
                     }
                 }
@@ -447,10 +447,10 @@ namespace Oblavel
                 {
                     string hintStr = "get_ab_detail : " + (req.Exception != null ? req.Exception.Message : "null");
 
-                    if (this._onGet_AB_Detail_MaterialOrTexture_Json != null)
+                    if (_onGet_AB_Detail_MaterialOrTexture_Json != null)
                         _onGet_AB_Detail_MaterialOrTexture_Json(RequestState.WebRequestError, TbAbsoluteData.ErrType.Ignored, hintStr, null, callFromWhich);
 
-                    if (this._onGet_AB_Detail_MaterialOrTexture != null)
+                    if (_onGet_AB_Detail_MaterialOrTexture != null)
                         _onGet_AB_Detail_MaterialOrTexture(RequestState.WebRequestError, TbAbsoluteData.ErrType.Ignored, hintStr, null, callFromWhich);
                 }
             }).Send();
@@ -516,13 +516,13 @@ namespace Oblavel
                         if (err == TbAbsoluteData.ErrType.Ignored)
                         {
                             JSONNode resultNode = node["result"];
-                            if (this._onGet_AB_Detail_Goods_Json != null)
+                            if (_onGet_AB_Detail_Goods_Json != null)
                             {
                                 Debug.Log("Did you call _Json");
                                 _onGet_AB_Detail_Goods_Json(RequestState.Succeed, err, "get_goods_ab : Return Json Success", resultNode.ToString(), callFromWhich);
                             }                                
 
-                            if (this._onGet_AB_Detail_Goods != null)
+                            if (_onGet_AB_Detail_Goods != null)
                             {
                                 Debug.Log("Did you call _parsed");
                                 _onGet_AB_Detail_Goods(RequestState.Succeed, err, "get_goods_ab : Return Json Success", TbUtils.Get_AB_DataObj(resultNode, _forceAssetPlatform), callFromWhich);
@@ -532,10 +532,10 @@ namespace Oblavel
                         {
                             string hintStr = "get_goods_ab : Server Return Error Code: " + err;
 
-                            if (this._onGet_AB_Detail_Goods_Json != null)
+                            if (_onGet_AB_Detail_Goods_Json != null)
                                 _onGet_AB_Detail_Goods_Json(RequestState.Succeed, err, hintStr, null, callFromWhich);
 
-                            if (this._onGet_AB_Detail_Goods != null)
+                            if (_onGet_AB_Detail_Goods != null)
                                 _onGet_AB_Detail_Goods(RequestState.Succeed, err, hintStr, null, callFromWhich);
                         }
                     }
@@ -543,10 +543,10 @@ namespace Oblavel
                     {
                         string hintStr = "get_goods_ab parse return json error: " + e.Message;
                         Debug.LogError("IGet_AB_Detail_Goods WWW return: " + hintStr);
-                        if (this._onGet_AB_Detail_Goods_Json != null)
+                        if (_onGet_AB_Detail_Goods_Json != null)
                             _onGet_AB_Detail_Goods_Json(RequestState.RetValParseError, TbAbsoluteData.ErrType.Ignored, hintStr, null, callFromWhich);
 
-                        if (this._onGet_AB_Detail_Goods != null)
+                        if (_onGet_AB_Detail_Goods != null)
                             _onGet_AB_Detail_Goods(RequestState.RetValParseError, TbAbsoluteData.ErrType.Ignored, hintStr, null, callFromWhich);
                     }
                 }
@@ -555,10 +555,10 @@ namespace Oblavel
                     string hintStr = "get_goods_ab : " + (req.Exception != null ? req.Exception.Message : "null");
                     TbUtils.TurboLog(" error IGet_AB_Detail_Goods WWW return: " + hintStr);
                     Debug.LogError("error!" + hintStr);
-                    if (this._onGet_AB_Detail_Goods_Json != null)
+                    if (_onGet_AB_Detail_Goods_Json != null)
                         _onGet_AB_Detail_Goods_Json(RequestState.WebRequestError, TbAbsoluteData.ErrType.Ignored, hintStr, null, callFromWhich);
 
-                    if (this._onGet_AB_Detail_Goods != null)
+                    if (_onGet_AB_Detail_Goods != null)
                         _onGet_AB_Detail_Goods(RequestState.WebRequestError, TbAbsoluteData.ErrType.Ignored, hintStr, null, callFromWhich);
                 }
             }).Send();

@@ -3,7 +3,8 @@ using UnityEngine.UI;
 using System.Collections;
 using System.Collections.Generic;
 using Network;
-using Oblavel.TbAbsoluteData;
+using static Oblavel.TbAbsoluteData;
+using Oblavel;
 using Oblavel.AssetBundleManager;
 using com.welvilin;
 

@@ -334,7 +334,7 @@ public class ScrollViewDrag : MonoBehaviour, IDragHandler, IEndDragHandler, IBeg
                 return false;
             }
             BaseTag.spaceNameTag spaceNameTag = (BaseTag.spaceNameTag)Enum.Parse(typeof(BaseTag.spaceNameTag), tempRaycastHit.collider.gameObject.tag);
-            if (spaceNameTag == BaseTag.spaceNameTag.None)
+            if (spaceNameTag == BaseTag.spaceNameTag.Untagged)
             {
                 BaseTag.spaceNameTag spaceName = (BaseTag.spaceNameTag)TSingleton<UtilParam>.Me.spaceName;
                 tempRaycastHit.collider.transform.setGameObject_tag(spaceName.ToString());
@@ -449,7 +449,7 @@ public class ScrollViewDrag : MonoBehaviour, IDragHandler, IEndDragHandler, IBeg
         try
         {
             BaseTag.spaceNameTag spaceNameTag = (BaseTag.spaceNameTag)Enum.Parse(typeof(BaseTag.spaceNameTag), lastEmptyScenehit.collider.gameObject.tag);
-            if (spaceNameTag == BaseTag.spaceNameTag.None)
+            if (spaceNameTag == BaseTag.spaceNameTag.Untagged)
             {
                 BaseTag.spaceNameTag spaceName = (BaseTag.spaceNameTag)TSingleton<UtilParam>.Me.spaceName;
                 lastEmptyScenehit.collider.transform.setGameObject_tag(spaceName.ToString());

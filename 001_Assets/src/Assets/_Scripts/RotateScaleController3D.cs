@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using Network.MessageReceive;
+using static Network.MessageReceive;
 using Oblavel;
 using Oblavel.AssetBundleManager;
 using UnityEngine.EventSystems;
@@ -264,7 +264,7 @@ public class RotateScaleController3D : MonoBehaviour, IPointerDownHandler
         MainCamera.position = temPostion + new Vector3(0, 0.2f, 0);
         MainCamera.forward = (mainObject.transform.position - MainCamera.position).normalized;
 
-        Dis = TbAmConstantData.Tb_FrameCameraOnMeshObject_DistOnly(cam, mainObject.transform, _unParent: false, _changeParentToWorld: true, _ForcedPitchViewEngle: 0, _useBoundCenter: isUseBoundCenter);
+        Dis = TbAmConstantData.Tb_FrameCameraOnMeshObject_DistOnly(cam, mainObject.transform, useBoundingCenter: isUseBoundCenter);
 
         CameraRoot.position = centerPostion;
         MainCamera.parent = worldParent;
@@ -303,7 +303,7 @@ public class RotateScaleController3D : MonoBehaviour, IPointerDownHandler
         MainCamera.position = temPostion + new Vector3(0, 0.2f, 0);
         MainCamera.forward = (whichProductObj.P_MainAssetObject.transform.position - MainCamera.position).normalized;
 
-        Dis = TbAmConstantData.Tb_FrameCameraOnMeshObject_DistOnly(cam, whichProductObj.P_MainAssetObject.transform, _unParent: false, _changeParentToWorld: true, _ForcedPitchViewEngle: 0, _useBoundCenter: isUseBoundCenter);
+        Dis = TbAmConstantData.Tb_FrameCameraOnMeshObject_DistOnly(cam, whichProductObj.P_MainAssetObject.transform, useBoundingCenter: isUseBoundCenter);
         if (null != whichProductObj.P_MainAssetObject && Application.platform == RuntimePlatform.WindowsEditor)
         {
             UtilToolFunction.CompleteRenderMaterialShader(whichProductObj.P_MainAssetObject, whichProductObj.P_MainAssetObject.name, UnityEngine.Rendering.ShadowCastingMode.Off);
@@ -441,7 +441,7 @@ public class RotateScaleController3D : MonoBehaviour, IPointerDownHandler
         MainCamera.position = temPostion + new Vector3(0, 0.2f, 0);
         MainCamera.forward = (whichProductObj.transform.position - MainCamera.position).normalized;
 
-        Dis = TbAmConstantData.Tb_FrameCameraOnMeshObject_DistOnly(cam, whichProductObj.transform, _unParent: false, _changeParentToWorld: true, _ForcedPitchViewEngle: 0, _useBoundCenter: isUseBoundCenter);
+        Dis = TbAmConstantData.Tb_FrameCameraOnMeshObject_DistOnly(cam, whichProductObj.transform, useBoundingCenter: isUseBoundCenter);
         if (null != whichProductObj && Application.platform == RuntimePlatform.WindowsEditor)
         {
             UtilToolFunction.CompleteRenderMaterialShader(whichProductObj, whichProductObj.name, UnityEngine.Rendering.ShadowCastingMode.Off);
@@ -760,7 +760,7 @@ public class RotateScaleController3D : MonoBehaviour, IPointerDownHandler
         TbProduct_Rep_Obj obj = SingletonSpawningMonoBehaviour<TbAssetsManager>.Singleton.
             AskToAdd_NewProduct(id, (int)currentBt.spaceName
             , (int)currentBt.channel, currentBt.gameObject.transform.
-            position, currentBt.gameObject.transform.rotation.eulerAngles, _active: true);
+            position, currentBt.gameObject.transform.rotation.eulerAngles, loadGameObjectWhenDataReady: true);
         obj.P_LayoutType = currentLayoutType;
     }
     /// 下一页

@@ -8,7 +8,7 @@ using Oblavel.AssetBundleManager;
 using Newtonsoft.Json;
 using System.Net;
 using System.IO;
-using Util;
+using static Util;
 
 
 ///<summary>
@@ -477,7 +477,7 @@ public class TbProduct_Rep_Obj : Tb_3D_Rep_Base, IWWWCallBack
 
     }
 
-    void OnLoadEmptyScene(GameObject g)
+    void OnLoadEmptyScene(TbAssetsManager g)
     {
 
     }

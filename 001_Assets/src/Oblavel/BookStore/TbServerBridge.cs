@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.Text;
 using SimpleJSON;
 using UnityEngine;
-using Event = Effect.Event;
+using Effect;
 
 namespace Oblavel
 {

@@ -189,7 +189,7 @@ public class JhShowProInfoManager : PanelBase
         if (tbProduct_Rep_ObjDic.ContainsKey(currentProId))
         {
             TbProduct_Rep_Obj tbProduct_Rep_Obj = tbProduct_Rep_ObjDic[currentProId];
-            tbProduct_Rep_Obj.Download_And_LoadAsset(isLoadImmediately: true);
+            tbProduct_Rep_Obj.Download_And_LoadAsset();
         }
         else
         {
@@ -404,7 +404,7 @@ public class JhShowProInfoManager : PanelBase
         if (!isLoaded)
         {
             _currentSelected.Stop_Download_Or_Unload_Assets();
-            whichProductObj.Download_And_LoadAsset(isLoadImmediately: false);
+            whichProductObj.Download_And_LoadAsset();
             _currentSelected = whichProductObj;
             currentProId = _currentSelected.P_ID;
         }

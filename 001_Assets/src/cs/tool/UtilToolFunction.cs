@@ -7,7 +7,7 @@ using UnityEngine;
 using UnityEngine.Rendering;
 using com.welvilin;
 
-public class UtilToolFunction
+public static class UtilToolFunction
 {
 	public enum OffsetEntity
 	{
@@ -23,7 +23,7 @@ public class UtilToolFunction
     /// <summary>
     /// Setting New Render Material Param and Sahder
     /// </summary>
-    public static void CompleteRenderMaterialShader(GameObject go, string resName,ShadowCastingMode castShadow,bool receiveShadow)
+    public static void CompleteRenderMaterialShader(GameObject go, string resName,ShadowCastingMode castShadow = ShadowCastingMode.On,bool receiveShadow = true)
     {
         Renderer[] rens = go.GetComponentsInChildren<Renderer>(true);
         foreach (Renderer ren in rens)
@@ -180,7 +180,7 @@ public class UtilToolFunction
         }
     }
 
-    public static GameObject FindSubGameObject(GameObject parentObject)
+    public static GameObject FindSubGameObject(this GameObject parentObject)
     {
         if (null == parentObject)
         {
@@ -763,7 +763,7 @@ public class UtilToolFunction
     /// </summary>
     /// <param name="subObject"></param>
     /// <returns></returns>
-    public static Vector3 MeshBoundCenter(GameObject subObject, GameObject parentObject = null)
+    public static Vector3 MeshBoundCenter(this GameObject subObject, GameObject parentObject = null)
     {
         if (null == subObject)
         {
@@ -817,7 +817,7 @@ public class UtilToolFunction
     /// </summary>
     /// <param name="subObject"></param>
     /// <returns></returns>
-    public static Vector3 MeshBoundExtentsSize(GameObject subObject, GameObject parentObject = null)
+    public static Vector3 MeshBoundExtentsSize(this GameObject subObject, GameObject parentObject = null)
     {
         if (null == subObject)
         {

@@ -15,7 +15,7 @@ using Effect;
 public struct Add_NewProduct_Struct
 {
     public string productId;
-    public uint spaceName;
+    public int spaceName;
     public uint channel;
     public Vector3 pos;
     public Vector3 rot;
@@ -903,8 +903,8 @@ public class LoadingPanel : PanelBase
                 GameObject specialObj;
                 switch (UtilParam.Me.spaceName)
                 {
-                    case (uint)CSpaceName.CT:
-                    case (uint)CSpaceName.KT:
+                    case (int)CSpaceName.CT:
+                    case (int)CSpaceName.KT:
                         specialObj = CoreUtility.findGameObject(dengRoot, "KT_DD");
                         if (null != specialObj)
                         {
@@ -920,7 +920,7 @@ public class LoadingPanel : PanelBase
                             return;
                         }
                         break;
-                    case (uint)CSpaceName.ZW:
+                    case (int)CSpaceName.ZW:
                         specialObj = CoreUtility.findGameObject(dengRoot, "ZW_DD");
                         if (null != specialObj)
                         {
@@ -929,7 +929,7 @@ public class LoadingPanel : PanelBase
                             return;
                         }
                         break;
-                    case (uint)CSpaceName.CW:
+                    case (int)CSpaceName.CW:
                         specialObj = CoreUtility.findGameObject(dengRoot, "CW_DD");
                         if (null != specialObj)
                         {
@@ -938,7 +938,7 @@ public class LoadingPanel : PanelBase
                             return;
                         }
                         break;
-                    case (uint)CSpaceName.XHF:
+                    case (int)CSpaceName.XHF:
                         specialObj = CoreUtility.findGameObject(dengRoot, "XHF_DD");
                         if (null != specialObj)
                         {
@@ -1315,7 +1315,7 @@ public class LoadingPanel : PanelBase
         else
             Screen.SetResolution(beforeResolution.width, beforeResolution.height, true);
         CloseDownLoadScenePanel();
-        UtilParam.Me.channel = (uint)MarkChannel.ChannelAll;
+        UtilParam.Me.channel = (byte)MarkChannel.ChannelAll;
         UtilParam.Me.spaceName = UtilParam.Me.channel;
         load_res_states_dict.Clear();
         Util.SceneRoot = whichEmptyScene.P_MainAssetObject;

@@ -474,10 +474,10 @@ static int sigh = 1;
                                 }
                                 Util.EasyTouch.SetActive(true);
                                 if (!TSingleton<UtilParam>.Me.VrMode)
-                                    if (null != Oblavel.UIManagerController.Me)
+                                    if (null != UIManagerController.Me)
                                     {
                                         Util.EasyTouch.SetActive(true);
-                                        Oblavel.UIManagerController.Me.ShowPanel("EasyTouchControls");
+                                        UIManagerController.Me.ShowPanel("EasyTouchControls");
                                         UIManagerController.Me.ShowPanel("Scene3D");
                                         if (null != Scene3D.Me)
                                         {
@@ -508,7 +508,7 @@ static int sigh = 1;
                 }
                 else
                 {
-                    GameObject lobj = UnityEngine.Instantiate(GameObject.Find(loadmodelname[modeli].ToString()));
+                    GameObject lobj = Instantiate(GameObject.Find(loadmodelname[modeli].ToString()));
                     GameObject zobj = loadmodel[modeli] as GameObject;
                     zobj.transform.parent = null;
                     if (lobj != null)
@@ -1094,19 +1094,4 @@ static int sigh = 1;
     public int runing = 0;
     static string[] fstrread;
     public UnityAction action = null;
-}
-
-public class Point_door
-{
-    public string name;
-    public GameObject obj;
-    public Vector3 point;
-}
-public class Point_cube
-{
-
-    public Rect[] rect;
-
-
-
 }

@@ -1,4 +1,4 @@
-using Network.MessageReceive.ret_goods_list_struct;
+using static Network.MessageReceive.ret_goods_list_struct;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -94,7 +94,9 @@ namespace Oblavel
     {
         Succeed,
         WebRequestError,
-        RetValParseError
+        RetValParseError,
+        Done = Succeed, Completed = Succeed, Success = Succeed, Complete = Succeed, RS_Success = Succeed, Finished = Succeed, REQ_SUCCESS = Succeed,
+        eRequestState_Success = Succeed, Succeeded = Succeed, Open = Succeed, Ok = Succeed, Has_Response = Succeed, DONE = Succeed, CallSuc = Succeed
     }
 
     public enum RegisterState
@@ -230,7 +232,8 @@ namespace Oblavel.HomeBarNative
     public enum TbPageOrientationOption
     {
         Landscape = 0x00,
-        Portrait = 0x01
+        Portrait = 0x01,
+        Land = Landscape, Port = Portrait
     }
 
     public enum TbSelectEmptyHouseSequenceResult

@@ -119,6 +119,7 @@ namespace Oblavel
 			Set_IsNetworkOk(true);
 			Application.targetFrameRate = 60;
 			RegisterEvents();
+			Tb_StartServerBridge();
 		}
 		
 		private void ShutDown()
@@ -373,6 +374,7 @@ namespace Oblavel
 
 		private void Awake()
 		{
+			_singleton = this;
 			_tbassMan = TbAssetsManager.Singleton;
 			_tbNativeObj = TbHomeBarNativeObj.Singleton;
 		}
@@ -394,6 +396,7 @@ namespace Oblavel
 				return;
 			}
 			HTTPManager.Setup ();
+			IStartServerBridge();
 		}
 
 		private void IStartServerBridge()

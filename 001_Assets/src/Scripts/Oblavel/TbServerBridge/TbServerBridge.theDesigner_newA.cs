@@ -112,7 +112,7 @@ namespace Oblavel
                                     string sv_time = wkListResultObj[i]["sv_time"].Value;
                                     DateTime released = TbUtils.GetTime(sv_time);
 
-                                    dataInstance[i] = new TbDesignWorkInfoLite(id, name, work_img, wk_click_count, wk_collect_count, released, index: i);
+                                    dataInstance[i] = new TbDesignWorkInfoLite(id, name, work_img, wk_click_count, wk_collect_count, released, selIndex: i);
                                 }
 
                             }
@@ -121,24 +121,24 @@ namespace Oblavel
 
                             string retCause = "new_designer_detail : Return Json Success";
 
-                            this._onGetDesignerDetail_NewA(RequestState.Succeed, err, retCause, designerDetailInfo);
+                            _onGetDesignerDetail_NewA(RequestState.Succeed, err, retCause, designerDetailInfo);
                         }
                         else
                         {
                             string retCause = "new_designer_detail : Server Return Error Code: " + err;
-                            this._onGetDesignerDetail_NewA(RequestState.Succeed, err, retCause, null);
+                            _onGetDesignerDetail_NewA(RequestState.Succeed, err, retCause, null);
                         }
                     }
                     catch (System.Exception ex)
                     {
                         string msg = "new_designer_detail parse return json error: " + ex.Message;
-                        this._onGetDesignerDetail_NewA(RequestState.RetValParseError, TbAbsoluteData.ErrType.Ignored, msg, null);
+                        _onGetDesignerDetail_NewA(RequestState.RetValParseError, TbAbsoluteData.ErrType.Ignored, msg, null);
                     }
                 }
                 else
                 {
                     string errMsg = "new_designer_detail : " + (req.Exception != null ? req.Exception.Message : "request failed");
-                    this._onGetDesignerDetail_NewA(RequestState.WebRequestError, TbAbsoluteData.ErrType.Ignored, errMsg, null);
+                    _onGetDesignerDetail_NewA(RequestState.WebRequestError, TbAbsoluteData.ErrType.Ignored, errMsg, null);
                 }
             }).Send();
 

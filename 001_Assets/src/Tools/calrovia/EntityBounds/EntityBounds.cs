@@ -481,10 +481,10 @@ public class EntityBounds
 							{
 								if (null == i) continue;
 
-								BaseTag bTag = i.GetComponent<BaseTag>();
-								if (null != bTag)
+								BaseTag attachTag = i.GetComponent<BaseTag>();
+								if (null != attachTag)
 								{
-									bTag.attached.Remove(TheSelectedParentBaseTag.gameObject);
+									attachTag.attached.Remove(TheSelectedParentBaseTag.gameObject);
 								}
 							}
 						}
@@ -542,10 +542,10 @@ public class EntityBounds
 						{
 							foreach (var i in TheSelectedParentBaseTag.attach)
 							{
-								BaseTag bTag = i.GetComponent<BaseTag>();
-								if (null != bTag)
+								BaseTag attachTag = i.GetComponent<BaseTag>();
+								if (null != attachTag)
 								{
-									bTag.attached.Remove(TheSelectedParentBaseTag.gameObject);
+									attachTag.attached.Remove(TheSelectedParentBaseTag.gameObject);
 								}
 							}
 						}

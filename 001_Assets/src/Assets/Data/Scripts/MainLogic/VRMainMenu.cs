@@ -354,12 +354,12 @@ public class VRMainMenu : MonoBehaviour
     {
         if (TbServerBridge.Singleton.P_IsUserLogIn == false)
         {
-            HomeBarNative.TbHomeBarNativeObj.Singleton.TbHomeBarNative_Toast_Short("请登录后在保存");
+            Oblavel.HomeBarNative.TbHomeBarNativeObj.Singleton.TbHomeBarNative_Toast_Short("请登录后在保存");
 
             if (TbServerBridge.Singleton.P_UsingUIType == AppUIType.NativeUI)
             {
                 //那就直接呼叫app寫好的login介面
-                HomeBarNative.TbHomeBarNativeObj.Singleton.Tb_U2A_UnityNeedLogInView();
+                Oblavel.HomeBarNative.TbHomeBarNativeObj.Singleton.Tb_U2A_UnityNeedLogInView();
             }
 
             return;

@@ -85,28 +85,28 @@ namespace Oblavel {
                             }
 
                             var msg = "get_building : Return Json Success";
-                            this._onGetAptBuildingInBlock.Invoke(RequestState.Succeed,
+                            _onGetAptBuildingInBlock.Invoke(RequestState.Succeed,
                                                                     errCode,
                                                                     msg,
                                                                     retArr);
                         //Error != None，则返回错误
                         } else {
                             var msg = "get_building : Server Return Error Code: " + errCode;
-                            this._onGetAptBuildingInBlock.Invoke(RequestState.Succeed,
+                            _onGetAptBuildingInBlock.Invoke(RequestState.Succeed,
                                                                     errCode,
                                                                     msg,
                                                                     null);
                         }
                     } catch (Exception exp) {
                         var msg = "get_building parse return json error: " + exp.Message;
-                        this._onGetAptBuildingInBlock.Invoke(RequestState.RetValParseError,
+                        _onGetAptBuildingInBlock.Invoke(RequestState.RetValParseError,
                                                                 TbAbsoluteData.ErrType.Ignored,
                                                                 msg,
                                                                 null);
                     }
                 } else {
                     var msg = "get_building : " + DescribeRequestFailure(req, res);
-                    this._onGetAptBuildingInBlock.Invoke(RequestState.WebRequestError,
+                    _onGetAptBuildingInBlock.Invoke(RequestState.WebRequestError,
                                                             TbAbsoluteData.ErrType.Ignored,
                                                             msg,
                                                             null);
@@ -171,28 +171,28 @@ namespace Oblavel {
                             }
 
                             var msg = "get_house_number : Return Json Success";
-                            this._onGetHouseNumber.Invoke(RequestState.Succeed,
+                            _onGetHouseNumber.Invoke(RequestState.Succeed,
                                                             errCode,
                                                             msg,
                                                             retArr);
                         //Error != None，则返回错误
                         } else {
                             var msg = "get_house_number : Server Return Error Code: " + errCode;
-                            this._onGetHouseNumber.Invoke(RequestState.Succeed,
+                            _onGetHouseNumber.Invoke(RequestState.Succeed,
                                                             errCode,
                                                             msg,
                                                             null);
                         }
                     } catch (Exception exp) {
                         var msg = "get_house_number parse return json error: " + exp.Message;
-                        this._onGetHouseNumber.Invoke(RequestState.RetValParseError,
+                        _onGetHouseNumber.Invoke(RequestState.RetValParseError,
                                                         TbAbsoluteData.ErrType.Ignored,
                                                         msg,
                                                         null);
                     }
                 } else {
                     var msg = "get_house_number : " + DescribeRequestFailure(req, res);
-                    this._onGetHouseNumber.Invoke(RequestState.WebRequestError,
+                    _onGetHouseNumber.Invoke(RequestState.WebRequestError,
                                                 TbAbsoluteData.ErrType.Ignored,
                                                 msg,
                                                 null);
@@ -249,28 +249,28 @@ namespace Oblavel {
                             }
 
                             var msg = "get_community_list : Return Json Success";
-                            this._onGetCommunityList.Invoke(RequestState.Succeed,
+                            _onGetCommunityList.Invoke(RequestState.Succeed,
                                                             errCode,
                                                             msg,
                                                             retArr);
                         //Error != None，则返回错误
                         } else {
                             var msg = "get_community_list : Server Return Error Code: " + errCode;
-                            this._onGetCommunityList.Invoke(RequestState.Succeed,
+                            _onGetCommunityList.Invoke(RequestState.Succeed,
                                                             errCode,
                                                             msg,
                                                             null);
                         }
                     } catch (Exception exp) {
                         var msg = "get_community_list parse return json error: " + exp.Message;
-                        this._onGetCommunityList.Invoke(RequestState.RetValParseError,
+                        _onGetCommunityList.Invoke(RequestState.RetValParseError,
                                                         TbAbsoluteData.ErrType.Ignored,
                                                         msg,
                                                         null);
                     }
                 } else {
                     var msg = "get_community_list : " + DescribeRequestFailure(req, res);
-                    this._onGetCommunityList.Invoke(RequestState.WebRequestError,
+                    _onGetCommunityList.Invoke(RequestState.WebRequestError,
                                                 TbAbsoluteData.ErrType.Ignored,
                                                 msg,
                                                 null);
@@ -351,28 +351,28 @@ namespace Oblavel {
                             }
 
                             var msg = "get_house_number_list : Return Json Success";
-                            this._onGetHouseNumberList.Invoke(RequestState.Succeed,
+                            _onGetHouseNumberList.Invoke(RequestState.Succeed,
                                                             errCode,
                                                             msg,
                                                             retArr);
                         //Error != None，则返回错误
                         } else {
                             var msg = "get_house_number_list : Server Return Error Code: " + errCode;
-                            this._onGetHouseNumberList.Invoke(RequestState.Succeed,
+                            _onGetHouseNumberList.Invoke(RequestState.Succeed,
                                                             errCode,
                                                             msg,
                                                             null);
                         }
                     } catch (Exception exp) {
                         var msg = "get_house_number_list parse return json error: " + exp.Message;
-                        this._onGetHouseNumberList.Invoke(RequestState.RetValParseError,
+                        _onGetHouseNumberList.Invoke(RequestState.RetValParseError,
                                                         TbAbsoluteData.ErrType.Ignored,
                                                         msg,
                                                         null);
                     }
                 } else {
                     var msg = "get_house_number_list : " + DescribeRequestFailure(req, res);
-                    this._onGetHouseNumberList.Invoke(RequestState.WebRequestError,
+                    _onGetHouseNumberList.Invoke(RequestState.WebRequestError,
                                                 TbAbsoluteData.ErrType.Ignored,
                                                 msg,
                                                 null);
@@ -436,7 +436,7 @@ namespace Oblavel {
                             }
 
                             var msg = "show_friends : Return Json Success";
-                            this._OnShowFriendsReturn.Invoke(RequestState.Succeed,
+                            _OnShowFriendsReturn.Invoke(RequestState.Succeed,
                                                                 errCode,
                                                                 msg,
                                                                 fr,
@@ -444,7 +444,7 @@ namespace Oblavel {
                         //Error != None，则返回错误
                         } else {
                             var msg = "show_friends : Server Return Error Code: " + errCode;
-                            this._OnShowFriendsReturn.Invoke(RequestState.Succeed,
+                            _OnShowFriendsReturn.Invoke(RequestState.Succeed,
                                                                 errCode,
                                                                 msg,
                                                                 ShowFriendResult.Unknown,
@@ -452,7 +452,7 @@ namespace Oblavel {
                         }
                     } catch (Exception exp) {
                         var msg = "show_friends parse return json error: " + exp.Message;
-                        this._OnShowFriendsReturn.Invoke(RequestState.RetValParseError,
+                        _OnShowFriendsReturn.Invoke(RequestState.RetValParseError,
                                                         TbAbsoluteData.ErrType.Ignored,
                                                         msg,
                                                         ShowFriendResult.Unknown,
@@ -460,7 +460,7 @@ namespace Oblavel {
                     }
                 } else {
                     var msg = "show_friends : " + DescribeRequestFailure(req, res);
-                    this._OnShowFriendsReturn.Invoke(RequestState.WebRequestError,
+                    _OnShowFriendsReturn.Invoke(RequestState.WebRequestError,
                                                 TbAbsoluteData.ErrType.Ignored,
                                                 msg,
                                                 ShowFriendResult.Unknown,
@@ -562,28 +562,28 @@ namespace Oblavel {
                             _sessionId = inNode["session_id"].Value;
 
                             var msg = "edit_user : Return Json Success";
-                            this._onEditUserCompleted.Invoke(RequestState.Succeed,
+                            _onEditUserCompleted.Invoke(RequestState.Succeed,
                                                                 errCode,
                                                                 msg,
                                                                 isSucc);
                         //Error != None，则返回错误
                         } else {
                             var msg = "edit_user : Server Return Error Code: " + errCode;
-                            this._onEditUserCompleted.Invoke(RequestState.Succeed,
+                            _onEditUserCompleted.Invoke(RequestState.Succeed,
                                                                 errCode,
                                                                 msg,
                                                                 false);
                         }
                     } catch (Exception exp) {
                         var msg = "edit_user parse return json error: " + exp.Message;
-                        this._onEditUserCompleted.Invoke(RequestState.RetValParseError,
+                        _onEditUserCompleted.Invoke(RequestState.RetValParseError,
                                                         TbAbsoluteData.ErrType.Ignored,
                                                         msg,
                                                         false);
                     }
                 } else {
                     var msg = "edit_user : " + DescribeRequestFailure(req, res);
-                    this._onEditUserCompleted.Invoke(RequestState.WebRequestError,
+                    _onEditUserCompleted.Invoke(RequestState.WebRequestError,
                                                 TbAbsoluteData.ErrType.Ignored,
                                                 msg,
                                                 false);
@@ -646,7 +646,7 @@ namespace Oblavel {
                 if (hPost.error != null) {
                     var ta = TbAbsoluteData.ErrType.Ignored;
                     var msg = "login : " + hPost.error;
-                    this._onLogInCompleted.Invoke(RequestState.WebRequestError,
+                    _onLogInCompleted.Invoke(RequestState.WebRequestError,
                         ta,
                         msg,
                         UserType.Unknown,
@@ -675,7 +675,7 @@ namespace Oblavel {
                             this.Set_UserId(inNode["user_id"].Value);
                             this.Set_LoginCode(inNode["login_code"].Value);
 
-                            this._onLogInCompleted.Invoke(RequestState.Succeed,
+                            _onLogInCompleted.Invoke(RequestState.Succeed,
                                                                 errCode,
                                                                 msg,
                                                                 userTy,
@@ -685,7 +685,7 @@ namespace Oblavel {
                         //Error != None，则返回错误
                         } else {
                             var msg = "login : Server Return Error Code: " + errCode;
-                            this._onLogInCompleted.Invoke(RequestState.Succeed,
+                            _onLogInCompleted.Invoke(RequestState.Succeed,
                                                                 errCode,
                                                                 msg,
                                                                 UserType.Unknown,
@@ -694,7 +694,7 @@ namespace Oblavel {
                         }
                     } catch (Exception exp) {
                         var msg = "login parse return json error: " + exp.Message;
-                        this._onLogInCompleted.Invoke(RequestState.RetValParseError,
+                        _onLogInCompleted.Invoke(RequestState.RetValParseError,
                                                         TbAbsoluteData.ErrType.Ignored,
                                                         msg,
                                                         UserType.Unknown,
@@ -757,28 +757,28 @@ namespace Oblavel {
                             }
 
                             var msg = "logout : Return Json Success";
-                            this._onLogOutCompleted.Invoke(RequestState.Succeed,
+                            _onLogOutCompleted.Invoke(RequestState.Succeed,
                                                                 errCode,
                                                                 msg,
                                                                 isSucc);
                         //Error != None，则返回错误
                         } else {
                             var msg = "logout : Server Return Error Code: " + errCode;
-                            this._onLogOutCompleted.Invoke(RequestState.Succeed,
+                            _onLogOutCompleted.Invoke(RequestState.Succeed,
                                                                 errCode,
                                                                 msg,
                                                                 false);
                         }
                     } catch (Exception exp) {
                         var msg = "logout parse return json error: " + exp.Message;
-                        this._onLogOutCompleted.Invoke(RequestState.RetValParseError,
+                        _onLogOutCompleted.Invoke(RequestState.RetValParseError,
                                                         TbAbsoluteData.ErrType.Ignored,
                                                         msg,
                                                         false);
                     }
                 } else {
                     var msg = "logout : " + DescribeRequestFailure(req, res);
-                    this._onLogOutCompleted.Invoke(RequestState.WebRequestError,
+                    _onLogOutCompleted.Invoke(RequestState.WebRequestError,
                                                 TbAbsoluteData.ErrType.Ignored,
                                                 msg,
                                                 false);
@@ -820,7 +820,7 @@ namespace Oblavel {
                                          msg, res.DataAsTexture2D);
                 } else {
                     var msg = "get_captcha : " + DescribeRequestFailure(req, res);
-                    this._onGetCaptCha.Invoke(RequestState.WebRequestError,
+                    _onGetCaptCha.Invoke(RequestState.WebRequestError,
                                                 msg,
                                                 null);
                 }
@@ -895,28 +895,28 @@ namespace Oblavel {
                             }
 
                             var msg = "order_list : Return Json Success";
-                            this._onGetUserOrderList.Invoke(RequestState.Succeed,
+                            _onGetUserOrderList.Invoke(RequestState.Succeed,
                                                             errCode,
                                                             msg,
                                                             retArr);
                         //Error != None，则返回错误
                         } else {
                             var msg = "order_list : Server Return Error Code: " + errCode;
-                            this._onGetUserOrderList.Invoke(RequestState.Succeed,
+                            _onGetUserOrderList.Invoke(RequestState.Succeed,
                                                             errCode,
                                                             msg,
                                                             null);
                         }
                     } catch (Exception exp) {
                         var msg = "order_list parse return json error: " + exp.Message;
-                        this._onGetUserOrderList.Invoke(RequestState.RetValParseError,
+                        _onGetUserOrderList.Invoke(RequestState.RetValParseError,
                                                         TbAbsoluteData.ErrType.Ignored,
                                                         msg,
                                                         null);
                     }
                 } else {
                     var msg = "order_list : " + DescribeRequestFailure(req, res);
-                    this._onGetUserOrderList.Invoke(RequestState.WebRequestError,
+                    _onGetUserOrderList.Invoke(RequestState.WebRequestError,
                                                 TbAbsoluteData.ErrType.Ignored,
                                                 msg,
                                                 null);
@@ -974,7 +974,7 @@ namespace Oblavel {
                             var retGoodIds = inNode["goods_id"].Value.Split(",".ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
 
                             var msg = "add_cart : Return Json Success";
-                            this._onAddToCart.Invoke(RequestState.Succeed,
+                            _onAddToCart.Invoke(RequestState.Succeed,
                                                     errCode,
                                                     msg,
                                                     retV,
@@ -982,7 +982,7 @@ namespace Oblavel {
                         //Error != None，则返回错误
                         } else {
                             var msg = "add_cart : Server Return Error Code: " + errCode;
-                            this._onAddToCart.Invoke(RequestState.Succeed,
+                            _onAddToCart.Invoke(RequestState.Succeed,
                                                     errCode,
                                                     msg,
                                                     AddResult.Ignored,
@@ -990,7 +990,7 @@ namespace Oblavel {
                         }
                     } catch (Exception exp) {
                         var msg = "add_cart parse return json error: " + exp.Message;
-                        this._onAddToCart.Invoke(RequestState.RetValParseError,
+                        _onAddToCart.Invoke(RequestState.RetValParseError,
                                                 TbAbsoluteData.ErrType.Ignored,
                                                 msg,
                                                 AddResult.Ignored,
@@ -998,7 +998,7 @@ namespace Oblavel {
                     }
                 } else {
                     var msg = "add_cart : " + DescribeRequestFailure(req, res);
-                    this._onAddToCart.Invoke(RequestState.WebRequestError,
+                    _onAddToCart.Invoke(RequestState.WebRequestError,
                                             TbAbsoluteData.ErrType.Ignored,
                                             msg,
                                             AddResult.Ignored,

@@ -1,7 +1,7 @@
 using Effect;
 using LitJson;
 using Network;
-using Network.MessageReceive;
+using static Network.MessageReceive;
 using MideNex;
 using Scene3D_JieSuan.JieSuanMain;
 using SimpleJSON;

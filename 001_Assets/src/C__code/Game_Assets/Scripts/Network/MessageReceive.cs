@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using US_IPAD.SDK.Core;
 using SimpleJSON;
 using System;
+using Oblavel;
 
 namespace Network
 {

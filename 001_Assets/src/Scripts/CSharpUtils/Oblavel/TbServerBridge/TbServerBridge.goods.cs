@@ -169,30 +169,30 @@ namespace Oblavel
                                 string thumb = itemObj["goods_thumb"].Value;
                                 string shop_price = itemObj["shop_price"].Value;
 
-                                dataInstance[i] = new TbProductInfoBase(goodsId, goodsName, thumb, shop_price, index: i);
+                                dataInstance[i] = new TbProductInfoBase(goodsId, goodsName, thumb, shop_price, selIndex: i);
                             }
                         }
 
                         string retCause = apiStr + " : Return Json Success";
 
-                        this._onGetGoodListFromSupplier(RequestState.Succeed, err, retCause, dataInstance, totalItemCount);
+                        _onGetGoodListFromSupplier(RequestState.Succeed, err, retCause, dataInstance, totalItemCount);
                     }
                     else
                     {
                         string retCause = apiStr + " : Server Return Error Code: " + err;
-                        this._onGetGoodListFromSupplier(RequestState.Succeed, err, retCause, null, 0);
+                        _onGetGoodListFromSupplier(RequestState.Succeed, err, retCause, null, 0);
                     }
                 }
                 catch (System.Exception ex)
                 {
                     string msg = apiStr + " parse return json error: " + ex.Message;
-                    this._onGetGoodListFromSupplier(RequestState.RetValParseError, TbAbsoluteData.ErrType.Ignored, msg, null, 0);
+                    _onGetGoodListFromSupplier(RequestState.RetValParseError, TbAbsoluteData.ErrType.Ignored, msg, null, 0);
                 }
             }
             else
             {
                 string errMsg = apiStr + " : 没有数据";
-                this._onGetGoodListFromSupplier(RequestState.WebRequestError, TbAbsoluteData.ErrType.Ignored, errMsg, null, 0);
+                _onGetGoodListFromSupplier(RequestState.WebRequestError, TbAbsoluteData.ErrType.Ignored, errMsg, null, 0);
             }
         }
 
@@ -258,24 +258,24 @@ namespace Oblavel
 
                             string retCause = "space_to_cat : Return Json Success";
 
-                            this._onGetSpaceToGdCat(RequestState.Succeed, err, retCause, catList);
+                            _onGetSpaceToGdCat(RequestState.Succeed, err, retCause, catList);
                         }
                         else
                         {
                             string retCause = "space_to_cat : Server Return Error Code: " + err;
-                            this._onGetSpaceToGdCat(RequestState.Succeed, err, retCause, null);
+                            _onGetSpaceToGdCat(RequestState.Succeed, err, retCause, null);
                         }
                     }
                     catch (System.Exception ex)
                     {
                         string msg = "space_to_cat parse return json error: " + ex.Message;
-                        this._onGetSpaceToGdCat(RequestState.RetValParseError, TbAbsoluteData.ErrType.Ignored, msg, null);
+                        _onGetSpaceToGdCat(RequestState.RetValParseError, TbAbsoluteData.ErrType.Ignored, msg, null);
                     }
                 }
                 else
                 {
                     string errMsg = "space_to_cat : " + (req.Exception != null ? req.Exception.Message : "request failed");
-                    this._onGetSpaceToGdCat(RequestState.WebRequestError, TbAbsoluteData.ErrType.Ignored, errMsg, null);
+                    _onGetSpaceToGdCat(RequestState.WebRequestError, TbAbsoluteData.ErrType.Ignored, errMsg, null);
                 }
             }).Send();
             _GetSpaceToGdCat_InP = false;
@@ -335,24 +335,24 @@ namespace Oblavel
 
                             string retCause = "goods_cat : Return Json Success";
 
-                            this._onGetGoodCategories(RequestState.Succeed, err, retCause, catList);
+                            _onGetGoodCategories(RequestState.Succeed, err, retCause, catList);
                         }
                         else
                         {
                             string retCause = "goods_cat : Server Return Error Code: " + err;
-                            this._onGetGoodCategories(RequestState.Succeed, err, retCause, null);
+                            _onGetGoodCategories(RequestState.Succeed, err, retCause, null);
                         }
                     }
                     catch (System.Exception ex)
                     {
                         string msg = "goods_cat parse return json error: " + ex.Message;
-                        this._onGetGoodCategories(RequestState.RetValParseError, TbAbsoluteData.ErrType.Ignored, msg, null);
+                        _onGetGoodCategories(RequestState.RetValParseError, TbAbsoluteData.ErrType.Ignored, msg, null);
                     }
                 }
                 else
                 {
                     string errMsg = "goods_cat : " + (req.Exception != null ? req.Exception.Message : "request failed");
-                    this._onGetGoodCategories(RequestState.WebRequestError, TbAbsoluteData.ErrType.Ignored, errMsg, null);
+                    _onGetGoodCategories(RequestState.WebRequestError, TbAbsoluteData.ErrType.Ignored, errMsg, null);
                 }
             }).Send();
             _GetGoodsCategories_InP = false;
@@ -509,7 +509,7 @@ namespace Oblavel
 
                             string retCause = "goods_detail : Return Json Success";
 
-                            this._onGetGoodDetaill(RequestState.Succeed, err, retCause, detailInstance);
+                            _onGetGoodDetaill(RequestState.Succeed, err, retCause, detailInstance);
 
                             if (callBack != null)
                             {
@@ -520,7 +520,7 @@ namespace Oblavel
                         else
                         {
                             string retCause = "goods_detail : Server Return Error Code: " + err;
-                            this._onGetGoodDetaill(RequestState.Succeed, err, retCause, null);
+                            _onGetGoodDetaill(RequestState.Succeed, err, retCause, null);
 
                             callBack?.Invoke(null);
                         }
@@ -528,7 +528,7 @@ namespace Oblavel
                     catch (System.Exception ex)
                     {
                         string msg = "goods_detail parse return json error: " + ex.Message;
-                        this._onGetGoodDetaill(RequestState.RetValParseError, TbAbsoluteData.ErrType.Ignored, msg, null);
+                        _onGetGoodDetaill(RequestState.RetValParseError, TbAbsoluteData.ErrType.Ignored, msg, null);
 
                         callBack?.Invoke(null);
                     }
@@ -536,7 +536,7 @@ namespace Oblavel
                 else
                 {
                     string errMsg = "goods_detail : " + (req.Exception != null ? req.Exception.Message : "request failed");
-                    this._onGetGoodDetaill(RequestState.WebRequestError, TbAbsoluteData.ErrType.Ignored, errMsg, null);
+                    _onGetGoodDetaill(RequestState.WebRequestError, TbAbsoluteData.ErrType.Ignored, errMsg, null);
 
                     callBack?.Invoke(null);
                 }
@@ -629,24 +629,24 @@ namespace Oblavel
 
                             string retCause = "new_goods_detail : Return Json Success";
 
-                            this._onGetGoodColor(RequestState.Succeed, err, retCause, colorInfoDataInstance);
+                            _onGetGoodColor(RequestState.Succeed, err, retCause, colorInfoDataInstance);
                         }
                         else
                         {
                             string retCause = "new_goods_detail : Server Return Error Code: " + err;
-                            this._onGetGoodColor(RequestState.Succeed, err, retCause, null);
+                            _onGetGoodColor(RequestState.Succeed, err, retCause, null);
                         }
                     }
                     catch (System.Exception ex)
                     {
                         string msg = "new_goods_detail parse return json error: " + ex.Message;
-                        this._onGetGoodColor(RequestState.RetValParseError, TbAbsoluteData.ErrType.Ignored, msg, null);
+                        _onGetGoodColor(RequestState.RetValParseError, TbAbsoluteData.ErrType.Ignored, msg, null);
                     }
                 }
                 else
                 {
                     string errMsg = "new_goods_detail : " + (req.Exception != null ? req.Exception.Message : "request failed");
-                    this._onGetGoodColor(RequestState.WebRequestError, TbAbsoluteData.ErrType.Ignored, errMsg, null);
+                    _onGetGoodColor(RequestState.WebRequestError, TbAbsoluteData.ErrType.Ignored, errMsg, null);
                 }
             }).Send();
 
@@ -737,24 +737,24 @@ namespace Oblavel
 
                             string retCause = "goods_color : Return Json Success";
 
-                            this._onGetGoodColor(RequestState.Succeed, err, retCause, colorInfoDataInstance);
+                            _onGetGoodColor(RequestState.Succeed, err, retCause, colorInfoDataInstance);
                         }
                         else
                         {
                             string retCause = "goods_color : Server Return Error Code: " + err;
-                            this._onGetGoodColor(RequestState.Succeed, err, retCause, null);
+                            _onGetGoodColor(RequestState.Succeed, err, retCause, null);
                         }
                     }
                     catch(System.Exception ex)
                     {
                         string msg = "goods_color parse return json error: " + ex.Message;
-                        this._onGetGoodColor(RequestState.RetValParseError, TbAbsoluteData.ErrType.Ignored, msg, null);
+                        _onGetGoodColor(RequestState.RetValParseError, TbAbsoluteData.ErrType.Ignored, msg, null);
                     }
                 }
                 else
                 {
                     string errMsg = "goods_color : " + (req.Exception != null ? req.Exception.Message : "request failed");
-                    this._onGetGoodColor(RequestState.WebRequestError, TbAbsoluteData.ErrType.Ignored, errMsg, null);
+                    _onGetGoodColor(RequestState.WebRequestError, TbAbsoluteData.ErrType.Ignored, errMsg, null);
                 }
             }).Send();
 

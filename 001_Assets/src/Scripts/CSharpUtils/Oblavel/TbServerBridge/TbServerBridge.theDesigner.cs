@@ -70,28 +70,28 @@ namespace Oblavel
                             string collect_count = resultObj["collect_count"].Value;
                             string description = resultObj["description"].Value;
 
-                            TbDesignerInfoLite dataInstance = new TbDesignerInfoLite(user_id, user_name, user_img, click_count, collect_count, description, index: 0);
+                            TbDesignerInfoLite dataInstance = new TbDesignerInfoLite(user_id, user_name, user_img, click_count, collect_count, description, selIndex: 0);
 
                             string retCause = "designer_detail : Return Json Success";
 
-                            this._onGetDesignerDetail(RequestState.Succeed, err, retCause, dataInstance);
+                            _onGetDesignerDetail(RequestState.Succeed, err, retCause, dataInstance);
                         }
                         else
                         {
                             string retCause = "designer_detail : Server Return Error Code: " + err;
-                            this._onGetDesignerDetail(RequestState.Succeed, err, retCause, null);
+                            _onGetDesignerDetail(RequestState.Succeed, err, retCause, null);
                         }
                     }
                     catch (System.Exception ex)
                     {
                         string msg = "designer_detail parse return json error: " + ex.Message;
-                        this._onGetDesignerDetail(RequestState.RetValParseError, TbAbsoluteData.ErrType.Ignored, msg, null);
+                        _onGetDesignerDetail(RequestState.RetValParseError, TbAbsoluteData.ErrType.Ignored, msg, null);
                     }
                 }
                 else
                 {
                     string errMsg = "designer_detail : " + (req.Exception != null ? req.Exception.Message : "request failed");
-                    this._onGetDesignerDetail(RequestState.WebRequestError, TbAbsoluteData.ErrType.Ignored, errMsg, null);
+                    _onGetDesignerDetail(RequestState.WebRequestError, TbAbsoluteData.ErrType.Ignored, errMsg, null);
                 }
             }).Send();
 
@@ -185,24 +185,24 @@ namespace Oblavel
 
                             string retCause = "works_list : Success";
 
-                            this._onGetDesignerAssociatedWorks(RequestState.Succeed, err, retCause, dataInstance);
+                            _onGetDesignerAssociatedWorks(RequestState.Succeed, err, retCause, dataInstance);
                         }
                         else
                         {
                             string retCause = "works_list : Server Return Error Code";
-                            this._onGetDesignerAssociatedWorks(RequestState.Succeed, err, retCause, null);
+                            _onGetDesignerAssociatedWorks(RequestState.Succeed, err, retCause, null);
                         }
                     }
                     catch (System.Exception ex)
                     {
                         string msg = "works_list parse return json error: " + ex.Message;
-                        this._onGetDesignerAssociatedWorks(RequestState.RetValParseError, TbAbsoluteData.ErrType.Ignored, msg, null);
+                        _onGetDesignerAssociatedWorks(RequestState.RetValParseError, TbAbsoluteData.ErrType.Ignored, msg, null);
                     }
                 }
                 else
                 {
                     string errMsg = "works_list : " + (req.Exception != null ? req.Exception.Message : "request failed");
-                    this._onGetDesignerAssociatedWorks(RequestState.WebRequestError, TbAbsoluteData.ErrType.Ignored, errMsg, null);
+                    _onGetDesignerAssociatedWorks(RequestState.WebRequestError, TbAbsoluteData.ErrType.Ignored, errMsg, null);
                 }
             }).Send();
 

@@ -66,6 +66,9 @@ namespace Oblavel
             RetJsonParseException,   //Json解析异常
             RetJsonNullOrEmpty,      //返回的null字符串或者""
             RetJsonNextPageEmpty,    //下一页为空
+            None = AccessSucceed, Success = AccessSucceed, Succeed = AccessSucceed, NoErr = AccessSucceed, A_OK = AccessSucceed, NoError = AccessSucceed,
+            Good = AccessSucceed, UnknownError = AccessSucceed, AllRight = AccessSucceed, Err_None = AccessSucceed, ET_OK = AccessSucceed, noErr = AccessSucceed,
+            err_null = AccessSucceed, Ok = AccessSucceed, OK = AccessSucceed, No_Err = AccessSucceed, E_Err_NoErr = AccessSucceed
         }
 
         public static ErrType GetTbServerError(string resultCode)

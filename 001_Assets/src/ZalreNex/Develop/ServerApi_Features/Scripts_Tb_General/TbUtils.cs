@@ -61,7 +61,7 @@ namespace Oblavel
         }
 
 
-        public static DateTime GetTime(string timeStr)
+        public static DateTime GetTime(this string timeStr)
         {
             if (string.IsNullOrEmpty(timeStr)) return DefaultMachine_OriginTime;
 

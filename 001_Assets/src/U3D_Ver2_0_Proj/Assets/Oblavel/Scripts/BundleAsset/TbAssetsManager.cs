@@ -5,7 +5,6 @@ using com.welvilin;
 using HomeBar.UI;
 using LitJson;
 using SimpleJSON;
-using SizingManager = HomeBar.UI.SizingManager;
 using Oblavel.HomeBarNative;
 using UnityEngine;
 using UnityEngine.Events;
@@ -630,7 +629,7 @@ namespace Oblavel.AssetBundleManager {
 			// Replace New abData
 			repObj_Prod.DicAdd_TargetGrp_to_AbDataObj_CurUsedBunds( whichTargetGrp, whichDataObj );
 			
-			TbMaterial_Or_Texture_Rep_Obj mtObj = new TbMaterial_Or_Texture_Rep_Obj( whichDataObj, isOptimisedToDownloadOnly:true, assignInfo: assignObj );
+			TbMaterial_Or_Texture_Rep_Obj mtObj = new TbMaterial_Or_Texture_Rep_Obj( whichDataObj, isDownloadOnlyFromInit:true, assignInfo: assignObj );
 			_dic_MattTexRepObj_to_AssignInfo_Wait4Complete.Add( mtObj, assignObj );
 		}
 		
@@ -756,7 +755,7 @@ namespace Oblavel.AssetBundleManager {
 			// Replace New abData
 			repObj_Scene.DicAdd_EachTarget_to_AbDataObj_CurUsedBunds( whichTarget, whichDataObj );
 			
-			TbMaterial_Or_Texture_Rep_Obj mtObj = new TbMaterial_Or_Texture_Rep_Obj( whichDataObj, isOptimisedToDownloadOnly:true, assignInfo: assignInfo );
+			TbMaterial_Or_Texture_Rep_Obj mtObj = new TbMaterial_Or_Texture_Rep_Obj( whichDataObj, isDownloadOnlyFromInit:true, assignInfo: assignInfo );
 			_dic_MattTexRepObj_to_AssignInfo_Wait4Complete.Add( mtObj, assignInfo );
 		}
 		

@@ -464,7 +464,7 @@ public class TbEmptyScene_Rep_Obj : Tb_3D_Rep_Base, IWWWCallBack
 		if (_dic_EachTarget_to_AbDataObj_NeedToLoad != null && _dic_EachTarget_to_AbDataObj_NeedToLoad.Count > 0
 		    && _mainAssetObject != null) {
 			foreach (KeyValuePair<TbAssetBundle_Depend_Target, TbAssetBundle_Data_Obj> curKv in _dic_EachTarget_to_AbDataObj_NeedToLoad) {
-				new LoadTarget(loadAsync : false, dateOpt:curKv, asstObj:_mainAssetObject);
+				new LoadTarget(false, curKv, _mainAssetObject);
 			}
 		}
 

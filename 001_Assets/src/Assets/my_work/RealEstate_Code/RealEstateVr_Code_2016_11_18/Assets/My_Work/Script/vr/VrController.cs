@@ -1124,7 +1124,7 @@ public class VrController : MonoBehaviour {
             SetVrMoveObjectPositionEvent(vrHitObjectParent);
             VRMainMenu.Instance.ClickMoveAndRotation();
 
-            TSingletonX<UtilGlobalEvent>.Me.TriggerEvent((int)UtilGlobalEvent.EventType.ProductRotation,new Vector2(MojingInput.MojingInputManager.Instance.x * 0.2f, 0.01f));
+            TSingletonX<UtilGlobalEvent>.Me.TriggerEvent((int)UtilGlobalEvent.EventType.ProductRotation,new Vector2(MojingSample.CrossPlatformInput.MojingInput.MojingInputManager.Instance.x * 0.2f, 0.01f));
 
             //获取移动或者旋转的组件
             if (rotateAngle ==null)

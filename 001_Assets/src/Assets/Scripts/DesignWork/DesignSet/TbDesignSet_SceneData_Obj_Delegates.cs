@@ -1,0 +1,22 @@
+// The events a design set (TbDesignSet_SceneData_Obj) raises while its data, empty scene and products load.
+public delegate void On_DesignSet_BasicData_Ready(TbDesignSet_SceneData_Obj whichDesignSetDataObj);
+
+public delegate void On_DesignSet_Data_NotReady_Warning(TbDesignSet_SceneData_Obj whichDesignSetDataObj);
+
+public delegate void On_DesignSet_PrepareData_Failed(TbDesignSet_SceneData_Obj whichDesignSetDataObj);
+
+public delegate void On_DesignSet_AllDataReady_FromInit(TbDesignSet_SceneData_Obj whichDesignSetDataObj, Tb_Rep_Base[] dataFailLoad);
+
+public delegate void On_DesignSet_Command_Unload_AllProdReps_InChannel(TbDesignSet_SceneData_Obj whichDesignSetDataObj, int channel);
+
+public delegate void On_DesignSet_Command_load_AllProdReps_InChannel(TbDesignSet_SceneData_Obj whichDesignSetDataObj, int channel);
+
+public delegate void On_DesignSet_Load_AllProducts_InChannel_Finished(TbDesignSet_SceneData_Obj whichDesignSetDataObj, int currentChannel, TbProduct_Rep_Obj[] failedToLoads);
+
+public delegate void On_DesignSet_Prepare_RepData_Updated(TbDesignSet_SceneData_Obj whichDesignSetDataObj, TbProduct_Rep_Obj whichProductObj, int numLeftToPrepare);
+
+public delegate void On_DesignSet_Prepare_EmptyScene_RepData_UsedUpAllAutoRetry(TbDesignSet_SceneData_Obj whichDesignSetDataObj, TbEmptyScene_Rep_Obj emptySceneObj);
+
+public delegate void On_DesignSet_EmptyScene_DownloadFailed(TbDesignSet_SceneData_Obj whichDesignSetDataObj, TbEmptyScene_Rep_Obj emptySceneObj, WWW2 www);
+
+public delegate void On_DesignSet_StartClosing3DScene(TbDesignSet_SceneData_Obj whichDesignSetDataObj);

@@ -1,0 +1,4 @@
+// What ShareManager is asked to share.
+public enum ShareType
+{
+}

@@ -1,0 +1,6 @@
+// Marks the selected product's part that the VR controller operates.
+using UnityEngine;
+
+public class VrOperationMe : MonoBehaviour
+{
+}

@@ -1,0 +1,370 @@
+// The start: a console program that plays the host's part (Unity's player and the native app around it), and no more.
+// It starts the server stand-in on loopback (unless --server host:port is given), creates the app's start objects as the
+// first scene would hold them, points the app's server settings at the server, runs frames in real time and reads
+// commands from standard input:
+//   Object Method [arg]        UnitySendMessage, as the native app sends it
+//   Object.Method(arg, ...)    calls a public method of a component of that object with literal arguments
+//   Object.Member              prints a field or property of a component of that object
+//   frames N | quit
+using System;
+using System.Collections;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Linq.Expressions;
+using System.Reflection;
+using System.Text;
+using System.Threading;
+using StandInServer;
+using UnityEngine;
+using Object = UnityEngine.Object;
+
+public static class Program
+{
+    // The components that the first scene holds: the native app addresses them by name, or the app reaches them as singletons.
+    static readonly string[][] StartObjects =
+    {
+        new[] { "TbServerBridge", "Oblavel.TbServerBridge" },
+    };
+
+    // The app's server address settings: static members or methods of the start components that take "host:port".
+    static readonly string[][] ServerSettings =
+    {
+        new[] { "Oblavel.TbServerBridge", "Set_ServerIp" },
+    };
+
+    static readonly Assembly App = typeof(Oblavel.RequestState).Assembly;
+    static readonly ConcurrentQueue<string> Lines = new ConcurrentQueue<string>();
+    static bool s_InputClosed;
+
+    public static int Main(string[] args)
+    {
+        string server = null;
+        for (int i = 0; i + 1 < args.Length; i++)
+        {
+            if (args[i] == "--server")
+            {
+                server = args[i + 1];
+            }
+        }
+        ServerStandIn standIn = null;
+        if (server == null)
+        {
+            standIn = ServerStandIn.Start(0);
+            server = "127.0.0.1:" + standIn.Port;
+        }
+        Console.WriteLine("[player] server " + server);
+
+        foreach (string[] start in StartObjects)
+        {
+            Type type = App.GetType(start[1]);
+            if (type == null)
+            {
+                continue;
+            }
+            Component c = new GameObject(start[0]).AddComponent(type);
+            PrintEvents(type, c);
+        }
+        foreach (string[] setting in ServerSettings)
+        {
+            Apply(App.GetType(setting[0]), setting[1], server);
+        }
+
+        new Thread(ReadInput) { IsBackground = true }.Start();
+        while (true)
+        {
+            string line;
+            if (Lines.TryDequeue(out line))
+            {
+                if (!Run(line.Trim()))
+                {
+                    break;
+                }
+                continue;
+            }
+            if (s_InputClosed || EngineLoop.QuitRequested)
+            {
+                break;
+            }
+            Frame();
+        }
+        EngineLoop.SendApplicationQuit();
+        if (standIn != null)
+        {
+            standIn.Stop();
+        }
+        return 0;
+    }
+
+    static void ReadInput()
+    {
+        string line;
+        while ((line = Console.ReadLine()) != null)
+        {
+            Lines.Enqueue(line);
+        }
+        s_InputClosed = true;
+    }
+
+    static void Frame()
+    {
+        EngineLoop.Step(1f / 60f);
+        Thread.Sleep(16);
+    }
+
+    static bool Run(string line)
+    {
+        if (line.Length == 0 || line.StartsWith("#"))
+        {
+            return true;
+        }
+        Console.WriteLine("> " + line);
+        try
+        {
+            if (line == "quit")
+            {
+                return false;
+            }
+            if (line.StartsWith("frames "))
+            {
+                int n = int.Parse(line.Substring(7).Trim());
+                for (int i = 0; i < n; i++)
+                {
+                    Frame();
+                }
+                return true;
+            }
+            int paren = line.IndexOf('(');
+            int dot = line.IndexOf('.');
+            int space = line.IndexOf(' ');
+            if (paren > 0 && dot > 0 && dot < paren && line.EndsWith(")"))
+            {
+                Call(line.Substring(0, dot), line.Substring(dot + 1, paren - dot - 1), ParseArgs(line.Substring(paren + 1, line.Length - paren - 2)));
+            }
+            else if (space > 0 && (dot < 0 || space < dot))
+            {
+                string[] parts = line.Split(new[] { ' ' }, 3);
+                GameObject go = Find(parts[0]);
+                go.SendMessage(parts[1], parts.Length > 2 ? parts[2] : null);
+            }
+            else if (dot > 0)
+            {
+                Print(line.Substring(0, dot), line.Substring(dot + 1));
+            }
+            else
+            {
+                Console.WriteLine("[player] unknown command");
+            }
+        }
+        catch (Exception e)
+        {
+            Exception inner = e is TargetInvocationException && e.InnerException != null ? e.InnerException : e;
+            Console.WriteLine("[player] " + inner.GetType().Name + ": " + inner.Message);
+        }
+        return true;
+    }
+
+    static GameObject Find(string name)
+    {
+        GameObject go = GameObject.Find(name);
+        if (go == null)
+        {
+            throw new ArgumentException("no object " + name);
+        }
+        return go;
+    }
+
+    static void Call(string objectName, string method, List<string> args)
+    {
+        foreach (Component c in Find(objectName).GetComponents<Component>())
+        {
+            foreach (MethodInfo m in c.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static))
+            {
+                ParameterInfo[] ps = m.GetParameters();
+                if (m.Name != method || ps.Count(p => !p.IsOptional) > args.Count || ps.Length < args.Count)
+                {
+                    continue;
+                }
+                object[] values = new object[ps.Length];
+                for (int i = 0; i < ps.Length; i++)
+                {
+                    values[i] = i < args.Count ? Convert(args[i], ps[i].ParameterType) : ps[i].DefaultValue;
+                }
+                object ret = m.Invoke(m.IsStatic ? null : c, values);
+                if (m.ReturnType != typeof(void))
+                {
+                    Console.WriteLine("[player] " + method + " = " + Format(ret, 0));
+                }
+                if (ret is IEnumerator && c is MonoBehaviour)
+                {
+                    ((MonoBehaviour)c).StartCoroutine((IEnumerator)ret);
+                }
+                return;
+            }
+        }
+        throw new ArgumentException("no method " + objectName + "." + method + " with " + args.Count + " arguments");
+    }
+
+    static void Print(string objectName, string member)
+    {
+        foreach (Component c in Find(objectName).GetComponents<Component>())
+        {
+            const BindingFlags flags = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static | BindingFlags.FlattenHierarchy;
+            FieldInfo f = c.GetType().GetField(member, flags);
+            PropertyInfo p = f == null ? c.GetType().GetProperty(member, flags) : null;
+            if (f != null || p != null)
+            {
+                object value = f != null ? f.GetValue(c) : p.GetValue(c);
+                Console.WriteLine("[player] " + objectName + "." + member + " = " + Format(value, 0));
+                return;
+            }
+        }
+        throw new ArgumentException("no member " + objectName + "." + member);
+    }
+
+    static void Apply(Type type, string member, string value)
+    {
+        if (type == null)
+        {
+            return;
+        }
+        const BindingFlags flags = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.Instance;
+        object target = type.IsSubclassOf(typeof(Object)) ? Object.FindObjectOfType(type) : null;
+        MethodInfo m = type.GetMethod(member, flags, null, new[] { typeof(string) }, null);
+        if (m != null)
+        {
+            m.Invoke(m.IsStatic ? null : target, new object[] { value });
+            return;
+        }
+        FieldInfo f = type.GetField(member, flags);
+        if (f != null)
+        {
+            f.SetValue(f.IsStatic ? null : target, value);
+            return;
+        }
+        PropertyInfo p = type.GetProperty(member, flags);
+        if (p != null)
+        {
+            p.SetValue(p.GetMethod.IsStatic ? null : target, value);
+        }
+    }
+
+    static List<string> ParseArgs(string text)
+    {
+        List<string> args = new List<string>();
+        StringBuilder cur = new StringBuilder();
+        bool quoted = false, any = false;
+        foreach (char ch in text)
+        {
+            if (ch == '"')
+            {
+                quoted = !quoted;
+                any = true;
+                cur.Append(ch);
+            }
+            else if (ch == ',' && !quoted)
+            {
+                args.Add(cur.ToString().Trim());
+                cur.Clear();
+            }
+            else
+            {
+                cur.Append(ch);
+                any |= !char.IsWhiteSpace(ch);
+            }
+        }
+        if (any)
+        {
+            args.Add(cur.ToString().Trim());
+        }
+        return args;
+    }
+
+    static object Convert(string literal, Type type)
+    {
+        if (literal == "null")
+        {
+            return null;
+        }
+        if (literal.Length >= 2 && literal[0] == '"' && literal[literal.Length - 1] == '"')
+        {
+            literal = literal.Substring(1, literal.Length - 2);
+        }
+        if (type == typeof(string) || type == typeof(object))
+        {
+            return literal;
+        }
+        if (type.IsEnum)
+        {
+            return Enum.Parse(type, literal.Substring(literal.LastIndexOf('.') + 1));
+        }
+        if (type == typeof(Vector3))
+        {
+            float[] v = literal.Split(' ').Select(s => float.Parse(s, CultureInfo.InvariantCulture)).ToArray();
+            return new Vector3(v[0], v[1], v[2]);
+        }
+        return System.Convert.ChangeType(literal, Nullable.GetUnderlyingType(type) ?? type, CultureInfo.InvariantCulture);
+    }
+
+    // Prints the name and arguments of each event that a start component raises.
+    static void PrintEvents(Type type, Component instance)
+    {
+        MethodInfo print = typeof(Program).GetMethod("PrintEvent", BindingFlags.NonPublic | BindingFlags.Static);
+        foreach (EventInfo e in type.GetEvents(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.Instance))
+        {
+            MethodInfo invoke = e.EventHandlerType.GetMethod("Invoke");
+            if (invoke.ReturnType != typeof(void))
+            {
+                continue;
+            }
+            ParameterExpression[] ps = invoke.GetParameters().Select(p => Expression.Parameter(p.ParameterType, p.Name)).ToArray();
+            Expression body = Expression.Call(print, Expression.Constant(e.Name),
+                Expression.NewArrayInit(typeof(object), ps.Select(p => Expression.Convert(p, typeof(object)))));
+            Delegate handler = Expression.Lambda(e.EventHandlerType, body, ps).Compile();
+            e.AddMethod.Invoke(e.AddMethod.IsStatic ? null : instance, new object[] { handler });
+        }
+    }
+
+    static void PrintEvent(string name, object[] args)
+    {
+        Console.WriteLine("[event] " + name + "(" + string.Join(", ", args.Select(a => Format(a, 0))) + ")");
+    }
+
+    static string Format(object value, int depth)
+    {
+        if (value == null)
+        {
+            return "null";
+        }
+        if (value is string)
+        {
+            string s = (string)value;
+            return "\"" + (s.Length > 300 ? s.Substring(0, 300) + "..." : s) + "\"";
+        }
+        Type t = value.GetType();
+        if (t.IsPrimitive || t.IsEnum || value is decimal || value is Vector3 || value is Quaternion)
+        {
+            return System.Convert.ToString(value, CultureInfo.InvariantCulture);
+        }
+        if (value is Object)
+        {
+            return t.Name + "(" + ((Object)value).name + ")";
+        }
+        if (depth >= 2)
+        {
+            return t.Name;
+        }
+        if (value is IEnumerable)
+        {
+            List<string> items = ((IEnumerable)value).Cast<object>().Select(o => Format(o, depth + 1)).ToList();
+            return "[" + items.Count + ": " + string.Join(", ", items.Take(10)) + (items.Count > 10 ? ", ..." : "") + "]";
+        }
+        IEnumerable<string> fields = t.GetFields(BindingFlags.Public | BindingFlags.Instance)
+            .Select(f => f.Name + "=" + Format(f.GetValue(value), depth + 1));
+        IEnumerable<string> props = t.GetProperties(BindingFlags.Public | BindingFlags.Instance)
+            .Where(p => p.GetIndexParameters().Length == 0 && p.DeclaringType == t)
+            .Select(p => p.Name + "=" + Format(p.GetValue(value), depth + 1));
+        return t.Name + "{" + string.Join(", ", fields.Concat(props)) + "}";
+    }
+}

@@ -1,0 +1,413 @@
+// Stand-in for the app's HTTP server (not rebuilt): listens on 127.0.0.1 only, reads the `act` from the query string,
+// the form (urlencoded or multipart) or a JSON body, and answers {"error": ..., "result": ...} in the shapes the client
+// parses, from the JSON data under Data/ (loaded per start and kept in memory, so writes show in later reads).
+// Bundles and images are blank placeholders served under /files/<name>; every URL handed out points at this server.
+// This file: listener, request parsing, sessions, paging and file serving. The act table is in Acts.cs.
+using System;
+using System.Collections.Generic;
+using System.Collections.Specialized;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Security.Cryptography;
+using System.Text;
+using System.Text.Encodings.Web;
+using System.Text.Json;
+using System.Text.Json.Nodes;
+using System.Text.RegularExpressions;
+using System.Threading.Tasks;
+using System.Web;
+
+namespace StandInServer
+{
+    public sealed partial class ServerStandIn
+    {
+        const int PageSize = 3;
+        static readonly JsonSerializerOptions JsonOpts = new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
+        static readonly Regex FileName = new Regex(@"^[\w\-.]+\.(png|jpg|unity3d|html)$");
+        static readonly string[] NotPaged = { "act", "msgid", "session_id", "authCode", "page" };
+        // A 1x1 white PNG: every image the server hands out.
+        static readonly byte[] Png = Convert.FromBase64String(
+            "iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAIAAACQd1PeAAAADElEQVR4nGP4//8/AAX+Av4N70a4AAAAAElFTkSuQmCC");
+
+        readonly HttpListener _listener = new HttpListener();
+        readonly object _gate = new object();
+        readonly JsonObject _db = new JsonObject();
+        readonly Dictionary<string, Session> _sessions = new Dictionary<string, Session>();
+        readonly Dictionary<string, byte[]> _uploads = new Dictionary<string, byte[]>();
+        readonly Dictionary<string, Func<Req, JsonNode>> _acts;
+        int _counter, _houseRand;
+
+        public int Port { get; private set; }
+        public string BaseUrl { get; private set; }
+        public Action<string> Log { get; set; }
+
+        ServerStandIn()
+        {
+            _acts = ActTable();
+        }
+
+        public static ServerStandIn Start(int port = 0)
+        {
+            if (port == 0)
+            {
+                var probe = new TcpListener(IPAddress.Loopback, 0);
+                probe.Start();
+                port = ((IPEndPoint)probe.LocalEndpoint).Port;
+                probe.Stop();
+            }
+            var server = new ServerStandIn { Port = port, BaseUrl = "http://127.0.0.1:" + port + "/" };
+            server.LoadData();
+            server._listener.Prefixes.Add(server.BaseUrl);
+            server._listener.Start();
+            Task.Run(server.Serve);
+            return server;
+        }
+
+        public void Stop()
+        {
+            _listener.Close();
+        }
+
+        void LoadData()
+        {
+            var asm = typeof(ServerStandIn).Assembly;
+            foreach (string name in asm.GetManifestResourceNames().Where(n => n.EndsWith(".json")))
+            {
+                using (var stream = asm.GetManifestResourceStream(name))
+                {
+                    var file = JsonNode.Parse(stream).AsObject();
+                    foreach (string key in file.Select(kv => kv.Key).ToList())
+                    {
+                        var value = file[key];
+                        file.Remove(key);
+                        _db[key] = value;
+                    }
+                }
+            }
+        }
+
+        async Task Serve()
+        {
+            while (_listener.IsListening)
+            {
+                HttpListenerContext ctx;
+                try
+                {
+                    ctx = await _listener.GetContextAsync();
+                }
+                catch (Exception)
+                {
+                    return;
+                }
+                _ = Task.Run(() => Handle(ctx));
+            }
+        }
+
+        void Handle(HttpListenerContext ctx)
+        {
+            var res = ctx.Response;
+            try
+            {
+                string path = ctx.Request.Url.AbsolutePath;
+                int files = path.IndexOf("/files/", StringComparison.Ordinal);
+                byte[] body;
+                string type;
+                if (files >= 0)
+                {
+                    (body, type) = ServeFile(Uri.UnescapeDataString(path.Substring(files + 7)));
+                }
+                else
+                {
+                    var req = new Req(ctx.Request);
+                    lock (_gate)
+                    {
+                        (body, type) = Answer(req);
+                    }
+                }
+                if (body == null)
+                {
+                    res.StatusCode = 404;
+                    (body, type) = (Array.Empty<byte>(), "text/plain");
+                }
+                res.ContentType = type;
+                res.ContentLength64 = body.Length;
+                if (ctx.Request.HttpMethod != "HEAD")
+                {
+                    res.OutputStream.Write(body, 0, body.Length);
+                }
+            }
+            catch (Exception e)
+            {
+                Log?.Invoke("[server] " + e.Message);
+                res.StatusCode = 500;
+            }
+            finally
+            {
+                try { res.Close(); } catch (Exception) { }
+            }
+        }
+
+        (byte[], string) Answer(Req r)
+        {
+            string act = r.P("act") ?? "";
+            string error = "0", message = null;
+            JsonNode result;
+            try
+            {
+                if (!_acts.TryGetValue(act, out var handler))
+                {
+                    throw new ApiError("2004", "unknown act: " + act);
+                }
+                if (act != "app_login")
+                {
+                    r.Session = CheckSession(r);
+                }
+                if (act == "get_captcha")
+                {
+                    return (Png, "image/png");
+                }
+                result = handler(r);
+            }
+            catch (ApiError e)
+            {
+                (error, message, result) = (e.Code, e.Message, "");
+            }
+            catch (Exception e)
+            {
+                (error, message, result) = ("1002", e.Message, "");
+            }
+            var reply = new JsonObject { ["error"] = error, ["result"] = Urls(result) };
+            if (message != null)
+            {
+                reply["message"] = message;
+            }
+            Log?.Invoke("[server] " + act + " -> " + error + (message != null ? " (" + message + ")" : ""));
+            return (Encoding.UTF8.GetBytes(reply.ToJsonString(JsonOpts)), "application/json; charset=utf-8");
+        }
+
+        Session CheckSession(Req r)
+        {
+            if (!_sessions.TryGetValue(r.P("session_id") ?? "", out var s))
+            {
+                throw new ApiError("2005", "session_id incorrect");
+            }
+            string auth = r.P("authCode");
+            if (!string.IsNullOrEmpty(auth) && auth != Md5(r.P("msgid") + s.AuthKey))
+            {
+                throw new ApiError("2006", "authCode incorrect");
+            }
+            return s;
+        }
+
+        // Copies a reply and turns bare file names ("goods_101.png", "house_501.unity3d") into this server's URLs.
+        JsonNode Urls(JsonNode n)
+        {
+            switch (n)
+            {
+                case JsonObject o:
+                    var copy = new JsonObject();
+                    foreach (var kv in o)
+                    {
+                        copy[kv.Key] = Urls(kv.Value);
+                    }
+                    return copy;
+                case JsonArray a:
+                    return new JsonArray(a.Select(Urls).ToArray());
+                case JsonValue v when v.TryGetValue(out string s) && FileName.IsMatch(s):
+                    return BaseUrl + "files/" + s;
+                default:
+                    return n?.DeepClone();
+            }
+        }
+
+        // Bundles are text files listing their assets (a house lists its scene path); images are a blank PNG.
+        (byte[], string) ServeFile(string name)
+        {
+            lock (_gate)
+            {
+                if (_uploads.TryGetValue(name, out var uploaded))
+                {
+                    return (uploaded, name.EndsWith(".html") ? "text/html" : "application/octet-stream");
+                }
+            }
+            string ext = Path.GetExtension(name), asset = Path.GetFileNameWithoutExtension(name);
+            if (ext == ".unity3d")
+            {
+                string line = asset.StartsWith("house_") ? "Assets/Scenes/" + asset + ".unity" : asset;
+                return (Encoding.UTF8.GetBytes(line + "\n"), "application/octet-stream");
+            }
+            return ext == ".png" || ext == ".jpg" ? (Png, "image/png") : (null, null);
+        }
+
+        JsonObject Page(Req r, IEnumerable<JsonNode> items, string listKey)
+        {
+            var all = items.ToList();
+            int page = int.TryParse(r.P("page"), out int p) && p > 0 ? p : 1;
+            int pages = Math.Max(1, (all.Count + PageSize - 1) / PageSize);
+            if (page > pages)
+            {
+                throw new ApiError("2004", "no more pages");
+            }
+            return new JsonObject
+            {
+                ["prev_page"] = page > 1 ? PageUrl(r, page - 1) : "",
+                ["next_page"] = page < pages ? PageUrl(r, page + 1) : "",
+                ["count"] = all.Count,
+                ["remain_count"] = Math.Max(0, all.Count - page * PageSize),
+                ["remain_page"] = pages - page,
+                [listKey] = new JsonArray(all.Skip((page - 1) * PageSize).Take(PageSize).Select(n => n.DeepClone()).ToArray()),
+            };
+        }
+
+        // A page link is a path on this server with the act and its filters; the client adds its session parameters.
+        static string PageUrl(Req r, int page)
+        {
+            var sb = new StringBuilder("/api/?act=").Append(r.P("act"));
+            foreach (string key in r.Query.AllKeys.Where(k => k != null && !NotPaged.Contains(k)))
+            {
+                sb.Append('&').Append(key).Append('=').Append(HttpUtility.UrlEncode(r.Query[key]));
+            }
+            return sb.Append("&page=").Append(page).ToString();
+        }
+
+        static string Md5(string s)
+        {
+            return Convert.ToHexString(MD5.HashData(Encoding.UTF8.GetBytes(s))).ToLowerInvariant();
+        }
+
+        static string Now => DateTimeOffset.UtcNow.ToUnixTimeSeconds().ToString();
+
+        sealed class Session
+        {
+            public string Id, AuthKey, MsgId, UserId;
+            public int Fails;
+        }
+
+        sealed class ApiError : Exception
+        {
+            public readonly string Code;
+
+            public ApiError(string code, string message) : base(message)
+            {
+                Code = code;
+            }
+        }
+
+        sealed class Req
+        {
+            public NameValueCollection Query, Form = new NameValueCollection();
+            public JsonObject Json;
+            public readonly Dictionary<string, byte[]> Files = new Dictionary<string, byte[]>();
+            public Session Session;
+
+            public Req(HttpListenerRequest hr)
+            {
+                int q = hr.RawUrl.IndexOf('?');
+                Query = HttpUtility.ParseQueryString(q >= 0 ? hr.RawUrl.Substring(q + 1) : "");
+                var ms = new MemoryStream();
+                hr.InputStream.CopyTo(ms);
+                byte[] body = ms.ToArray();
+                string ct = hr.ContentType ?? "";
+                if (body.Length == 0)
+                {
+                    return;
+                }
+                if (ct.Contains("multipart/form-data"))
+                {
+                    ParseMultipart(body, ct.Substring(ct.IndexOf("boundary=", StringComparison.Ordinal) + 9).Trim('"'));
+                }
+                else if (ct.Contains("x-www-form-urlencoded") && body[0] != (byte)'{')
+                {
+                    Form = HttpUtility.ParseQueryString(Encoding.UTF8.GetString(body));
+                }
+                else
+                {
+                    try { Json = JsonNode.Parse(Unpack(body)) as JsonObject; } catch (JsonException) { }
+                }
+            }
+
+            public string P(string key)
+            {
+                return Query[key] ?? Form[key] ?? (Json?[key] is JsonValue v ? v.ToString() : null);
+            }
+
+            void ParseMultipart(byte[] body, string boundary)
+            {
+                byte[] sep = Encoding.ASCII.GetBytes("--" + boundary);
+                int pos = IndexOf(body, sep, 0);
+                while (pos >= 0)
+                {
+                    int start = pos + sep.Length + 2;
+                    int next = IndexOf(body, sep, start);
+                    int headEnd = IndexOf(body, Encoding.ASCII.GetBytes("\r\n\r\n"), start);
+                    if (next < 0 || headEnd < 0 || headEnd > next)
+                    {
+                        break;
+                    }
+                    string head = Encoding.UTF8.GetString(body, start, headEnd - start);
+                    byte[] data = body[(headEnd + 4)..(next - 2)];
+                    string name = Regex.Match(head, "\\bname=\"([^\"]*)\"").Groups[1].Value;
+                    if (head.Contains("filename="))
+                    {
+                        Files[name] = data;
+                    }
+                    else
+                    {
+                        Form[name] = Encoding.UTF8.GetString(data);
+                    }
+                    pos = next;
+                }
+            }
+
+            static int IndexOf(byte[] hay, byte[] needle, int from)
+            {
+                for (int i = Math.Max(0, from); i <= hay.Length - needle.Length; i++)
+                {
+                    if (hay.AsSpan(i, needle.Length).SequenceEqual(needle))
+                    {
+                        return i;
+                    }
+                }
+                return -1;
+            }
+
+            // A JSON body, or one the client compressed (up_work_json&zip=1): base64 of gzip, optionally after a 4-byte length.
+            static string Unpack(byte[] body)
+            {
+                string text = Encoding.UTF8.GetString(body).Trim();
+                if (text.StartsWith("{"))
+                {
+                    return text;
+                }
+                byte[] raw;
+                try { raw = Convert.FromBase64String(text); } catch (FormatException) { raw = body; }
+                var readers = new Func<Stream, Stream>[]
+                {
+                    s => new GZipStream(s, CompressionMode.Decompress),
+                    s => { s.Position = 4; return new GZipStream(s, CompressionMode.Decompress); },
+                    s => new ZLibStream(s, CompressionMode.Decompress),
+                    s => new DeflateStream(s, CompressionMode.Decompress),
+                };
+                foreach (var open in readers)
+                {
+                    try
+                    {
+                        using (var reader = new StreamReader(open(new MemoryStream(raw))))
+                        {
+                            string unpacked = reader.ReadToEnd().Trim();
+                            if (unpacked.StartsWith("{"))
+                            {
+                                return unpacked;
+                            }
+                        }
+                    }
+                    catch (Exception) { }
+                }
+                return text;
+            }
+        }
+    }
+}

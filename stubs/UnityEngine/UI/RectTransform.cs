@@ -1,0 +1,132 @@
+// Stand-in for Unity's RectTransform and RectTransformUtility: a rectangle on a Transform, with plain planar maths.
+namespace UnityEngine
+{
+    public sealed class RectTransform : Transform
+    {
+        // Anchors stay at the parent's centre: the app never changes them.
+        static readonly Vector2 s_Anchor = new Vector2(0.5f, 0.5f);
+        Vector2 m_SizeDelta = new Vector2(100f, 100f);
+        Vector2 m_Pivot = new Vector2(0.5f, 0.5f);
+
+        RectTransform()
+        {
+        }
+
+        internal void CopyRectFrom(RectTransform other)
+        {
+            m_SizeDelta = other.m_SizeDelta;
+            m_Pivot = other.m_Pivot;
+        }
+
+        // Where anchoredPosition (0,0) sits in the parent's local space.
+        Vector2 AnchorReference
+        {
+            get
+            {
+                RectTransform p = parent as RectTransform;
+                if (p == null)
+                {
+                    return Vector2.zero;
+                }
+                Rect pr = p.rect;
+                return new Vector2(pr.xMin + pr.width * s_Anchor.x, pr.yMin + pr.height * s_Anchor.y);
+            }
+        }
+
+        public Vector2 anchoredPosition
+        {
+            get
+            {
+                Vector3 lp = localPosition;
+                return new Vector2(lp.x, lp.y) - AnchorReference;
+            }
+            set
+            {
+                Vector2 r = AnchorReference;
+                localPosition = new Vector3(value.x + r.x, value.y + r.y, localPosition.z);
+            }
+        }
+
+        public Vector3 anchoredPosition3D
+        {
+            get
+            {
+                Vector2 a = anchoredPosition;
+                return new Vector3(a.x, a.y, localPosition.z);
+            }
+            set
+            {
+                Vector2 r = AnchorReference;
+                localPosition = new Vector3(value.x + r.x, value.y + r.y, value.z);
+            }
+        }
+
+        public Vector2 sizeDelta
+        {
+            get { return m_SizeDelta; }
+            set { m_SizeDelta = value; }
+        }
+
+        public Vector2 pivot
+        {
+            get { return m_Pivot; }
+            set { m_Pivot = value; }
+        }
+
+        // With coinciding anchors the size is sizeDelta; the rectangle is in local space around the pivot.
+        public Rect rect
+        {
+            get { return new Rect(-m_Pivot.x * m_SizeDelta.x, -m_Pivot.y * m_SizeDelta.y, m_SizeDelta.x, m_SizeDelta.y); }
+        }
+    }
+
+    public static class RectTransformUtility
+    {
+        public static Vector2 WorldToScreenPoint(Camera cam, Vector3 worldPoint)
+        {
+            if (cam == null)
+            {
+                return new Vector2(worldPoint.x, worldPoint.y);
+            }
+            Vector3 s = cam.WorldToScreenPoint(worldPoint);
+            return new Vector2(s.x, s.y);
+        }
+
+        // Without a camera the screen is the canvas plane (overlay); with one, the camera's ray meets the rectangle's plane.
+        public static bool ScreenPointToWorldPointInRectangle(RectTransform rect, Vector2 screenPoint, Camera cam, out Vector3 worldPoint)
+        {
+            worldPoint = Vector3.zero;
+            Ray ray = cam == null
+                ? new Ray(new Vector3(screenPoint.x, screenPoint.y, -100f), Vector3.forward)
+                : cam.ScreenPointToRay(screenPoint);
+            Vector3 normal = rect.rotation * Vector3.back;
+            float denom = Vector3.Dot(ray.direction, normal);
+            if (Mathf.Abs(denom) < 1e-6f)
+            {
+                return false;
+            }
+            float t = Vector3.Dot(rect.position - ray.origin, normal) / denom;
+            worldPoint = ray.origin + ray.direction * t;
+            return true;
+        }
+
+        public static bool ScreenPointToLocalPointInRectangle(RectTransform rect, Vector2 screenPoint, Camera cam, out Vector2 localPoint)
+        {
+            localPoint = Vector2.zero;
+            Vector3 world;
+            if (!ScreenPointToWorldPointInRectangle(rect, screenPoint, cam, out world))
+            {
+                return false;
+            }
+            Vector3 local = rect.InverseTransformPoint(world);
+            localPoint = new Vector2(local.x, local.y);
+            return true;
+        }
+
+        public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint, Camera cam)
+        {
+            Vector2 local;
+            return ScreenPointToLocalPointInRectangle(rect, screenPoint, cam, out local) && rect.rect.Contains(local);
+        }
+    }
+}
