@@ -6,6 +6,8 @@
 //   Object.Method(arg, ...)    calls a public method of a component of that object with literal arguments
 //   Object.Member              prints a field or property of a component of that object
 //   frames N | quit
+//   <verb> [args]              a host verb (a device or the native side acting), written as `static void Verb_<verb>(string args)`
+//                              in a partial file of this class beside it
 using System;
 using System.Collections;
 using System.Collections.Concurrent;
@@ -20,18 +22,25 @@ using StandInServer;
 using UnityEngine;
 using Object = UnityEngine.Object;
 
-public static class Program
+public static partial class Program
 {
     // The components that the first scene holds: the native app addresses them by name, or the app reaches them as singletons.
     static readonly string[][] StartObjects =
     {
+        new[] { "UIManagerController", "UIManagerController" },
         new[] { "TbServerBridge", "Oblavel.TbServerBridge" },
+        new[] { "TbAssetsManager", "Oblavel.AssetBundleManager.TbAssetsManager" },
+        new[] { "WWWHelp", "WWWHelp" },
+        new[] { "TbHomeBarNativeObj", "Oblavel.HomeBarNative.TbHomeBarNativeObj" },
+        new[] { "TbUCamObj", "Oblavel.TbUCamObj" },
+        new[] { "OblavelEMObject", "Oblavel.OblavelEMObject" },
     };
 
     // The app's server address settings: static members or methods of the start components that take "host:port".
     static readonly string[][] ServerSettings =
     {
         new[] { "Oblavel.TbServerBridge", "Set_ServerIp" },
+        new[] { "WWWHelp", "ResourceIP", "http://" },
     };
 
     static readonly Assembly App = typeof(Oblavel.RequestState).Assembly;
@@ -68,7 +77,7 @@ public static class Program
         }
         foreach (string[] setting in ServerSettings)
         {
-            Apply(App.GetType(setting[0]), setting[1], server);
+            Apply(App.GetType(setting[0]), setting[1], (setting.Length > 2 ? setting[2] : "") + server);
         }
 
         new Thread(ReadInput) { IsBackground = true }.Start();
@@ -133,6 +142,13 @@ public static class Program
                 {
                     Frame();
                 }
+                return true;
+            }
+            string word = line.Split(' ')[0];
+            MethodInfo verb = typeof(Program).GetMethod("Verb_" + word, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Static);
+            if (verb != null)
+            {
+                verb.Invoke(null, new object[] { line.Substring(word.Length).Trim() });
                 return true;
             }
             int paren = line.IndexOf('(');

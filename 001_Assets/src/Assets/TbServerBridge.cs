@@ -34,7 +34,7 @@ namespace Oblavel
                     {
                         string errorCode = node["error"].Value;
                         TbAbsoluteData.ErrType err = TbAbsoluteData.GetTbServerError(errorCode);
-                        if (err == TbAbsoluteData.ErrType.Ignored)
+                        if (err == TbAbsoluteData.ErrType.AccessSucceed)
                         {
                             JSONNode resultNode = node["result"];
 
@@ -106,7 +106,7 @@ namespace Oblavel
                     {
                         string errorCode = node["error"].Value;
                         TbAbsoluteData.ErrType err = TbAbsoluteData.GetTbServerError(errorCode);
-                        if (err == TbAbsoluteData.ErrType.Ignored)
+                        if (err == TbAbsoluteData.ErrType.AccessSucceed)
                         {
                             string retStr = node["result"].ToString();
 
@@ -164,7 +164,7 @@ namespace Oblavel
                     {
                         string errorCode = node["error"].Value;
                         TbAbsoluteData.ErrType err = TbAbsoluteData.GetTbServerError(errorCode);
-                        if (err == TbAbsoluteData.ErrType.Ignored)
+                        if (err == TbAbsoluteData.ErrType.AccessSucceed)
                         {
                             JSONNode resultNode = node["result"];
                             TbAbCategoryInfoLite[] arr = TbUtils.GetAbCategoryInfoLite(resultNode);
@@ -220,7 +220,7 @@ namespace Oblavel
                     {
                         string errorCode = node["error"].Value;
                         TbAbsoluteData.ErrType err = TbAbsoluteData.GetTbServerError(errorCode);
-                        if (err == TbAbsoluteData.ErrType.Ignored)
+                        if (err == TbAbsoluteData.ErrType.AccessSucceed)
                         {
                             JSONNode resultNode = node["result"];
 
@@ -325,7 +325,7 @@ namespace Oblavel
                 {
                     string errorCode = node["error"].Value;
                     TbAbsoluteData.ErrType err = TbAbsoluteData.GetTbServerError(errorCode);
-                    if (err == TbAbsoluteData.ErrType.Ignored)
+                    if (err == TbAbsoluteData.ErrType.AccessSucceed)
                     {
                         JSONNode resultNode = node["result"];
 
@@ -412,7 +412,7 @@ namespace Oblavel
                     {
                         string errorCode = node["error"].Value;
                         TbAbsoluteData.ErrType err = TbAbsoluteData.GetTbServerError(errorCode);
-                        if (err == TbAbsoluteData.ErrType.Ignored)
+                        if (err == TbAbsoluteData.ErrType.AccessSucceed)
                         {
                             JSONNode resultNode = node["result"];
                             if (_onGet_AB_Detail_MaterialOrTexture_Json != null)
@@ -471,7 +471,7 @@ namespace Oblavel
 
                     ServerBackData serverData = JsonConvert.DeserializeObject<ServerBackData>(ret);
                     TbAbsoluteData.ErrType err = TbAbsoluteData.GetTbServerError(serverData.error);
-                    if (err == TbAbsoluteData.ErrType.Ignored)
+                    if (err == TbAbsoluteData.ErrType.AccessSucceed)
                     {
                         if (callback != null)
                         {
@@ -513,7 +513,7 @@ namespace Oblavel
                     {
                         string errorCode = node["error"].Value;
                         TbAbsoluteData.ErrType err = TbAbsoluteData.GetTbServerError(errorCode);
-                        if (err == TbAbsoluteData.ErrType.Ignored)
+                        if (err == TbAbsoluteData.ErrType.AccessSucceed)
                         {
                             JSONNode resultNode = node["result"];
                             if (_onGet_AB_Detail_Goods_Json != null)
@@ -630,7 +630,7 @@ namespace Oblavel
                 {
                     string errorCode = node["error"].Value;
                     TbAbsoluteData.ErrType err = TbAbsoluteData.GetTbServerError(errorCode);
-                    if (err == TbAbsoluteData.ErrType.Ignored)
+                    if (err == TbAbsoluteData.ErrType.AccessSucceed)
                     {
                         JSONNode resultNode = node["result"];
                         JSONNode supplierListNode = resultNode["suppliers_list"];
@@ -706,7 +706,7 @@ namespace Oblavel
                     {
                         string errorCode = node["error"].Value;
                         TbAbsoluteData.ErrType err = TbAbsoluteData.GetTbServerError(errorCode);
-                        if (err == TbAbsoluteData.ErrType.Ignored)
+                        if (err == TbAbsoluteData.ErrType.AccessSucceed)
                         {
 
                             JSONNode resultNode = node["result"];

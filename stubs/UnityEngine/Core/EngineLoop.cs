@@ -6,7 +6,6 @@ namespace UnityEngine
 {
     public static class EngineLoop
     {
-        static readonly List<GameObject> s_Objects = new List<GameObject>();
         static readonly List<Transform> s_Roots = new List<Transform>();
         static readonly List<MonoBehaviour> s_Behaviours = new List<MonoBehaviour>();
         static readonly List<KeyValuePair<Object, float>> s_PendingDestroy = new List<KeyValuePair<Object, float>>();
@@ -141,7 +140,6 @@ namespace UnityEngine
                     Lifecycle.DestroyGameObject(root.m_GameObject);
                 }
             }
-            s_Objects.Clear();
             s_Roots.Clear();
             s_Behaviours.Clear();
             s_PendingDestroy.Clear();
@@ -163,7 +161,6 @@ namespace UnityEngine
 
         internal static void Register(GameObject go)
         {
-            s_Objects.Add(go);
             s_Roots.Add(go.transform);
         }
 
@@ -174,7 +171,6 @@ namespace UnityEngine
 
         internal static void Unregister(GameObject go)
         {
-            s_Objects.Remove(go);
             s_Roots.Remove(go.transform);
             foreach (Component c in go.m_Components)
             {
