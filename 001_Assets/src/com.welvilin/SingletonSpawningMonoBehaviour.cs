@@ -3,47 +3,25 @@ using UnityEngine;
 
 namespace com.welvilin
 {
-    public class SingletonSpawningMonoBehaviour<T> : MonoBehaviour where T : MonoBehaviour
+    public class SingletonSpawningMonoBehaviour<T> : SingletonMonoBehaviour<T> where T : MonoBehaviour
     {
-        private static T ms_instance;
-
-        public static T Singleton
+        public static new T Singleton
         {
             get
             {
-                if (null == ms_instance)
-                {
-                    ms_instance = FindObjectOfType<T>();
-                }
-                if (null == ms_instance)
+                if (null == SingletonMonoBehaviour<T>.Instance)
                 {
                     GameObject holder = new GameObject(typeof(T).Name);
                     DontDestroyOnLoad(holder);
-                    ms_instance = holder.AddComponent<T>();
+                    holder.AddComponent<T>();
                 }
-                return ms_instance;
+                return SingletonMonoBehaviour<T>.Instance;
             }
         }
 
-        public static T Instance
+        public static new T Instance
         {
             get { return Singleton; }
-        }
-
-        protected virtual void Awake()
-        {
-            if (null == ms_instance)
-            {
-                ms_instance = this as T;
-            }
-        }
-
-        protected virtual void OnDestroy()
-        {
-            if (ms_instance == this)
-            {
-                ms_instance = null;
-            }
         }
     }
 }

@@ -476,6 +476,9 @@ namespace Oblavel
 				}
 
 			});
+			foreach (KeyValuePair<string, string> header in postHeader)
+				request.AddHeader(header.Key, header.Value);
+			request.RawData = postJson;
 			request.Send ();
 			
 			_StartServerBridge_InP = false;
@@ -568,6 +571,9 @@ namespace Oblavel
 						_onIsUserRegisterReturn (RequestState.WebRequestError, TbAbsoluteData.ErrType.Ignored, letMsg, false, UserType.Unknown);
 					}
 				});
+			foreach (KeyValuePair<string, string> header in postHeader)
+				request.AddHeader(header.Key, header.Value);
+			request.RawData = postJson;
 			request.Send ();
 			
 			_IsUserRegister_InP = false;
