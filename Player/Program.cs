@@ -28,12 +28,12 @@ public static partial class Program
     static readonly string[][] StartObjects =
     {
         new[] { "UIManagerController", "UIManagerController" },
-        new[] { "TbServerBridge", "Oblavel.TbServerBridge" },
         new[] { "TbAssetsManager", "Oblavel.AssetBundleManager.TbAssetsManager" },
         new[] { "WWWHelp", "WWWHelp" },
         new[] { "TbHomeBarNativeObj", "Oblavel.HomeBarNative.TbHomeBarNativeObj" },
-        new[] { "TbUCamObj", "Oblavel.TbUCamObj" },
+        new[] { "TbUCamObject", "Oblavel.TbUCamObj" },
         new[] { "OblavelEMObject", "Oblavel.OblavelEMObject" },
+        new[] { "TbServerBridge", "Oblavel.TbServerBridge" },
     };
 
     // The app's server address settings: static members or methods of the start components that take "host:port".
@@ -41,6 +41,8 @@ public static partial class Program
     {
         new[] { "Oblavel.TbServerBridge", "Set_ServerIp" },
         new[] { "WWWHelp", "ResourceIP", "http://" },
+        new[] { "Assets.Scripts.Common.BaseConfig", "Ip", "http://" },
+        new[] { "Assets.Scripts.Common.BaseConfig", "ServerAddress" },
     };
 
     static readonly Assembly App = typeof(Oblavel.RequestState).Assembly;
@@ -72,7 +74,9 @@ public static partial class Program
             {
                 continue;
             }
-            Component c = new GameObject(start[0]).AddComponent(type);
+            // An object already made by another start object's Awake (a spawning singleton) is not made twice.
+            Component c = Object.FindObjectOfType(type) as Component ?? new GameObject(start[0]).AddComponent(type);
+            Object.DontDestroyOnLoad(c.gameObject);
             PrintEvents(type, c);
         }
         foreach (string[] setting in ServerSettings)
@@ -184,6 +188,11 @@ public static partial class Program
     static GameObject Find(string name)
     {
         GameObject go = GameObject.Find(name);
+        foreach (Transform t in Object.FindObjectsOfType<Transform>())
+        {
+            // a hidden object is found through its active parent, as Transform.Find does
+            go = go ?? (t.Find(name) == null ? null : t.Find(name).gameObject);
+        }
         if (go == null)
         {
             throw new ArgumentException("no object " + name);
@@ -344,7 +353,14 @@ public static partial class Program
 
     static void PrintEvent(string name, object[] args)
     {
-        Console.WriteLine("[event] " + name + "(" + string.Join(", ", args.Select(a => Format(a, 0))) + ")");
+        try
+        {
+            Console.WriteLine("[event] " + name + "(" + string.Join(", ", args.Select(a => Format(a, 0))) + ")");
+        }
+        catch (Exception e)
+        {
+            Console.WriteLine("[event] " + name + " (not printed: " + e.Message + ")");
+        }
     }
 
     static string Format(object value, int depth)
@@ -359,7 +375,7 @@ public static partial class Program
             return "\"" + (s.Length > 300 ? s.Substring(0, 300) + "..." : s) + "\"";
         }
         Type t = value.GetType();
-        if (t.IsPrimitive || t.IsEnum || value is decimal || value is Vector3 || value is Quaternion)
+        if (t.IsPrimitive || t.IsEnum || value is decimal || value is Vector3 || value is Quaternion || value is Color)
         {
             return System.Convert.ToString(value, CultureInfo.InvariantCulture);
         }
@@ -379,7 +395,7 @@ public static partial class Program
         IEnumerable<string> fields = t.GetFields(BindingFlags.Public | BindingFlags.Instance)
             .Select(f => f.Name + "=" + Format(f.GetValue(value), depth + 1));
         IEnumerable<string> props = t.GetProperties(BindingFlags.Public | BindingFlags.Instance)
-            .Where(p => p.GetIndexParameters().Length == 0 && p.DeclaringType == t)
+            .Where(p => p.GetIndexParameters().Length == 0 && p.DeclaringType == t && p.GetMethod != null && p.GetMethod.IsPublic)
             .Select(p => p.Name + "=" + Format(p.GetValue(value), depth + 1));
         return t.Name + "{" + string.Join(", ", fields.Concat(props)) + "}";
     }

@@ -1,6 +1,7 @@
 // Test helper: the host's part for one test — a fresh engine, an in-process server stand-in on loopback, frames on demand.
 using System;
 using System.IO;
+using System.Reflection;
 using System.Threading;
 using StandInServer;
 using UnityEngine;
@@ -16,6 +17,7 @@ public sealed class Host : IDisposable
     public Host(bool withServer = true)
     {
         EngineLoop.Reset();
+        DropDeadHandlers();
         Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "apptests", Guid.NewGuid().ToString("N"));
         if (withServer)
         {
@@ -45,6 +47,38 @@ public sealed class Host : IDisposable
             Thread.Sleep(10);
         }
         return condition();
+    }
+
+    // The app's static events outlive the engine's reset (in Unity the app lives as long as its world): handlers of
+    // objects that earlier tests left destroyed are dropped, so that one that throws can't keep an event from the rest.
+    static void DropDeadHandlers()
+    {
+        foreach (Type t in typeof(Oblavel.TbServerBridge).Assembly.GetTypes())
+        {
+            if (t.ContainsGenericParameters)
+            {
+                continue;
+            }
+            foreach (FieldInfo f in t.GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static))
+            {
+                Delegate handlers = typeof(Delegate).IsAssignableFrom(f.FieldType) && !f.IsLiteral ? f.GetValue(null) as Delegate : null;
+                if (handlers == null)
+                {
+                    continue;
+                }
+                foreach (Delegate h in handlers.GetInvocationList())
+                {
+                    if (h.Target is UnityEngine.Object && (UnityEngine.Object)h.Target == null)
+                    {
+                        handlers = Delegate.Remove(handlers, h);
+                    }
+                }
+                if (!f.IsInitOnly)
+                {
+                    f.SetValue(null, handlers);
+                }
+            }
+        }
     }
 
     public void Dispose()

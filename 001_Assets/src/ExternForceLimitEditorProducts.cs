@@ -41,6 +41,7 @@ public class ExternForceLimitEditorProducts : MonoBehaviour
 		RaycastHit hit;
 		//#1逻辑上判断是否在客厅楼层内
 		if (Physics.Raycast (ray, out hit, 3, 1 << LayerMask.NameToLayer ("Floor"))) {
+			startRayFloorObject = hit.collider.gameObject;
 			switch (hit.collider.gameObject.tag) {
 			case "客厅":
 			case "餐厅":

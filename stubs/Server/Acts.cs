@@ -63,7 +63,7 @@ namespace StandInServer
                 ["house_to_work"] = r => new JsonObject { ["works_list"] = Arr(All("works").Where(w => S(w, "house_id") == r.P("house_id") && S(w, "status") == "1").Select(w => new JsonObject { ["id"] = S(w, "id"), ["name"] = S(w, "name"), ["thumb"] = S(w, "work_img"), ["type"] = Lookup("design_types_list", S(w, "design_type_id")) })) },
                 // goods
                 ["goods_cat"] = r => _db["goods_cats"],
-                ["space_to_cat"] = r => r.P("is_collect") == "1" ? CatTree("goods_cats", CollectedGoods(r).Select(g => S(g, "cat_id"))) : _db["goods_cats"],
+                ["space_to_cat"] = r => CatTree("goods_cats", (r.P("is_collect") == "1" ? CollectedGoods(r) : All("goods")).Where(g => string.IsNullOrEmpty(r.P("space_id")) || S(g, "goods_space") == r.P("space_id")).Select(g => S(g, "cat_id"))),
                 ["collect_to_cat"] = r => CatTree("goods_cats", CollectedGoods(r).Select(g => S(g, "cat_id"))),
                 ["supplier_to_cat"] = r => CatTree("goods_cats", All("goods").Where(g => S(g, "suppliers_id") == r.P("supplier_id")).Select(g => S(g, "cat_id"))),
                 ["goods_list"] = GoodsList,
@@ -106,7 +106,8 @@ namespace StandInServer
                 ["ab_list"] = AbList,
                 ["get_ab_detail"] = r => MatAb(r.P("ab_id")),
                 // design works
-                ["works_list"] = r => Page(r, Works(r), "works_list"),
+                // the older form POST of works_list (designer's works) answered a plain list
+                ["works_list"] = r => r.Form["act"] != null ? Arr(Works(r)) : Page(r, Works(r), "works_list"),
                 ["my_works_list"] = MyWorksList,
                 ["my_work_names"] = r => Arr(MyWorks(r).Select(w => Pick(w, "id", "name"))),
                 ["delete_work"] = r => Remove("works", MyWork(r)) ? 1 : 2,
@@ -345,6 +346,11 @@ namespace StandInServer
             var goods = All("goods").Where(g => InCat("goods_cats", S(g, "cat_id"), cat)
                 && (string.IsNullOrEmpty(supplier) || S(g, "suppliers_id") == supplier)
                 && (inWork == null || inWork.Contains(S(g, "goods_id"))));
+            if (inWork != null && r.P("only_3d") == null)
+            {
+                // the older call for a work's goods (no catalogue filters) answered a plain list priced as goods_price
+                return Arr(goods.Select(g => With(GoodsItem(g), "goods_price", S(g, "shop_price"))));
+            }
             return Page(r, goods.Select(GoodsItem), "goods_list");
         }
 
@@ -609,7 +615,7 @@ namespace StandInServer
             return new JsonObject
             {
                 ["ab_id"] = id, ["Obj_Name"] = name, ["Obj_Type"] = type, ["AB_Name"] = ab, ["AB_Hash"] = Md5(ab), ["file"] = ab + ".unity3d",
-                ["thumb"] = thumb, ["shop_price"] = price, ["promote_price"] = "", ["not_sale"] = 0, ["suppliers_id"] = supplierId ?? "",
+                ["thumb"] = thumb, ["shop_price"] = price, ["promote_price"] = price, ["not_sale"] = 0, ["suppliers_id"] = supplierId ?? "",
                 ["suppliers_name"] = S(sup, "name"), ["logo"] = S(sup, "logo"), ["cat_name"] = catName, ["goods_space"] = space,
                 ["materialID"] = "", ["colorID"] = "", ["part_1"] = "", ["part_2"] = "", ["AB_Dep"] = depends,
             };
@@ -721,7 +727,7 @@ namespace StandInServer
             o["room_size_id"] = S(w, "area_id");
             o["room_space"] = Lookup("areas_list", S(w, "area_id"));
             o["is_edite"] = S(w, "designer_id") == r.Session.UserId ? 1 : 0;
-            o["is_work"] = 1;
+            o["is_work"] = S(w, "status") == "1" ? 1 : 0;
             o["is_delete"] = 0;
             o["add_time"] = S(w, "sv_time");
             o["delete_time"] = "";

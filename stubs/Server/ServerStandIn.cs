@@ -119,6 +119,10 @@ namespace StandInServer
                 {
                     (body, type) = ServeFile(Uri.UnescapeDataString(path.Substring(files + 7)));
                 }
+                else if (path.StartsWith("/GameObject/") || path.StartsWith("/Materials/"))
+                {
+                    (body, type) = ServeModel(Uri.UnescapeDataString(path));
+                }
                 else
                 {
                     var req = new Req(ctx.Request);
@@ -223,23 +227,91 @@ namespace StandInServer
             }
         }
 
-        // Bundles are text files listing their assets (a house lists its scene path); images are a blank PNG.
+        // Bundles are text files listing their assets: a house its scene path and the scene's objects ("path|layer"), a product
+        // its prefab and the prefab's parts, a wall/floor bundle its material or texture; images are a blank PNG.
         (byte[], string) ServeFile(string name)
         {
+            string ext = Path.GetExtension(name), asset = Path.GetFileNameWithoutExtension(name);
+            var lines = new List<string>();
             lock (_gate)
             {
                 if (_uploads.TryGetValue(name, out var uploaded))
                 {
                     return (uploaded, name.EndsWith(".html") ? "text/html" : "application/octet-stream");
                 }
+                if (ext == ".unity3d")
+                {
+                    var house = Find("houses", "ab", asset);
+                    var goods = Find("goods", "ab", asset);
+                    var ab = Find("abs", "ab", asset);
+                    if (house == null && goods == null && ab == null)
+                    {
+                        return (null, null);
+                    }
+                    string type = S(ab, "type");
+                    lines.Add(house != null ? "Assets/Scenes/" + asset + ".unity" : goods != null ? asset + ".prefab" : asset + (type == "Texture2D" ? ".png" : ".mat"));
+                    lines.AddRange((house?["scene_objects"]?.AsArray() ?? new JsonArray()).Select(o => S(o)));
+                    lines.AddRange((goods?["deps"]?.AsArray() ?? new JsonArray()).SelectMany(d => d["targets"].AsArray()).Select(t => S(t, "Struct_Path")));
+                }
             }
-            string ext = Path.GetExtension(name), asset = Path.GetFileNameWithoutExtension(name);
             if (ext == ".unity3d")
             {
-                string line = asset.StartsWith("house_") ? "Assets/Scenes/" + asset + ".unity" : asset;
-                return (Encoding.UTF8.GetBytes(line + "\n"), "application/octet-stream");
+                return (Encoding.UTF8.GetBytes(string.Join("\n", lines) + "\n"), "application/octet-stream");
             }
             return ext == ".png" || ext == ".jpg" ? (Png, "image/png") : (null, null);
+        }
+
+        // The asset server's streamed models (WWWHelp.ResourceIP): a product's model JSON (a mesh and its collider mesh, their
+        // poses and materials), each mesh's data and the textures (blank placeholders), a material's JSON, the texture atlas.
+        (byte[], string) ServeModel(string path)
+        {
+            var model = Regex.Match(path, @"^/GameObject/([\w\-]+)\.unity3d\.json$");
+            var material = Regex.Match(path, @"^/Materials/material/([\w\-]+)=(\w+)_Mat\.json$");
+            JsonNode json = null;
+            if (model.Success)
+            {
+                string ab = model.Groups[1].Value;
+                lock (_gate)
+                {
+                    if (Find("goods", "ab", ab) == null)
+                    {
+                        return (null, null);
+                    }
+                }
+                JsonNode V(double x, double y, double z) => new JsonObject { ["x"] = x, ["y"] = y, ["z"] = z };
+                json = new JsonObject
+                {
+                    ["name"] = ab, ["Tag"] = "OnFloor", ["layer"] = 0, ["MeshesName"] = new JsonArray(ab + "_body", ab + "_pz"),
+                    ["Transforms"] = new JsonArray(new JsonArray(V(0, 0.4, 0), V(0, 90, 0), V(1, 1, 1)), new JsonArray(V(0, 0, 0), V(0, 0, 0), V(1, 1, 1))),
+                    ["Materials"] = new JsonArray(new JsonArray(ab + "_body"), new JsonArray("Null")),
+                    ["MaterialsHash"] = new JsonArray(new JsonArray(Md5(ab).Substring(0, 8)), new JsonArray("")),
+                };
+            }
+            else if (material.Success)
+            {
+                json = new JsonObject
+                {
+                    ["shaderName"] = "Standard", ["unityVersion"] = "5.6.0", ["texture"] = "", ["version"] = "1",
+                    ["data"] = new JsonArray(
+                        new JsonObject { ["type"] = 0, ["name"] = "_Color", ["value"] = "RGBA(0.784, 0.631, 0.396, 1.000)" },
+                        new JsonObject { ["type"] = 2, ["name"] = "_Glossiness", ["value"] = "0.5" },
+                        new JsonObject { ["type"] = 4, ["name"] = "_MainTex", ["value"] = material.Groups[1].Value + " (UnityEngine.Texture2D)", ["hash"] = material.Groups[2].Value,
+                            ["Offset"] = new JsonObject { ["x"] = 0, ["y"] = 0 }, ["Scale"] = new JsonObject { ["x"] = 2, ["y"] = 2 } }),
+                };
+            }
+            else if (path.StartsWith("/Materials/altas/") && path.EndsWith("=rects.json"))
+            {
+                json = new JsonObject();
+            }
+            if (json != null)
+            {
+                return (Encoding.UTF8.GetBytes(json.ToJsonString(JsonOpts)), "application/json; charset=utf-8");
+            }
+            if (path.EndsWith(".child.unity3d.json.data"))
+            {
+                return (Encoding.UTF8.GetBytes("mesh"), "application/octet-stream");
+            }
+            return path.EndsWith(".jpg") || path.EndsWith(".png") ? (Png, "image/png") : (null, null);
         }
 
         JsonObject Page(Req r, IEnumerable<JsonNode> items, string listKey)
@@ -262,10 +334,10 @@ namespace StandInServer
             };
         }
 
-        // A page link is a path on this server with the act and its filters; the client adds its session parameters.
+        // A page link is the query after the API address, with the act and its filters; the client adds its session parameters.
         static string PageUrl(Req r, int page)
         {
-            var sb = new StringBuilder("/api/?act=").Append(r.P("act"));
+            var sb = new StringBuilder("?act=").Append(r.P("act"));
             foreach (string key in r.Query.AllKeys.Where(k => k != null && !NotPaged.Contains(k)))
             {
                 sb.Append('&').Append(key).Append('=').Append(HttpUtility.UrlEncode(r.Query[key]));

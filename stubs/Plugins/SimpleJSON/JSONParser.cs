@@ -17,9 +17,18 @@ namespace SimpleJSON
             {
                 return null;
             }
-            using (JsonDocument doc = JsonDocument.Parse(json.TrimStart('\uFEFF'), Options))
+            int bracket = json.IndexOfAny(new[] { '{', '[' });
+            try
             {
-                return Convert(doc.RootElement);
+                using (JsonDocument doc = JsonDocument.Parse(json.TrimStart('\uFEFF'), Options))
+                {
+                    return Convert(doc.RootElement);
+                }
+            }
+            catch (JsonException) when (bracket > 0)
+            {
+                // As the plug-in's parser does, text before the first bracket (e.g. a native "code|" prefix) is skipped.
+                return Parse(json.Substring(bracket));
             }
         }
 

@@ -38,10 +38,8 @@ namespace UnityEngine
             get { return Path.Combine(dataPath, "StreamingAssets"); }
         }
 
-        public static RuntimePlatform platform
-        {
-            get { return RuntimePlatform.Android; }
-        }
+        // Android, as the build defines; settable so that the Player and tests can play a Windows host (SteamVR).
+        public static RuntimePlatform platform { get; set; } = RuntimePlatform.Android;
 
         public static bool isEditor
         {

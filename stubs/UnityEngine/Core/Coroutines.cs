@@ -75,6 +75,9 @@ namespace UnityEngine
                 object y = c.m_Routine.Current;
                 c.m_Waiting = y;
                 c.m_YieldFrame = Time.frameCount;
+                // Waiting coroutines resume in the order they yielded (a coroutine started by another yields first).
+                s_All.Remove(c);
+                s_All.Add(c);
                 if (y is Coroutine child)
                 {
                     if (child.m_Done)

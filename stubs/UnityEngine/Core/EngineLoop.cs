@@ -1,4 +1,4 @@
-// Stand-in for Unity's player loop: one frame per Step (Start, Update, coroutines, Invoke, LateUpdate, end of frame, Destroy).
+// Stand-in for Unity's player loop: one frame per Step (Start, Update, coroutines, Invoke, LateUpdate, OnGUI, end of frame, Destroy).
 using System;
 using System.Collections.Generic;
 
@@ -43,10 +43,12 @@ namespace UnityEngine
                 }
             }
             SendAll(behaviours, "FixedUpdate");
+            Physics.UpdateTriggers();
             SendAll(behaviours, "Update");
             Coroutines.RunInvokes();
             Coroutines.RunPhase(false);
             SendAll(behaviours, "LateUpdate");
+            SendAll(behaviours, "OnGUI");
             Coroutines.RunPhase(true);
             RunPendingDestroys();
             Input.EndFrame();
@@ -133,11 +135,16 @@ namespace UnityEngine
 
         public static void Reset()
         {
-            foreach (Transform root in s_Roots.ToArray())
+            // An OnDestroy may make new objects (a spawning singleton asked for during teardown): they go too.
+            for (int pass = 0; pass < 10 && s_Roots.Count > 0; pass++)
             {
-                if (!root.m_GameObject.m_Destroyed)
+                foreach (Transform root in s_Roots.ToArray())
                 {
-                    Lifecycle.DestroyGameObject(root.m_GameObject);
+                    s_Roots.Remove(root);
+                    if (!root.m_GameObject.m_Destroyed)
+                    {
+                        Lifecycle.DestroyGameObject(root.m_GameObject);
+                    }
                 }
             }
             s_Roots.Clear();
@@ -152,6 +159,7 @@ namespace UnityEngine
             Time.s_DeltaTime = 0f;
             Time.s_FrameCount = 0;
             Application.s_Quitting = false;
+            Application.platform = RuntimePlatform.Android;
             PlayerPrefs.s_LoadedFrom = null;
             Screen.ResetState();
             Input.Reset();

@@ -1,4 +1,4 @@
-// Stand-in for Unity's Android bridge (AndroidJavaObject/Class): a device that prints each call and answers a default.
+// Stand-in for Unity's Android bridge (AndroidJavaObject/Class): a device that prints each call and answers a default (or the answer set for that name).
 using System;
 using System.Collections.Generic;
 
@@ -9,6 +9,9 @@ namespace UnityEngine
     public class AndroidJavaObject : IDisposable
     {
         readonly string m_ClassName;
+
+        // What the device answers, by method or field name (set by the Player or a test); other calls answer a default.
+        public static readonly Dictionary<string, object> Answers = new Dictionary<string, object>();
 
         internal AndroidJavaObject(string className, bool quiet)
         {
@@ -96,6 +99,11 @@ namespace UnityEngine
 
         T Answer<T>(string member)
         {
+            object answer;
+            if (Answers.TryGetValue(member, out answer) && answer is T)
+            {
+                return (T)answer;
+            }
             if (typeof(T) == typeof(AndroidJavaObject))
             {
                 return (T)(object)new AndroidJavaObject(m_ClassName + "." + member, true);

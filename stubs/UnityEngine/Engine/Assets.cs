@@ -1,5 +1,6 @@
 // Stand-in for Unity's asset loading (AssetBundle, Resources, TextAsset, Caching): a bundle's bytes are a text list of
-// asset names, one a line; loading an asset gives a placeholder of the asked type with that name.
+// asset names, one a line; loading an asset gives a placeholder of the asked type with that name. A line
+// "<prefab or scene name>/<path>[|<layer>]" is an object inside that prefab or scene: a placeholder cube on that layer.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -45,7 +46,7 @@ namespace UnityEngine
             List<Object> assets = new List<Object>();
             foreach (string entry in m_Names)
             {
-                if (!IsScene(entry))
+                if (!IsScene(entry) && !IsPart(entry))
                 {
                     assets.Add(Load(entry, Placeholders.TypeOf(entry)));
                 }
@@ -91,9 +92,45 @@ namespace UnityEngine
             if (!m_Loaded.TryGetValue(key, out asset) || asset == null)
             {
                 asset = Placeholders.Make(Path.GetFileNameWithoutExtension(entry), type);
+                if (asset is GameObject)
+                {
+                    AddParts((GameObject)asset, false);
+                }
                 m_Loaded[key] = asset;
             }
             return asset;
+        }
+
+        // Builds the objects the bundle lists under the root's name (a prefab template's parts are unlisted, like it).
+        internal void AddParts(GameObject root, bool register)
+        {
+            foreach (string entry in m_Names)
+            {
+                string[] line = entry.Split('|');
+                if (!line[0].StartsWith(root.name + "/", StringComparison.OrdinalIgnoreCase))
+                {
+                    continue;
+                }
+                Transform node = root.transform;
+                foreach (string name in line[0].Substring(root.name.Length + 1).Split('/'))
+                {
+                    Transform child = node.Find(name);
+                    if (child == null)
+                    {
+                        child = new GameObject(name, null, register).transform;
+                        child.SetParent(node, false);
+                    }
+                    node = child;
+                }
+                Placeholders.Dress(node.gameObject, node.name);
+                node.gameObject.layer = line.Length > 1 ? LayerMask.NameToLayer(line[1].Trim()) : 0;
+            }
+        }
+
+        bool IsPart(string entry)
+        {
+            int slash = entry.IndexOf('/');
+            return slash > 0 && m_Names.Exists(e => e != entry && string.Equals(Path.GetFileNameWithoutExtension(e), entry.Substring(0, slash), StringComparison.OrdinalIgnoreCase));
         }
 
         static bool IsScene(string entry)
@@ -233,12 +270,17 @@ namespace UnityEngine
         static GameObject Prefab(string name)
         {
             GameObject go = new GameObject(name, null, false);
+            Dress(go, name);
+            return go;
+        }
+
+        internal static void Dress(GameObject go, string name)
+        {
             go.AddComponent<MeshFilter>().sharedMesh = Mesh.UnitCube(name);
             MeshRenderer renderer = go.AddComponent<MeshRenderer>();
             renderer.sharedMaterial = new Material(Shader.Find("Standard"));
             renderer.sharedMaterial.name = name;
             go.AddComponent<BoxCollider>();
-            return go;
         }
     }
 }

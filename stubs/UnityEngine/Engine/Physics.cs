@@ -210,6 +210,103 @@ namespace UnityEngine
 
         public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
         {
+            s_Ignored[layer1, layer2] = ignore;
+            s_Ignored[layer2, layer1] = ignore;
+        }
+
+        static readonly bool[,] s_Ignored = new bool[32, 32];
+        static HashSet<KeyValuePair<Collider, Collider>> s_Touching = new HashSet<KeyValuePair<Collider, Collider>>();
+
+        // Trigger messages as Unity sends them after the physics step: OnTriggerEnter/Stay/Exit(other) to both objects of a
+        // pair whose world bounds overlap, where one collider is a trigger and one moves with a Rigidbody or CharacterController.
+        internal static void UpdateTriggers()
+        {
+            Collider[] all = Object.FindObjectsOfType<Collider>();
+            HashSet<KeyValuePair<Collider, Collider>> now = new HashSet<KeyValuePair<Collider, Collider>>();
+            for (int i = 0; i < all.Length; i++)
+            {
+                for (int j = i + 1; j < all.Length; j++)
+                {
+                    Collider a = all[i];
+                    Collider b = all[j];
+                    if (!a.isTrigger && !b.isTrigger || !Live(a) || !Live(b) || s_Ignored[a.gameObject.layer, b.gameObject.layer])
+                    {
+                        continue;
+                    }
+                    Component bodyA = Body(a);
+                    Component bodyB = Body(b);
+                    if (bodyA == null && bodyB == null || bodyA != null && bodyA == bodyB || !Overlap(a.bounds, b.bounds))
+                    {
+                        continue;
+                    }
+                    KeyValuePair<Collider, Collider> pair = new KeyValuePair<Collider, Collider>(a, b);
+                    now.Add(pair);
+                    string message = Touching(s_Touching, a, b) ? "OnTriggerStay" : "OnTriggerEnter";
+                    SendTrigger(a, b, message);
+                    SendTrigger(b, a, message);
+                }
+            }
+            foreach (KeyValuePair<Collider, Collider> pair in s_Touching)
+            {
+                if (!Touching(now, pair.Key, pair.Value) && Live(pair.Key) && Live(pair.Value))
+                {
+                    SendTrigger(pair.Key, pair.Value, "OnTriggerExit");
+                    SendTrigger(pair.Value, pair.Key, "OnTriggerExit");
+                }
+            }
+            s_Touching = now;
+        }
+
+        static bool Touching(HashSet<KeyValuePair<Collider, Collider>> pairs, Collider a, Collider b)
+        {
+            return pairs.Contains(new KeyValuePair<Collider, Collider>(a, b)) || pairs.Contains(new KeyValuePair<Collider, Collider>(b, a));
+        }
+
+        static bool Live(Collider c)
+        {
+            return Object.IsAlive(c) && c.enabled && c.gameObject.activeInHierarchy;
+        }
+
+        static Component Body(Collider c)
+        {
+            if (c is CharacterController)
+            {
+                return c;
+            }
+            return c.GetComponentInParent<Rigidbody>();
+        }
+
+        static bool Overlap(Bounds a, Bounds b)
+        {
+            Vector3 aMin = a.min, aMax = a.max, bMin = b.min, bMax = b.max;
+            return aMax.x > bMin.x && aMin.x < bMax.x && aMax.y > bMin.y && aMin.y < bMax.y && aMax.z > bMin.z && aMin.z < bMax.z;
+        }
+
+        // To the collider's object and, when its Rigidbody sits on a parent, to that object too (disabled scripts included, as in Unity).
+        static void SendTrigger(Collider self, Collider other, string message)
+        {
+            if (!Object.IsAlive(self) || !Object.IsAlive(other))
+            {
+                return;
+            }
+            Rigidbody body = self.GetComponentInParent<Rigidbody>();
+            foreach (MonoBehaviour mb in self.gameObject.GetComponents<MonoBehaviour>())
+            {
+                if (Object.IsAlive(mb) && mb.m_Awoken)
+                {
+                    Lifecycle.Send(mb, message, other);
+                }
+            }
+            if (body != null && body.gameObject != self.gameObject)
+            {
+                foreach (MonoBehaviour mb in body.gameObject.GetComponents<MonoBehaviour>())
+                {
+                    if (Object.IsAlive(mb) && mb.m_Awoken)
+                    {
+                        Lifecycle.Send(mb, message, other);
+                    }
+                }
+            }
         }
 
         // Every active, enabled collider in the mask whose world bounds the ray meets within maxDistance.

@@ -210,12 +210,16 @@ namespace UnityEngine
             }
         }
 
-        // As in Unity, reading mesh gives this filter its own copy of the shared mesh.
+        // As in Unity, reading mesh gives this filter its own copy of the shared mesh (a new empty mesh when it has none).
         public Mesh mesh
         {
             get
             {
-                if (!m_Instanced && m_Mesh != null)
+                if (m_Mesh == null)
+                {
+                    m_Mesh = new Mesh();
+                }
+                else if (!m_Instanced)
                 {
                     Mesh copy = new Mesh();
                     copy.name = m_Mesh.name + " Instance";
@@ -292,7 +296,8 @@ namespace UnityEngine
 
     public sealed class QualitySettings : Object
     {
-        static int s_Level;
+        // The project's default level; the native app lowers it to 0 on weak devices (SwitchIOSplatform).
+        static int s_Level = 2;
 
         public static float shadowDistance { get; set; } = 150f;
 

@@ -1,5 +1,6 @@
 // Stand-in for Unity's scene loading (SceneManager, Scene, LoadSceneMode) and AsyncOperation: scenes are not written;
-// loading one records it, and a scene listed in a loaded AssetBundle gets a root GameObject named after it.
+// loading one records it, and a scene listed in a loaded AssetBundle gets a root GameObject named after it, holding the
+// objects that the bundle lists under the scene's name.
 using System;
 using System.Collections.Generic;
 
@@ -121,7 +122,9 @@ namespace UnityEngine.SceneManagement
             {
                 if (bundle != null && bundle.HasScene(sceneName))
                 {
-                    roots.Add(new GameObject(sceneName));
+                    GameObject root = new GameObject(sceneName);
+                    bundle.AddParts(root, true);
+                    roots.Add(root);
                     break;
                 }
             }

@@ -1,4 +1,4 @@
-// Stand-in for Unity's WWW and WWWForm: real HTTP through HttpClient (and file:// reads), finished on the frame loop.
+// Stand-in for Unity's WWW and WWWForm: real HTTP through HttpClient (and file://, jar:file:// reads), finished on the frame loop.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -135,6 +135,11 @@ namespace UnityEngine
             string failure = null;
             try
             {
+                if (url.StartsWith("jar:file://", StringComparison.OrdinalIgnoreCase))
+                {
+                    // An Android package's assets/ folder is the build's StreamingAssets folder under dataPath.
+                    url = url.Substring(4).Replace("!/assets/", "/StreamingAssets/");
+                }
                 if (url.StartsWith("file://", StringComparison.OrdinalIgnoreCase))
                 {
                     string path = Uri.UnescapeDataString(url.Substring("file://".Length));

@@ -20,7 +20,14 @@ namespace UnityEngine
 
     public sealed class CanvasGroup : Behaviour
     {
-        public float alpha { get; set; } = 1f;
+        float m_Alpha = 1f;
+
+        // Kept within 0..1, as Unity's group alpha is.
+        public float alpha
+        {
+            get { return m_Alpha; }
+            set { m_Alpha = Mathf.Clamp01(value); }
+        }
     }
 }
 

@@ -61,10 +61,25 @@ namespace UnityEngine
             }
         }
 
+        // A change of size sends OnRectTransformDimensionsChange to the object's active behaviours, as Unity's layout does.
         public Vector2 sizeDelta
         {
             get { return m_SizeDelta; }
-            set { m_SizeDelta = value; }
+            set
+            {
+                if (m_SizeDelta == value)
+                {
+                    return;
+                }
+                m_SizeDelta = value;
+                foreach (MonoBehaviour mb in gameObject.GetComponents<MonoBehaviour>())
+                {
+                    if (mb.isActiveAndEnabled)
+                    {
+                        Lifecycle.Send(mb, "OnRectTransformDimensionsChange");
+                    }
+                }
+            }
         }
 
         public Vector2 pivot

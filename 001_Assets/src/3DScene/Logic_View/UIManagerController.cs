@@ -46,6 +46,7 @@ public class UIManagerController : MonoBehaviour
         {
             TSingletonX<UtilGlobalEvent>.CreateSingleton();
         }
+        TSingletonX<UtilGlobalEvent>.Me.RegisterEvent((int)UtilGlobalEvent.EventType.AppSaveEmptyScene, data => TbServerBridge.Singleton.Tb_Upload3DSavedData(data as JSONClass));
         
         this.gameObject.AddComponent<BackgroundWorker> ();
 		this.gameObject.AddComponent<ResourceLoader>();

@@ -28,7 +28,7 @@ public class Test : MonoBehaviour {
 
         if (Input.GetKeyDown(KeyCode.F))
         {
-            string json = File.ReadAllText("c://test.json");
+            string json = File.ReadAllText(Path.Combine(Application.persistentDataPath, "test.json"));
             Debug.LogError("收到测试" + json);
             Oblavel.HomeBarNative.TbHomeBarNativeObj.Singleton.OnTbNativeObjCallBack(json);
 

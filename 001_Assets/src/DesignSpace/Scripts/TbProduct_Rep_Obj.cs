@@ -616,7 +616,7 @@ public class TbProduct_Rep_Obj : Tb_3D_Rep_Base, IWWWCallBack
 
         if (null != _wLoad)
         {
-            _wLoad.Dispose();
+            Dispose();
             _wLoad = null;
         }
 
@@ -999,6 +999,14 @@ public class TbProduct_Rep_Obj : Tb_3D_Rep_Base, IWWWCallBack
     void onInstanceFinish(GameObject obj)
     {
         this._isMainGameObjectLoaded = true;
+        if (null != _allDependTargetsGroups)
+        {
+            _dic_TargetGrp_to_allGo = new Dictionary<TbAssetBundle_Depend_Targets_Group, Transform[]>();
+            foreach (TbAssetBundle_Depend_Targets_Group grp in _allDependTargetsGroups)
+            {
+                _dic_TargetGrp_to_allGo.Add(grp, System.Array.FindAll(System.Array.ConvertAll(grp.P_TargetGrp, t => _mainAssetObject.transform.Find(TbUtils.CorrectPathName(t.P_Struct_Path))), t => t != null));
+            }
+        }
         if (null != _on_TbProduct_Rep_Obj_LoadAsset_Completed)
         {
             _on_TbProduct_Rep_Obj_LoadAsset_Completed(this, true, _isMainGameObjectLoaded);

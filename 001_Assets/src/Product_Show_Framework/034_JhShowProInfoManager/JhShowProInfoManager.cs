@@ -427,6 +427,9 @@ public class JhShowProInfoManager : PanelBase
 				singleCam = Util.EntityCameraObject.GetComponent<Camera>();
 			}
 			RotateScaleController3D.Instance.InitData(singleCam, whichProductObj, UseBoundCenter);
+			proInfo.SetProInfo(whichProductObj);
+			groupView.SetGoupView(whichProductObj);
+			equipView.SetEquipView(_showOption == ProductShowOption.FromGameObject ? scaneClickProTempObj : whichProductObj);
 		}
     }
 

@@ -43,11 +43,11 @@ public class Vr3DUI : MonoBehaviour {
 		if (null != btag) {
 			GameObject entityBtn = CoreUtility.findGameObject (Util.UIRootObject, "Vr3DUI/entity");
 			if (null != entityBtn) {
-				if(!entityBtn.activeSelf){
-					entityBtn.SetActive(true);
-				}
 				if(btag.gameObject != Util.SpecialEntity){
 					UtilToolFunction.ShowExtent (btag.gameObject,subEntity);
+				}
+				if(!entityBtn.activeSelf){
+					entityBtn.SetActive(true);
 				}
 				entityBtn.SetActive (true);
 			}

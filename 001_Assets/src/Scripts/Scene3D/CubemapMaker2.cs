@@ -286,7 +286,7 @@ public class CubemapMaker2 : MonoBehaviour {
     IEnumerator SendImageToServer(string dir, byte[] data, Action<bool> callBack) {
 
         //创建请求
-        string url = "http://203.0.113.10/api/?act=upload_360img&msgid=1&session_id=SESSION_ID_PLACEHOLDER&authCode=AUTH_CODE_PLACEHOLDER";
+        string url = TbServerBridge.Singleton.FormRequiredBaseUrl("upload_360img");
 
         //创建请求，填充Form，然后发送
         WWWForm newForm = new WWWForm();

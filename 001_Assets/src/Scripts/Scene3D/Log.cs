@@ -21,7 +21,7 @@ public class Log : MonoBehaviour
 
             if (Application.platform == RuntimePlatform.Android)
             {
-                return "/sdcard/yd_res/";
+                return Application.persistentDataPath + "/yd_res/";
             }
             else if (Application.platform == RuntimePlatform.WindowsEditor || Application.platform == RuntimePlatform.OSXEditor)
             {
@@ -205,12 +205,12 @@ public class Log : MonoBehaviour
         {
             if (Application.platform == RuntimePlatform.Android)
             {
-                if (!Directory.Exists("/sdcard/yd_res"))
+                if (!Directory.Exists(writeDir))
                 {
-                    Directory.CreateDirectory("/sdcard/yd_res");
+                    Directory.CreateDirectory(writeDir);
                 }
 
-                string filePath = string.Format("/sdcard/yd_res/{0}", fileName);
+                string filePath = string.Format(writeDir + "{0}", fileName);
                 File.Delete(filePath);
                 using (StreamWriter sw = new StreamWriter(filePath, true, Encoding.UTF8))
                 {

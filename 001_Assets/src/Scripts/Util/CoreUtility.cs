@@ -4,29 +4,29 @@ using UnityEngine;
 
 public static class CoreUtility
 {
+    // The path under root, or else the same path under any descendant (callers name a deep child by its name alone).
     public static GameObject findGameObject(this GameObject root, string path)
+    {
+        return findGameObjectX(root, path);
+    }
+
+    public static GameObject findGameObjectX(this GameObject root, string path)
     {
         if (null == root)
         {
             return GameObject.Find(path);
         }
         Transform found = root.transform.Find(path);
-        return null == found ? null : found.gameObject;
-    }
-
-    public static GameObject findGameObjectX(this GameObject root, string path)
-    {
-        GameObject found = findGameObject(root, path);
-        if (null != found || null == root)
+        if (null != found)
         {
-            return found;
+            return found.gameObject;
         }
         foreach (Transform child in root.transform)
         {
-            found = findGameObjectX(child.gameObject, path);
-            if (null != found)
+            GameObject deep = findGameObjectX(child.gameObject, path);
+            if (null != deep)
             {
-                return found;
+                return deep;
             }
         }
         return null;

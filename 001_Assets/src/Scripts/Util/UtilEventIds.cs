@@ -12,9 +12,9 @@ public enum GloablEvent
 
 public enum EventCode
 {
-    LAYOUT_PRODUCT_INTELLIGENCE = 100,
+    ERROR_WHILE_INSTANCE_ONE_ENTITY = 100,
     ABORT_ONE_KEY_DESIGN = 101,
-    ERROR_WHILE_INSTANCE_ONE_ENTITY = 107,
+    LAYOUT_PRODUCT_INTELLIGENCE = 107,
     ONE_KEY_LAYOUT_DESIGN_FINISH = (int)GloablEvent.LoadMyHome,
     DESIGN_CHANNEL_INTELLI = 111,
     DESIGN_CONVERT_INTELLI = 112,
@@ -57,7 +57,7 @@ public enum EventGlobalId
 
 public enum RepObjEvent
 {
-    RepObj_Replace_Success = (int)EventCode.ERROR_WHILE_INSTANCE_ONE_ENTITY,
+    RepObj_Replace_Success = (int)EventCode.LAYOUT_PRODUCT_INTELLIGENCE,
     NetworkError = (int)GloablEvent.Message_Tip,
     RepObjFail = (int)GloablEvent.Message_Tip,
 }

@@ -8,8 +8,8 @@ public class LoginPanelContoller : MonoBehaviour
 {
     //手机号的正则表达式
     Regex dReg = new Regex("[0-9]{11,11}");
-    Regex pwReg = new Regex("^[0-9a-zA-z]{6,20}$");
-    Regex regPwReg = new Regex("^[0-9a-zA-z]{6,20}$");
+    Regex pwReg = new Regex("^[0-9a-zA-Z]{6,20}$");
+    Regex regPwReg = new Regex("^[0-9a-zA-Z]{6,20}$");
     Regex authReg = new Regex("^[0-9]{6}$");
     Regex idReg = new Regex("^[0-9]{18}$");
     Regex nameReg = new Regex(@"[一-龥]{2,5}(?:·[一-龥]{2,5})*");
@@ -310,6 +310,7 @@ public class LoginPanelContoller : MonoBehaviour
         else
         {
             tsb.Tb_UserLogin_UsingMobile(phoneInput.text, authCodeInput.text, string.Empty);
+            isLoginPanelWatingRes = true;
         }
 
         ut.ShowLoadingStatu(true);
@@ -364,9 +365,9 @@ public class LoginPanelContoller : MonoBehaviour
                 registerPwInput.gameObject.SetActive(true);
                 registerBtn_Te.text = "注册";
                 ut.PanelPush(phoneInputP, registerP, false, true);
+                codeIsByRgsUser = true;
                 OnGetAuthCodeBtnClick();
                 tbObj.ShowAlertView("进入注册页面", AlertViewDuration.Long);
-                codeIsByRgsUser = true;
             }
         }
         else

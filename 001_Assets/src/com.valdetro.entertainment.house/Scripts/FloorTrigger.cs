@@ -143,7 +143,7 @@ public class FloorTrigger : MonoBehaviour {
                 while (bodies.Count != 0)
                 {
                     tag = bodies.Dequeue();
-                    tag.gameObject.transform.Translate(moveSize * info.Value);
+                    tag.gameObject.transform.Translate(moveSize * info.Value, Space.World);
                     foreach (GameObject attach in tag.attached)
                     {
                         BaseTag attachedEntity = attach.GetComponent<BaseTag>();

@@ -49,11 +49,11 @@ namespace Oblavel.HomeBarNative {
 					if (tbHomeBarNativeObj == null) {
 						GameObject obj = new GameObject ("TbHomeBarNativeObj");
 						tbHomeBarNativeObj = obj.AddComponent<TbHomeBarNativeObj> ();
+					}
 						tbHomeBarNative = new TbHomeBarNative ();
 						tbHomeBarNative.Init ();
-						GameObject.DontDestroyOnLoad (obj);
+						GameObject.DontDestroyOnLoad (tbHomeBarNativeObj.gameObject);
 						ExtraSetUp ();
-					}
 					
 				}
 				return tbHomeBarNativeObj;

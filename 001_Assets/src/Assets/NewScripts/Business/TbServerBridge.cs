@@ -706,7 +706,7 @@ namespace Oblavel
             if (!string.IsNullOrEmpty(_LoginCode))
                 dict.Add("login_code", WWW.EscapeURL(_LoginCode, UsingEncoding));
 
-            new HTTPRequest(new Uri(url), HTTPMethods.Get, (req, res) =>
+            new HTTPRequest(new Uri(url + MakeParamsString(dict)), HTTPMethods.Get, (req, res) =>
              {
                  if (res != null && res.IsSuccess)
                  {

@@ -368,9 +368,9 @@ public class EditorTool : MonoBehaviour
         {
             if ("Untagged" != hit.collider.gameObject.tag)
             {
-                TSingleton<UtilParam>.Me.spaceName = UtilToolFunction.tag_to_channel(hit.collider.gameObject.tag);
+                TSingleton<UtilParam>.Me.spaceName = UtilToolFunction.tag_to_spaceName(hit.collider.gameObject.tag);
                 spaceName = (BaseTag.spaceNameTag)TSingleton<UtilParam>.Me.spaceName;
-                TSingleton<UtilParam>.Me.channel = (byte)Enum.Parse(typeof(BaseTag.channelTag), spaceName.ToString(), true);
+                TSingleton<UtilParam>.Me.channel = (byte)(int)Enum.Parse(typeof(BaseTag.channelTag), spaceName.ToString(), true);
                 if (TSingleton<UtilParam>.Me.channel == 1)
                 {
                     TSingleton<UtilParam>.Me.channel = 0;
@@ -465,7 +465,7 @@ public class EditorTool : MonoBehaviour
             {
                 if ("Untagged" != hit.collider.gameObject.tag)
                 {
-                    TSingleton<UtilParam>.Me.spaceName = UtilToolFunction.tag_to_channel(hit.collider.gameObject.tag);
+                    TSingleton<UtilParam>.Me.spaceName = UtilToolFunction.tag_to_spaceName(hit.collider.gameObject.tag);
                     spaceName = (BaseTag.spaceNameTag)TSingleton<UtilParam>.Me.spaceName;
                 }
             }

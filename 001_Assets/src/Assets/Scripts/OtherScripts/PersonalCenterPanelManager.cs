@@ -887,7 +887,7 @@ public class PersonalCenterPanelManager : MonoBehaviour
 	void IndentPOnComfirmBtnClick()
 	{
 		Debug.Log("确定订单:Tb_AddToOrder");
-		goodsIdStr = "2/3";
+		goodsIdStr = GetSelectWaitBuyIndentsGoodsId();
 		if (goodsIdStr!=string.Empty)
 		{
 			tsb.Tb_AddToOrder(true, goodsIdStr.Split('/'));
@@ -1828,10 +1828,11 @@ public class PersonalCenterPanelManager : MonoBehaviour
             inpStrArr = bit64String.ToArray(); ;
         }
 
-		for (int i = 0; i < inpStrArr.Length; i++)
+		for (int i = 0; inpStrArr != null && i < inpStrArr.Length; i++)
 		{
 			OblavelEMObject.Singleton.ShowAlertView("inpStrArr : "+inpStrArr[i]);
 		}
+		tsb.Tb_Update_DesignWork_Info(designWorkInfo, inpStrArr, true);
 		loadingPanel.showLoadingImgs(true);
     }
 	#endregion

@@ -373,8 +373,9 @@ public class WWW2 : IDisposable
                 if (www.error != null)
                 {
                     SetIsDone(true, www.error);
-                    if (_OnError != null)
+                    if (_OnError != null && !failed)
                     {
+                        failed = true;
                         _OnError(this, www.error);
                     }
                     return 1;

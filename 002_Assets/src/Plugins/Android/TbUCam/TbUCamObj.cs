@@ -17,12 +17,12 @@ namespace Oblavel {
 					if (tbUCamObj == null) {
 						GameObject go = new GameObject("TbUCamObject");
 						tbUCamObj = go.AddComponent<TbUCamObj>();
+					}
 						tbUCam = new TbUCam();
 						tbUCam.Init();
 						
-						DontDestroyOnLoad(go);
+						DontDestroyOnLoad(tbUCamObj.gameObject);
 						ExtraSetUp();
-					}
 				}
 				return tbUCamObj;
 			}

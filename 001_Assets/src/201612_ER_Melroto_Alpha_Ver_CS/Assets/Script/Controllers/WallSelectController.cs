@@ -361,6 +361,7 @@ public class WallSelectController : MonoBehaviour
         if (abDate != dataObj)
         {
             Debug.LogError("数据不符合！");
+            return;
         }
         
         if(isSucceed)

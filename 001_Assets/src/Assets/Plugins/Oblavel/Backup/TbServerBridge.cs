@@ -588,7 +588,7 @@ namespace Oblavel {
                                                 msg,
                                                 false);
                 }
-            }).Send();
+            }) { RawData = pData }.Send();
 
             _EditUser_InP = false;
         }

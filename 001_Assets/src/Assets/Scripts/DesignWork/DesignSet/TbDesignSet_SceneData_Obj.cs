@@ -705,7 +705,9 @@ public class TbDesignSet_SceneData_Obj
                     }
                 }
                 JSONClass usedBundleItemJson = new JSONClass();
-                usedBundleItemJson.Add("Dep_Target", TbAmConstantData.GetDependTargetNode(usedBundle.Key, true));
+                JSONArray depTargetArr = new JSONArray();
+                depTargetArr.Add(TbAmConstantData.GetDependTargetNode(usedBundle.Key, true));
+                usedBundleItemJson.Add("Dep_Target", depTargetArr);
                 usedBundleItemJson.Add("Dep_Bundle_Id", new JSONData(usedBundle.Value.P_ID));
                 usedBundleItemJson.Add("Dep_Bundle_Name", new JSONData(string.Empty));
                 usedBundleArr.Add(usedBundleItemJson);
@@ -1452,7 +1454,7 @@ public class TbDesignSet_SceneData_Obj
         progress++;
 				if(progress != 0 && count!= 0)
 				{
-				if (progress >= count-1)
+				if (progress >= count)
 				{
 					progress = 0;
 					count = 0;

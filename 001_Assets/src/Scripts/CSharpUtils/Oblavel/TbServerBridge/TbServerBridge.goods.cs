@@ -228,6 +228,7 @@ namespace Oblavel
 
             Debug.LogErrorFormat("IGetSpaceToGdCat-----,spaceId:{0}",spaceId);
             Dictionary<string, string> prams = new Dictionary<string, string>();
+            prams.Add("space_id", WWW.EscapeURL(spaceId, UsingEncoding));
             if (!string.IsNullOrEmpty(is_collect))
             {
                 prams.Add("is_collect", WWW.EscapeURL(is_collect, UsingEncoding));

@@ -146,7 +146,7 @@ namespace Oblavel
             var postForm = this.StartPostForm("works_list");
             postForm.AddField("designer_id", designerId, UsingEncoding);
 
-            new BestHTTP.HTTPRequest(new Uri(serverAddr), HTTPMethods.Post, (req, res) =>
+            BestHTTP.HTTPRequest request = new BestHTTP.HTTPRequest(new Uri(serverAddr), HTTPMethods.Post, (req, res) =>
             {
                 if (res != null && res.IsSuccess)
                 {
@@ -204,7 +204,11 @@ namespace Oblavel
                     string errMsg = "works_list : " + (req.Exception != null ? req.Exception.Message : "request failed");
                     _onGetDesignerAssociatedWorks(RequestState.WebRequestError, TbAbsoluteData.ErrType.Ignored, errMsg, null);
                 }
-            }).Send();
+            });
+            foreach (var header in postForm.headers)
+                request.SetHeader(header.Key, header.Value);
+            request.RawData = postForm.data;
+            request.Send();
 
             _GetDesignerAssociatedWorks_InP = false;
 

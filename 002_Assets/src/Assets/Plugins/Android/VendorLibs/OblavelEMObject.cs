@@ -29,12 +29,12 @@ namespace Oblavel
                     {
                         GameObject container = new GameObject("OblavelEMObject");
                         _oblavelEmObject = container.AddComponent<OblavelEMObject>();
+                    }
                         _oblavelEmChat = new OblavelEmChat();
-                        DontDestroyOnLoad(container);
+                        DontDestroyOnLoad(_oblavelEmObject.gameObject);
 
                         //Additional Set ups
                         ExtraSetUp();
-                    }
                 }
 
                 return _oblavelEmObject;
@@ -594,7 +594,7 @@ namespace Oblavel
             var parsedResult = JSON.Parse(callBack);
             var emMsgArray = parsedResult["EmMsgList"];
 
-            TbEmMsgData[] emMsgDataArray = null;
+            TbEmMsgData[] emMsgDataArray = new TbEmMsgData[0];
 
             if (emMsgArray.Count > 0)
             {

@@ -21,7 +21,7 @@ namespace Scene3D_MsgBox.MsgBox
         private void Start()
         {
             scroller.Delegate = this;
-            LoadData(100);
+            LoadData(EditorTool.Me.CommentList.Count);
         }
 
         // 加载数据

@@ -985,6 +985,7 @@ namespace Oblavel.AssetBundleManager {
 			}
 			
 			JSONClass aWrapJson = _designSet_SceneData.DesignSet_Push_SavedDataJson( designSetNewName );
+			aWrapJson.Add( "method", new JSONData( wrapParam ) );
 			
 			if( publicNow )
 			{

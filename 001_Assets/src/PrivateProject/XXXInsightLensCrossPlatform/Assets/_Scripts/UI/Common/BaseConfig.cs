@@ -15,12 +15,12 @@ namespace Assets.Scripts.Common
         /// <summary>
         /// 常用服务器IP
         /// </summary>
-        public static readonly string Ip = "http://203.0.113.11:80";
+        public static string Ip = "http://203.0.113.11:80";
 
         /// <summary>
         /// 常用服务器IP
         /// </summary>
-        public static readonly string ServerAddress = "203.0.113.11:4530";
+        public static string ServerAddress = "203.0.113.11:4530";
 
         /// <summary>
         /// 需要收索历史记录的数量

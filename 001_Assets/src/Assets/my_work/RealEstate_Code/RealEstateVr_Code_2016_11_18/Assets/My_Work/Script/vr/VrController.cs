@@ -247,6 +247,7 @@ public class VrController : MonoBehaviour {
         Me = this;
 
         lay = string.Format("{0}{1}{2}", "Entity", "Wall", "Floor");
+        maskRay = 1 << LayerMask.NameToLayer("Entity") | 1 << LayerMask.NameToLayer("Wall") | 1 << LayerMask.NameToLayer("Floor");
     }
 
     private void Start() {
@@ -285,7 +286,7 @@ public class VrController : MonoBehaviour {
         }
 
         RegisterVrOperationEvent();
-       
+        InitPointer();
     }
 
 
@@ -414,6 +415,7 @@ public class VrController : MonoBehaviour {
         if (null != extern_component)
         {
             offsetToOriginal = extern_component.AfterMoveResult(offsetToOriginal);
+            return;
         }
 
         //物体图纸产品总根为 move_object
@@ -558,7 +560,12 @@ public class VrController : MonoBehaviour {
         {
             QuiteVR();
         }
-
+        if (TSingleton<UtilParam>.Me.VrMode)
+        {
+            rayHit = Physics.Raycast(laser.position, laser.forward, out pointerCollidedWith, pointerLength, maskRay);
+            SetPointerTransform(GetPointerBeamLength(rayHit, pointerCollidedWith), pointerThickness);
+            VrGetInput();
+        }
     }
 
     /// <summary>
@@ -836,6 +843,7 @@ public class VrController : MonoBehaviour {
         }
         //进入vr模式隐藏建筑切割UI
         TSingletonX<UtilGlobalEvent>.Me.TriggerEvent((int)UtilGlobalEvent.EventType.BuildingUiInVrReShow,true);
+        SteamVRController.StartSteamVR();
     }
 
      /// <summary>
@@ -904,6 +912,7 @@ public class VrController : MonoBehaviour {
 
         //退出vr模式显示建筑切割UI
         TSingletonX<UtilGlobalEvent>.Me.TriggerEvent((int)UtilGlobalEvent.EventType.BuildingUiInVrReShow, false);
+        SteamVRController.StopSteamVR();
     }
 
 
@@ -1069,6 +1078,7 @@ public class VrController : MonoBehaviour {
     /// <param name="setThicknes"></param>
     private void SetPointerTransform(float setLength, float setThicknes)
     {
+        pointerTip.transform.localPosition = new Vector3(0f, 0f, setLength);
     }
 
     /// <summary>
@@ -1125,6 +1135,7 @@ public class VrController : MonoBehaviour {
             VRMainMenu.Instance.ClickMoveAndRotation();
 
             TSingletonX<UtilGlobalEvent>.Me.TriggerEvent((int)UtilGlobalEvent.EventType.ProductRotation,new Vector2(MojingSample.CrossPlatformInput.MojingInput.MojingInputManager.Instance.x * 0.2f, 0.01f));
+            TSingletonX<UtilGlobalEvent>.Me.TriggerEvent((int)UtilGlobalEvent.EventType.ProductMove, Entity_Move_Offset());
 
             //获取移动或者旋转的组件
             if (rotateAngle ==null)

@@ -1,0 +1,146 @@
+// Host verbs for the server bridge area: the calling script's part where a call takes what a line can't spell (a callback,
+// a list of ids, a JSON object), goes through the generic channel, a static class or HttpHelper.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Linq.Expressions;
+using System.Reflection;
+using UnityEngine;
+
+public static partial class Program
+{
+    // `callwith Object.Method(args)`: like `Object.Method(args)`, but "a,b" fills a string[] parameter, {...} a JSONClass
+    // parameter or (by its constructor's parameter names) an object of the app's data types, and a last callback
+    // parameter gets one that prints "[callback] Method(arguments)".
+    static void Verb_callwith(string args)
+    {
+        int dot = args.IndexOf('.'), paren = args.IndexOf('(');
+        string objectName = args.Substring(0, dot), method = args.Substring(dot + 1, paren - dot - 1);
+        List<string> values = SplitArgs(args.Substring(paren + 1, args.Length - paren - 2));
+        foreach (Component c in Find(objectName).GetComponents<Component>())
+        {
+            foreach (MethodInfo m in c.GetType().GetMethods().Where(x => x.Name == method))
+            {
+                ParameterInfo[] ps = m.GetParameters();
+                bool withCallback = ps.Length > 0 && typeof(Delegate).IsAssignableFrom(ps[ps.Length - 1].ParameterType) && ps.Length == values.Count + 1;
+                if (!withCallback && ps.Length != values.Count)
+                {
+                    continue;
+                }
+                object[] call = new object[ps.Length];
+                for (int i = 0; i < values.Count; i++)
+                {
+                    call[i] = CallWithArg(values[i], ps[i].ParameterType);
+                }
+                if (withCallback)
+                {
+                    call[ps.Length - 1] = Printer(ps[ps.Length - 1].ParameterType, method);
+                }
+                m.Invoke(m.IsStatic ? null : c, call);
+                return;
+            }
+        }
+        throw new ArgumentException("no method " + objectName + "." + method + " for callwith");
+    }
+
+    // `sendcommand act [key=value ...]`: a script sends an act over the generic channel (Network.Message, GET) and its
+    // handler prints "[callback] act(reply)".
+    static void Verb_sendcommand(string args)
+    {
+        string[] parts = args.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+        Dictionary<string, string> param = new Dictionary<string, string>();
+        foreach (string pair in parts.Skip(1))
+        {
+            string[] kv = pair.Split(new[] { '=' }, 2);
+            param[kv[0]] = kv[1];
+        }
+        string act = parts[0];
+        TSingleton<Network.Message>.Me.SendCommand(act, Network.HttpSendType.Get, param, data => PrintCallback(act, new[] { data }));
+    }
+
+    // `static Type.Method(args)`: a script calls a public static method of the app (e.g. RCD.LoadAllTextFile()); the result
+    // is printed, and an IEnumerator runs as a coroutine on UIManagerController (as its LoadData starts RCD's).
+    static void Verb_static(string args)
+    {
+        int paren = args.IndexOf('('), dot = args.LastIndexOf('.', paren);
+        Type type = App.GetType(args.Substring(0, dot));
+        string method = args.Substring(dot + 1, paren - dot - 1);
+        List<string> values = SplitArgs(args.Substring(paren + 1, args.Length - paren - 2));
+        MethodInfo m = type.GetMethods(BindingFlags.Public | BindingFlags.Static).First(x => x.Name == method
+            && x.GetParameters().Count(p => !p.IsOptional) <= values.Count && x.GetParameters().Length >= values.Count);
+        object ret = m.Invoke(null, m.GetParameters().Select((p, i) => i < values.Count ? CallWithArg(values[i], p.ParameterType) : p.DefaultValue).ToArray());
+        if (ret is System.Collections.IEnumerator)
+        {
+            Find("UIManagerController").GetComponent<MonoBehaviour>().StartCoroutine((System.Collections.IEnumerator)ret);
+        }
+        else if (m.ReturnType != typeof(void))
+        {
+            Console.WriteLine("[player] " + method + " = " + Format(ret, 0));
+        }
+    }
+
+    // `httphelper url`: a script downloads an image through the app's cached HttpHelper; its callback prints.
+    static void Verb_httphelper(string args)
+    {
+        new HttpHelper(args, (helper, res) => PrintCallback("HttpHelper", new object[] { res })).Send();
+    }
+
+    // Splits at the commas outside quotes and braces.
+    static List<string> SplitArgs(string text)
+    {
+        List<string> args = new List<string>();
+        int depth = 0, start = 0;
+        bool quoted = false;
+        for (int i = 0; i < text.Length; i++)
+        {
+            char ch = text[i];
+            quoted ^= ch == '"';
+            depth += quoted ? 0 : ch == '{' || ch == '[' ? 1 : ch == '}' || ch == ']' ? -1 : 0;
+            if (ch == ',' && !quoted && depth == 0)
+            {
+                args.Add(text.Substring(start, i - start).Trim());
+                start = i + 1;
+            }
+        }
+        if (text.Trim().Length > 0)
+        {
+            args.Add(text.Substring(start).Trim());
+        }
+        return args;
+    }
+
+    static object CallWithArg(string literal, Type type)
+    {
+        if (literal == "null")
+        {
+            return null;
+        }
+        if (type == typeof(string[]))
+        {
+            return literal.Trim('"').Split(',');
+        }
+        if (type == typeof(SimpleJSON.JSONClass))
+        {
+            return (SimpleJSON.JSONClass)SimpleJSON.JSONNode.Parse(literal);
+        }
+        if (literal.StartsWith("{"))
+        {
+            return Newtonsoft.Json.JsonConvert.DeserializeObject(literal, type);
+        }
+        return Convert(literal, type);
+    }
+
+    static Delegate Printer(Type delegateType, string name)
+    {
+        MethodInfo print = typeof(Program).GetMethod("PrintCallback", BindingFlags.NonPublic | BindingFlags.Static);
+        ParameterExpression[] ps = delegateType.GetMethod("Invoke").GetParameters().Select(p => Expression.Parameter(p.ParameterType, p.Name)).ToArray();
+        Expression body = Expression.Call(print, Expression.Constant(name),
+            Expression.NewArrayInit(typeof(object), ps.Select(p => Expression.Convert(p, typeof(object)))));
+        return Expression.Lambda(delegateType, body, ps).Compile();
+    }
+
+    static void PrintCallback(string name, object[] args)
+    {
+        Console.WriteLine("[callback] " + name + "(" + string.Join(", ", args.Select(a => Format(a, 0))) + ")");
+    }
+}

@@ -1,0 +1,618 @@
+// Host verbs of area G (VR mode): the objects a VR scene holds (Mojing rig, centre cross, VR menus and 3D UI, furniture, doors,
+// SteamVR prefabs), the headsets and controllers (head pose, Mojing keys/buttons/axis, Vive buttons/touchpad/pose), the
+// engine's animation events and occlusion culling, and the host platform.
+using System;
+using System.Collections;
+using System.Globalization;
+using System.Linq;
+using System.Reflection;
+using MojingSample.CrossPlatformInput;
+using MojingSample.CrossPlatformInput.MojingInput;
+using UnityEngine;
+using UnityEngine.UI;
+using Object = UnityEngine.Object;
+
+public static partial class Program
+{
+    const string VrHead = "WorldRoot/MojingRoot/MojingMain/MojingVrHead";
+
+    // `vrscene mojing`: the 3D scene with the Mojing VR parts (rig under WorldRoot/MojingRoot, VR menus, centre cross, 3D UI,
+    // loading panel, catalogue); `vrscene steam`: SteamVRController on UIRoot with its prefabs (rig, [SteamVR], SteamVR UI).
+    static void Verb_vrscene(string args)
+    {
+        if (args == "steam")
+        {
+            VrSteam();
+        }
+        else
+        {
+            VrMojing();
+            // The 3D scene's scripts have used its camera while it was on: Util holds it (GameObject.Find misses it in VR).
+            _ = Util.MainCameraObj;
+        }
+        Console.WriteLine("[player] vr scene " + args + " placed");
+    }
+
+    // `vrproduct Name id x y z [tag]`: a piece of furniture of that product id (BaseTag, layout 11) with a 1 m box mesh.
+    static void Verb_vrproduct(string args)
+    {
+        string[] p = args.Split(' ');
+        GameObject root = VrPlace("WorldRoot/SceneRoot/" + p[0]);
+        root.transform.position = new Vector3(VrF(p[2]), VrF(p[3]), VrF(p[4]));
+        root.tag = p.Length > 5 ? p[5] : "OnFloor";
+        BaseTag bt = VrAdd<BaseTag>("WorldRoot/SceneRoot/" + p[0]);
+        bt.ID = p[1];
+        bt.LayoutType = 11;
+        GameObject mesh = GameObject.CreatePrimitive(PrimitiveType.Cube);
+        mesh.name = "mesh";
+        mesh.transform.SetParent(root.transform, false);
+        mesh.transform.localPosition = new Vector3(0, 0.5f, 0);
+        root.transform.setGameObject_layer(LayerMask.NameToLayer("Entity"));
+        Console.WriteLine("[player] " + p[0] + " (goods " + p[1] + ") at " + root.transform.position);
+    }
+
+    // `vrfloor`: a 20 m floor (layer Floor) under the scene.
+    static void Verb_vrfloor(string args)
+    {
+        GameObject floor = GameObject.CreatePrimitive(PrimitiveType.Cube);
+        floor.name = "Floor";
+        floor.transform.SetParent(VrPlace("WorldRoot/SceneRoot").transform, false);
+        floor.transform.localScale = new Vector3(20, 0.1f, 20);
+        floor.transform.position = new Vector3(0, -0.05f, 0);
+        floor.layer = LayerMask.NameToLayer("Floor");
+    }
+
+    // `vrdoors`: the loaded house's doors (Util.SceneRoot/men): stations of rooms 0, 1, 2 and doors joining 0-1 and 0-2.
+    static void Verb_vrdoors(string args)
+    {
+        Util.SceneRoot = VrPlace("WorldRoot/House");
+        foreach (int room in new[] { 0, 1, 2 })
+        {
+            GameObject station = VrPlace("WorldRoot/House/men/door-default-" + room);
+            station.layer = LayerMask.NameToLayer("DoorTrigger");
+            station.transform.position = new Vector3(room * 4, 0, 6);
+            station.transform.rotation = Quaternion.Euler(0, room * 90, 0);
+        }
+        VrDoor("men_01", new Vector3(2, 1, 4), 0, 1);
+        VrDoor("men_02", new Vector3(4, 1, 2), 0, 2);
+        Console.WriteLine("[player] doors placed");
+    }
+
+    // `vrplatform WindowsPlayer`: the host the player runs on.
+    static void Verb_vrplatform(string args)
+    {
+        Application.platform = (RuntimePlatform)Enum.Parse(typeof(RuntimePlatform), args);
+    }
+
+    // `vrlook pitch yaw`: the Mojing head's pose as its sensors report it (pitch down > 0).
+    static void Verb_vrlook(string args)
+    {
+        string[] p = args.Split(' ');
+        VrPlace(VrHead).transform.rotation = Quaternion.Euler(VrF(p[0]), VrF(p[1]), 0);
+    }
+
+    // `vrlookat Path/To/Object`: the user turns the head to look at that object's collider.
+    static void Verb_vrlookat(string args)
+    {
+        Transform head = VrPlace(VrHead).transform;
+        head.rotation = Quaternion.LookRotation(VrTarget(args) - head.position);
+    }
+
+    // `vrwalk dx dz`: the Mojing SDK's first-person controller moves the player by that much.
+    static void Verb_vrwalk(string args)
+    {
+        string[] p = args.Split(' ');
+        VrPlace("WorldRoot/Player").transform.position += new Vector3(VrF(p[0]), 0, VrF(p[1]));
+    }
+
+    // `vrgaze Path/To/Object N`: the user keeps looking at that object for N frames (the head follows it while it moves).
+    static void Verb_vrgaze(string args)
+    {
+        string[] p = args.Split(' ');
+        for (int i = 0; i < int.Parse(p[1]); i++)
+        {
+            Verb_vrlookat(p[0]);
+            Frame();
+        }
+    }
+
+    // `vrbar Path/To/Object`: the scene's UI event opens the entity action bar for that object (Vr3DUI.OpenVrSelectEntityStatesBtn).
+    static void Verb_vrbar(string args)
+    {
+        Vr3DUI.Me.OpenVrSelectEntityStatesBtn(VrFind(args));
+    }
+
+    // `vrkey K`: the keyboard (or gamepad) key pressed and released.
+    static void Verb_vrkey(string args)
+    {
+        KeyCode key = (KeyCode)Enum.Parse(typeof(KeyCode), args, true);
+        Input.SetKey(key, true);
+        Input.SetKey(key, false);
+    }
+
+    // `vrbutton OK down|up`: a Mojing controller button (OK, C, MENU, UP, DOWN, LEFT, RIGHT, CENTER).
+    static void Verb_vrbutton(string args)
+    {
+        string[] p = args.Split(' ');
+        CrossPlatformInputManager.SetButton(p[0], p[1] == "down");
+    }
+
+    // `vraxis x`: the Mojing controller's touch axis.
+    static void Verb_vraxis(string args)
+    {
+        MojingInputManager.Instance.x = VrF(args);
+    }
+
+    // `vranim WalkFocus`: the centre cross's focus animation reaches its end (the engine's animation event).
+    static void Verb_vranim(string args)
+    {
+        FollowCemeraCenterCross.Me.gameObject.SendMessage("CompleteAnimation", args);
+    }
+
+    // `vrsee Path/To/Door [hide]`: the occlusion culler sees (or loses) that door.
+    static void Verb_vrsee(string args)
+    {
+        string[] p = args.Split(' ');
+        IOClodDoorInVR door = VrPlace(p[0]).GetComponent<IOClodDoorInVR>();
+        if (p.Length > 1)
+        {
+            door.Hide();
+        }
+        else
+        {
+            door.UnHide(new RaycastHit());
+        }
+    }
+
+    // `vrhand right trigger,grip touchpad ax ay`: a Vive controller's pressed and touched buttons (trigger, touchpad, grip or
+    // none) and touchpad axis, as the headset reports them.
+    static void Verb_vrhand(string args)
+    {
+        string[] p = args.Split(' ');
+        SteamVR_Controller.SetState(p[0] == "left" ? 1 : 2, VrMask(p[1]), VrMask(p[2]), new Vector2(VrF(p[3]), VrF(p[4])));
+    }
+
+    // `vraim right Path/To/Object` or `vraim right x y z`: the Vive controller pointed at an object's collider or a point.
+    static void Verb_vraim(string args)
+    {
+        string[] p = args.Split(new[] { ' ' }, 2);
+        SteamVRController vive = SteamVRController.Me;
+        Transform hand = (p[0] == "left" ? vive.LeftTrackObject : vive.RightTrackObject).transform;
+        string[] xyz = p[1].Split(' ');
+        Vector3 at = xyz.Length == 3 ? new Vector3(VrF(xyz[0]), VrF(xyz[1]), VrF(xyz[2])) : VrTarget(p[1]);
+        hand.rotation = Quaternion.LookRotation(at - hand.position);
+    }
+
+    // `vrshow Path/To/Object [| Component.member]`: the object's active state, position, rotation and layer, or a member.
+    static void Verb_vrshow(string args)
+    {
+        string[] p = args.Split('|').Select(x => x.Trim()).ToArray();
+        GameObject go = VrFind(p[0]);
+        if (p.Length == 1)
+        {
+            Console.WriteLine("[player] " + p[0] + " active=" + go.activeSelf + " position=" + go.transform.position + " rotation=" + go.transform.eulerAngles + " layer=" + LayerMask.LayerToName(go.layer));
+            return;
+        }
+        string[] cm = p[1].Split('.');
+        Component c = go.GetComponents<Component>().First(x => x.GetType().Name == cm[0]);
+        object value = c;
+        foreach (string member in cm.Skip(1))
+        {
+            const BindingFlags flags = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static;
+            FieldInfo f = value.GetType().GetField(member, flags);
+            value = f != null ? f.GetValue(value) : value.GetType().GetProperty(member, flags).GetValue(value);
+        }
+        Console.WriteLine("[player] " + args + " = " + Format(value, 0));
+    }
+
+    // `vrdwellmenu`: the dwell-button variant of the furniture menu (VRNewMainMenu, under the UI camera) with a frame-animated
+    // button (LoadingImage) for replace, rotate, delete and collect.
+    static void Verb_vrdwellmenu(string args)
+    {
+        string menu = "UIRoot/UICamera/VRNewMenu";
+        VrPlace(menu + "/VRMenu/Menu/MainMenu");
+        VrPlace(menu + "/Panel/CollectionBtn/Icon_NotCollect");
+        VrPlace(menu + "/Panel/CollectionBtn/Icon_HasCollect");
+        VrAdd<VRNewMainMenu>(menu);
+        foreach (LoadingImage.ButtonSelect b in new[] { LoadingImage.ButtonSelect.GenHuan, LoadingImage.ButtonSelect.XuanZhuan, LoadingImage.ButtonSelect.ShanChu, LoadingImage.ButtonSelect.Collection })
+        {
+            string button = menu + "/Panel/" + b + "/Loading";
+            VrInactive(button);
+            for (int f = 0; f < 3; f++)
+            {
+                VrInactive(button + "/frame" + f);
+            }
+            VrAdd<LoadingImage>(button).ButtonToSelect = b;
+        }
+        Console.WriteLine("[player] dwell menu placed");
+    }
+
+    // `vrdwell Collection`: the gaze enters that dwell button: its loading animation shows (as the scene's pointer-enter does).
+    static void Verb_vrdwell(string args)
+    {
+        VrPlace("UIRoot/UICamera/VRNewMenu/Panel/" + args + "/Loading").SetActive(true);
+    }
+
+    // `vrstate`: the VR session's shared state (mode, room channel, selection, gaze state, menu highlights).
+    static void Verb_vrstate(string args)
+    {
+        Console.WriteLine("[player] VrMode=" + UtilParam.Me.VrMode + " channel=" + UtilParam.Me.channel + " selected=" + (Util.SpecialEntity == null ? "none" : Util.SpecialEntity.name)
+            + " gaze=" + FollowCemeraCenterCross.current_state + " menu=" + MenuController.buttonCurIndex + " menuOpen=" + (VrUiEvent.instance != null && VrUiEvent.instance.firstMenuOpen)
+            + " list=" + SecondUiController.show_flag + (SecondUiController.instance != null ? ":" + SecondUiController.instance.ButtonCurIndex : ""));
+    }
+
+    static void VrMojing()
+    {
+        VrPlace("UIRoot/UICamera/AddEntity/Mask");
+        VrAdd<RectTransform>("UIRoot/UICamera/AddEntity/MainButton");
+        VrAdd<RectTransform>("UIRoot/UICamera/AddEntity/Tree");
+        VrAdd<TreeAnimator>("UIRoot/UICamera/AddEntity/Tree");
+        VrAdd<AddEntity>("UIRoot/UICamera/AddEntity");
+        string tree = "UIRoot/UICamera/AddEntity/MainLogic/Tree/";
+        VrAdd<Image>(tree + "SpaceName/Image/pic");
+        VrAdd<Button>(tree + "SpaceName/Image");
+        foreach (string panel in new[] { "Goods", "Collect", "AB", "Brand" })
+        {
+            VrPlace(tree + "TexturePanel_" + panel + "/TextureBG");
+            VrPlace(tree + "NamePanel_" + panel + "/BG/Grid");
+        }
+        VrPlace(tree + "PicPanel_Brand/Grid");
+        VrAdd<MainLogic>("UIRoot/UICamera/AddEntity/MainLogic");
+
+        string lp = "UIRoot/UICamera/LoadingPanel/";
+        VrPlace(lp + "LoadingImg/Img0");
+        VrPlace(lp + "background");
+        VrPlace(lp + "Bg");
+        VrPlace(lp + "Download/CancelDownload");
+        VrAdd<RectTransform>(lp + "Download");
+        VrAdd<CanvasGroup>(lp + "Download");
+        VrAdd<Text>(lp + "Download/DownloadProgress/Value");
+        VrAdd<Text>(lp + "Download/DownloadProgress/Detail");
+        VrAdd<Image>(lp + "Download/DownloadProgress/ProgressBar1_bg");
+        VrAdd<LoadingPanel>("UIRoot/UICamera/LoadingPanel");
+
+        // The world: the player with its 3D camera, and the Mojing rig (off until VR mode) under MojingRoot.
+        VrAdd<CharacterController>("WorldRoot/Player");
+        VrAdd<Mojing1stController>("WorldRoot/Player").enabled = false;
+        VrAdd<Camera>("WorldRoot/Player/Camera").transform.localPosition = new Vector3(0, 1.6f, 0);
+        VrAdd<IOCcam>("WorldRoot/Player/Camera");
+        VrPlace("WorldRoot/EasyTouch");
+        VrPlace("WorldRoot/EntityRoot/Product");
+        VrInactive("WorldRoot/MojingRoot/Mojing");
+        VrAdd<Mojing>("WorldRoot/MojingRoot/Mojing");
+        VrInactive("WorldRoot/MojingRoot/IntegrateInputManager");
+        VrAdd<MojingInputManager>("WorldRoot/MojingRoot/IntegrateInputManager");
+        VrInactive("WorldRoot/MojingRoot/MojingMain");
+        VrAdd<VRCamera>("WorldRoot/MojingRoot/MojingMain");
+        VrAdd<MojingVRHead>(VrHead).transform.localPosition = new Vector3(0, 1.6f, 0);
+        VrAdd<Camera>(VrHead + "/Main Camera");
+        VrAdd<MojingEye>(VrHead + "/Main Camera");
+        VrAdd<Camera>(VrHead + "/VR Camera Left");
+        VrAdd<MojingEye>(VrHead + "/VR Camera Left").eye = Mojing.Eye.Left;
+        VrAdd<Camera>(VrHead + "/VR Camera Right");
+        VrAdd<MojingEye>(VrHead + "/VR Camera Right").eye = Mojing.Eye.Right;
+        VrPlace(VrHead + "/GazePointer");
+        VrInactive(VrHead + "/Canvas/VRMoveAndRotation");
+        VrAdd<RotationAngle>(VrHead + "/Canvas/VRMoveAndRotation");
+        VrAdd<Text>(VrHead + "/Canvas/VRMoveAndRotation/Text");
+        VrPlace("WorldRoot/MojingRoot/Product");
+        VrAdd<Camera>("UIRoot/UICamera");
+        VrController vr = VrAdd<VrController>("WorldRoot/MojingRoot");
+        vr.laser = VrPlace(VrHead + "/Laser").transform;
+
+        // The 3D scene panel with what entering VR looks up.
+        VrInactive("UIRoot/UICamera/Scene3D");
+        VrPlace("UIRoot/UICamera/Scene3D/ShuiYin");
+        VrAdd<Image>("UIRoot/UICamera/Scene3D/OpenDoor/Image");
+        VrPlace("UIRoot/UICamera/Scene3D/MsgBox/Scroller/Grid");
+        VrAdd<EditorTool>("UIRoot/UICamera/Scene3D/EditorTool");
+        VrAdd<Scene3D>("UIRoot/UICamera/Scene3D");
+        VrPlace("UIRoot/UICamera/Scene3D").SetActive(true);
+
+        // The furniture menu (move/rotate, replace with its goods list, detail, collect, delete) and the controller's input.
+        string menu = "UIRoot/VRMenu/Menu";
+        string main = menu + "/MainMenu";
+        foreach (string b in new[] { "MoveAndRotation", "ReplacementFurniture", "FurnitureInformation", "FurnitureCollect", "DeleteFurniture" })
+        {
+            VrAdd<RectTransform>(main + "/" + b);
+            VrAdd<CanvasGroup>(main + "/" + b);
+            VrAdd<Button>(main + "/" + b);
+        }
+        VrAdd<Text>(main + "/FurnitureCollect/Text");
+        foreach (string t in new[] { "ProductNameTe", "BrandTe", "MaterialTe", "WeightTe", "SizeTe", "StyleTe", "ShopPriceTe" })
+        {
+            VrAdd<Text>(main + "/FurnitureInformation/VrProductInfoBg/" + t);
+        }
+        VrInactive(main + "/FurnitureInformation/VrProductInfoBg");
+        VrPlace(main + "/FurnitureInformation/AddToShoppingCartBtn");
+        VrInactive(main + "/FurnitureInformation/NotForSale");
+        VrAdd<VrProductInfoMation>(main + "/FurnitureInformation");
+        string content = main + "/ReplacementFurniture/GoodsList/Content";
+        VrAdd<RectTransform>(content);
+        for (int i = 0; i < 8; i++)
+        {
+            string item = content + "/item" + i;
+            VrAdd<RectTransform>(item);
+            VrAdd<CanvasGroup>(item);
+            VrAdd<Image>(item);
+            VRGoodsListItem li = VrAdd<VRGoodsListItem>(item);
+            li.childImage = VrAdd<Image>(item + "/Image");
+            li.childText = VrAdd<Text>(item + "/Text");
+        }
+        VrAdd<GridAndLoopOnVR>(content).enabled = false;
+        VrAdd<RF_GridLogic>(main + "/ReplacementFurniture/GoodsList");
+        SecondUiController second = VrAdd<SecondUiController>(main + "/ReplacementFurniture");
+        second.secondUiPlane = VrPlace(content).transform;
+        VrAdd<RectTransform>(main);
+        MenuController first = VrAdd<MenuController>(menu);
+        first.firstPlane = VrPlace(main).transform;
+        VrAdd<VRMainMenu>(menu);
+        InputManagerMenu input = VrAdd<InputManagerMenu>("UIRoot/VrUiEvent");
+        input.menu_controller = first;
+        input.secondUi_controller = second;
+        input.enabled = false;
+        VrUiEvent ui = VrAdd<VrUiEvent>("UIRoot/VrUiEvent");
+        ui.inputManagerMenu = input;
+        ui.mojingInput = VrPlace("WorldRoot/MojingRoot/IntegrateInputManager").GetComponent<MojingInputManager>();
+        ui.vrfirstPlaneUi = VrPlace(main).transform;
+        ui.RotateObjUI = VrPlace(VrHead + "/Canvas/VRMoveAndRotation");
+        vr.menu_controller = first;
+        vr.secondUi_controller = second;
+
+        // The wall/floor material menus: category, sub-category and swatch menus, and the button template.
+        string build = "UIRoot/VRBuild";
+        GameObject template = VrInactive(build + "/Template");
+        VrAdd<Button>(build + "/Template");
+        VrAdd<RectTransform>(build + "/Template");
+        VrAdd<Image>(build + "/Template/Image");
+        VrAdd<Text>(build + "/Template/Name");
+        VrAdd<Text>(build + "/Template/Text");
+        VrAdd<RectTransform>(build + "/Main");
+        VrAdd<Text>(build + "/Main/First/Text");
+        VrInactive(build + "/Main/First");
+        VrInactive(build + "/Main/Second");
+        VrAdd<CanvasGroup>(build + "/Main/Second");
+        VrInactive(build + "/Main/Three");
+        VrInactive(build + "/Main/Four");
+        for (int i = 0; i < 8; i++)
+        {
+            string swatch = build + "/Main/Four/" + i;
+            VrAdd<RectTransform>(swatch);
+            VrAdd<CanvasGroup>(swatch);
+            VRGoodsListItem li = VrAdd<VRGoodsListItem>(swatch);
+            li.childImage = VrAdd<Image>(swatch + "/Image");
+            li.childText = VrAdd<Text>(swatch + "/Text");
+        }
+        VrAdd<RectTransform>(build + "/Main/Four");
+        VrAdd<GridAndLoopOnABVR>(build + "/Main/Four").enabled = false;
+        BuildingMaterialUiEvent ev = VrAdd<BuildingMaterialUiEvent>(build);
+        ev.buildMainMenu = VrPlace(build + "/Main");
+        ev.buildFirstMenu = VrPlace(build + "/Main/First");
+        ev.buildSecondMenu = VrPlace(build + "/Main/Second");
+        ev.buildThreeMenu = VrPlace(build + "/Main/Three");
+        ev.buildFourMenu = VrPlace(build + "/Main/Four");
+        VrAdd<BuildSecondMenuController>(build + "/Controllers");
+        VrAdd<BuildThreeMenuController>(build + "/Controllers");
+        VrAdd<BuildFourMenuController>(build + "/Controllers");
+        VRABMenu ab = VrAdd<VRABMenu>(build + "/Controllers");
+        ab.Inst_Button = template;
+        ab.NameButtonParent = VrPlace(build + "/Main/Second");
+        ab.NameChildButtonParent = VrPlace(build + "/Main/Three");
+        ab.ABContent = VrPlace(build + "/Main/Four");
+
+        // The centre cross for both eyes (it moves itself under the head when VR starts) and the VR tip.
+        VrInactive("UIRoot/VrCenterCrossRight");
+        VrAdd<Animator>("UIRoot/VrCenterCrossRight");
+        VrAdd<Image>("UIRoot/VrCenterCrossRight/waiting/progress");
+        VrInactive("UIRoot/VrCenterCross");
+        VrAdd<Animator>("UIRoot/VrCenterCross");
+        VrAdd<Image>("UIRoot/VrCenterCross/waiting/progress");
+        VrInactive("UIRoot/VrCenterCross/waiting");
+        VrAdd<Canvas>("UIRoot/VrCenterCross/LeftCameraCrossEffect");
+        VrAdd<FollowCemeraCenterCross>("UIRoot/VrCenterCross").instanceObject = VrPlace("UIRoot/VrCenterCrossRight");
+        VrAdd<CameraEffect>("UIRoot/VrCenterCross");
+        VrAdd<TextMesh>("UIRoot/VrTip");
+        VrAdd<VrTipMessage>("UIRoot/VrTip");
+
+        // The VR 3D UI: walk button, door labels, start menu, entity action bar with its close button, replace view, detail card.
+        string v = "UIRoot/Vr3DUI/";
+        VrInactive("UIRoot/Vr3DUI");
+        VrGazeButton(v + "gogo/start-stop-walk", Vector3.zero);
+        VrPlace(v + "gogo/go-bg");
+        VrPicture(v + "gogo/startgo", "走");
+        VrPicture(v + "gogo/stopgo", "停");
+        VrAdd<VrPlayerController>(v + "gogo");
+        VrInactive(v + "QuickGoSpace/Item");
+        VrAdd<TextMesh>(v + "QuickGoSpace/Item/detailText");
+        VrGazeButton(v + "QuickGoSpace/Item/label", Vector3.zero);
+        VrPlace(v + "QuickGoSpace/Content");
+        VrAdd<QuickGoSpaceController>(v + "QuickGoSpace");
+        VrInactive(v + "start_menu");
+        VrGazeButton(v + "start_menu/replace_menu", new Vector3(-0.15f, 0, 0));
+        VrGazeButton(v + "start_menu/detail_menu", new Vector3(0.15f, 0, 0));
+        VrAdd<StartMenu>(v + "start_menu");
+        VrInactive(v + "close_menu");
+        VrGazeButton(v + "close_menu", Vector3.zero).SetActive(false);
+        VrAdd<CloseMenu>(v + "close_menu");
+        VrInactive(v + "entity");
+        VrGazeButton(v + "entity/Replace", new Vector3(-0.25f, 0, 0));
+        VrGazeButton(v + "entity/Move_Rotation", Vector3.zero);
+        VrGazeButton(v + "entity/Remove", new Vector3(0.25f, 0, 0));
+        VrInactive(v + "entity/ReplaceView");
+        VrPlace(v + "entity/center");
+        VrAdd<VrEntityEventBtn>(v + "entity");
+        VrInactive(v + "DetailView");
+        VrAdd<TextMesh>(v + "DetailView/detailText");
+        VrAdd<TextMesh>(v + "DetailView/detailName");
+        VrAdd<TextMesh>(v + "DetailView/detailPrice");
+        VrAdd<MeshRenderer>(v + "DetailView/detailCollect").sharedMaterial = new Material(Shader.Find("Standard"));
+        VrPicture(v + "DetailView/detailCollect/yes", "yes");
+        VrPicture(v + "DetailView/detailCollect/no", "no");
+        VrPlace(v + "DetailView/center");
+        VrAdd<VrDetailView>(v + "DetailView");
+        VrPlace(v + "icon");
+        VrInactive(v + "ReplaceView");
+        VrPlace(v + "ReplaceView/center");
+        VrGazeButton(v + "ReplaceView/Prefix", new Vector3(-0.4f, -0.3f, 0));
+        VrGazeButton(v + "ReplaceView/Current", new Vector3(0, -0.3f, 0));
+        VrGazeButton(v + "ReplaceView/Next", new Vector3(0.4f, -0.3f, 0));
+        CustomCircleList ring = VrAdd<CustomCircleList>(v + "ReplaceView/TowerCircleList");
+        for (int i = 0; i < 5; i++)
+        {
+            VrAdd<MeshRenderer>(v + "ReplaceView/TowerCircleList/place" + i).transform.localPosition = new Vector3(0.25f * (i - 2), 0, 0);
+            ring.m_posList.Add(VrPlace(v + "ReplaceView/TowerCircleList/place" + i).transform);
+        }
+        GameObject ringItem = GameObject.CreatePrimitive(PrimitiveType.Cube);
+        ringItem.name = "CarouselItem";
+        ringItem.transform.SetParent(VrPlace("Prefabs").transform, false);
+        ringItem.GetComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard"));
+        ring.m_itemObj = ringItem;
+        ring.m_selectedPosIndex = 3;
+        VrAdd<ReplaceListController>(v + "ReplaceView");
+        VrAdd<Vr3DUI>("UIRoot/Vr3DUI");
+    }
+
+    static void VrSteam()
+    {
+        string rig = "Prefabs/[CameraRig]/";
+        SteamVR_TrackedObject head = VrAdd<SteamVR_TrackedObject>(rig + "Camera (head)");
+        head.index = SteamVR_TrackedObject.EIndex.Hmd;
+        head.transform.localPosition = new Vector3(0, 1.7f, 0);
+        VrAdd<Camera>(rig + "Camera (head)");
+        SteamVR_TrackedObject left = VrAdd<SteamVR_TrackedObject>(rig + "Controller (left)");
+        left.index = SteamVR_TrackedObject.EIndex.Device1;
+        left.transform.localPosition = new Vector3(-0.2f, 1.2f, 0.2f);
+        SteamVR_TrackedObject right = VrAdd<SteamVR_TrackedObject>(rig + "Controller (right)");
+        right.index = SteamVR_TrackedObject.EIndex.Device2;
+        right.transform.localPosition = new Vector3(0.2f, 1.2f, 0.2f);
+        VrPlace("Prefabs/[SteamVR]");
+        string ui = "Prefabs/SteamVR_UI/QuickGoSpace/";
+        VrInactive("Prefabs/SteamVR_UI/QuickGoSpace");
+        VrInactive(ui + "Item");
+        VrAdd<TextMesh>(ui + "Item/detailText");
+        VrGazeButton(ui + "Item/go", Vector3.zero);
+        VrAdd<SteamVRUiEvent>(ui + "Item/go");
+        VrPlace(ui + "Content");
+        VrAdd<SwitchSpaceThroughDoor>("Prefabs/SteamVR_UI/QuickGoSpace");
+        VrPlace("Prefabs").transform.position = new Vector3(0, -100, 0);
+        SteamVRController vive = VrAdd<SteamVRController>("UIRoot");
+        vive.m_CameraRig = VrPlace("Prefabs/[CameraRig]");
+        vive.m_SteamVR = VrPlace("Prefabs/[SteamVR]");
+        vive.m_SteamVR_UI = VrPlace("Prefabs/SteamVR_UI");
+    }
+
+    static void VrDoor(string name, Vector3 position, int roomA, int roomB)
+    {
+        GameObject door = VrPlace("WorldRoot/House/men/" + name);
+        door.layer = LayerMask.NameToLayer("DoorController");
+        door.transform.position = position;
+        door.AddComponent<BoxCollider>().size = new Vector3(1, 2, 0.2f);
+        Button button = door.AddComponent<Button>();
+        button.onClick.AddPersistentListener(VrPlace("WorldRoot/House/rooms/room-" + roomA), "SetActive", true);
+        button.onClick.AddPersistentListener(VrPlace("WorldRoot/House/rooms/room-" + roomB), "SetActive", true);
+    }
+
+    // A gaze button of the VR 3D UI: a small box on the VrUI layer.
+    static GameObject VrGazeButton(string path, Vector3 position)
+    {
+        GameObject go = VrPlace(path);
+        GameObject box = GameObject.CreatePrimitive(PrimitiveType.Cube);
+        box.transform.SetParent(go.transform.parent, false);
+        box.name = go.name;
+        Object.DestroyImmediate(go);
+        box.transform.localScale = new Vector3(0.2f, 0.2f, 0.02f);
+        box.transform.localPosition = position;
+        box.layer = LayerMask.NameToLayer("VrUI");
+        box.GetComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Oblavel/TbOverlayShade_Transparent"));
+        return box;
+    }
+
+    static void VrPicture(string path, string textureName)
+    {
+        Texture2D texture = new Texture2D(1, 1);
+        texture.name = textureName;
+        VrAdd<Image>(path).sprite = Sprite.Create(texture, new Rect(0, 0, 1, 1), Vector2.zero);
+    }
+
+    // The object at a path (found even when inactive), made with its missing parents.
+    static GameObject VrPlace(string path)
+    {
+        string[] names = path.Split('/');
+        GameObject go = GameObject.Find("/" + names[0]) ?? new GameObject(names[0]);
+        for (int i = 1; i < names.Length; i++)
+        {
+            Transform child = go.transform.Find(names[i]);
+            if (child == null)
+            {
+                child = new GameObject(names[i]).transform;
+                child.SetParent(go.transform, false);
+            }
+            go = child.gameObject;
+        }
+        return go;
+    }
+
+    // An object at a path that must already be there (root found by name, also when it was made inactive).
+    static GameObject VrFind(string path)
+    {
+        string[] names = path.Split(new[] { '/' }, 2);
+        GameObject root = GameObject.Find("/" + names[0]) ?? Object.FindObjectsOfType<Transform>().Select(t => t.root.gameObject).FirstOrDefault(g => g.name == names[0]);
+        Transform t = names.Length > 1 ? root.transform.Find(names[1]) : root.transform;
+        if (t == null)
+        {
+            throw new ArgumentException("no object " + path);
+        }
+        return t.gameObject;
+    }
+
+    static GameObject VrInactive(string path)
+    {
+        GameObject go = VrPlace(path);
+        go.SetActive(false);
+        return go;
+    }
+
+    // A scene's script: as Unity loads it, its public list fields are empty lists (not null) before it wakes.
+    static T VrAdd<T>(string path) where T : Component
+    {
+        GameObject go = VrPlace(path);
+        T c = go.GetComponent<T>();
+        if (c != null)
+        {
+            return c;
+        }
+        bool active = go.activeSelf;
+        go.SetActive(false);
+        c = go.AddComponent<T>();
+        foreach (FieldInfo f in typeof(T).GetFields(BindingFlags.Public | BindingFlags.Instance))
+        {
+            if (f.GetValue(c) == null && typeof(IList).IsAssignableFrom(f.FieldType) && !f.FieldType.IsArray)
+            {
+                f.SetValue(c, Activator.CreateInstance(f.FieldType));
+            }
+        }
+        go.SetActive(active);
+        return c;
+    }
+
+    static Vector3 VrTarget(string path)
+    {
+        Collider c = VrFind(path).GetComponent<Collider>();
+        return c != null ? c.bounds.center : VrFind(path).transform.position;
+    }
+
+    static ulong VrMask(string names)
+    {
+        ulong mask = 0;
+        foreach (string n in names.Split(','))
+        {
+            mask |= n == "trigger" ? SteamVR_Controller.ButtonMask.Trigger : n == "touchpad" ? SteamVR_Controller.ButtonMask.Touchpad : n == "grip" ? SteamVR_Controller.ButtonMask.Grip : 0;
+        }
+        return mask;
+    }
+
+    static float VrF(string s)
+    {
+        return float.Parse(s, CultureInfo.InvariantCulture);
+    }
+}

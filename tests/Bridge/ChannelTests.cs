@@ -1,0 +1,123 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text;
+using Network;
+using Oblavel;
+using SimpleJSON;
+using UnityEngine;
+using Xunit;
+
+namespace Tests.Bridge
+{
+    // B3 the generic act channel, B29 the feature table, B30 the image cache, B31 the reply helpers.
+    public class ChannelTests
+    {
+        [Fact]
+        public void B3_GenericActChannelWithTypedReplies()
+        {
+            using (Host host = new Host())
+            {
+                Kit.Start(host);
+                UIManagerController ui = new GameObject("UIManagerController").AddComponent<UIManagerController>();
+                host.Frames(1);
+                TSingleton<UtilParam>.Me.current_3d_priv = null;
+                ui.get_3d_priv(SceneOpe.brands_project, Scene3D._3dPriv_OpenStates.ShowInScene);
+                Assert.True(host.Until(() => TSingleton<UtilParam>.Me.current_3d_priv != null));
+                MessageReceive.ret_3d_priv_struct priv = TSingleton<UtilParam>.Me.current_3d_priv;
+                Assert.Equal(new object[] { "品牌", false, true }, new object[] { priv.name, priv.save, priv.add_cart });
+
+                object sizes = null, error = null;
+                TSingleton<Message>.Me.SendCommand(NetWorkMessageEvent.find_group_goods, HttpSendType.Get, new Dictionary<string, string> { { "goods_id", "102" } }, d => sizes = d);
+                TSingleton<Message>.Me.SendCommand("_3d_priv", HttpSendType.Get, new Dictionary<string, string> { { "name", "none" } }, d => error = d);
+                Assert.True(host.Until(() => sizes != null && error != null));
+                Assert.Equal(new[] { "2000x900x850", "2600x900x850" }, Array.ConvertAll((MessageReceive.ret_find_group_goods_list_struct[])sizes, s => s.goods_size));
+                Assert.Equal(TbAbsoluteData.ErrType.ParamsIncorrect, error);
+            }
+        }
+
+        [Fact]
+        public void B29_FeatureTableFromTheCsvAndFromThePackage()
+        {
+            using (Host host = new Host(false))
+            {
+                string root = Path.Combine(Path.GetTempPath(), "apptests", Guid.NewGuid().ToString("N"));
+                Application.persistentDataPath = Path.Combine(root, "files");
+                Directory.CreateDirectory(Path.Combine(root, "editordata", "csv"));
+                Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
+                File.WriteAllText(Path.Combine(root, "editordata", "csv", "OpenAuthority.csv"),
+                    "recommend,brand,diy,name\r\n推荐,品牌,自定义,名称\r\n1,0,0,推荐方案\r\n0,1,0,品牌\r\n1,1,1,自定义场景\r\n", Encoding.GetEncoding("gb2312"));
+                string cwd = Directory.GetCurrentDirectory();
+                try
+                {
+                    Directory.SetCurrentDirectory(root);
+                    RCD.LoadAllTextFile();
+                }
+                finally
+                {
+                    Directory.SetCurrentDirectory(cwd);
+                }
+                Assert.Equal(new[] { false, true, false }, new[] { RCD.get_authority("品牌").recommend, RCD.get_authority("品牌").brand, RCD.get_authority("品牌").diy });
+                Assert.Null(RCD.get_authority("名称"));
+
+                // The build step: the table's package among the app's assets (SaveAllBinaryFileToPackage writes it at /yd_res).
+                DataPackage package = new DataPackage(DataPackage.CompressMode.GZip);
+                package.WriteDataBlock(RecordAccess.WriteToMemory(RCD.m_authority.Values), "OpenAuthority");
+                string packed = Application.streamingAssetsPath + RCD.binaryPackagePath;
+                Directory.CreateDirectory(Path.GetDirectoryName(packed));
+                package.SaveToFile(packed);
+                RCD.m_authority.Clear();
+                new GameObject("runner").AddComponent<BackgroundWorker>().StartCoroutine(RCD.LoadAllBinaryFile_www());
+                Assert.True(host.Until(() => RCD.get_authority("自定义场景") != null));
+                Assert.True(RCD.get_authority("自定义场景").diy);
+                Assert.Equal(3, RCD.m_authority.Count);
+            }
+        }
+
+        [Fact]
+        public void B30_CachedImageDownload()
+        {
+            using (Host host = new Host())
+            {
+                string url = "http://" + host.Address + "/files/goods_101.png";
+                HTTPResponse2 first = Download(host, url);
+                Assert.True(first.IsSuccess);
+                Assert.Equal(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' }, first.Data[..4]);
+                Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "goods_101.png".GetHashCode() + ".jpg")));
+                HTTPResponse2 cached = Download(host, url);
+                Assert.Equal(new object[] { false, first.Data }, new object[] { cached.IsSuccess, cached.Data });
+                HTTPResponse2 none = Download(host, "http://127.0.0.1:1/files/goods_101.png");
+                Assert.Equal(new object[] { false, null }, new object[] { none.IsSuccess, none.Data });
+            }
+        }
+
+        static HTTPResponse2 Download(Host host, string url)
+        {
+            HTTPResponse2 got = null;
+            new HttpHelper(url, (helper, res) => got = res).Send();
+            Assert.True(host.Until(() => got != null));
+            return got;
+        }
+
+        [Fact]
+        public void B31_ServerReplyHelpers()
+        {
+            using (Host host = new Host())
+            {
+                TbServerBridge bridge = Kit.Start(host);
+                Color natural = TbUtils.HexToColor("C8A165");
+                Assert.Equal(new object[] { (Color)new Color32(200, 161, 101, 255), "C8A165", Color.white }, new object[] { natural, TbUtils.ColorToHex(natural), TbUtils.HexToColor("") });
+                Assert.Equal("a+b,c", new[] { "a b", "c" }.ConcatStringArrayWith(","));
+
+                JSONNode work = JSONNode.Parse((string)Kit.Call(host, "_onGet_DesignWork_3DScene_Data_Json", () => bridge.Tb_Get_DesignWork_3DScene_Data("31"))[3]);
+                TbEmptyScene_UseBund_Depend_Obj used = TbUtils.Get_UseBund_DepObj(work["empty_scene"]["used_bunds"])[0];
+                TbAssetBundle_Depend_Target wall = used.P_TargetGroup_Obj.P_TargetGrp[0];
+                Assert.Equal(new object[] { "1002", "house_501/Rooms/Living/Wall", 2f }, new object[] { used.P_DepBundleId, wall.P_Struct_Path, wall.P_MattUvInfo.TileX });
+                Assert.Null(TbUtils.Get_UseBund_DepObj(work["empty_scene"]["no_such_list"]));
+
+                TbAbRelationNode[] tree = TbUtils.GetAbRelationNodeArray(JSONNode.Parse("[{\"id\":\"1\",\"name\":\"Wall\",\"s_list\":[{\"id\":\"11\",\"name\":\"Paint\"}]}]"));
+                Assert.Same(tree[0], tree[0].P_SubNode[0].P_ParentNode);
+            }
+        }
+    }
+}

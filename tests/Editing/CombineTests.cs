@@ -1,0 +1,46 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+namespace Tests.Editing
+{
+    // E18: grouping nearby furniture of the player's room into combinations.
+    public class CombineTests
+    {
+        [Fact]
+        public void E18_AutoCombineGroupsNearbyPiecesAndToolbarSplitsAndJoins()
+        {
+            using (Scene s = new Scene())
+            {
+                s.Hud();
+                TbProduct_Rep_Obj sofa = s.Product("102", "OnFloor", new Vector3(0f, 0f, 2.2f), 180f, new Vector3(2f, 0.8f, 0.9f));
+                TbProduct_Rep_Obj table = s.Product("104", "OnFloor", new Vector3(0f, 0f, 1.33f), 0f, new Vector3(0.8f, 0.42f, 0.8f));
+                TbProduct_Rep_Obj tv = s.Product("105", "OnFloor", new Vector3(0f, 0f, -2.6f), 0f, new Vector3(1.8f, 0.45f, 0.4f));
+                TbProduct_Rep_Obj bed = s.Product("106", "OnFloor", new Vector3(6f, 0f, 1.5f), 180f, new Vector3(1.8f, 0.5f, 2f), channel: 2, spaceName: 15);
+                CombineUtil combine = TSingleton<CombineUtil>.Me;
+
+                combine.AutoCombineProductsInCurrentChannel();
+                Assert.Equal(2, combine.all_combine_list.Count);
+                CombineData group = combine.Object_to_Combine(sofa.P_MainAssetObject);
+                Assert.Same(group, combine.Object_to_Combine(table.P_MainAssetObject));
+                Assert.NotSame(group, combine.Object_to_Combine(tv.P_MainAssetObject));
+                Assert.Null(combine.Object_to_Combine(bed.P_MainAssetObject));
+                Assert.Equal("combine-" + sofa.P_MainAssetObject.name, group.combineObject.name);
+                CombineTag tag = group.combineObject.GetComponent<CombineTag>();
+                Scene.Near(new Vector3(0f, 1.79f, 0f), tag.project_center_position);
+                Scene.Near(new Vector3(0f, 0f, 1.79f), group.combineObject.transform.position);
+                float[] half = new[] { tag.size.x, tag.size.z }.OrderBy(v => v).ToArray();
+                Scene.Near(0.86f, half[0]);
+                Scene.Near(1f, half[1]);
+
+                UtilToolFunction.ShowExtent(table.P_MainAssetObject, table.P_MainAssetObject);
+                EditorTool.Me.UnCombine();
+                Assert.Null(combine.Object_to_Combine(table.P_MainAssetObject));
+                Scene.Near(new Vector3(0f, 2.2f, 0f), group.project_center_position);
+                EditorTool.Me.JoinCombine();
+                Assert.Same(group, combine.Object_to_Combine(table.P_MainAssetObject));
+                Scene.Near(new Vector3(0f, 1.79f, 0f), group.project_center_position);
+            }
+        }
+    }
+}

@@ -1,0 +1,124 @@
+using System.Linq;
+using System.Net.Http;
+using Oblavel;
+using UnityEngine;
+using Xunit;
+
+namespace Tests.Other
+{
+    // H1: the 360° panorama share (Scene3D → CubemapMaker2 → upload_360img → native share).
+    public class ShareTests
+    {
+        [Fact]
+        public void Share360UploadsTheSixFacesAndHandsTheUrlToTheNativeShare()
+        {
+            using (OtherHost h = new OtherHost())
+            {
+                h.LogIn();
+                TSingleton<UtilParam>.Me.startOption = Start3DSceneOption.Start_DesignSet;
+                TSingleton<UtilParam>.Me.channel = 0;
+                Scene3D scene = h.ShareScene();
+                h.Output();
+
+                scene.Share360();
+                Assert.True(scene.transform.Find("ShareChoose").gameObject.activeSelf);
+                OtherHost.Tap(scene.gameObject, "ShareChoose/Space_0");
+                Assert.True(h.Host.Until(() => scene.Share360Url != ""));
+
+                Assert.Equal(6, h.Output().Count(l => l.StartsWith("[Error] url upload=")));
+                Assert.True(scene.transform.Find("SharePlatForm").gameObject.activeSelf);
+                Assert.False(scene.transform.Find("ShareChoose").gameObject.activeSelf);
+                Assert.False(IOCcam.Instance.isCapturing);
+                Assert.Equal("0", LoadingPanel.Me.percent.text);
+                using (HttpClient http = new HttpClient())
+                {
+                    Assert.Contains("<img", http.GetStringAsync(scene.Share360Url).Result);
+                }
+
+                OtherHost.Tap(scene.gameObject, "SharePlatForm/Platform_2");
+                Assert.Contains("[native] com.oblavel.tbhomebarnative.TbHomeBarNativeBridge.GetInstance.U2A_Share360(\"" + scene.Share360Url + "\", 2)", h.Output());
+            }
+        }
+
+        [Fact]
+        public void Share360ChecksQualityLogInSavedSceneAndCamera()
+        {
+            using (OtherHost h = new OtherHost())
+            {
+                Scene3D scene = h.ShareScene();
+                h.Output();
+                QualitySettings.SetQualityLevel(0);
+                scene.Share360();
+                Assert.Contains("改设备配置过低", string.Join("\n", h.Output()));
+                QualitySettings.SetQualityLevel(2);
+
+                scene.Share360();
+                string said = string.Join("\n", h.Output());
+                Assert.Contains("请先登录后再分享", said);
+                Assert.Contains("U2A_UnityNeedLogInView(", said);
+                Assert.False(scene.transform.Find("ShareChoose").gameObject.activeSelf);
+
+                h.LogIn();
+                TSingleton<UtilParam>.Me.startOption = Start3DSceneOption.Start_EmptyScene;
+                TSingleton<UtilParam>.Me.newOrOverWrittenDesignWorkId = "";
+                scene.Share360();
+                Assert.Contains("请先保存后再分享", string.Join("\n", h.Output()));
+                Assert.False(scene.transform.Find("ShareChoose").gameObject.activeSelf);
+
+                Camera.main.gameObject.SetActive(false);
+                CubemapMaker2.Instance.CreateCubemap();
+                Assert.Contains("没有正确设置相机main!", string.Join("\n", h.Output()));
+            }
+        }
+
+        [Fact]
+        public void Share360UploadFailureClosesTheProgressAndSaysSo()
+        {
+            using (OtherHost h = new OtherHost())
+            {
+                h.LogIn();
+                TSingleton<UtilParam>.Me.startOption = Start3DSceneOption.Start_DesignSet;
+                TSingleton<UtilParam>.Me.channel = 0;
+                Scene3D scene = h.ShareScene();
+                scene.Share360();
+                h.Host.Server.Stop();
+                h.Output();
+
+                OtherHost.Tap(scene.gameObject, "ShareChoose/Space_0");
+                Assert.True(h.Host.Until(() => h.Output().Any(l => l.Contains("Toast_Short(\"上传失败！\")"))));
+                Assert.False(scene.IsShare);
+                Assert.Equal("", scene.Share360Url);
+                Assert.False(scene.transform.Find("SharePlatForm").gameObject.activeSelf);
+                Assert.False(LoadingPanel.Me.transform.Find("Download").gameObject.activeSelf);
+            }
+        }
+        [Fact]
+        public void Share360OfAllRoomsCapturesThisRoomThenGoesToTheNextRoom()
+        {
+            using (OtherHost h = new OtherHost())
+            {
+                h.LogIn();
+                TSingleton<UtilParam>.Me.startOption = Start3DSceneOption.Start_DesignSet;
+                TSingleton<UtilParam>.Me.channel = 2;
+                Scene3D scene = h.ShareScene();
+                GameObject house = new GameObject("House");
+                foreach (string station in new[] { "zhandian-0", "zhandian-2", "zhandian-11", "zhandian-3" })
+                {
+                    GameObject zhan = OtherHost.Place(house, "men/" + station);
+                    zhan.layer = LayerMask.NameToLayer("DoorTrigger");
+                    zhan.transform.position = new Vector3(int.Parse(station.Split('-')[1]), 0f, 5f);
+                }
+                Util.SceneRoot = house;
+                scene.Share360();
+
+                OtherHost.Tap(scene.gameObject, "ShareChoose/Space_1");
+                Assert.True(CubemapMaker2.Instance.is_All);
+                Assert.Equal(new[] { 0, 3 }, scene.SpaceId.ToArray());
+                Assert.True(h.Host.Until(() => Util.PlayerRoot.transform.position == new Vector3(0f, 0f, 5f)));
+                Assert.Equal(6, h.Output().Count(l => l.StartsWith("[Error] url upload=")));
+                Assert.True(scene.IsShare);
+                Util.SceneRoot = null;
+            }
+        }
+    }
+}
