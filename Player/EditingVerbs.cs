@@ -75,8 +75,9 @@ public static partial class Program
     }
 
     // world: the 3D scene's roots as Util finds them: WorldRoot/Player (CharacterController, tag Player) with its Camera
-    // (MainCamera, 1.6 m up), WorldRoot/EasyTouch, the gizmos TranController and RotationController (handles on layer
-    // MoveController), WorldRoot/EntityRoot/Product, UIRoot/UICamera; the screen turned landscape as the 3D scene is.
+    // (MainCamera, occlusion and colour effect, 1.6 m up), WorldRoot/EasyTouch, the gizmos TranController and
+    // RotationController (handles on layer MoveController), WorldRoot/EntityRoot/Product, UIRoot/UICamera; the screen
+    // turned landscape as the 3D scene is.
     static void Verb_world(string args)
     {
         Screen.SetResolution(1920, 1080, true);
@@ -89,6 +90,7 @@ public static partial class Program
         camera.tag = "MainCamera";
         EdPart<Camera>(camera);
         EdPart<IOCcam>(camera);
+        EdPart<AmplifyColorEffect>(camera);
         camera.transform.localPosition = new Vector3(0f, 1.6f, 0f);
         EdPart<EasyTouch>(EdNode(world, "EasyTouch"));
         foreach (string handle in new[] { "Move", "X", "Y", "Z", "Rotation" })

@@ -31,7 +31,6 @@ namespace Tests.Editing
             Fresh(typeof(TSingleton<FingerManager>));
             Fresh(typeof(TSingletonX<UtilGlobalEvent>));
             Fresh(typeof(TSingletonX<UtilGlobalTimer>));
-            DropDeadHandlers();
             EasyTouch.SetEnabled(true);
             EntityTapMe.lastSelect = null;
             Util.SpecialEntity = null;
@@ -56,41 +55,6 @@ namespace Tests.Editing
             }
         }
 
-        // The app's static events outlive the objects of earlier tests (a scene object that never unsubscribes, as in the app
-        // where it lives as long as the app): their handlers on destroyed objects are dropped, as a fresh app start has none.
-        static void DropDeadHandlers()
-        {
-            foreach (Type type in typeof(TbServerBridge).Assembly.GetTypes())
-            {
-                if (type.ContainsGenericParameters)
-                {
-                    continue;
-                }
-                foreach (FieldInfo f in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
-                {
-                    if (!typeof(Delegate).IsAssignableFrom(f.FieldType) || f.IsLiteral || f.IsInitOnly)
-                    {
-                        continue;
-                    }
-                    Delegate d = (Delegate)f.GetValue(null);
-                    if (d == null)
-                    {
-                        continue;
-                    }
-                    Delegate kept = null;
-                    foreach (Delegate h in d.GetInvocationList())
-                    {
-                        UnityEngine.Object owner = h.Target as UnityEngine.Object;
-                        if (!(h.Target is UnityEngine.Object) || owner != null)
-                        {
-                            kept = Delegate.Combine(kept, h);
-                        }
-                    }
-                    f.SetValue(null, kept);
-                }
-            }
-        }
-
         // The scene's own content comes with the load: its handler goes before any the app (or an earlier test) added.
         static void HearFirst(Type type, string staticEvent, Delegate handler)
         {
@@ -109,16 +73,6 @@ namespace Tests.Editing
             }
         }
 
-        public string Output
-        {
-            get { return m_Out.ToString(); }
-        }
-
-        public bool Saw(string text)
-        {
-            return Output.Contains(text);
-        }
-
         public bool Until(Func<bool> condition)
         {
             return Host.Until(condition);
@@ -135,8 +89,9 @@ namespace Tests.Editing
         }
 
         // The world roots as the 3D scene holds them: WorldRoot/Player (CharacterController, tag Player) with its Camera
-        // (MainCamera) 1.6 m up, WorldRoot/EasyTouch, the move gizmo WorldRoot/TranController and the rotate gizmo
-        // WorldRoot/RotationController (handles on layer MoveController), WorldRoot/EntityRoot/Product and UIRoot.
+        // (MainCamera, occlusion and colour effect) 1.6 m up, WorldRoot/EasyTouch, the move gizmo WorldRoot/TranController
+        // and the rotate gizmo WorldRoot/RotationController (handles on layer MoveController), WorldRoot/EntityRoot/Product
+        // and UIRoot.
         static void World()
         {
             GameObject world = new GameObject("WorldRoot");
@@ -148,6 +103,7 @@ namespace Tests.Editing
             camera.tag = "MainCamera";
             camera.AddComponent<Camera>();
             camera.AddComponent<IOCcam>();
+            camera.AddComponent<AmplifyColorEffect>();
             camera.transform.localPosition = new Vector3(0f, 1.6f, 0f);
             Child(world, "EasyTouch").AddComponent<EasyTouch>();
             GameObject tran = Child(world, "TranController");

@@ -280,9 +280,7 @@ namespace Tests.Vr
                 s.Host.Until(() => Time.realtimeSinceStartup > 2.5f);
                 VrScene.Doors();
                 s.EnterVr();
-                s.Host.Until(() => TbServerBridge.Singleton.P_IsServerBridgeInit);
-                Oblavel.AssetBundleManager.TbAssetsManager.Singleton.AskToLoad_DesignSet("31");
-                Assert.True(s.Host.Until(() => Oblavel.AssetBundleManager.TbAssetsManager.Singleton.AskToGet_AllProductsLists() != null));
+                s.DesignData();
                 Transform content = VrScene.Place("UIRoot/Vr3DUI/QuickGoSpace/Content").transform;
                 Assert.Equal(2, content.childCount);
                 Transform label1 = content.Find("1");

@@ -255,7 +255,7 @@ namespace Tests.Vr
 
         // G6: the menu's replace item lists the goods of the sofa's category (goods_list, cat 11: three sofas) in the second
         // menu; RIGHT enters it, DOWN moves along (the list scrolls), OK puts the chosen sofa into the scene at the old one's
-        // place (TbAssetsManager.AskToAdd_NewProduct, with the old one's layout type).
+        // place (TbAssetsManager.AskToAdd_NewProduct, with the old one's layout type; it loads there).
         [Fact]
         public void G6_ReplacementList()
         {
@@ -263,9 +263,7 @@ namespace Tests.Vr
             {
                 GameObject sofa = VrScene.Product("Sofa", new Vector3(0, 0, 2));
                 s.EnterVr();
-                s.Host.Until(() => TbServerBridge.Singleton.P_IsServerBridgeInit);
-                TbAssetsManager.Singleton.AskToLoad_DesignSet("31");
-                Assert.True(s.Host.Until(() => TbAssetsManager.Singleton.AskToGet_AllProductsLists()?.Count == 3));
+                s.DesignData();
                 VrScene.Look(25, 0);
                 s.Host.Frames(1);
                 VrScene.Key(KeyCode.K);
@@ -295,6 +293,8 @@ namespace Tests.Vr
                 TbProduct_Rep_Obj added = TbAssetsManager.Singleton.AskToGet_AllProductsLists().Find(p => p.P_ID == "102");
                 Assert.NotNull(added);
                 Assert.Equal(11, added.P_LayoutType);
+                Assert.True(s.Host.Until(() => added.P_MainAssetObject != null));
+                Assert.Equal(sofa.transform.position, added.P_MainAssetObject.transform.position);
             }
         }
 
@@ -349,7 +349,7 @@ namespace Tests.Vr
 
         // G8: in a loaded house, K on a wall opens the wall menu ("更换墙纸"); K again lists the wall's material categories
         // (relation_to_cat) and their sub-categories; RIGHT lists the first sub-category's swatches (ab_list), RIGHT again
-        // enters the swatches and K assigns the highlighted one to the wall (get_ab_detail, the scene's used bundle).
+        // enters the swatches and K puts the highlighted one on the wall (get_ab_detail: the scene's used bundle, the wall's material).
         [Fact]
         public void G8_WallpaperAndFloorMenus()
         {
@@ -395,10 +395,13 @@ namespace Tests.Vr
                 Assert.Equal(1f, swatches.Find("0").GetComponent<CanvasGroup>().alpha);
 
                 string chosen = VRABMenu.Instance.VRABList[0].info.P_AB_ID;
+                Assert.Equal("White plaster", VRABMenu.Instance.VRABList[0].info.P_AB_Name);
                 VrScene.Key(KeyCode.K);
                 TbEmptyScene_Rep_Obj house = TbAssetsManager.Singleton.AskToTry_GetCurrent_EmptyScene_Rep_Obj();
                 TbAssetBundle_Depend_Target target = TbAssetsManager.Singleton.AskToTry_GetDependTarget_For_SceneElement(wall);
                 Assert.True(s.Host.Until(() => house.DicGet_EachTarget_to_AbDataObj_CurUsedBunds(target)?.P_ID == chosen));
+                MeshRenderer look = wall.GetComponent<MeshRenderer>();
+                Assert.True(s.Host.Until(() => look.sharedMaterial != null && look.sharedMaterial.name == "mat_white_plaster"));
             }
         }
 }

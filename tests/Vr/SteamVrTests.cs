@@ -158,9 +158,7 @@ namespace Tests.Vr
                 VrScene.Doors();
                 SteamVRController vive = VrScene.SteamVr();
                 s.EnterVr();
-                s.Host.Until(() => Oblavel.TbServerBridge.Singleton.P_IsServerBridgeInit);
-                Oblavel.AssetBundleManager.TbAssetsManager.Singleton.AskToLoad_DesignSet("31");
-                Assert.True(s.Host.Until(() => Oblavel.AssetBundleManager.TbAssetsManager.Singleton.AskToGet_AllProductsLists() != null));
+                s.DesignData();
                 Transform doors = GameObject.Find("SteamVR_UI(Clone)/QuickGoSpace/Content").transform;
                 Assert.Equal(2, doors.childCount);
                 Transform room2 = doors.Find("2");

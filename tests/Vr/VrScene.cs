@@ -375,6 +375,15 @@ namespace Tests.Vr
             return null == rep ? null : rep.P_MainAssetObject;
         }
 
+        // The data of the design "Warm oak living" (work 31): its scene and products known (their bundle details read), nothing loaded.
+        public void DesignData()
+        {
+            Host.Until(() => TbServerBridge.Singleton.P_IsServerBridgeInit);
+            TbAssetsManager.Singleton.AskToLoad_DesignSet("31");
+            Assert.True(Host.Until(() => TbAssetsManager.Singleton.AskToGet_AllProductsLists() != null
+                && TbAssetsManager.Singleton.AskToGet_AllProductsLists().TrueForAll(p => p.Pb_IsDataReady)));
+        }
+
         // The design "Warm oak living" (work 31) loaded in 3D as the app loads it (loading panel, house scene, room 0's products).
         public void House()
         {
