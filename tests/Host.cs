@@ -49,9 +49,10 @@ public sealed class Host : IDisposable
         return condition();
     }
 
-    // The app's static events outlive the engine's reset (in Unity the app lives as long as its world): handlers of
-    // objects that earlier tests left destroyed are dropped, so that one that throws can't keep an event from the rest.
-    static void DropDeadHandlers()
+    // The app's static state outlives the engine's reset (in Unity the app lives as long as its world): handlers of
+    // objects that earlier tests left destroyed are dropped, so that one that throws can't keep an event from the rest,
+    // and static lists start empty, as at the app's start.
+    public static void DropDeadHandlers()
     {
         foreach (Type t in typeof(Oblavel.TbServerBridge).Assembly.GetTypes())
         {
@@ -61,6 +62,12 @@ public sealed class Host : IDisposable
             }
             foreach (FieldInfo f in t.GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static))
             {
+                bool isList = typeof(System.Collections.IList).IsAssignableFrom(f.FieldType) && !f.FieldType.IsArray;
+                System.Collections.IList list = isList ? f.GetValue(null) as System.Collections.IList : null;
+                if (list != null)
+                {
+                    list.Clear();
+                }
                 Delegate handlers = typeof(Delegate).IsAssignableFrom(f.FieldType) && !f.IsLiteral ? f.GetValue(null) as Delegate : null;
                 if (handlers == null)
                 {
@@ -84,6 +91,7 @@ public sealed class Host : IDisposable
     public void Dispose()
     {
         EngineLoop.Reset();
+        DropDeadHandlers();
         if (Server != null)
         {
             Server.Stop();

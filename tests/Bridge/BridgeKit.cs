@@ -12,26 +12,9 @@ namespace Tests.Bridge
 {
     static class Kit
     {
-        // The bridge as the first scene holds it, pointed at the server before its first frame. The bridge's static events
-        // outlive the engine's reset: handlers of objects that earlier tests left destroyed are dropped first.
+        // The bridge as the first scene holds it, pointed at the server before its first frame.
         public static TbServerBridge New(string address)
         {
-            foreach (FieldInfo f in typeof(TbServerBridge).GetFields(BindingFlags.NonPublic | BindingFlags.Static))
-            {
-                Delegate handlers = f.GetValue(null) as Delegate;
-                if (handlers == null)
-                {
-                    continue;
-                }
-                foreach (Delegate h in handlers.GetInvocationList())
-                {
-                    if (h.Target is UnityEngine.Object && (UnityEngine.Object)h.Target == null)
-                    {
-                        handlers = Delegate.Remove(handlers, h);
-                    }
-                }
-                f.SetValue(null, handlers);
-            }
             TbServerBridge bridge = new GameObject("TbServerBridge").AddComponent<TbServerBridge>();
             bridge.Set_ServerIp(address);
             return bridge;

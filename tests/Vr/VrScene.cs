@@ -24,7 +24,6 @@ namespace Tests.Vr
         {
             Host = new Host();
             Rest();
-            DropStaleHandlers();
             Bridge();
         }
 
@@ -55,40 +54,6 @@ namespace Tests.Vr
         {
             Host.Dispose();
             Rest();
-            DropStaleHandlers();
-        }
-
-        // The app's static events outlive the engine's reset: handlers of objects that a test left destroyed are dropped
-        // (before and after each test), so that they don't break the next one's event chains.
-        static void DropStaleHandlers()
-        {
-            foreach (Type type in typeof(TbServerBridge).Assembly.GetTypes())
-            {
-                if (type.IsGenericTypeDefinition)
-                {
-                    continue;
-                }
-                foreach (FieldInfo f in type.GetFields(BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Static))
-                {
-                    if (f.IsLiteral || f.IsInitOnly || !typeof(Delegate).IsAssignableFrom(f.FieldType))
-                    {
-                        continue;
-                    }
-                    Delegate handlers = f.GetValue(null) as Delegate;
-                    if (handlers == null)
-                    {
-                        continue;
-                    }
-                    foreach (Delegate h in handlers.GetInvocationList())
-                    {
-                        if (h.Target is Object && (Object)h.Target == null)
-                        {
-                            handlers = Delegate.Remove(handlers, h);
-                        }
-                    }
-                    f.SetValue(null, handlers);
-                }
-            }
         }
 
         // The object at a path, made with its missing parents.
