@@ -30,6 +30,21 @@ namespace Tests.Base
         }
 
         [Fact]
+        public void RequestUrlCarriesTheSessionFromAppLogin()
+        {
+            using (Host host = new Host())
+            {
+                TbServerBridge bridge = new GameObject("TbServerBridge").AddComponent<TbServerBridge>();
+                bridge.Set_ServerIp(host.Address);
+                Assert.True(host.Until(() => bridge.P_IsServerBridgeInit));
+                string url = bridge.FormRequiredBaseUrl("get_house_rand");
+                Assert.StartsWith("http://" + host.Address + "/api/?act=get_house_rand&", url);
+                Assert.Contains("session_id=" + bridge.Get_SessionId(), url);
+                Assert.Contains("authCode=" + TbUtils.MakeMd5_Mod(bridge.Get_MsgId() + PlayerPrefs.GetString("telrorix1.0_authenKey")), url);
+            }
+        }
+
+        [Fact]
         public void SpawningSingletonIsOneObjectUnderBothNames()
         {
             using (new Host(false))
