@@ -23,6 +23,7 @@ public sealed class Host : IDisposable
         {
             Server = ServerStandIn.Start(0);
             Address = "127.0.0.1:" + Server.Port;
+            WWWHelp.ResourceIP = "http://" + Address;
         }
     }
 
