@@ -593,7 +593,7 @@ namespace StandInServer
         JsonNode ConfirmOrder(Req r)
         {
             var order = MyOrders(r).FirstOrDefault(o => S(o, "order_name") == r.P("order_name"));
-            if (order == null || S(order, "order_status") != "1")
+            if (order == null || S(order, "order_status") != "1" || !_paid.Contains(r.P("pay_number") ?? ""))
             {
                 return 2;
             }

@@ -37,6 +37,8 @@ namespace StandInServer
         readonly JsonObject _db = new JsonObject();
         readonly Dictionary<string, Session> _sessions = new Dictionary<string, Session>();
         readonly Dictionary<string, byte[]> _uploads = new Dictionary<string, byte[]>();
+        // Payments are made outside the app (a payment service, not rebuilt): none is paid unless a test says so.
+        readonly HashSet<string> _paid = new HashSet<string>();
         readonly Dictionary<string, Func<Req, JsonNode>> _acts;
         int _counter, _houseRand;
 
@@ -64,6 +66,14 @@ namespace StandInServer
             server._listener.Start();
             Task.Run(server.Serve);
             return server;
+        }
+
+        public void MarkPaid(string payNumber)
+        {
+            lock (_gate)
+            {
+                _paid.Add(payNumber);
+            }
         }
 
         public void Stop()

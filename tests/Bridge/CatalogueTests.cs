@@ -190,6 +190,8 @@ namespace Tests.Bridge
                 TbProductInfoLite[] pending = (TbProductInfoLite[])Kit.Call(host, "_onGetUserOrderList", () => bridge.Tb_GetUserOrderList(OrderStatus.PendingPayment))[3];
                 Assert.Equal(new[] { "101" }, Array.ConvertAll(pending, p => p.Good_ID));
                 Assert.Equal((Color)new Color32(0xC8, 0xA1, 0x65, 255), pending[0].Good_Color);
+                Assert.Equal(2, (int)(ConfirmOrderResult)Kit.Call(host, "_onConfirmOrderCompleted", () => bridge.Tb_ConfirmOrder("SO1002", TbAbsoluteData.PayType.AliPay, "P1", "2999.00"))[3]);
+                host.Server.MarkPaid("P1");
                 Assert.Equal(1, (int)(ConfirmOrderResult)Kit.Call(host, "_onConfirmOrderCompleted", () => bridge.Tb_ConfirmOrder("SO1002", TbAbsoluteData.PayType.AliPay, "P1", "2999.00"))[3]);
                 Assert.Equal(2, (int)(ConfirmOrderResult)Kit.Call(host, "_onConfirmOrderCompleted", () => bridge.Tb_ConfirmOrder("SO1002", TbAbsoluteData.PayType.AliPay, "P1", "2999.00"))[3]);
                 TbOrderInfo info = ((TbOrderInfo[])Kit.Call(host, "_onGetUserOrderInfo", () => bridge.Tb_GetUserOrderInfo("SO1002"))[3])[0];
