@@ -52,7 +52,7 @@ public sealed class Host : IDisposable
 
     // The app's static state outlives the engine's reset (in Unity the app lives as long as its world): handlers of
     // objects that earlier tests left destroyed are dropped, so that one that throws can't keep an event from the rest,
-    // and static lists start empty, as at the app's start.
+    // and static lists and plain singletons start empty, as at the app's start.
     public static void DropDeadHandlers()
     {
         foreach (Type t in typeof(Oblavel.TbServerBridge).Assembly.GetTypes())
@@ -60,6 +60,10 @@ public sealed class Host : IDisposable
             if (t.ContainsGenericParameters)
             {
                 continue;
+            }
+            if (t.BaseType != null && t.BaseType.IsGenericType && t.BaseType.GetGenericTypeDefinition() == typeof(TSingleton<>))
+            {
+                t.BaseType.GetField("ms_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             }
             foreach (FieldInfo f in t.GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static))
             {
