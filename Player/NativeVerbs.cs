@@ -24,45 +24,29 @@ public static partial class Program
             // MainLogic's own panels (its Start) are the goods panel's, not looked up here: it stays disabled.
             new GameObject("MainLogic").AddComponent<MainLogic>().enabled = false;
         }
-        NativePlace("WorldRoot/EntityRoot/Product");
+        ScenePlace("WorldRoot/EntityRoot/Product");
         if (JhShowProInfoManager.Me == null)
         {
             foreach (string view in new[] { "GroupView", "DateView", "EquipView" })
             {
-                NativePlace("JhShowProInfoManager/Cancvas_SingleShow/" + view + "/ButtonPre");
-                NativePlace("JhShowProInfoManager/Cancvas_SingleShow/" + view + "/Grid");
+                ScenePlace("JhShowProInfoManager/Cancvas_SingleShow/" + view + "/ButtonPre");
+                ScenePlace("JhShowProInfoManager/Cancvas_SingleShow/" + view + "/Grid");
             }
-            NativePlace("JhShowProInfoManager/start");
-            NativePlace("JhShowProInfoManager/Cancvas_SingleShow/GroupView").AddComponent<GroupView>();
-            NativePlace("JhShowProInfoManager/Cancvas_SingleShow/DateView").AddComponent<DateView>();
-            NativePlace("JhShowProInfoManager/Cancvas_SingleShow/EquipView").AddComponent<EquipView>();
+            ScenePlace("JhShowProInfoManager/start");
+            ScenePlace("JhShowProInfoManager/Cancvas_SingleShow/GroupView").AddComponent<GroupView>();
+            ScenePlace("JhShowProInfoManager/Cancvas_SingleShow/DateView").AddComponent<DateView>();
+            ScenePlace("JhShowProInfoManager/Cancvas_SingleShow/EquipView").AddComponent<EquipView>();
             foreach (string text in new[] { "ProductNameTe", "BrandTe", "MaterialTe", "WeightTe", "SizeTe", "StyleTe", "ColorTe", "UserByTe" })
             {
-                NativePlace("JhShowProInfoManager/Cancvas_SingleShow/ProductInfoBg/" + text).AddComponent<Text>();
+                ScenePlace("JhShowProInfoManager/Cancvas_SingleShow/ProductInfoBg/" + text).AddComponent<Text>();
             }
-            NativePlace("JhShowProInfoManager/Cancvas_SingleShow/ProductInfoBg").AddComponent<SingleShpwProductInfo>();
+            ScenePlace("JhShowProInfoManager/Cancvas_SingleShow/ProductInfoBg").AddComponent<SingleShpwProductInfo>();
             foreach (string button in new[] { "SingleViewBackBtn", "ProductDetailsBtn", "AddToShoppingCartBtn", "CollectTog" })
             {
-                NativePlace("JhShowProInfoManager/Cancvas_SingleShow/" + button).AddComponent<Button>();
+                ScenePlace("JhShowProInfoManager/Cancvas_SingleShow/" + button).AddComponent<Button>();
             }
-            NativePlace("JhShowProInfoManager").AddComponent<JhShowProInfoManager>();
+            ScenePlace("JhShowProInfoManager").AddComponent<JhShowProInfoManager>();
         }
         Console.WriteLine("[player] native_scene: MainLogic, JhShowProInfoManager");
-    }
-
-    // The object at this path, made (with its parents) when the scene does not hold it yet.
-    static GameObject NativePlace(string path)
-    {
-        GameObject go = GameObject.Find(path);
-        if (go == null)
-        {
-            int slash = path.LastIndexOf('/');
-            go = new GameObject(path.Substring(slash + 1));
-            if (slash > 0)
-            {
-                go.transform.SetParent(NativePlace(path.Substring(0, slash)).transform);
-            }
-        }
-        return go;
     }
 }

@@ -363,6 +363,19 @@ public static partial class Program
         }
     }
 
+    // A getter that throws (the object is not ready) shows the exception's name instead of its value.
+    static string FormatProperty(PropertyInfo p, object owner, int depth)
+    {
+        try
+        {
+            return Format(p.GetValue(owner), depth);
+        }
+        catch (TargetInvocationException e)
+        {
+            return "<" + e.InnerException.GetType().Name + ">";
+        }
+    }
+
     static string Format(object value, int depth)
     {
         if (value == null)
@@ -396,7 +409,7 @@ public static partial class Program
             .Select(f => f.Name + "=" + Format(f.GetValue(value), depth + 1));
         IEnumerable<string> props = t.GetProperties(BindingFlags.Public | BindingFlags.Instance)
             .Where(p => p.GetIndexParameters().Length == 0 && p.DeclaringType == t && p.GetMethod != null && p.GetMethod.IsPublic)
-            .Select(p => p.Name + "=" + Format(p.GetValue(value), depth + 1));
+            .Select(p => p.Name + "=" + FormatProperty(p, value, depth + 1));
         return t.Name + "{" + string.Join(", ", fields.Concat(props)) + "}";
     }
 }

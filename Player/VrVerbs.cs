@@ -37,7 +37,7 @@ public static partial class Program
     static void Verb_vrproduct(string args)
     {
         string[] p = args.Split(' ');
-        GameObject root = VrPlace("WorldRoot/SceneRoot/" + p[0]);
+        GameObject root = ScenePlace("WorldRoot/SceneRoot/" + p[0]);
         root.transform.position = new Vector3(VrF(p[2]), VrF(p[3]), VrF(p[4]));
         root.tag = p.Length > 5 ? p[5] : "OnFloor";
         BaseTag bt = VrAdd<BaseTag>("WorldRoot/SceneRoot/" + p[0]);
@@ -56,7 +56,7 @@ public static partial class Program
     {
         GameObject floor = GameObject.CreatePrimitive(PrimitiveType.Cube);
         floor.name = "Floor";
-        floor.transform.SetParent(VrPlace("WorldRoot/SceneRoot").transform, false);
+        floor.transform.SetParent(ScenePlace("WorldRoot/SceneRoot").transform, false);
         floor.transform.localScale = new Vector3(20, 0.1f, 20);
         floor.transform.position = new Vector3(0, -0.05f, 0);
         floor.layer = LayerMask.NameToLayer("Floor");
@@ -65,10 +65,10 @@ public static partial class Program
     // `vrdoors`: the loaded house's doors (Util.SceneRoot/men): stations of rooms 0, 1, 2 and doors joining 0-1 and 0-2.
     static void Verb_vrdoors(string args)
     {
-        Util.SceneRoot = VrPlace("WorldRoot/House");
+        Util.SceneRoot = ScenePlace("WorldRoot/House");
         foreach (int room in new[] { 0, 1, 2 })
         {
-            GameObject station = VrPlace("WorldRoot/House/men/door-default-" + room);
+            GameObject station = ScenePlace("WorldRoot/House/men/door-default-" + room);
             station.layer = LayerMask.NameToLayer("DoorTrigger");
             station.transform.position = new Vector3(room * 4, 0, 6);
             station.transform.rotation = Quaternion.Euler(0, room * 90, 0);
@@ -88,13 +88,13 @@ public static partial class Program
     static void Verb_vrlook(string args)
     {
         string[] p = args.Split(' ');
-        VrPlace(VrHead).transform.rotation = Quaternion.Euler(VrF(p[0]), VrF(p[1]), 0);
+        ScenePlace(VrHead).transform.rotation = Quaternion.Euler(VrF(p[0]), VrF(p[1]), 0);
     }
 
     // `vrlookat Path/To/Object`: the user turns the head to look at that object's collider.
     static void Verb_vrlookat(string args)
     {
-        Transform head = VrPlace(VrHead).transform;
+        Transform head = ScenePlace(VrHead).transform;
         head.rotation = Quaternion.LookRotation(VrTarget(args) - head.position);
     }
 
@@ -102,7 +102,7 @@ public static partial class Program
     static void Verb_vrwalk(string args)
     {
         string[] p = args.Split(' ');
-        VrPlace("WorldRoot/Player").transform.position += new Vector3(VrF(p[0]), 0, VrF(p[1]));
+        ScenePlace("WorldRoot/Player").transform.position += new Vector3(VrF(p[0]), 0, VrF(p[1]));
     }
 
     // `vrgaze Path/To/Object N`: the user keeps looking at that object for N frames (the head follows it while it moves).
@@ -153,7 +153,7 @@ public static partial class Program
     static void Verb_vrsee(string args)
     {
         string[] p = args.Split(' ');
-        IOClodDoorInVR door = VrPlace(p[0]).GetComponent<IOClodDoorInVR>();
+        IOClodDoorInVR door = ScenePlace(p[0]).GetComponent<IOClodDoorInVR>();
         if (p.Length > 1)
         {
             door.Hide();
@@ -210,9 +210,9 @@ public static partial class Program
     static void Verb_vrdwellmenu(string args)
     {
         string menu = "UIRoot/UICamera/VRNewMenu";
-        VrPlace(menu + "/VRMenu/Menu/MainMenu");
-        VrPlace(menu + "/Panel/CollectionBtn/Icon_NotCollect");
-        VrPlace(menu + "/Panel/CollectionBtn/Icon_HasCollect");
+        ScenePlace(menu + "/VRMenu/Menu/MainMenu");
+        ScenePlace(menu + "/Panel/CollectionBtn/Icon_NotCollect");
+        ScenePlace(menu + "/Panel/CollectionBtn/Icon_HasCollect");
         VrAdd<VRNewMainMenu>(menu);
         foreach (LoadingImage.ButtonSelect b in new[] { LoadingImage.ButtonSelect.GenHuan, LoadingImage.ButtonSelect.XuanZhuan, LoadingImage.ButtonSelect.ShanChu, LoadingImage.ButtonSelect.Collection })
         {
@@ -230,7 +230,7 @@ public static partial class Program
     // `vrdwell Collection`: the gaze enters that dwell button: its loading animation shows (as the scene's pointer-enter does).
     static void Verb_vrdwell(string args)
     {
-        VrPlace("UIRoot/UICamera/VRNewMenu/Panel/" + args + "/Loading").SetActive(true);
+        ScenePlace("UIRoot/UICamera/VRNewMenu/Panel/" + args + "/Loading").SetActive(true);
     }
 
     // `vrstate`: the VR session's shared state (mode, room channel, selection, gaze state, menu highlights).
@@ -243,7 +243,7 @@ public static partial class Program
 
     static void VrMojing()
     {
-        VrPlace("UIRoot/UICamera/AddEntity/Mask");
+        ScenePlace("UIRoot/UICamera/AddEntity/Mask");
         VrAdd<RectTransform>("UIRoot/UICamera/AddEntity/MainButton");
         VrAdd<RectTransform>("UIRoot/UICamera/AddEntity/Tree");
         VrAdd<TreeAnimator>("UIRoot/UICamera/AddEntity/Tree");
@@ -253,17 +253,17 @@ public static partial class Program
         VrAdd<Button>(tree + "SpaceName/Image");
         foreach (string panel in new[] { "Goods", "Collect", "AB", "Brand" })
         {
-            VrPlace(tree + "TexturePanel_" + panel + "/TextureBG");
-            VrPlace(tree + "NamePanel_" + panel + "/BG/Grid");
+            ScenePlace(tree + "TexturePanel_" + panel + "/TextureBG");
+            ScenePlace(tree + "NamePanel_" + panel + "/BG/Grid");
         }
-        VrPlace(tree + "PicPanel_Brand/Grid");
+        ScenePlace(tree + "PicPanel_Brand/Grid");
         VrAdd<MainLogic>("UIRoot/UICamera/AddEntity/MainLogic");
 
         string lp = "UIRoot/UICamera/LoadingPanel/";
-        VrPlace(lp + "LoadingImg/Img0");
-        VrPlace(lp + "background");
-        VrPlace(lp + "Bg");
-        VrPlace(lp + "Download/CancelDownload");
+        ScenePlace(lp + "LoadingImg/Img0");
+        ScenePlace(lp + "background");
+        ScenePlace(lp + "Bg");
+        ScenePlace(lp + "Download/CancelDownload");
         VrAdd<RectTransform>(lp + "Download");
         VrAdd<CanvasGroup>(lp + "Download");
         VrAdd<Text>(lp + "Download/DownloadProgress/Value");
@@ -276,8 +276,8 @@ public static partial class Program
         VrAdd<Mojing1stController>("WorldRoot/Player").enabled = false;
         VrAdd<Camera>("WorldRoot/Player/Camera").transform.localPosition = new Vector3(0, 1.6f, 0);
         VrAdd<IOCcam>("WorldRoot/Player/Camera");
-        VrPlace("WorldRoot/EasyTouch");
-        VrPlace("WorldRoot/EntityRoot/Product");
+        ScenePlace("WorldRoot/EasyTouch");
+        ScenePlace("WorldRoot/EntityRoot/Product");
         VrInactive("WorldRoot/MojingRoot/Mojing");
         VrAdd<Mojing>("WorldRoot/MojingRoot/Mojing");
         VrInactive("WorldRoot/MojingRoot/IntegrateInputManager");
@@ -291,23 +291,23 @@ public static partial class Program
         VrAdd<MojingEye>(VrHead + "/VR Camera Left").eye = Mojing.Eye.Left;
         VrAdd<Camera>(VrHead + "/VR Camera Right");
         VrAdd<MojingEye>(VrHead + "/VR Camera Right").eye = Mojing.Eye.Right;
-        VrPlace(VrHead + "/GazePointer");
+        ScenePlace(VrHead + "/GazePointer");
         VrInactive(VrHead + "/Canvas/VRMoveAndRotation");
         VrAdd<RotationAngle>(VrHead + "/Canvas/VRMoveAndRotation");
         VrAdd<Text>(VrHead + "/Canvas/VRMoveAndRotation/Text");
-        VrPlace("WorldRoot/MojingRoot/Product");
+        ScenePlace("WorldRoot/MojingRoot/Product");
         VrAdd<Camera>("UIRoot/UICamera");
         VrController vr = VrAdd<VrController>("WorldRoot/MojingRoot");
-        vr.laser = VrPlace(VrHead + "/Laser").transform;
+        vr.laser = ScenePlace(VrHead + "/Laser").transform;
 
         // The 3D scene panel with what entering VR looks up.
         VrInactive("UIRoot/UICamera/Scene3D");
-        VrPlace("UIRoot/UICamera/Scene3D/ShuiYin");
+        ScenePlace("UIRoot/UICamera/Scene3D/ShuiYin");
         VrAdd<Image>("UIRoot/UICamera/Scene3D/OpenDoor/Image");
-        VrPlace("UIRoot/UICamera/Scene3D/MsgBox/Scroller/Grid");
+        ScenePlace("UIRoot/UICamera/Scene3D/MsgBox/Scroller/Grid");
         VrAdd<EditorTool>("UIRoot/UICamera/Scene3D/EditorTool");
         VrAdd<Scene3D>("UIRoot/UICamera/Scene3D");
-        VrPlace("UIRoot/UICamera/Scene3D").SetActive(true);
+        ScenePlace("UIRoot/UICamera/Scene3D").SetActive(true);
 
         // The furniture menu (move/rotate, replace with its goods list, detail, collect, delete) and the controller's input.
         string menu = "UIRoot/VRMenu/Menu";
@@ -324,7 +324,7 @@ public static partial class Program
             VrAdd<Text>(main + "/FurnitureInformation/VrProductInfoBg/" + t);
         }
         VrInactive(main + "/FurnitureInformation/VrProductInfoBg");
-        VrPlace(main + "/FurnitureInformation/AddToShoppingCartBtn");
+        ScenePlace(main + "/FurnitureInformation/AddToShoppingCartBtn");
         VrInactive(main + "/FurnitureInformation/NotForSale");
         VrAdd<VrProductInfoMation>(main + "/FurnitureInformation");
         string content = main + "/ReplacementFurniture/GoodsList/Content";
@@ -342,10 +342,10 @@ public static partial class Program
         VrAdd<GridAndLoopOnVR>(content).enabled = false;
         VrAdd<RF_GridLogic>(main + "/ReplacementFurniture/GoodsList");
         SecondUiController second = VrAdd<SecondUiController>(main + "/ReplacementFurniture");
-        second.secondUiPlane = VrPlace(content).transform;
+        second.secondUiPlane = ScenePlace(content).transform;
         VrAdd<RectTransform>(main);
         MenuController first = VrAdd<MenuController>(menu);
-        first.firstPlane = VrPlace(main).transform;
+        first.firstPlane = ScenePlace(main).transform;
         VrAdd<VRMainMenu>(menu);
         InputManagerMenu input = VrAdd<InputManagerMenu>("UIRoot/VrUiEvent");
         input.menu_controller = first;
@@ -353,9 +353,9 @@ public static partial class Program
         input.enabled = false;
         VrUiEvent ui = VrAdd<VrUiEvent>("UIRoot/VrUiEvent");
         ui.inputManagerMenu = input;
-        ui.mojingInput = VrPlace("WorldRoot/MojingRoot/IntegrateInputManager").GetComponent<MojingInputManager>();
-        ui.vrfirstPlaneUi = VrPlace(main).transform;
-        ui.RotateObjUI = VrPlace(VrHead + "/Canvas/VRMoveAndRotation");
+        ui.mojingInput = ScenePlace("WorldRoot/MojingRoot/IntegrateInputManager").GetComponent<MojingInputManager>();
+        ui.vrfirstPlaneUi = ScenePlace(main).transform;
+        ui.RotateObjUI = ScenePlace(VrHead + "/Canvas/VRMoveAndRotation");
         vr.menu_controller = first;
         vr.secondUi_controller = second;
 
@@ -386,19 +386,19 @@ public static partial class Program
         VrAdd<RectTransform>(build + "/Main/Four");
         VrAdd<GridAndLoopOnABVR>(build + "/Main/Four").enabled = false;
         BuildingMaterialUiEvent ev = VrAdd<BuildingMaterialUiEvent>(build);
-        ev.buildMainMenu = VrPlace(build + "/Main");
-        ev.buildFirstMenu = VrPlace(build + "/Main/First");
-        ev.buildSecondMenu = VrPlace(build + "/Main/Second");
-        ev.buildThreeMenu = VrPlace(build + "/Main/Three");
-        ev.buildFourMenu = VrPlace(build + "/Main/Four");
+        ev.buildMainMenu = ScenePlace(build + "/Main");
+        ev.buildFirstMenu = ScenePlace(build + "/Main/First");
+        ev.buildSecondMenu = ScenePlace(build + "/Main/Second");
+        ev.buildThreeMenu = ScenePlace(build + "/Main/Three");
+        ev.buildFourMenu = ScenePlace(build + "/Main/Four");
         VrAdd<BuildSecondMenuController>(build + "/Controllers");
         VrAdd<BuildThreeMenuController>(build + "/Controllers");
         VrAdd<BuildFourMenuController>(build + "/Controllers");
         VRABMenu ab = VrAdd<VRABMenu>(build + "/Controllers");
         ab.Inst_Button = template;
-        ab.NameButtonParent = VrPlace(build + "/Main/Second");
-        ab.NameChildButtonParent = VrPlace(build + "/Main/Three");
-        ab.ABContent = VrPlace(build + "/Main/Four");
+        ab.NameButtonParent = ScenePlace(build + "/Main/Second");
+        ab.NameChildButtonParent = ScenePlace(build + "/Main/Three");
+        ab.ABContent = ScenePlace(build + "/Main/Four");
 
         // The centre cross for both eyes (it moves itself under the head when VR starts) and the VR tip.
         VrInactive("UIRoot/VrCenterCrossRight");
@@ -409,7 +409,7 @@ public static partial class Program
         VrAdd<Image>("UIRoot/VrCenterCross/waiting/progress");
         VrInactive("UIRoot/VrCenterCross/waiting");
         VrAdd<Canvas>("UIRoot/VrCenterCross/LeftCameraCrossEffect");
-        VrAdd<FollowCemeraCenterCross>("UIRoot/VrCenterCross").instanceObject = VrPlace("UIRoot/VrCenterCrossRight");
+        VrAdd<FollowCemeraCenterCross>("UIRoot/VrCenterCross").instanceObject = ScenePlace("UIRoot/VrCenterCrossRight");
         VrAdd<CameraEffect>("UIRoot/VrCenterCross");
         VrAdd<TextMesh>("UIRoot/VrTip");
         VrAdd<VrTipMessage>("UIRoot/VrTip");
@@ -418,14 +418,14 @@ public static partial class Program
         string v = "UIRoot/Vr3DUI/";
         VrInactive("UIRoot/Vr3DUI");
         VrGazeButton(v + "gogo/start-stop-walk", Vector3.zero);
-        VrPlace(v + "gogo/go-bg");
+        ScenePlace(v + "gogo/go-bg");
         VrPicture(v + "gogo/startgo", "走");
         VrPicture(v + "gogo/stopgo", "停");
         VrAdd<VrPlayerController>(v + "gogo");
         VrInactive(v + "QuickGoSpace/Item");
         VrAdd<TextMesh>(v + "QuickGoSpace/Item/detailText");
         VrGazeButton(v + "QuickGoSpace/Item/label", Vector3.zero);
-        VrPlace(v + "QuickGoSpace/Content");
+        ScenePlace(v + "QuickGoSpace/Content");
         VrAdd<QuickGoSpaceController>(v + "QuickGoSpace");
         VrInactive(v + "start_menu");
         VrGazeButton(v + "start_menu/replace_menu", new Vector3(-0.15f, 0, 0));
@@ -439,7 +439,7 @@ public static partial class Program
         VrGazeButton(v + "entity/Move_Rotation", Vector3.zero);
         VrGazeButton(v + "entity/Remove", new Vector3(0.25f, 0, 0));
         VrInactive(v + "entity/ReplaceView");
-        VrPlace(v + "entity/center");
+        ScenePlace(v + "entity/center");
         VrAdd<VrEntityEventBtn>(v + "entity");
         VrInactive(v + "DetailView");
         VrAdd<TextMesh>(v + "DetailView/detailText");
@@ -448,11 +448,11 @@ public static partial class Program
         VrAdd<MeshRenderer>(v + "DetailView/detailCollect").sharedMaterial = new Material(Shader.Find("Standard"));
         VrPicture(v + "DetailView/detailCollect/yes", "yes");
         VrPicture(v + "DetailView/detailCollect/no", "no");
-        VrPlace(v + "DetailView/center");
+        ScenePlace(v + "DetailView/center");
         VrAdd<VrDetailView>(v + "DetailView");
-        VrPlace(v + "icon");
+        ScenePlace(v + "icon");
         VrInactive(v + "ReplaceView");
-        VrPlace(v + "ReplaceView/center");
+        ScenePlace(v + "ReplaceView/center");
         VrGazeButton(v + "ReplaceView/Prefix", new Vector3(-0.4f, -0.3f, 0));
         VrGazeButton(v + "ReplaceView/Current", new Vector3(0, -0.3f, 0));
         VrGazeButton(v + "ReplaceView/Next", new Vector3(0.4f, -0.3f, 0));
@@ -460,11 +460,11 @@ public static partial class Program
         for (int i = 0; i < 5; i++)
         {
             VrAdd<MeshRenderer>(v + "ReplaceView/TowerCircleList/place" + i).transform.localPosition = new Vector3(0.25f * (i - 2), 0, 0);
-            ring.m_posList.Add(VrPlace(v + "ReplaceView/TowerCircleList/place" + i).transform);
+            ring.m_posList.Add(ScenePlace(v + "ReplaceView/TowerCircleList/place" + i).transform);
         }
         GameObject ringItem = GameObject.CreatePrimitive(PrimitiveType.Cube);
         ringItem.name = "CarouselItem";
-        ringItem.transform.SetParent(VrPlace("Prefabs").transform, false);
+        ringItem.transform.SetParent(ScenePlace("Prefabs").transform, false);
         ringItem.GetComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard"));
         ring.m_itemObj = ringItem;
         ring.m_selectedPosIndex = 3;
@@ -485,37 +485,37 @@ public static partial class Program
         SteamVR_TrackedObject right = VrAdd<SteamVR_TrackedObject>(rig + "Controller (right)");
         right.index = SteamVR_TrackedObject.EIndex.Device2;
         right.transform.localPosition = new Vector3(0.2f, 1.2f, 0.2f);
-        VrPlace("Prefabs/[SteamVR]");
+        ScenePlace("Prefabs/[SteamVR]");
         string ui = "Prefabs/SteamVR_UI/QuickGoSpace/";
         VrInactive("Prefabs/SteamVR_UI/QuickGoSpace");
         VrInactive(ui + "Item");
         VrAdd<TextMesh>(ui + "Item/detailText");
         VrGazeButton(ui + "Item/go", Vector3.zero);
         VrAdd<SteamVRUiEvent>(ui + "Item/go");
-        VrPlace(ui + "Content");
+        ScenePlace(ui + "Content");
         VrAdd<SwitchSpaceThroughDoor>("Prefabs/SteamVR_UI/QuickGoSpace");
-        VrPlace("Prefabs").transform.position = new Vector3(0, -100, 0);
+        ScenePlace("Prefabs").transform.position = new Vector3(0, -100, 0);
         SteamVRController vive = VrAdd<SteamVRController>("UIRoot");
-        vive.m_CameraRig = VrPlace("Prefabs/[CameraRig]");
-        vive.m_SteamVR = VrPlace("Prefabs/[SteamVR]");
-        vive.m_SteamVR_UI = VrPlace("Prefabs/SteamVR_UI");
+        vive.m_CameraRig = ScenePlace("Prefabs/[CameraRig]");
+        vive.m_SteamVR = ScenePlace("Prefabs/[SteamVR]");
+        vive.m_SteamVR_UI = ScenePlace("Prefabs/SteamVR_UI");
     }
 
     static void VrDoor(string name, Vector3 position, int roomA, int roomB)
     {
-        GameObject door = VrPlace("WorldRoot/House/men/" + name);
+        GameObject door = ScenePlace("WorldRoot/House/men/" + name);
         door.layer = LayerMask.NameToLayer("DoorController");
         door.transform.position = position;
         door.AddComponent<BoxCollider>().size = new Vector3(1, 2, 0.2f);
         Button button = door.AddComponent<Button>();
-        button.onClick.AddPersistentListener(VrPlace("WorldRoot/House/rooms/room-" + roomA), "SetActive", true);
-        button.onClick.AddPersistentListener(VrPlace("WorldRoot/House/rooms/room-" + roomB), "SetActive", true);
+        button.onClick.AddPersistentListener(ScenePlace("WorldRoot/House/rooms/room-" + roomA), "SetActive", true);
+        button.onClick.AddPersistentListener(ScenePlace("WorldRoot/House/rooms/room-" + roomB), "SetActive", true);
     }
 
     // A gaze button of the VR 3D UI: a small box on the VrUI layer.
     static GameObject VrGazeButton(string path, Vector3 position)
     {
-        GameObject go = VrPlace(path);
+        GameObject go = ScenePlace(path);
         GameObject box = GameObject.CreatePrimitive(PrimitiveType.Cube);
         box.transform.SetParent(go.transform.parent, false);
         box.name = go.name;
@@ -534,24 +534,6 @@ public static partial class Program
         VrAdd<Image>(path).sprite = Sprite.Create(texture, new Rect(0, 0, 1, 1), Vector2.zero);
     }
 
-    // The object at a path (found even when inactive), made with its missing parents.
-    static GameObject VrPlace(string path)
-    {
-        string[] names = path.Split('/');
-        GameObject go = GameObject.Find("/" + names[0]) ?? new GameObject(names[0]);
-        for (int i = 1; i < names.Length; i++)
-        {
-            Transform child = go.transform.Find(names[i]);
-            if (child == null)
-            {
-                child = new GameObject(names[i]).transform;
-                child.SetParent(go.transform, false);
-            }
-            go = child.gameObject;
-        }
-        return go;
-    }
-
     // An object at a path that must already be there (root found by name, also when it was made inactive).
     static GameObject VrFind(string path)
     {
@@ -567,7 +549,7 @@ public static partial class Program
 
     static GameObject VrInactive(string path)
     {
-        GameObject go = VrPlace(path);
+        GameObject go = ScenePlace(path);
         go.SetActive(false);
         return go;
     }
@@ -575,7 +557,7 @@ public static partial class Program
     // A scene's script: as Unity loads it, its public list fields are empty lists (not null) before it wakes.
     static T VrAdd<T>(string path) where T : Component
     {
-        GameObject go = VrPlace(path);
+        GameObject go = ScenePlace(path);
         T c = go.GetComponent<T>();
         if (c != null)
         {
