@@ -67,23 +67,7 @@ public static partial class Program
         }
         Console.WriteLine("[player] server " + server);
 
-        foreach (string[] start in StartObjects)
-        {
-            Type type = App.GetType(start[1]);
-            if (type == null)
-            {
-                continue;
-            }
-            // An object already made by another start object's Awake (a spawning singleton) is not made twice.
-            Component c = Object.FindObjectOfType(type) as Component ?? new GameObject(start[0]).AddComponent(type);
-            Object.DontDestroyOnLoad(c.gameObject);
-            PrintEvents(type, c);
-        }
-        foreach (string[] setting in ServerSettings)
-        {
-            Apply(App.GetType(setting[0]), setting[1], (setting.Length > 2 ? setting[2] : "") + server);
-        }
-
+        Start(server, true);
         new Thread(ReadInput) { IsBackground = true }.Start();
         while (true)
         {
@@ -110,6 +94,31 @@ public static partial class Program
         return 0;
     }
 
+    // The first scene's start objects, and the app's server settings pointed at the server ("host:port"); the tests start
+    // the app through it too, without printing the events.
+    public static void Start(string server, bool printEvents)
+    {
+        foreach (string[] start in StartObjects)
+        {
+            Type type = App.GetType(start[1]);
+            if (type == null)
+            {
+                continue;
+            }
+            // An object already made by another start object's Awake (a spawning singleton) is not made twice.
+            Component c = Object.FindObjectOfType(type) as Component ?? new GameObject(start[0]).AddComponent(type);
+            Object.DontDestroyOnLoad(c.gameObject);
+            if (printEvents)
+            {
+                PrintEvents(type, c);
+            }
+        }
+        foreach (string[] setting in ServerSettings)
+        {
+            Apply(App.GetType(setting[0]), setting[1], (setting.Length > 2 ? setting[2] : "") + server);
+        }
+    }
+
     static void ReadInput()
     {
         string line;
@@ -133,6 +142,21 @@ public static partial class Program
             return true;
         }
         Console.WriteLine("> " + line);
+        try
+        {
+            return Execute(line);
+        }
+        catch (Exception e)
+        {
+            Exception inner = e is TargetInvocationException && e.InnerException != null ? e.InnerException : e;
+            Console.WriteLine("[player] " + inner.GetType().Name + ": " + inner.Message);
+        }
+        return true;
+    }
+
+    // One command line, as Run takes it; what goes wrong is thrown (the tests run the Player's verbs through it).
+    public static bool Execute(string line)
+    {
         try
         {
             if (line == "quit")
@@ -177,10 +201,9 @@ public static partial class Program
                 Console.WriteLine("[player] unknown command");
             }
         }
-        catch (Exception e)
+        catch (TargetInvocationException e) when (e.InnerException != null)
         {
-            Exception inner = e is TargetInvocationException && e.InnerException != null ? e.InnerException : e;
-            Console.WriteLine("[player] " + inner.GetType().Name + ": " + inner.Message);
+            System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw();
         }
         return true;
     }
