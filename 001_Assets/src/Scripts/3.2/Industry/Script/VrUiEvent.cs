@@ -41,6 +41,10 @@ public class VrUiEvent : MonoBehaviour {
         mojingInput.enabled = false;
         inputManagerMenu.enabled = true;
         VRMainMenu.Instance.VrMainButtonInit(VrController.Me.ObjID, VrController.Me.LayType);
+        if (null != VRNewMainMenu.Instance)
+        {
+            VRNewMainMenu.Instance.VrMainButtonInit(VrController.Me.ObjID, VrController.Me.LayType);
+        }
         vrfirstPlaneUi.gameObject.SetActive(true);
         loadObjStyle = true;
         vrfirstPlaneUi.GetComponent<RectTransform>().localEulerAngles = new Vector3(0, VrController.Me.CenterCamera.transform.parent.localEulerAngles.y, 0);

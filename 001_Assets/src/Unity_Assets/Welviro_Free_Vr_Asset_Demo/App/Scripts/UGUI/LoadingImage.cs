@@ -22,7 +22,7 @@ public class LoadingImage : MonoBehaviour {
 
     private int count;
 
-    private void Start()
+    private void OnEnable()
     {
         ZhenList = CoreUtility.GetAllChildren(gameObject);
 
