@@ -1,4 +1,5 @@
-// The VR camera rig (MojingMain): put where the player stands when VR starts.
+// The VR camera rig (MojingMain, the head at its origin): put at eye height over where the player stands when VR starts
+// (as VrPlayerController keeps it over the walking player).
 using UnityEngine;
 
 public class VRCamera : MonoBehaviour
@@ -20,6 +21,6 @@ public class VRCamera : MonoBehaviour
 
     public void ResetPostion(Vector3 position)
     {
-        transform.position = position;
+        transform.position = position + new Vector3(0f, TSingleton<UtilParam>.Me.playHigh, 0f);
     }
 }
