@@ -1,6 +1,6 @@
-// Host verbs of area G (VR mode): the objects a VR scene holds (Mojing rig, centre cross, VR menus and 3D UI, furniture, doors,
-// SteamVR prefabs), the headsets and controllers (head pose, Mojing keys/buttons/axis, Vive buttons/touchpad/pose), the
-// engine's animation events and occlusion culling, and the host platform.
+// Host verbs of area G (VR mode): the objects a VR scene holds (Mojing rig, centre cross, VR menus and 3D UI, SteamVR
+// prefabs), the headsets and controllers (head pose, Mojing keys/buttons/axis, Vive buttons/touchpad/pose), the engine's
+// animation events and occlusion culling, and the host platform. The tests build their VR scenes with these methods.
 using System;
 using System.Collections;
 using System.Globalization;
@@ -14,68 +14,22 @@ using Object = UnityEngine.Object;
 
 public static partial class Program
 {
-    const string VrHead = "WorldRoot/MojingRoot/MojingMain/MojingVrHead";
+    public const string VrHead = "WorldRoot/MojingRoot/MojingMain/MojingVrHead";
+    public const string VrDwellMenuPath = "UIRoot/UICamera/VRNewMenu";
 
-    // `vrscene mojing`: the 3D scene with the Mojing VR parts (rig under WorldRoot/MojingRoot, VR menus, centre cross, 3D UI,
-    // loading panel, catalogue); `vrscene steam`: SteamVRController on UIRoot with its prefabs (rig, [SteamVR], SteamVR UI).
+    // `vrscene mojing`: the 3D scene with its Mojing VR parts (rig under WorldRoot/MojingRoot, VR menus, centre cross, 3D UI,
+    // catalogue); `vrscene steam`: SteamVRController on UIRoot with its prefabs (rig, [SteamVR], SteamVR UI).
     static void Verb_vrscene(string args)
     {
         if (args == "steam")
         {
-            VrSteam();
+            VrSteamScene();
         }
         else
         {
-            VrMojing();
-            // The 3D scene's scripts have used its camera while it was on: Util holds it (GameObject.Find misses it in VR).
-            _ = Util.MainCameraObj;
+            VrMojingScene();
         }
         Console.WriteLine("[player] vr scene " + args + " placed");
-    }
-
-    // `vrproduct Name id x y z [tag]`: a piece of furniture of that product id (BaseTag, layout 11) with a 1 m box mesh.
-    static void Verb_vrproduct(string args)
-    {
-        string[] p = args.Split(' ');
-        GameObject root = ScenePlace("WorldRoot/SceneRoot/" + p[0]);
-        root.transform.position = new Vector3(VrF(p[2]), VrF(p[3]), VrF(p[4]));
-        root.tag = p.Length > 5 ? p[5] : "OnFloor";
-        BaseTag bt = VrAdd<BaseTag>("WorldRoot/SceneRoot/" + p[0]);
-        bt.ID = p[1];
-        bt.LayoutType = 11;
-        GameObject mesh = GameObject.CreatePrimitive(PrimitiveType.Cube);
-        mesh.name = "mesh";
-        mesh.transform.SetParent(root.transform, false);
-        mesh.transform.localPosition = new Vector3(0, 0.5f, 0);
-        root.transform.setGameObject_layer(LayerMask.NameToLayer("Entity"));
-        Console.WriteLine("[player] " + p[0] + " (goods " + p[1] + ") at " + root.transform.position);
-    }
-
-    // `vrfloor`: a 20 m floor (layer Floor) under the scene.
-    static void Verb_vrfloor(string args)
-    {
-        GameObject floor = GameObject.CreatePrimitive(PrimitiveType.Cube);
-        floor.name = "Floor";
-        floor.transform.SetParent(ScenePlace("WorldRoot/SceneRoot").transform, false);
-        floor.transform.localScale = new Vector3(20, 0.1f, 20);
-        floor.transform.position = new Vector3(0, -0.05f, 0);
-        floor.layer = LayerMask.NameToLayer("Floor");
-    }
-
-    // `vrdoors`: the loaded house's doors (Util.SceneRoot/men): stations of rooms 0, 1, 2 and doors joining 0-1 and 0-2.
-    static void Verb_vrdoors(string args)
-    {
-        Util.SceneRoot = ScenePlace("WorldRoot/House");
-        foreach (int room in new[] { 0, 1, 2 })
-        {
-            GameObject station = ScenePlace("WorldRoot/House/men/door-default-" + room);
-            station.layer = LayerMask.NameToLayer("DoorTrigger");
-            station.transform.position = new Vector3(room * 4, 0, 6);
-            station.transform.rotation = Quaternion.Euler(0, room * 90, 0);
-        }
-        VrDoor("men_01", new Vector3(2, 1, 4), 0, 1);
-        VrDoor("men_02", new Vector3(4, 1, 2), 0, 2);
-        Console.WriteLine("[player] doors placed");
     }
 
     // `vrplatform WindowsPlayer`: the host the player runs on.
@@ -88,14 +42,13 @@ public static partial class Program
     static void Verb_vrlook(string args)
     {
         string[] p = args.Split(' ');
-        ScenePlace(VrHead).transform.rotation = Quaternion.Euler(VrF(p[0]), VrF(p[1]), 0);
+        VrLook(VrF(p[0]), VrF(p[1]));
     }
 
     // `vrlookat Path/To/Object`: the user turns the head to look at that object's collider.
     static void Verb_vrlookat(string args)
     {
-        Transform head = ScenePlace(VrHead).transform;
-        head.rotation = Quaternion.LookRotation(VrTarget(args) - head.position);
+        VrLookAt(VrFind(args));
     }
 
     // `vrwalk dx dz`: the Mojing SDK's first-person controller moves the player by that much.
@@ -109,9 +62,10 @@ public static partial class Program
     static void Verb_vrgaze(string args)
     {
         string[] p = args.Split(' ');
+        GameObject target = VrFind(p[0]);
         for (int i = 0; i < int.Parse(p[1]); i++)
         {
-            Verb_vrlookat(p[0]);
+            VrLookAt(target);
             Frame();
         }
     }
@@ -125,9 +79,7 @@ public static partial class Program
     // `vrkey K`: the keyboard (or gamepad) key pressed and released.
     static void Verb_vrkey(string args)
     {
-        KeyCode key = (KeyCode)Enum.Parse(typeof(KeyCode), args, true);
-        Input.SetKey(key, true);
-        Input.SetKey(key, false);
+        VrKey((KeyCode)Enum.Parse(typeof(KeyCode), args, true));
     }
 
     // `vrbutton OK down|up`: a Mojing controller button (OK, C, MENU, UP, DOWN, LEFT, RIGHT, CENTER).
@@ -146,14 +98,14 @@ public static partial class Program
     // `vranim WalkFocus`: the centre cross's focus animation reaches its end (the engine's animation event).
     static void Verb_vranim(string args)
     {
-        FollowCemeraCenterCross.Me.gameObject.SendMessage("CompleteAnimation", args);
+        VrAnimationEnds(FollowCemeraCenterCross.Me.gameObject, args);
     }
 
     // `vrsee Path/To/Door [hide]`: the occlusion culler sees (or loses) that door.
     static void Verb_vrsee(string args)
     {
         string[] p = args.Split(' ');
-        IOClodDoorInVR door = ScenePlace(p[0]).GetComponent<IOClodDoorInVR>();
+        IOClodDoorInVR door = VrFind(p[0]).GetComponent<IOClodDoorInVR>();
         if (p.Length > 1)
         {
             door.Hide();
@@ -176,11 +128,8 @@ public static partial class Program
     static void Verb_vraim(string args)
     {
         string[] p = args.Split(new[] { ' ' }, 2);
-        SteamVRController vive = SteamVRController.Me;
-        Transform hand = (p[0] == "left" ? vive.LeftTrackObject : vive.RightTrackObject).transform;
         string[] xyz = p[1].Split(' ');
-        Vector3 at = xyz.Length == 3 ? new Vector3(VrF(xyz[0]), VrF(xyz[1]), VrF(xyz[2])) : VrTarget(p[1]);
-        hand.rotation = Quaternion.LookRotation(at - hand.position);
+        VrAim(p[0] == "left", xyz.Length == 3 ? new Vector3(VrF(xyz[0]), VrF(xyz[1]), VrF(xyz[2])) : VrTarget(VrFind(p[1])));
     }
 
     // `vrshow Path/To/Object [| Component.member]`: the object's active state, position, rotation and layer, or a member.
@@ -209,28 +158,16 @@ public static partial class Program
     // button (LoadingImage) for replace, rotate, delete and collect.
     static void Verb_vrdwellmenu(string args)
     {
-        string menu = "UIRoot/UICamera/VRNewMenu";
-        ScenePlace(menu + "/VRMenu/Menu/MainMenu");
-        ScenePlace(menu + "/Panel/CollectionBtn/Icon_NotCollect");
-        ScenePlace(menu + "/Panel/CollectionBtn/Icon_HasCollect");
-        VrAdd<VRNewMainMenu>(menu);
-        foreach (LoadingImage.ButtonSelect b in new[] { LoadingImage.ButtonSelect.GenHuan, LoadingImage.ButtonSelect.XuanZhuan, LoadingImage.ButtonSelect.ShanChu, LoadingImage.ButtonSelect.Collection })
-        {
-            string button = menu + "/Panel/" + b + "/Loading";
-            VrInactive(button);
-            for (int f = 0; f < 3; f++)
-            {
-                VrInactive(button + "/frame" + f);
-            }
-            VrAdd<LoadingImage>(button).ButtonToSelect = b;
-        }
+        VrDwellMenu();
         Console.WriteLine("[player] dwell menu placed");
     }
 
-    // `vrdwell Collection`: the gaze enters that dwell button: its loading animation shows (as the scene's pointer-enter does).
+    // `vrdwell Collection [off]`: the gaze enters (or leaves) that dwell button: its loading animation shows (or hides), as the
+    // scene's pointer-enter (pointer-exit) does.
     static void Verb_vrdwell(string args)
     {
-        ScenePlace("UIRoot/UICamera/VRNewMenu/Panel/" + args + "/Loading").SetActive(true);
+        string[] p = args.Split(' ');
+        VrFind(VrDwellMenuPath + "/Panel/" + p[0] + "/Loading").SetActive(p.Length == 1);
     }
 
     // `vrstate`: the VR session's shared state (mode, room channel, selection, gaze state, menu highlights).
@@ -241,35 +178,65 @@ public static partial class Program
             + " list=" + SecondUiController.show_flag + (SecondUiController.instance != null ? ":" + SecondUiController.instance.ButtonCurIndex : ""));
     }
 
-    static void VrMojing()
+    // The head's pose (the Mojing SDK sets it from the headset's sensors): pitch down > 0, yaw to the right > 0.
+    public static void VrLook(float pitch, float yaw)
+    {
+        ScenePlace(VrHead).transform.rotation = Quaternion.Euler(pitch, yaw, 0);
+    }
+
+    // The head turned so that the gaze (and the controller's laser under it) points at the object's collider.
+    public static void VrLookAt(GameObject target)
+    {
+        Transform head = ScenePlace(VrHead).transform;
+        head.rotation = Quaternion.LookRotation(VrTarget(target) - head.position);
+    }
+
+    public static void VrKey(KeyCode key)
+    {
+        Input.SetKey(key, true);
+        Input.SetKey(key, false);
+    }
+
+    // The animation event at the end of an animator clip, as the engine sends it to the object's scripts.
+    public static void VrAnimationEnds(GameObject go, string clip)
+    {
+        go.SendMessage("CompleteAnimation", clip);
+    }
+
+    // A Vive controller (SteamVR must be running: entered from VR mode on a Windows host) pointed at a world point.
+    public static void VrAim(bool left, Vector3 at)
+    {
+        SteamVRController vive = SteamVRController.Me;
+        SteamVR_TrackedObject hand = vive == null ? null : left ? vive.LeftTrackObject : vive.RightTrackObject;
+        if (hand == null)
+        {
+            throw new InvalidOperationException("no Vive controller: SteamVR starts with VR mode on a Windows host (vrplatform WindowsPlayer, then Scene3D.ConvertVirtual())");
+        }
+        hand.transform.rotation = Quaternion.LookRotation(at - hand.transform.position);
+    }
+
+    // The Mojing VR parts of the 3D scene (catalogue, 3D camera and the Mojing rig, Scene3D panel, furniture and material menus,
+    // centre cross, VR tip, VR 3D UI), then the 3D scene's own part (scene3d), whose UIManagerController registers the panels.
+    public static void VrMojingScene()
     {
         ScenePlace("UIRoot/UICamera/AddEntity/Mask");
         VrAdd<RectTransform>("UIRoot/UICamera/AddEntity/MainButton");
         VrAdd<RectTransform>("UIRoot/UICamera/AddEntity/Tree");
         VrAdd<TreeAnimator>("UIRoot/UICamera/AddEntity/Tree");
         VrAdd<AddEntity>("UIRoot/UICamera/AddEntity");
-        string tree = "UIRoot/UICamera/AddEntity/MainLogic/Tree/";
-        VrAdd<Image>(tree + "SpaceName/Image/pic");
-        VrAdd<Button>(tree + "SpaceName/Image");
-        foreach (string panel in new[] { "Goods", "Collect", "AB", "Brand" })
+        if (MainLogic.Instance == null)
         {
-            ScenePlace(tree + "TexturePanel_" + panel + "/TextureBG");
-            ScenePlace(tree + "NamePanel_" + panel + "/BG/Grid");
+            string tree = "UIRoot/UICamera/AddEntity/MainLogic/Tree/";
+            VrAdd<Image>(tree + "SpaceName/Image/pic");
+            VrAdd<Button>(tree + "SpaceName/Image");
+            foreach (string panel in new[] { "Goods", "Collect", "AB", "Brand" })
+            {
+                ScenePlace(tree + "TexturePanel_" + panel + "/TextureBG");
+                ScenePlace(tree + "NamePanel_" + panel + "/BG/Grid");
+            }
+            ScenePlace(tree + "PicPanel_Brand/Grid");
+            VrAdd<MainLogic>("UIRoot/UICamera/AddEntity/MainLogic");
         }
-        ScenePlace(tree + "PicPanel_Brand/Grid");
-        VrAdd<MainLogic>("UIRoot/UICamera/AddEntity/MainLogic");
-
-        string lp = "UIRoot/UICamera/LoadingPanel/";
-        ScenePlace(lp + "LoadingImg/Img0");
-        ScenePlace(lp + "background");
-        ScenePlace(lp + "Bg");
-        ScenePlace(lp + "Download/CancelDownload");
-        VrAdd<RectTransform>(lp + "Download");
-        VrAdd<CanvasGroup>(lp + "Download");
-        VrAdd<Text>(lp + "Download/DownloadProgress/Value");
-        VrAdd<Text>(lp + "Download/DownloadProgress/Detail");
-        VrAdd<Image>(lp + "Download/DownloadProgress/ProgressBar1_bg");
-        VrAdd<LoadingPanel>("UIRoot/UICamera/LoadingPanel");
 
         // The world: the player with its 3D camera, and the Mojing rig (off until VR mode) under MojingRoot.
         VrAdd<CharacterController>("WorldRoot/Player");
@@ -284,7 +251,7 @@ public static partial class Program
         VrAdd<MojingInputManager>("WorldRoot/MojingRoot/IntegrateInputManager");
         VrInactive("WorldRoot/MojingRoot/MojingMain");
         VrAdd<VRCamera>("WorldRoot/MojingRoot/MojingMain");
-        VrAdd<MojingVRHead>(VrHead).transform.localPosition = new Vector3(0, 1.6f, 0);
+        VrAdd<MojingVRHead>(VrHead);
         VrAdd<Camera>(VrHead + "/Main Camera");
         VrAdd<MojingEye>(VrHead + "/Main Camera");
         VrAdd<Camera>(VrHead + "/VR Camera Left");
@@ -414,7 +381,8 @@ public static partial class Program
         VrAdd<TextMesh>("UIRoot/VrTip");
         VrAdd<VrTipMessage>("UIRoot/VrTip");
 
-        // The VR 3D UI: walk button, door labels, start menu, entity action bar with its close button, replace view, detail card.
+        // The VR 3D UI: walk button, door labels, start menu, entity action bar with its close button, replace carousel,
+        // detail card.
         string v = "UIRoot/Vr3DUI/";
         VrInactive("UIRoot/Vr3DUI");
         VrGazeButton(v + "gogo/start-stop-walk", Vector3.zero);
@@ -467,12 +435,19 @@ public static partial class Program
         ringItem.transform.SetParent(ScenePlace("Prefabs").transform, false);
         ringItem.GetComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard"));
         ring.m_itemObj = ringItem;
+        ScenePlace("Prefabs").transform.position = new Vector3(0, -100, 0);
         ring.m_selectedPosIndex = 3;
         VrAdd<ReplaceListController>(v + "ReplaceView");
         VrAdd<Vr3DUI>("UIRoot/Vr3DUI");
+
+        Verb_scene3d("");
+        // The 3D scene's scripts have used its camera while it was on: Util holds it (GameObject.Find misses it in VR).
+        _ = Util.MainCameraObj;
     }
 
-    static void VrSteam()
+    // SteamVR (HTC Vive) as the scene holds it: SteamVRController on UIRoot with its prefabs ([SteamVR], [CameraRig] with the
+    // head and the two controllers, devices 0, 1 and 2; the SteamVR UI with the room-jump door buttons).
+    public static SteamVRController VrSteamScene()
     {
         string rig = "Prefabs/[CameraRig]/";
         SteamVR_TrackedObject head = VrAdd<SteamVR_TrackedObject>(rig + "Camera (head)");
@@ -499,21 +474,32 @@ public static partial class Program
         vive.m_CameraRig = ScenePlace("Prefabs/[CameraRig]");
         vive.m_SteamVR = ScenePlace("Prefabs/[SteamVR]");
         vive.m_SteamVR_UI = ScenePlace("Prefabs/SteamVR_UI");
+        return vive;
     }
 
-    static void VrDoor(string name, Vector3 position, int roomA, int roomB)
+    // The dwell-button menu (VRNewMainMenu under the UI camera): its own main menu and collect icons, and a button per action
+    // whose Loading object holds the animation frames (LoadingImage) that the gaze's pointer-enter shows.
+    public static VRNewMainMenu VrDwellMenu()
     {
-        GameObject door = ScenePlace("WorldRoot/House/men/" + name);
-        door.layer = LayerMask.NameToLayer("DoorController");
-        door.transform.position = position;
-        door.AddComponent<BoxCollider>().size = new Vector3(1, 2, 0.2f);
-        Button button = door.AddComponent<Button>();
-        button.onClick.AddPersistentListener(ScenePlace("WorldRoot/House/rooms/room-" + roomA), "SetActive", true);
-        button.onClick.AddPersistentListener(ScenePlace("WorldRoot/House/rooms/room-" + roomB), "SetActive", true);
+        ScenePlace(VrDwellMenuPath + "/VRMenu/Menu/MainMenu");
+        ScenePlace(VrDwellMenuPath + "/Panel/CollectionBtn/Icon_NotCollect");
+        ScenePlace(VrDwellMenuPath + "/Panel/CollectionBtn/Icon_HasCollect");
+        VRNewMainMenu menu = VrAdd<VRNewMainMenu>(VrDwellMenuPath);
+        foreach (LoadingImage.ButtonSelect b in new[] { LoadingImage.ButtonSelect.GenHuan, LoadingImage.ButtonSelect.XuanZhuan, LoadingImage.ButtonSelect.ShanChu, LoadingImage.ButtonSelect.Collection })
+        {
+            string button = VrDwellMenuPath + "/Panel/" + b + "/Loading";
+            VrInactive(button);
+            for (int f = 0; f < 3; f++)
+            {
+                VrInactive(button + "/frame" + f);
+            }
+            VrAdd<LoadingImage>(button).ButtonToSelect = b;
+        }
+        return menu;
     }
 
-    // A gaze button of the VR 3D UI: a small box on the VrUI layer.
-    static GameObject VrGazeButton(string path, Vector3 position)
+    // A gaze button of the VR 3D UI: a small box on the VrUI layer that the centre cross's ray can rest on.
+    public static GameObject VrGazeButton(string path, Vector3 position)
     {
         GameObject go = ScenePlace(path);
         GameObject box = GameObject.CreatePrimitive(PrimitiveType.Cube);
@@ -534,17 +520,19 @@ public static partial class Program
         VrAdd<Image>(path).sprite = Sprite.Create(texture, new Rect(0, 0, 1, 1), Vector2.zero);
     }
 
-    // An object at a path that must already be there (root found by name, also when it was made inactive).
-    static GameObject VrFind(string path)
+    // An object at a path that must already be there (root found by name, also when it or the root is inactive).
+    public static GameObject VrFind(string path)
     {
         string[] names = path.Split(new[] { '/' }, 2);
-        GameObject root = GameObject.Find("/" + names[0]) ?? Object.FindObjectsOfType<Transform>().Select(t => t.root.gameObject).FirstOrDefault(g => g.name == names[0]);
-        Transform t = names.Length > 1 ? root.transform.Find(names[1]) : root.transform;
-        if (t == null)
+        foreach (Transform t in Object.FindObjectsOfType<Transform>().Where(t => t.parent == null && t.name == names[0]))
         {
-            throw new ArgumentException("no object " + path);
+            Transform found = names.Length > 1 ? t.Find(names[1]) : t;
+            if (found != null)
+            {
+                return found.gameObject;
+            }
         }
-        return t.gameObject;
+        throw new ArgumentException("no object " + path);
     }
 
     static GameObject VrInactive(string path)
@@ -577,10 +565,11 @@ public static partial class Program
         return c;
     }
 
-    static Vector3 VrTarget(string path)
+    // Where the user aims at an object: its collider's centre (a loaded product's collider may sit on a part).
+    static Vector3 VrTarget(GameObject go)
     {
-        Collider c = VrFind(path).GetComponent<Collider>();
-        return c != null ? c.bounds.center : VrFind(path).transform.position;
+        Collider c = go.GetComponent<Collider>() ?? go.GetComponentInChildren<Collider>();
+        return c != null ? c.bounds.center : go.transform.position;
     }
 
     static ulong VrMask(string names)

@@ -43,7 +43,7 @@ namespace Tests.Vr
             using (VrScene s = new VrScene())
             {
                 VrScene.Product("Sofa", new Vector3(0, 0, 2));
-                GameObject button = VrScene.GazeButton("UIRoot/TestButton", new Vector3(3, 1.6f, 2));
+                GameObject button = Program.VrGazeButton("UIRoot/TestButton", new Vector3(3, 1.6f, 2));
                 s.EnterVr();
                 VrScene.Look(25, 0);
                 s.Host.Frames(60);
@@ -166,7 +166,6 @@ namespace Tests.Vr
                 Assert.NotNull(mesh.GetComponent<VrMoveEntity>());
                 Assert.Equal(FollowCemeraCenterCross.InWhichVROperatePattern.RotationOrMoveEntitySelecting, FollowCemeraCenterCross.current_state);
 
-                VrScene.Place("WorldRoot/MojingRoot/MojingMain").transform.position = Vector3.zero;
                 Transform head = VrScene.Place(VrScene.Head).transform;
                 head.rotation = Quaternion.LookRotation(new Vector3(1, 0, 3) - head.position);
                 s.Host.Frames(2);
@@ -213,18 +212,16 @@ namespace Tests.Vr
             }
         }
 
-        // G14: the VR tip (global event VrTipMessage, raised by no code here) shows its text 1.2 m before the head, turned
-        // with it, and hides itself after 2.5 s.
+        // G14: the VR tip shows its text 1.2 m before the head, turned with it, and hides itself after 2.5 s. Its global event
+        // (VrTipMessage) is raised by no code: the Player calls the listener's public TipMessage.
         [Fact]
         public void G14_TipMessage()
         {
             using (VrScene s = new VrScene())
             {
-                VrScene.Add<TextMesh>("UIRoot/VrTip");
-                VrScene.Add<VrTipMessage>("UIRoot/VrTip");
                 s.EnterVr();
                 VrScene.Look(0, 90);
-                UtilGlobalEvent.Me.TriggerEvent((int)EventGlobalId.VrTipMessage, "已加入购物车");
+                Program.Execute("VrTip.TipMessage(\"已加入购物车\")");
                 GameObject tip = VrScene.Place("UIRoot/VrTip");
                 Transform head = VrScene.Place(VrScene.Head).transform;
                 Assert.True(tip.activeSelf);
@@ -289,7 +286,7 @@ namespace Tests.Vr
                 float stacked = label1.position.y;
                 Assert.Contains(stacked, new[] { 1f, 1.3f, 1.5f });
                 Assert.Equal("餐厅", label1.Find("detailText").GetComponent<TextMesh>().text);
-                IOClodDoorInVR door1 = VrScene.Place("WorldRoot/House/men/men_01").GetComponent<IOClodDoorInVR>();
+                IOClodDoorInVR door1 = VrScene.Place("House/men/men_01").GetComponent<IOClodDoorInVR>();
                 Assert.NotNull(door1);
                 s.Host.Frames(2);
                 Assert.False(label1.gameObject.activeSelf);
@@ -310,7 +307,7 @@ namespace Tests.Vr
                 Assert.Equal(new Vector3(2, stacked, 4), label1.position);
 
                 Transform label2 = content.Find("2");
-                VrScene.Place("WorldRoot/House/men/men_02").GetComponent<IOClodDoorInVR>().UnHide(new RaycastHit());
+                VrScene.Place("House/men/men_02").GetComponent<IOClodDoorInVR>().UnHide(new RaycastHit());
                 s.GazeComplete(label2.Find("label").gameObject);
                 s.Host.Frames(2);
                 Transform player = VrScene.Place("WorldRoot/Player").transform;
@@ -329,14 +326,10 @@ namespace Tests.Vr
         {
             using (VrScene s = new VrScene())
             {
-                VrScene.Carousel();
-                s.EnterVr(true);
+                s.EnterVr(true, 2.5f, 5f);
                 GameObject sofa = VrScene.HouseProduct("101");
                 Vector3 place = sofa.transform.position;
-                VrScene.Place("WorldRoot/MojingRoot/MojingMain").transform.position = Vector3.zero;
-                Transform head = VrScene.Place(VrScene.Head).transform;
-                head.rotation = Quaternion.LookRotation(place + new Vector3(0, 0.45f, 0.4f) - head.position);
-                s.Host.Frames(125);
+                s.Gaze(sofa, 125);
                 Assert.Same(sofa, Util.SpecialEntity);
                 s.GazeComplete(VrScene.Place("UIRoot/Vr3DUI/start_menu/replace_menu"));
                 Transform ring = VrScene.Place("UIRoot/Vr3DUI/ReplaceView/TowerCircleList").transform;

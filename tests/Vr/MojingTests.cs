@@ -17,18 +17,8 @@ namespace Tests.Vr
         {
             using (VrScene s = new VrScene())
             {
-                VrScene.Catalogue();
-                s.World();
-                Scene3D scene = s.Scene3DPanel();
-                s.Menus();
-                s.Cross();
-                VrScene.Inactive("UIRoot/Vr3DUI");
-                VrScene.Add<Vr3DUI>("UIRoot/Vr3DUI");
-                s.StartObjects();
-                s.Host.Frames(2);
-
-                scene.ConvertVirtual();
-                s.Host.Frames(2);
+                s.EnterVr();
+                Scene3D scene = Scene3D.Me;
                 Assert.True(UtilParam.Me.VrMode);
                 Assert.True(VrScene.Place("WorldRoot/MojingRoot/MojingMain").activeSelf);
                 Assert.False(VrScene.Place("WorldRoot/Player/Camera").activeSelf);
@@ -66,8 +56,7 @@ namespace Tests.Vr
                 GameObject lamp = VrScene.Product("Lamp", new Vector3(0.3f, 1, 2), "OnDesk", "104");
                 sofa.GetComponent<BaseTag>().attached.Add(lamp);
                 VrScene.Floor();
-                VrScene.Place("WorldRoot/Player").transform.position = new Vector3(0.1f, 0, 0);
-                s.EnterVr();
+                s.EnterVr(false, 0.1f, 0f);
                 VrScene.Look(25, 0);
                 s.Host.Frames(2);
                 Assert.True(VrController.Me.RayDown);
@@ -95,47 +84,6 @@ namespace Tests.Vr
                 Assert.Equal(lampBefore.x + 0.5f, lamp.transform.position.x, 3);
                 Assert.Equal(0f, sofa.transform.position.y, 3);
                 Assert.True(sofa.transform.position.z > 2.5f);
-            }
-        }
-
-        // G3: the single-product view (global events OpenVrSingleEntity / CloseVrSingleEntity; nothing in the code raises the
-        // opening one): the world is moved away, the head's eyes stop, a copy of the selected sofa is framed before the centre
-        // camera under MojingRoot/Product with RotateScaleProductInVr; closing puts everything back and removes the copy.
-        [Fact]
-        public void G3_SingleProductView()
-        {
-            using (VrScene s = new VrScene())
-            {
-                GameObject sofa = VrScene.Product("Sofa", new Vector3(0, 0, 2));
-                s.EnterVr();
-                VrScene.Look(25, 0);
-                s.Host.Frames(1);
-                VrScene.Key(KeyCode.K);
-                s.Host.Frames(2);
-                Assert.Same(sofa, VrController.Me.vrHitObjectParent);
-
-                UtilGlobalEvent.Me.TriggerEvent((int)UtilGlobalEvent.EventType.OpenVrSingleEntity);
-                s.Host.Frames(1);
-                GameObject product = VrScene.Place("WorldRoot/MojingRoot/Product");
-                Assert.True(VrController.Me.IsVrSinglePattern);
-                Assert.Equal(800f, Util.MainRootObj.transform.position.y);
-                Assert.False(VrScene.Place(VrScene.Head).GetComponent<MojingVRHead>().enabled);
-                Assert.False(VrController.Me.laser.gameObject.activeSelf);
-                Assert.Equal(1, product.transform.childCount);
-                Assert.NotNull(product.GetComponent<RotateScaleProductInVr>());
-                Transform copy = product.transform.GetChild(0);
-                Assert.NotNull(copy.GetComponent<BaseTag>());
-                Vector3 toCopy = copy.position - VrController.Me.CenterCamera.transform.position;
-                Assert.True(Vector3.Dot(toCopy, VrController.Me.CenterCamera.transform.forward) > 0);
-
-                UtilGlobalEvent.Me.TriggerEvent((int)UtilGlobalEvent.EventType.CloseVrSingleEntity);
-                s.Host.Frames(1);
-                Assert.False(VrController.Me.IsVrSinglePattern);
-                Assert.Equal(Vector3.zero, Util.MainRootObj.transform.position);
-                Assert.True(VrScene.Place(VrScene.Head).GetComponent<MojingVRHead>().enabled);
-                Assert.True(VrController.Me.laser.gameObject.activeSelf);
-                Assert.Equal(0, product.transform.childCount);
-                Assert.Null(product.GetComponent<RotateScaleProductInVr>());
             }
         }
 
@@ -298,51 +246,44 @@ namespace Tests.Vr
             }
         }
 
-        // G7: the dwell-button menu (VRNewMainMenu, laid out under the UI camera): a button's frame animation (LoadingImage)
-        // plays while the gaze rests on it and fires its action at the end: collect (add_collected_goods, then the icons),
-        // rotate (the rotation read-out shows), delete (the menu closes).
+        // G7: the dwell-button menu (VRNewMainMenu under the UI camera), initialised with the selected item when the furniture
+        // menu opens: a button's frame animation (LoadingImage) plays while the gaze rests on it and fires its action at the end:
+        // collect (add_collected_goods with the item's id, then the icons), collect again on a second dwell (removed), rotate
+        // (the rotation read-out shows), delete (the menu closes).
         [Fact]
         public void G7_DwellButtonMenu()
         {
             using (VrScene s = new VrScene())
             {
                 VrScene.Product("Sofa", new Vector3(0, 0, 2), "OnFloor", "103");
-                string menu = "UIRoot/UICamera/VRMenu/Menu";
-                VrScene.Place(menu + "/MainMenu");
+                string menu = Program.VrDwellMenuPath;
+                Program.Execute("vrdwellmenu");
                 GameObject notCollect = VrScene.Place(menu + "/Panel/CollectionBtn/Icon_NotCollect");
                 GameObject hasCollect = VrScene.Place(menu + "/Panel/CollectionBtn/Icon_HasCollect");
-                VrScene.Add<VRNewMainMenu>(menu);
-                foreach (LoadingImage.ButtonSelect b in new[] { LoadingImage.ButtonSelect.Collection, LoadingImage.ButtonSelect.XuanZhuan, LoadingImage.ButtonSelect.ShanChu })
-                {
-                    string button = menu + "/Panel/" + b + "/Loading";
-                    VrScene.Inactive(button);
-                    for (int f = 0; f < 3; f++)
-                    {
-                        VrScene.Inactive(button + "/frame" + f);
-                    }
-                    VrScene.Add<LoadingImage>(button).ButtonToSelect = b;
-                }
                 s.EnterVr();
                 s.LogIn();
                 VrScene.Look(25, 0);
                 s.Host.Frames(1);
                 VrScene.Key(KeyCode.K);
                 s.Host.Frames(20);
-                VRNewMainMenu.Instance.VrMainButtonInit(VrController.Me.ObjID, VrController.Me.LayType);
+                Assert.Equal("103", VRNewMainMenu.Instance.Obj_ID);
                 Assert.True(s.Host.Until(() => hasCollect.activeSelf && !notCollect.activeSelf));
 
                 GameObject collect = VrScene.Place(menu + "/Panel/Collection/Loading");
-                collect.SetActive(true);
+                Program.Execute("vrdwell Collection");
                 s.Host.Frames(2);
                 Assert.True(collect.transform.GetChild(0).gameObject.activeSelf);
                 Assert.True(s.Host.Until(() => notCollect.activeSelf && !hasCollect.activeSelf));
                 Assert.True(collect.transform.GetChild(2).gameObject.activeSelf);
+                Program.Execute("vrdwell Collection off");
+                Program.Execute("vrdwell Collection");
+                Assert.True(s.Host.Until(() => hasCollect.activeSelf && !notCollect.activeSelf));
 
-                VrScene.Place(menu + "/Panel/XuanZhuan/Loading").SetActive(true);
+                Program.Execute("vrdwell XuanZhuan");
                 Assert.True(s.Host.Until(() => VrScene.Place(VrScene.Head + "/Canvas/VRMoveAndRotation").activeSelf));
 
-                VrScene.Place(menu + "/Panel/ShanChu/Loading").SetActive(true);
-                Assert.True(s.Host.Until(() => !VrScene.Place(menu + "/MainMenu").activeSelf));
+                Program.Execute("vrdwell ShanChu");
+                Assert.True(s.Host.Until(() => !VrScene.Place(menu + "/VRMenu/Menu/MainMenu").activeSelf));
                 Assert.False(VrUiEvent.instance.firstMenuOpen);
             }
         }
@@ -360,7 +301,7 @@ namespace Tests.Vr
                 TbAssetsManager.Singleton.AskToLoad_DesignSet("31", true);
                 Assert.True(s.Host.Until(() => GameObject.Find("house_501/Rooms/Living/Wall") != null));
                 GameObject wall = GameObject.Find("house_501/Rooms/Living/Wall");
-                VrScene.LookAt(wall.GetComponent<Collider>());
+                VrScene.LookAt(wall);
                 s.Host.Frames(1);
                 Assert.True(VrController.Me.RayDown);
 

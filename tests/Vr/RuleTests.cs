@@ -17,8 +17,7 @@ namespace Tests.Vr
         {
             GameObject sofa = VrScene.Product("Sofa", new Vector3(0, 0, 2), "OnFloor", id);
             VrScene.Floor();
-            VrScene.Place("WorldRoot/Player").transform.position = new Vector3(0.1f, 0, 0);
-            s.EnterVr();
+            s.EnterVr(false, 0.1f, 0f);
             VrScene.Look(25, 0);
             s.Host.Frames(1);
             VrScene.Key(KeyCode.K);

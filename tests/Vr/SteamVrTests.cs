@@ -16,11 +16,9 @@ namespace Tests.Vr
         {
             using (VrScene s = new VrScene())
             {
-                Application.platform = RuntimePlatform.WindowsPlayer;
-                VrScene.Place("WorldRoot/Player").transform.position = new Vector3(1, 0, -2);
                 VrScene.Floor();
                 SteamVRController vive = VrScene.SteamVr();
-                s.EnterVr();
+                s.EnterVr(false, 1f, -2f);
                 Assert.NotNull(GameObject.Find("[CameraRig](Clone)"));
                 Assert.NotNull(GameObject.Find("[SteamVR](Clone)"));
                 Assert.False(VrScene.Place("UIRoot/UICamera").activeSelf);
@@ -51,6 +49,7 @@ namespace Tests.Vr
             using (VrScene s = new VrScene())
             {
                 VrScene.SteamVr();
+                Program.Execute("vrplatform Android");
                 s.EnterVr();
                 Assert.Null(GameObject.Find("[CameraRig](Clone)"));
                 Assert.True(VrScene.Place("UIRoot/UICamera").activeSelf);
@@ -64,7 +63,6 @@ namespace Tests.Vr
         {
             using (VrScene s = new VrScene())
             {
-                Application.platform = RuntimePlatform.WindowsPlayer;
                 SteamVRController vive = VrScene.SteamVr();
                 s.EnterVr();
                 Transform rig = vive.CameraRigTransform;
@@ -98,23 +96,22 @@ namespace Tests.Vr
         {
             using (VrScene s = new VrScene())
             {
-                Application.platform = RuntimePlatform.WindowsPlayer;
                 GameObject sofa = VrScene.Product("Sofa", new Vector3(0, 0, 2));
                 VrScene.Floor();
                 SteamVRController vive = VrScene.SteamVr();
                 s.EnterVr();
                 SteamVR_TrackedObject hand = vive.RightTrackObject;
                 GameObject mesh = sofa.transform.Find("mesh").gameObject;
-                VrScene.Aim(hand, mesh.GetComponent<Collider>().bounds.center);
+                VrScene.Aim(mesh.GetComponent<Collider>().bounds.center);
                 s.Hand(VrScene.RightHand, 0, Mask.Trigger, Vector2.zero, 2);
                 Material beam = hand.transform.GetChild(0).GetChild(0).GetComponent<MeshRenderer>().sharedMaterial;
                 Assert.Equal(new Color(0f, 0f, 0.6f, 1f), beam.GetColor("_ColorTint"));
                 s.Hand(VrScene.RightHand, 0, 0, Vector2.zero, 2);
                 Assert.Equal(new Color(0f, 0.5f, 0f, 1f), beam.GetColor("_ColorTint"));
-                VrScene.Aim(hand, new Vector3(0.2f, 5, 0.2f));
+                VrScene.Aim(new Vector3(0.2f, 5, 0.2f));
                 s.Host.Frames(1);
                 Assert.Equal(new Color(0.8f, 0f, 0f, 1f), beam.GetColor("_ColorTint"));
-                VrScene.Aim(hand, mesh.GetComponent<Collider>().bounds.center);
+                VrScene.Aim(mesh.GetComponent<Collider>().bounds.center);
                 s.Host.Frames(1);
                 s.Hand(VrScene.RightHand, 0, Mask.Trigger, Vector2.zero, 2);
                 Assert.Equal(LayerMask.NameToLayer("SelectedEntity"), sofa.layer);
@@ -123,7 +120,7 @@ namespace Tests.Vr
                 s.Hand(VrScene.RightHand, 0, Mask.Trigger, Vector2.zero, 2);
                 for (int i = 0; i <= 10; i++)
                 {
-                    VrScene.Aim(hand, new Vector3(0.05f * i, 0, 3));
+                    VrScene.Aim(new Vector3(0.05f * i, 0, 3));
                     s.Host.Frames(1);
                 }
                 Assert.Equal(0.5f, sofa.transform.position.x, 2);
@@ -131,7 +128,7 @@ namespace Tests.Vr
                 s.Hand(VrScene.RightHand, 0, 0, Vector2.zero, 2);
                 Assert.Equal(0.5f, sofa.transform.position.x, 2);
 
-                VrScene.Aim(hand, mesh.GetComponent<Collider>().bounds.center);
+                VrScene.Aim(mesh.GetComponent<Collider>().bounds.center);
                 s.Host.Frames(2);
                 s.Hand(VrScene.RightHand, 0, Mask.Touchpad, new Vector2(1, 0), 2);
                 s.Hand(VrScene.RightHand, 0, Mask.Touchpad, new Vector2(0, 1), 2);
@@ -154,7 +151,6 @@ namespace Tests.Vr
             using (VrScene s = new VrScene())
             {
                 s.Host.Until(() => Time.realtimeSinceStartup > 2.5f);
-                Application.platform = RuntimePlatform.WindowsPlayer;
                 VrScene.Doors();
                 SteamVRController vive = VrScene.SteamVr();
                 s.EnterVr();
@@ -170,10 +166,10 @@ namespace Tests.Vr
 
                 SteamVR_TrackedObject hand = vive.RightTrackObject;
                 GameObject go = room2.Find("go").gameObject;
-                VrScene.Aim(hand, go.GetComponent<Collider>().bounds.center);
+                VrScene.Aim(go.GetComponent<Collider>().bounds.center);
                 s.Hand(VrScene.RightHand, 0, Mask.Trigger, Vector2.zero, 2);
                 s.Hand(VrScene.RightHand, 0, 0, Vector2.zero, 2);
-                VrScene.Aim(hand, go.GetComponent<Collider>().bounds.center);
+                VrScene.Aim(go.GetComponent<Collider>().bounds.center);
                 s.Hand(VrScene.RightHand, 0, Mask.Trigger, Vector2.zero, 2);
                 Transform player = VrScene.Place("WorldRoot/Player").transform;
                 Assert.Equal(new Vector3(8, 0, 6), player.position);
