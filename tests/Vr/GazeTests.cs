@@ -17,17 +17,16 @@ namespace Tests.Vr
         {
             using (VrScene s = new VrScene())
             {
-                GameObject sofa = VrScene.Product("Sofa", new Vector3(0, 0, 2));
-                s.EnterVr();
-                VrScene.Look(25, 0);
-                s.Host.Frames(60);
+                s.EnterVr(true, 2.5f, 5f);
+                GameObject sofa = VrScene.HouseProduct("101");
+                s.Gaze(sofa, 60);
                 GameObject waiting = FollowCemeraCenterCross.Me.transform.Find("waiting").gameObject;
                 Image progress = waiting.transform.Find("progress").GetComponent<Image>();
                 Assert.True(waiting.activeSelf);
                 Assert.InRange(progress.fillAmount, 0.4f, 0.6f);
                 Assert.Null(Util.SpecialEntity);
 
-                s.Host.Frames(65);
+                s.Gaze(sofa, 65);
                 Assert.Same(sofa, Util.SpecialEntity);
                 Assert.Equal(LayerMask.NameToLayer("SelectedEntity"), sofa.layer);
                 Assert.False(waiting.activeSelf);
@@ -42,11 +41,9 @@ namespace Tests.Vr
         {
             using (VrScene s = new VrScene())
             {
-                VrScene.Product("Sofa", new Vector3(0, 0, 2));
-                GameObject button = Program.VrGazeButton("UIRoot/TestButton", new Vector3(3, 1.6f, 2));
-                s.EnterVr();
-                VrScene.Look(25, 0);
-                s.Host.Frames(60);
+                s.EnterVr(true, 2.5f, 5f);
+                GameObject button = VrScene.Place("UIRoot/Vr3DUI/gogo/start-stop-walk");
+                s.Gaze(VrScene.HouseProduct("101"), 60);
                 VrScene.Look(0, 180);
                 s.Host.Frames(90);
                 Assert.Null(Util.SpecialEntity);
@@ -78,7 +75,7 @@ namespace Tests.Vr
                     FollowCemeraCenterCross.On_RayCastLong -= longer;
                     FollowCemeraCenterCross.On_RayCastCompleteAnimator -= complete;
                 }
-                Assert.Equal(new[] { "start TestButton", "long TestButton", "complete TestButton", "end TestButton" }, seen);
+                Assert.Equal(new[] { "start start-stop-walk", "long start-stop-walk", "complete start-stop-walk", "end start-stop-walk" }, seen);
             }
         }
     
@@ -90,19 +87,18 @@ namespace Tests.Vr
         {
             using (VrScene s = new VrScene())
             {
-                GameObject sofa = VrScene.Product("Sofa", new Vector3(0, 0, 2));
-                GameObject chair = VrScene.Product("Chair", new Vector3(1.5f, 0, 2), "OnFloor", "109");
-                s.EnterVr();
+                s.EnterVr(true, 2.5f, 5f);
+                GameObject sofa = VrScene.HouseProduct("101");
+                GameObject table = VrScene.HouseProduct("104");
                 string ui = "UIRoot/Vr3DUI/";
-                VrScene.Look(25, 0);
-                s.Host.Frames(125);
+                s.Gaze(sofa, 125);
                 Assert.True(VrScene.Place(ui + "start_menu").activeSelf);
                 s.GazeComplete(VrScene.Place(ui + "start_menu/replace_menu"));
                 Assert.True(VrScene.Place(ui + "ReplaceView").activeSelf);
                 Assert.False(VrScene.Place(ui + "start_menu").activeSelf);
 
-                s.Gaze(chair.transform.Find("mesh").gameObject, 125);
-                Assert.Same(chair, Util.SpecialEntity);
+                s.Gaze(table, 125);
+                Assert.Same(table, Util.SpecialEntity);
                 Assert.Equal(LayerMask.NameToLayer("Entity"), sofa.layer);
                 Assert.True(VrScene.Place(ui + "start_menu").activeSelf);
                 Assert.False(VrScene.Place(ui + "ReplaceView").activeSelf);
@@ -112,7 +108,7 @@ namespace Tests.Vr
                 VrScene.Place(ui + "DetailView").SetActive(false);
 
                 GameObject bar = VrScene.Place(ui + "entity");
-                Vr3DUI.Me.OpenVrSelectEntityStatesBtn(sofa.transform.Find("mesh").gameObject);
+                Vr3DUI.Me.OpenVrSelectEntityStatesBtn(VrScene.Part(sofa));
                 s.Host.Frames(2);
                 Assert.True(bar.activeSelf);
                 Assert.Same(sofa, Util.SpecialEntity);
@@ -129,13 +125,13 @@ namespace Tests.Vr
                 Assert.Null(Util.SpecialEntity);
                 Assert.Equal(FollowCemeraCenterCross.InWhichVROperatePattern.FreeSelecting, FollowCemeraCenterCross.current_state);
 
-                Vr3DUI.Me.OpenVrSelectEntityStatesBtn(sofa.transform.Find("mesh").gameObject);
+                Vr3DUI.Me.OpenVrSelectEntityStatesBtn(VrScene.Part(sofa));
                 s.Host.Frames(2);
                 s.GazeComplete(VrScene.Place(ui + "entity/Remove"));
                 Assert.False(bar.activeSelf);
                 Assert.Null(Util.SpecialEntity);
 
-                Vr3DUI.Me.OpenVrSelectEntityStatesBtn(sofa.transform.Find("mesh").gameObject);
+                Vr3DUI.Me.OpenVrSelectEntityStatesBtn(VrScene.Part(sofa));
                 s.Host.Frames(2);
                 Assert.True(bar.activeSelf);
                 VrScene.Key(KeyCode.Keypad9);
@@ -159,7 +155,7 @@ namespace Tests.Vr
                 wall.transform.localScale = new Vector3(0.1f, 3, 6);
                 wall.layer = LayerMask.NameToLayer("Wall");
                 s.EnterVr();
-                GameObject mesh = sofa.transform.Find("mesh").gameObject;
+                GameObject mesh = VrScene.Part(sofa);
                 Vr3DUI.Me.OpenVrSelectEntityStatesBtn(mesh);
                 s.Host.Frames(2);
                 s.GazeComplete(VrScene.Place("UIRoot/Vr3DUI/entity/Move_Rotation"));
@@ -181,29 +177,28 @@ namespace Tests.Vr
         }
 
         // G13: the detail card of the dwelt-on item (start menu, detail) reads goods_detail and is_collected: name, price,
-        // brand/material/size/style lines, the "not collected" icon; it turns to the head; closing it clears the text.
+        // brand/material/size/style lines, the "collected" icon (the user keeps sofa 101 among the favourites); it turns to the head; closing it clears the text.
         [Fact]
         public void G13_ProductDetailCard()
         {
             using (VrScene s = new VrScene())
             {
-                VrScene.Product("Sofa", new Vector3(0, 0, 2), "OnFloor", "102");
-                s.EnterVr();
+                s.EnterVr(true, 2.5f, 5f);
                 s.LogIn();
-                VrScene.Look(25, 0);
-                s.Host.Frames(125);
+                GameObject sofa = VrScene.HouseProduct("101");
+                s.Gaze(sofa, 125);
                 s.GazeComplete(VrScene.Place("UIRoot/Vr3DUI/start_menu/detail_menu"));
                 GameObject card = VrScene.Place("UIRoot/Vr3DUI/DetailView");
                 Assert.True(card.activeSelf);
                 TextMesh price = card.transform.Find("detailPrice").GetComponent<TextMesh>();
                 Assert.True(s.Host.Until(() => price.text != ""));
-                Assert.Equal("<size=20><color=#FAC03DFF>价格 ￥3899.00</color></size>", price.text);
+                Assert.Equal("<size=20><color=#FAC03DFF>价格 ￥2999.00</color></size>", price.text);
                 Assert.Contains("品牌：Oak & Co", card.transform.Find("detailText").GetComponent<TextMesh>().text);
                 Assert.StartsWith("<size=18><color=#222222FF>", card.transform.Find("detailName").GetComponent<TextMesh>().text);
                 Material collect = card.transform.Find("detailCollect").GetComponent<MeshRenderer>().sharedMaterial;
                 Assert.True(s.Host.Until(() => collect.GetTexture("_DetailAlbedoMap") != null));
-                Assert.Equal("no", collect.GetTexture("_DetailAlbedoMap").name);
-                VrScene.Look(25, 0);
+                Assert.Equal("yes", collect.GetTexture("_DetailAlbedoMap").name);
+                VrScene.LookAt(sofa);
                 s.Host.Frames(1);
                 Assert.True(Vector3.Angle(VrScene.Place(VrScene.Head + "/Main Camera").transform.forward, card.transform.forward) < 1f);
 

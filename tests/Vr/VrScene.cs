@@ -98,6 +98,19 @@ namespace Tests.Vr
             return null == rep ? null : rep.P_MainAssetObject;
         }
 
+        // A part of a product (a child holding a collider), as the gaze or the laser meets it.
+        public static GameObject Part(GameObject product)
+        {
+            foreach (Transform child in product.transform)
+            {
+                if (child.GetComponent<Collider>() != null)
+                {
+                    return child.gameObject;
+                }
+            }
+            throw new System.ArgumentException(product.name + " has no part with a collider");
+        }
+
         // SteamVR's part of the scene (`vrscene steam`), on a Windows host.
         public static SteamVRController SteamVr()
         {
