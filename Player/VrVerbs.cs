@@ -267,11 +267,13 @@ public static partial class Program
         VrController vr = VrAdd<VrController>("WorldRoot/MojingRoot");
         vr.laser = ScenePlace(VrHead + "/Laser").transform;
 
-        // The 3D scene panel with what entering VR looks up.
+        // The 3D scene panel with what entering VR and a finished load look up.
         VrInactive("UIRoot/UICamera/Scene3D");
         ScenePlace("UIRoot/UICamera/Scene3D/ShuiYin");
         VrAdd<Image>("UIRoot/UICamera/Scene3D/OpenDoor/Image");
         ScenePlace("UIRoot/UICamera/Scene3D/MsgBox/Scroller/Grid");
+        VrAdd<CanvasGroup>("UIRoot/UICamera/Scene3D/HudBtn");
+        VrAdd<HorizontalLayoutGroup>("UIRoot/UICamera/Scene3D/HudBtn");
         VrAdd<EditorTool>("UIRoot/UICamera/Scene3D/EditorTool");
         VrAdd<Scene3D>("UIRoot/UICamera/Scene3D");
         ScenePlace("UIRoot/UICamera/Scene3D").SetActive(true);
