@@ -296,18 +296,14 @@ namespace Tests.Vr
         {
             using (VrScene s = new VrScene())
             {
-                s.EnterVr();
-                s.Host.Until(() => TbServerBridge.Singleton.P_IsServerBridgeInit);
-                TbAssetsManager.Singleton.AskToLoad_DesignSet("31", true);
-                Assert.True(s.Host.Until(() => GameObject.Find("house_501/Rooms/Living/Wall") != null));
+                s.EnterVr(true);
                 GameObject wall = GameObject.Find("house_501/Rooms/Living/Wall");
                 VrScene.LookAt(wall);
                 s.Host.Frames(1);
                 Assert.True(VrController.Me.RayDown);
 
                 VrScene.Key(KeyCode.K);
-                s.Host.Frames(5);
-                Assert.True(BuildingMaterialUiEvent.instance.BuildFirstMenuShow);
+                Assert.True(s.Host.Until(() => BuildingMaterialUiEvent.instance.BuildFirstMenuShow));
                 Assert.Equal("更换墙纸", VrScene.Place("UIRoot/VRBuild/Main/First/Text").GetComponent<Text>().text);
 
                 VrScene.Key(KeyCode.K);
@@ -321,10 +317,8 @@ namespace Tests.Vr
                 Assert.Equal("Paint", subs.GetChild(0).Find("Name").GetComponent<Text>().text);
 
                 VrScene.Key(KeyCode.RightArrow);
-                Assert.True(s.Host.Until(() => VRABMenu.Instance.VRABList.Count > 0));
-                s.Host.Frames(2);
+                Assert.True(s.Host.Until(() => VRABMenu.Instance.VRABList.Count > 0 && BuildingMaterialUiEvent.instance.EnterthreeMenu));
                 Assert.Equal(0, BuildThreeMenuController.instance.BtnCurIndex);
-                Assert.True(BuildingMaterialUiEvent.instance.EnterthreeMenu);
                 Transform swatches = VrScene.Place("UIRoot/VRBuild/Main/Four").transform;
                 Assert.True(swatches.gameObject.activeSelf);
                 Assert.Equal(VRABMenu.Instance.VRABList[0].info.P_AB_Name, swatches.Find("0").GetComponent<VRGoodsListItem>().childText.text);

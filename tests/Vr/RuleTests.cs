@@ -99,9 +99,8 @@ namespace Tests.Vr
                 s.Host.Frames(1);
                 Assert.True(VrController.Me.RayDown);
                 VrScene.Key(KeyCode.K);
-                s.Host.Frames(5);
+                Assert.True(s.Host.Until(() => BuildingMaterialUiEvent.instance.BuildFirstMenuShow));
                 Assert.Same(floor, VrController.Me.VrHitObject);
-                Assert.True(BuildingMaterialUiEvent.instance.BuildFirstMenuShow);
                 Assert.Equal("更换地板", VrScene.Place("UIRoot/VRBuild/Main/First/Text").GetComponent<Text>().text);
             }
         }
