@@ -147,12 +147,10 @@ namespace Tests.Editing
 
                 for (int fall = 1; fall <= 4; fall++)
                 {
-                    player.transform.position = new Vector3(1f, 1f, 1f);
-                    s.Frames(1);
                     player.transform.position = new Vector3(1f, -0.8f, 1f);
                     s.Frames(2);
                     Assert.Equal(fall, tips.Count);
-                    Assert.True(player.transform.position.y >= 0f);
+                    Assert.True(player.transform.position.y > 0f);
                 }
                 Assert.Equal("检测角色穿过地板碰撞器", tips[0]);
                 Assert.Equal("检测到木有设置地板碰撞器", tips[3]);

@@ -17,7 +17,7 @@ namespace Tests.Vr
         {
             using (VrScene s = new VrScene())
             {
-                s.EnterVr(true, 2.5f, 5f);
+                s.EnterVr(true, new Vector3(2.5f, 0, 2f));
                 GameObject sofa = VrScene.HouseProduct("101");
                 s.Gaze(sofa, 60);
                 GameObject waiting = FollowCemeraCenterCross.Me.transform.Find("waiting").gameObject;
@@ -41,7 +41,7 @@ namespace Tests.Vr
         {
             using (VrScene s = new VrScene())
             {
-                s.EnterVr(true, 2.5f, 5f);
+                s.EnterVr(true, new Vector3(2.5f, 0, 2f));
                 GameObject button = VrScene.Place("UIRoot/Vr3DUI/gogo/start-stop-walk");
                 s.Gaze(VrScene.HouseProduct("101"), 60);
                 VrScene.Look(0, 180);
@@ -87,7 +87,7 @@ namespace Tests.Vr
         {
             using (VrScene s = new VrScene())
             {
-                s.EnterVr(true, 2.5f, 5f);
+                s.EnterVr(true, new Vector3(2.5f, 0, 2f));
                 GameObject sofa = VrScene.HouseProduct("101");
                 GameObject table = VrScene.HouseProduct("104");
                 string ui = "UIRoot/Vr3DUI/";
@@ -183,7 +183,7 @@ namespace Tests.Vr
         {
             using (VrScene s = new VrScene())
             {
-                s.EnterVr(true, 2.5f, 5f);
+                s.EnterVr(true, new Vector3(2.5f, 0, 2f));
                 s.LogIn();
                 GameObject sofa = VrScene.HouseProduct("101");
                 s.Gaze(sofa, 125);
@@ -321,7 +321,7 @@ namespace Tests.Vr
         {
             using (VrScene s = new VrScene())
             {
-                s.EnterVr(true, 2.5f, 5f);
+                s.EnterVr(true, new Vector3(2.5f, 0, 2f));
                 GameObject sofa = VrScene.HouseProduct("101");
                 Vector3 place = sofa.transform.position;
                 s.Gaze(sofa, 125);

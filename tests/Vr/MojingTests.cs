@@ -56,7 +56,7 @@ namespace Tests.Vr
                 GameObject lamp = VrScene.Product("Lamp", new Vector3(0.3f, 1, 2), "OnDesk", "104");
                 sofa.GetComponent<BaseTag>().attached.Add(lamp);
                 VrScene.Floor();
-                s.EnterVr(false, 0.1f, 0f);
+                s.EnterVr(false, new Vector3(0.1f, 0, 0));
                 VrScene.Look(25, 0);
                 s.Host.Frames(2);
                 Assert.True(VrController.Me.RayDown);
@@ -296,7 +296,7 @@ namespace Tests.Vr
         {
             using (VrScene s = new VrScene())
             {
-                s.EnterVr(true);
+                s.EnterVr(true, new Vector3(0, 0, -2));
                 GameObject wall = GameObject.Find("house_501/Rooms/Living/Wall");
                 VrScene.LookAt(wall);
                 s.Host.Frames(1);

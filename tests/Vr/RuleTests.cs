@@ -17,7 +17,7 @@ namespace Tests.Vr
         {
             GameObject sofa = VrScene.Product("Sofa", new Vector3(0, 0, 2), "OnFloor", id);
             VrScene.Floor();
-            s.EnterVr(false, 0.1f, 0f);
+            s.EnterVr(false, new Vector3(0.1f, 0, 0));
             VrScene.Look(25, 0);
             s.Host.Frames(1);
             VrScene.Key(KeyCode.K);

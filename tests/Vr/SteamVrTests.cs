@@ -18,7 +18,7 @@ namespace Tests.Vr
             {
                 VrScene.Floor();
                 SteamVRController vive = VrScene.SteamVr();
-                s.EnterVr(false, 1f, -2f);
+                s.EnterVr(false, new Vector3(1, 0, -2));
                 Assert.NotNull(GameObject.Find("[CameraRig](Clone)"));
                 Assert.NotNull(GameObject.Find("[SteamVR](Clone)"));
                 Assert.False(VrScene.Place("UIRoot/UICamera").activeSelf);

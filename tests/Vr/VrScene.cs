@@ -67,9 +67,9 @@ namespace Tests.Vr
             Host.Until(() => TbServerBridge.Singleton.P_IsUserLogIn);
         }
 
-        // The 3D scene with its Mojing VR parts (`vrscene mojing`), the design loaded when asked, the player moved by (dx, dz)
-        // from the design's check-in point, then VR entered by the 3D scene's VR button.
-        public void EnterVr(bool withDesign = false, float dx = 0f, float dz = 0f)
+        // The 3D scene with its Mojing VR parts (`vrscene mojing`), the design loaded when asked, the player walked to where
+        // the test stands (else the design's check-in point), then VR entered by the 3D scene's VR button.
+        public void EnterVr(bool withDesign = false, Vector3? stand = null)
         {
             Program.VrMojingScene();
             Host.Frames(2);
@@ -77,7 +77,10 @@ namespace Tests.Vr
             {
                 Design();
             }
-            Place("WorldRoot/Player").transform.position += new Vector3(dx, 0, dz);
+            if (stand != null)
+            {
+                Place("WorldRoot/Player").transform.position = stand.Value;
+            }
             Scene3D.Me.ConvertVirtual();
             Host.Frames(2);
         }
