@@ -45,10 +45,10 @@ public static partial class Program
         VrLook(VrF(p[0]), VrF(p[1]));
     }
 
-    // `vrlookat Path/To/Object`: the user turns the head to look at that object's collider.
+    // `vrlookat Path/To/Object` or `vrlookat x y z`: the user turns the head to look at that object's collider or a point.
     static void Verb_vrlookat(string args)
     {
-        VrLookAt(VrFind(args));
+        VrLookAt(VrPoint(args));
     }
 
     // `vrwalk dx dz`: the Mojing SDK's first-person controller moves the player by that much.
@@ -65,7 +65,7 @@ public static partial class Program
         GameObject target = VrFind(p[0]);
         for (int i = 0; i < int.Parse(p[1]); i++)
         {
-            VrLookAt(target);
+            VrLookAt(VrTarget(target));
             Frame();
         }
     }
@@ -128,8 +128,7 @@ public static partial class Program
     static void Verb_vraim(string args)
     {
         string[] p = args.Split(new[] { ' ' }, 2);
-        string[] xyz = p[1].Split(' ');
-        VrAim(p[0] == "left", xyz.Length == 3 ? new Vector3(VrF(xyz[0]), VrF(xyz[1]), VrF(xyz[2])) : VrTarget(VrFind(p[1])));
+        VrAim(p[0] == "left", VrPoint(p[1]));
     }
 
     // `vrshow Path/To/Object [| Component.member]`: the object's active state, position, rotation and layer, or a member.
@@ -185,10 +184,10 @@ public static partial class Program
     }
 
     // The head turned so that the gaze (and the controller's laser under it) points at the object's collider.
-    public static void VrLookAt(GameObject target)
+    public static void VrLookAt(Vector3 point)
     {
         Transform head = ScenePlace(VrHead).transform;
-        head.rotation = Quaternion.LookRotation(VrTarget(target) - head.position);
+        head.rotation = Quaternion.LookRotation(point - head.position);
     }
 
     public static void VrKey(KeyCode key)
@@ -251,6 +250,7 @@ public static partial class Program
         VrAdd<MojingInputManager>("WorldRoot/MojingRoot/IntegrateInputManager");
         VrInactive("WorldRoot/MojingRoot/MojingMain");
         VrAdd<VRCamera>("WorldRoot/MojingRoot/MojingMain");
+        VrAdd<Mojing1stController>("WorldRoot/Player").cameraRig = ScenePlace("WorldRoot/MojingRoot/MojingMain").transform;
         VrAdd<MojingVRHead>(VrHead);
         VrAdd<Camera>(VrHead + "/Main Camera");
         VrAdd<MojingEye>(VrHead + "/Main Camera");
@@ -568,10 +568,17 @@ public static partial class Program
     }
 
     // Where the user aims at an object: its collider's centre (a loaded product's collider may sit on a part).
-    static Vector3 VrTarget(GameObject go)
+    public static Vector3 VrTarget(GameObject go)
     {
         Collider c = go.GetComponent<Collider>() ?? go.GetComponentInChildren<Collider>();
         return c != null ? c.bounds.center : go.transform.position;
+    }
+
+    // "x y z", or the centre of the collider of the object at that path.
+    static Vector3 VrPoint(string args)
+    {
+        float[] n = args.Split(' ').Select(a => float.TryParse(a, NumberStyles.Float, CultureInfo.InvariantCulture, out float f) ? f : float.NaN).ToArray();
+        return n.Length == 3 && !n.Any(float.IsNaN) ? new Vector3(n[0], n[1], n[2]) : VrTarget(VrFind(args));
     }
 
     static ulong VrMask(string names)

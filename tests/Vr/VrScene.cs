@@ -130,7 +130,12 @@ namespace Tests.Vr
         // The head turned so that the gaze (and the laser under it) points at the object's collider.
         public static void LookAt(GameObject target)
         {
-            Program.VrLookAt(target);
+            Program.VrLookAt(Program.VrTarget(target));
+        }
+
+        public static void LookAt(Vector3 point)
+        {
+            Program.VrLookAt(point);
         }
 
         // The user keeps the gaze on an object (the head follows it while it moves) for some frames.
