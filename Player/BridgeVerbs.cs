@@ -9,9 +9,8 @@ using UnityEngine;
 
 public static partial class Program
 {
-    // `callwith Object.Method(args)`: like `Object.Method(args)`, but "a,b" fills a string[] parameter, {...} a JSONClass
-    // parameter or (by its constructor's parameter names) an object of the app's data types, and a last callback
-    // parameter gets one that prints "[callback] Method(arguments)".
+    // `callwith Object.Method(args)`: like `Object.Method(args)`, and a last callback parameter gets one that prints
+    // "[callback] Method(arguments)".
     static void Verb_callwith(string args)
     {
         int dot = args.IndexOf('.'), paren = args.IndexOf('(');
@@ -30,7 +29,7 @@ public static partial class Program
                 object[] call = new object[ps.Length];
                 for (int i = 0; i < values.Count; i++)
                 {
-                    call[i] = CallWithArg(values[i], ps[i].ParameterType);
+                    call[i] = Convert(values[i], ps[i].ParameterType);
                 }
                 if (withCallback)
                 {
@@ -58,17 +57,27 @@ public static partial class Program
         TSingleton<Network.Message>.Me.SendCommand(act, Network.HttpSendType.Get, param, data => PrintCallback(act, new[] { data }));
     }
 
-    // `static Type.Method(args)`: a script calls a public static method of the app (e.g. RCD.LoadAllTextFile()); the result
-    // is printed, and an IEnumerator runs as a coroutine on UIManagerController (as its LoadData starts RCD's).
+    // `static Type.Method(args)`: a script calls a public static method of the app (e.g. RCD.LoadAllTextFile()), or with
+    // `static Type.Singleton.Method(args)` a method of the object a static property gives (as the app's callers reach
+    // OblavelEMObject.Singleton); the result is printed, and an IEnumerator runs as a coroutine on UIManagerController.
     static void Verb_static(string args)
     {
         int paren = args.IndexOf('('), dot = args.LastIndexOf('.', paren);
-        Type type = App.GetType(args.Substring(0, dot));
+        string target = args.Substring(0, dot);
+        Type type = App.GetType(target);
+        object instance = null;
+        if (type == null)
+        {
+            int inner = target.LastIndexOf('.');
+            type = App.GetType(target.Substring(0, inner));
+            instance = type.GetProperty(target.Substring(inner + 1), BindingFlags.Public | BindingFlags.Static | BindingFlags.FlattenHierarchy).GetValue(null);
+            type = instance.GetType();
+        }
         string method = args.Substring(dot + 1, paren - dot - 1);
         List<string> values = SplitArgs(args.Substring(paren + 1, args.Length - paren - 2));
-        MethodInfo m = type.GetMethods(BindingFlags.Public | BindingFlags.Static).First(x => x.Name == method
+        MethodInfo m = type.GetMethods(BindingFlags.Public | (instance == null ? BindingFlags.Static : BindingFlags.Instance)).First(x => x.Name == method
             && x.GetParameters().Count(p => !p.IsOptional) <= values.Count && x.GetParameters().Length >= values.Count);
-        object ret = m.Invoke(null, m.GetParameters().Select((p, i) => i < values.Count ? CallWithArg(values[i], p.ParameterType) : p.DefaultValue).ToArray());
+        object ret = m.Invoke(instance, m.GetParameters().Select((p, i) => i < values.Count ? Convert(values[i], p.ParameterType) : p.DefaultValue).ToArray());
         if (ret is System.Collections.IEnumerator)
         {
             Find("UIManagerController").GetComponent<MonoBehaviour>().StartCoroutine((System.Collections.IEnumerator)ret);
@@ -83,51 +92,6 @@ public static partial class Program
     static void Verb_httphelper(string args)
     {
         new HttpHelper(args, (helper, res) => PrintCallback("HttpHelper", new object[] { res })).Send();
-    }
-
-    // Splits at the commas outside quotes and braces.
-    static List<string> SplitArgs(string text)
-    {
-        List<string> args = new List<string>();
-        int depth = 0, start = 0;
-        bool quoted = false;
-        for (int i = 0; i < text.Length; i++)
-        {
-            char ch = text[i];
-            quoted ^= ch == '"';
-            depth += quoted ? 0 : ch == '{' || ch == '[' ? 1 : ch == '}' || ch == ']' ? -1 : 0;
-            if (ch == ',' && !quoted && depth == 0)
-            {
-                args.Add(text.Substring(start, i - start).Trim());
-                start = i + 1;
-            }
-        }
-        if (text.Trim().Length > 0)
-        {
-            args.Add(text.Substring(start).Trim());
-        }
-        return args;
-    }
-
-    static object CallWithArg(string literal, Type type)
-    {
-        if (literal == "null")
-        {
-            return null;
-        }
-        if (type == typeof(string[]))
-        {
-            return literal.Trim('"').Split(',');
-        }
-        if (type == typeof(SimpleJSON.JSONClass))
-        {
-            return (SimpleJSON.JSONClass)SimpleJSON.JSONNode.Parse(literal);
-        }
-        if (literal.StartsWith("{"))
-        {
-            return Newtonsoft.Json.JsonConvert.DeserializeObject(literal, type);
-        }
-        return Convert(literal, type);
     }
 
     static Delegate Printer(Type delegateType, string name)

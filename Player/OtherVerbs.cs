@@ -26,17 +26,19 @@ public static partial class Program
     }
 
     // sceneobj Path/To/Object Type [field=value ...]: an object that the scene holds, with that script and its inspector values
-    // (set again on the same object when it holds the script already).
+    // (set again on the same object when it holds the script already). A path or value with spaces is quoted
+    // ("Scroll View/Viewport/Content"); a value is a literal as a call takes it (a field of an object type takes a path);
+    // the type is named as the code names it (Text, UI.Text, Oblavel.TbServerBridge).
     static void Verb_sceneobj(string args)
     {
-        string[] parts = args.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
-        Type type = App.GetType(parts[1]) ?? typeof(GameObject).Assembly.GetType("UnityEngine." + parts[1]);
-        GameObject go = Place(parts[0]);
+        List<string> parts = SplitWords(args);
+        Type type = SceneType(parts[1]);
+        GameObject go = Place(parts[0].Trim('"'));
         Component c = go.GetComponents<Component>().FirstOrDefault(type.IsInstanceOfType) ?? go.AddComponent(type);
-        for (int i = 2; i < parts.Length; i++)
+        for (int i = 2; i < parts.Count; i++)
         {
             string[] kv = parts[i].Split(new[] { '=' }, 2);
-            FieldInfo f = type.GetField(kv[0]);
+            FieldInfo f = SerializedField(type, kv[0]);
             if (f != null)
             {
                 f.SetValue(c, Convert(kv[1], f.FieldType));
@@ -47,7 +49,58 @@ public static partial class Program
                 p.SetValue(c, Convert(kv[1], p.PropertyType));
             }
         }
-        Console.WriteLine("[player] " + parts[0] + " holds " + type.Name);
+        Console.WriteLine("[player] " + parts[0].Trim('"') + " holds " + type.Name);
+    }
+
+    // A field that the inspector sets: public, or marked [SerializeField] (in the type or a base type).
+    static FieldInfo SerializedField(Type type, string name)
+    {
+        for (Type t = type; t != null; t = t.BaseType)
+        {
+            FieldInfo f = t.GetField(name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly);
+            if (f != null && (f.IsPublic || f.IsDefined(typeof(SerializeField))))
+            {
+                return f;
+            }
+        }
+        return null;
+    }
+
+    // A script type by its full name or the name the code uses (Text, UI.Text): the app's first, then the engine's and the plug-ins'.
+    static Type SceneType(string name)
+    {
+        foreach (Assembly a in new[] { App, typeof(GameObject).Assembly, typeof(SimpleJSON.JSONNode).Assembly })
+        {
+            Type t = a.GetType(name) ?? a.GetTypes().FirstOrDefault(x => x.FullName.EndsWith("." + name) && typeof(Component).IsAssignableFrom(x));
+            if (t != null)
+            {
+                return t;
+            }
+        }
+        throw new ArgumentException("no type " + name);
+    }
+
+    // Splits at the spaces outside quotes, brackets, braces and parentheses.
+    static List<string> SplitWords(string text)
+    {
+        List<string> words = new List<string>();
+        int depth = 0, start = 0;
+        bool quoted = false;
+        for (int i = 0; i <= text.Length; i++)
+        {
+            char ch = i < text.Length ? text[i] : ' ';
+            quoted ^= ch == '"';
+            depth += quoted ? 0 : "{[(".IndexOf(ch) >= 0 ? 1 : "}])".IndexOf(ch) >= 0 ? -1 : 0;
+            if (ch == ' ' && !quoted && depth == 0)
+            {
+                if (i > start)
+                {
+                    words.Add(text.Substring(start, i - start));
+                }
+                start = i + 1;
+            }
+        }
+        return words;
     }
 
     // roots: the scene roots that Util looks up by path, with their scripts (EntityManager on its own root, WorldRootController on WorldRoot).
@@ -69,54 +122,74 @@ public static partial class Program
     }
 
     // sharescene: the 3D scene's parts that the 360° share looks up: the main camera (with the occlusion camera) under the player
-    // root, the Scene3D panel with its HUD and its share-choice and share-platform buttons (wired as the scene wires them),
-    // the loading panel, and the cubemap maker.
+    // root, the Scene3D panel with its HUD, its door button (OpenDoor) and its share-choice and share-platform buttons (wired
+    // as the scene wires them), the loading panel with its download view, and the cubemap maker. Parts that another verb
+    // (scene3d, hud) placed already are kept.
     static void Verb_sharescene(string args)
     {
-        if (Util.PlayerRoot == null)
+        GameObject camera = Place("WorldRoot/Player/Camera");
+        if (camera.GetComponent<Camera>() == null)
         {
-            GameObject camera = Place("WorldRoot/Player/Camera");
             camera.tag = "MainCamera";
             camera.AddComponent<Camera>();
-            camera.AddComponent<IOCcam>();
         }
+        SceneAdd<IOCcam>(camera);
         GameObject panel = Place("UIRoot/UICamera/Scene3D");
-        panel.SetActive(false);
+        // a script that is new to the scene wakes once its children are there
+        bool newPanel = panel.GetComponent<Scene3D>() == null;
+        panel.SetActive(!newPanel && panel.activeSelf);
         Place("UIRoot/UICamera/Scene3D/ShuiYin");
         Place("UIRoot/UICamera/Scene3D/HUDButton/Hud");
         GameObject hudBtn = Place("UIRoot/UICamera/Scene3D/HUDButton/HudBtn");
-        hudBtn.AddComponent<CanvasGroup>();
-        hudBtn.AddComponent<HorizontalLayoutGroup>();
-        Place("UIRoot/UICamera/Scene3D/HUDButton/HudBtn/QuickGo").AddComponent<RectTransform>();
-        Scene3D scene = panel.AddComponent<Scene3D>();
+        SceneAdd<CanvasGroup>(hudBtn);
+        SceneAdd<HorizontalLayoutGroup>(hudBtn);
+        SceneAdd<RectTransform>(Place("UIRoot/UICamera/Scene3D/HUDButton/HudBtn/QuickGo"));
+        GameObject open = Place("UIRoot/UICamera/Scene3D/OpenDoor");
+        if (open.GetComponent<DoorLogic>() == null)
+        {
+            DoorLogic door = open.AddComponent<DoorLogic>();
+            SceneAdd<Button>(open).onClick.AddListener(door.OpenDoor);
+            open.SetActive(false);
+        }
+        Scene3D scene = SceneAdd<Scene3D>(panel);
         foreach (string space in new[] { "Space_0", "Space_1" })
         {
             GameObject button = Place("UIRoot/UICamera/Scene3D/ShareChoose/" + space);
-            button.AddComponent<Button>().onClick.AddListener(() => scene.Share360Choose(button));
+            if (button.GetComponent<Button>() == null)
+            {
+                button.AddComponent<Button>().onClick.AddListener(() => scene.Share360Choose(button));
+            }
         }
         foreach (string platform in new[] { "Platform_0", "Platform_1", "Platform_2", "Platform_3" })
         {
             GameObject button = Place("UIRoot/UICamera/Scene3D/SharePlatForm/" + platform);
-            button.AddComponent<Button>().onClick.AddListener(() => scene.SelectionPlatform(button));
+            if (button.GetComponent<Button>() == null)
+            {
+                button.AddComponent<Button>().onClick.AddListener(() => scene.SelectionPlatform(button));
+            }
         }
         Place("UIRoot/UICamera/Scene3D/ShareChoose").SetActive(false);
         Place("UIRoot/UICamera/Scene3D/SharePlatForm").SetActive(false);
-        Place("UIRoot/UICamera/Scene3D/HUDButton").AddComponent<HUDAnimator>();
-        panel.SetActive(true);
+        SceneAdd<HUDAnimator>(Place("UIRoot/UICamera/Scene3D/HUDButton"));
+        panel.SetActive(newPanel || panel.activeSelf);
 
         GameObject loading = Place("UIRoot/UICamera/LoadingPanel");
-        loading.SetActive(false);
+        bool newLoading = loading.GetComponent<LoadingPanel>() == null;
+        loading.SetActive(!newLoading && loading.activeSelf);
         Place("UIRoot/UICamera/LoadingPanel/LoadingImg/Img0");
         Place("UIRoot/UICamera/LoadingPanel/background");
         Place("UIRoot/UICamera/LoadingPanel/Bg");
+        GameObject download = Place("UIRoot/UICamera/LoadingPanel/Download");
+        SceneAdd<RectTransform>(download);
+        SceneAdd<CanvasGroup>(download);
         Place("UIRoot/UICamera/LoadingPanel/Download/CancelDownload");
-        Place("UIRoot/UICamera/LoadingPanel/Download/DownloadProgress/Value").AddComponent<Text>();
-        Place("UIRoot/UICamera/LoadingPanel/Download/DownloadProgress/Detail").AddComponent<Text>();
-        Place("UIRoot/UICamera/LoadingPanel/Download/DownloadProgress/ProgressBar1_bg").AddComponent<Image>();
-        loading.AddComponent<LoadingPanel>();
-        loading.SetActive(true);
+        SceneAdd<Text>(Place("UIRoot/UICamera/LoadingPanel/Download/DownloadProgress/Value"));
+        SceneAdd<Text>(Place("UIRoot/UICamera/LoadingPanel/Download/DownloadProgress/Detail"));
+        SceneAdd<Image>(Place("UIRoot/UICamera/LoadingPanel/Download/DownloadProgress/ProgressBar1_bg"));
+        SceneAdd<LoadingPanel>(loading);
+        loading.SetActive(newLoading || loading.activeSelf);
 
-        Place("CubemapMaker2").AddComponent<CubemapMaker2>();
+        SceneAdd<CubemapMaker2>(Place("CubemapMaker2"));
         Console.WriteLine("[player] share scene placed");
     }
 
@@ -130,7 +203,7 @@ public static partial class Program
     static readonly Dictionary<string, GameObject> s_Roots = new Dictionary<string, GameObject>();
 
     // The object at a path, made with its missing parents (a child is found even when hidden).
-    static GameObject Place(string path)
+    public static GameObject Place(string path)
     {
         return Lookup(path, true);
     }

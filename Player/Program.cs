@@ -3,7 +3,7 @@
 // first scene would hold them, points the app's server settings at the server, runs frames in real time and reads
 // commands from standard input:
 //   Object Method [arg]        UnitySendMessage, as the native app sends it
-//   Object.Method(arg, ...)    calls a public method of a component of that object with literal arguments
+//   Object.Method(arg, ...)    calls a public method of a component of that object with literal arguments (see Convert)
 //   Object.Member              prints a field or property of a component of that object
 //   frames N | quit
 //   <verb> [args]              a host verb (a device or the native side acting), written as `static void Verb_<verb>(string args)`
@@ -179,22 +179,26 @@ public static partial class Program
                 verb.Invoke(null, new object[] { line.Substring(word.Length).Trim() });
                 return true;
             }
+            // an object's path in quotes may hold spaces and dots: "Scroll View/Viewport".content
+            int close = line.StartsWith("\"") ? line.IndexOf('"', 1) : -1;
+            string quoted = close > 0 ? line.Substring(1, close - 1) : null;
+            line = close > 0 ? "_" + line.Substring(close + 1) : line;
             int paren = line.IndexOf('(');
             int dot = line.IndexOf('.');
             int space = line.IndexOf(' ');
             if (paren > 0 && dot > 0 && dot < paren && line.EndsWith(")"))
             {
-                Call(line.Substring(0, dot), line.Substring(dot + 1, paren - dot - 1), ParseArgs(line.Substring(paren + 1, line.Length - paren - 2)));
+                Call(quoted ?? line.Substring(0, dot), line.Substring(dot + 1, paren - dot - 1), SplitArgs(line.Substring(paren + 1, line.Length - paren - 2)));
             }
             else if (space > 0 && (dot < 0 || space < dot))
             {
                 string[] parts = line.Split(new[] { ' ' }, 3);
-                GameObject go = Find(parts[0]);
+                GameObject go = Find(quoted ?? parts[0]);
                 go.SendMessage(parts[1], parts.Length > 2 ? parts[2] : null);
             }
             else if (dot > 0)
             {
-                Print(line.Substring(0, dot), line.Substring(dot + 1));
+                Print(quoted ?? line.Substring(0, dot), line.Substring(dot + 1));
             }
             else
             {
@@ -230,14 +234,17 @@ public static partial class Program
             foreach (MethodInfo m in c.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static))
             {
                 ParameterInfo[] ps = m.GetParameters();
-                if (m.Name != method || ps.Count(p => !p.IsOptional) > args.Count || ps.Length < args.Count)
+                bool spread = ps.Length > 0 && ps[ps.Length - 1].IsDefined(typeof(ParamArrayAttribute)) && !(args.Count == ps.Length && args[args.Count - 1].StartsWith("["));
+                if (m.Name != method || ps.Count(p => !p.IsOptional && !p.IsDefined(typeof(ParamArrayAttribute))) > args.Count || (ps.Length < args.Count && !spread))
                 {
                     continue;
                 }
                 object[] values = new object[ps.Length];
                 for (int i = 0; i < ps.Length; i++)
                 {
-                    values[i] = i < args.Count ? Convert(args[i], ps[i].ParameterType) : ps[i].DefaultValue;
+                    // a params array takes the rest of the arguments, one by one
+                    string literal = spread && i == ps.Length - 1 ? "[" + string.Join(", ", args.Skip(i)) + "]" : i < args.Count ? args[i] : null;
+                    values[i] = literal != null ? Convert(literal, ps[i].ParameterType) : ps[i].DefaultValue;
                 }
                 object ret = m.Invoke(m.IsStatic ? null : c, values);
                 if (m.ReturnType != typeof(void))
@@ -298,37 +305,11 @@ public static partial class Program
         }
     }
 
-    static List<string> ParseArgs(string text)
-    {
-        List<string> args = new List<string>();
-        StringBuilder cur = new StringBuilder();
-        bool quoted = false, any = false;
-        foreach (char ch in text)
-        {
-            if (ch == '"')
-            {
-                quoted = !quoted;
-                any = true;
-                cur.Append(ch);
-            }
-            else if (ch == ',' && !quoted)
-            {
-                args.Add(cur.ToString().Trim());
-                cur.Clear();
-            }
-            else
-            {
-                cur.Append(ch);
-                any |= !char.IsWhiteSpace(ch);
-            }
-        }
-        if (any)
-        {
-            args.Add(cur.ToString().Trim());
-        }
-        return args;
-    }
-
+    // A literal of a command line as a value of the wanted type: null, "text", numbers, true/false, enum names, [a, b]
+    // (an array or list; a string list also as "a,b"), (x, y) or (x, y, z) (a Vector2 or Vector3; also "x y z"),
+    // {json} (a JSONClass, or an object of the app's data types by its JSON fields), WxH (a blank Texture2D of that
+    // size) or the path of an image file (a Texture2D of it), and the path of a scene object for a GameObject or a
+    // component of it (Transform included).
     static object Convert(string literal, Type type)
     {
         if (literal == "null")
@@ -343,16 +324,85 @@ public static partial class Program
         {
             return literal;
         }
+        bool listType = type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>);
+        Type element = type.IsArray ? type.GetElementType() : listType ? type.GetGenericArguments()[0] : null;
+        if (element != null && literal.StartsWith("[") && literal.EndsWith("]"))
+        {
+            return Collection(SplitArgs(literal.Substring(1, literal.Length - 2)).Select(item => Convert(item, element)).ToList(), type, element);
+        }
+        if (type == typeof(SimpleJSON.JSONClass) || type == typeof(SimpleJSON.JSONNode))
+        {
+            return SimpleJSON.JSONNode.Parse(literal);
+        }
+        if (literal.StartsWith("{"))
+        {
+            return Newtonsoft.Json.JsonConvert.DeserializeObject(literal, type);
+        }
+        if (element == typeof(string))
+        {
+            return Collection(literal.Split(',').Cast<object>().ToList(), type, element);
+        }
         if (type.IsEnum)
         {
             return Enum.Parse(type, literal.Substring(literal.LastIndexOf('.') + 1));
         }
-        if (type == typeof(Vector3))
+        if (type == typeof(Vector3) || type == typeof(Vector2))
         {
-            float[] v = literal.Split(' ').Select(s => float.Parse(s, CultureInfo.InvariantCulture)).ToArray();
-            return new Vector3(v[0], v[1], v[2]);
+            float[] v = literal.Trim('(', ')').Split(new[] { ' ', ',' }, StringSplitOptions.RemoveEmptyEntries)
+                .Select(s => float.Parse(s, CultureInfo.InvariantCulture)).ToArray();
+            return type == typeof(Vector2) ? (object)new Vector2(v[0], v[1]) : new Vector3(v[0], v[1], v.Length > 2 ? v[2] : 0f);
+        }
+        if (type == typeof(Texture2D) || type == typeof(Texture))
+        {
+            string[] size = literal.Split('x');
+            Texture2D texture = System.IO.File.Exists(literal) ? new Texture2D(2, 2) : new Texture2D(int.Parse(size[0]), int.Parse(size[1]));
+            if (System.IO.File.Exists(literal))
+            {
+                texture.LoadImage(System.IO.File.ReadAllBytes(literal));
+            }
+            texture.name = System.IO.Path.GetFileName(literal);
+            return texture;
+        }
+        if (typeof(Object).IsAssignableFrom(type))
+        {
+            GameObject go = Lookup(literal, false) ?? Find(literal);
+            return type == typeof(GameObject) ? (object)go : go.GetComponents<Component>().FirstOrDefault(type.IsInstanceOfType);
         }
         return System.Convert.ChangeType(literal, Nullable.GetUnderlyingType(type) ?? type, CultureInfo.InvariantCulture);
+    }
+
+    static object Collection(List<object> items, Type type, Type element)
+    {
+        Array array = Array.CreateInstance(element, items.Count);
+        for (int i = 0; i < items.Count; i++)
+        {
+            array.SetValue(items[i], i);
+        }
+        return type.IsArray ? array : Activator.CreateInstance(type, array);
+    }
+
+    // Splits at the commas outside quotes, brackets, braces and parentheses.
+    static List<string> SplitArgs(string text)
+    {
+        List<string> args = new List<string>();
+        int depth = 0, start = 0;
+        bool quoted = false;
+        for (int i = 0; i < text.Length; i++)
+        {
+            char ch = text[i];
+            quoted ^= ch == '"';
+            depth += quoted ? 0 : "{[(".IndexOf(ch) >= 0 ? 1 : "}])".IndexOf(ch) >= 0 ? -1 : 0;
+            if (ch == ',' && !quoted && depth == 0)
+            {
+                args.Add(text.Substring(start, i - start).Trim());
+                start = i + 1;
+            }
+        }
+        if (text.Trim().Length > 0)
+        {
+            args.Add(text.Substring(start).Trim());
+        }
+        return args;
     }
 
     // Prints the name and arguments of each event that a start component raises.
@@ -411,7 +461,7 @@ public static partial class Program
             return "\"" + (s.Length > 300 ? s.Substring(0, 300) + "..." : s) + "\"";
         }
         Type t = value.GetType();
-        if (t.IsPrimitive || t.IsEnum || value is decimal || value is Vector3 || value is Quaternion || value is Color)
+        if (t.IsPrimitive || t.IsEnum || value is decimal || value is Vector2 || value is Vector3 || value is Quaternion || value is Color)
         {
             return System.Convert.ToString(value, CultureInfo.InvariantCulture);
         }
@@ -430,8 +480,10 @@ public static partial class Program
         }
         IEnumerable<string> fields = t.GetFields(BindingFlags.Public | BindingFlags.Instance)
             .Select(f => f.Name + "=" + Format(f.GetValue(value), depth + 1));
+        // inherited properties too (each name once: the most derived one)
         IEnumerable<string> props = t.GetProperties(BindingFlags.Public | BindingFlags.Instance)
-            .Where(p => p.GetIndexParameters().Length == 0 && p.DeclaringType == t && p.GetMethod != null && p.GetMethod.IsPublic)
+            .Where(p => p.GetIndexParameters().Length == 0 && p.GetMethod != null && p.GetMethod.IsPublic)
+            .GroupBy(p => p.Name).Select(g => g.First())
             .Select(p => p.Name + "=" + FormatProperty(p, value, depth + 1));
         return t.Name + "{" + string.Join(", ", fields.Concat(props)) + "}";
     }
