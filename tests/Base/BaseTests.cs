@@ -34,8 +34,8 @@ namespace Tests.Base
         {
             using (Host host = new Host())
             {
-                TbServerBridge bridge = new GameObject("TbServerBridge").AddComponent<TbServerBridge>();
-                bridge.Set_ServerIp(host.Address);
+                Program.Start(host.Address, false);
+                TbServerBridge bridge = TbServerBridge.Singleton;
                 Assert.True(host.Until(() => bridge.P_IsServerBridgeInit));
                 string url = bridge.FormRequiredBaseUrl("get_house_rand");
                 Assert.StartsWith("http://" + host.Address + "/api/?act=get_house_rand&", url);

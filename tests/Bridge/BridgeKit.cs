@@ -1,4 +1,5 @@
-// Test helpers for the server bridge: the bridge on the Host (started, logged in) and a catch of one of its static events.
+// Test helpers for the server bridge: the app started as the Player starts it (the bridge pointed at the server, started,
+// logged in) and a catch of one of the bridge's static events.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -12,12 +13,11 @@ namespace Tests.Bridge
 {
     static class Kit
     {
-        // The bridge as the first scene holds it, pointed at the server before its first frame.
+        // The Player's start objects (the bridge among them), pointed at the server before their first frame.
         public static TbServerBridge New(string address)
         {
-            TbServerBridge bridge = new GameObject("TbServerBridge").AddComponent<TbServerBridge>();
-            bridge.Set_ServerIp(address);
-            return bridge;
+            Program.Start(address, false);
+            return TbServerBridge.Singleton;
         }
 
         public static TbServerBridge Start(Host host)

@@ -19,7 +19,7 @@ namespace Tests.Bridge
             using (Host host = new Host())
             {
                 Kit.Start(host);
-                UIManagerController ui = new GameObject("UIManagerController").AddComponent<UIManagerController>();
+                UIManagerController ui = UIManagerController.Me;
                 host.Frames(1);
                 TSingleton<UtilParam>.Me.current_3d_priv = null;
                 ui.get_3d_priv(SceneOpe.brands_project, Scene3D._3dPriv_OpenStates.ShowInScene);
@@ -39,7 +39,7 @@ namespace Tests.Bridge
         [Fact]
         public void B29_FeatureTableFromTheCsvAndFromThePackage()
         {
-            using (Host host = new Host(false))
+            using (Host host = new Host())
             {
                 string root = Path.Combine(Path.GetTempPath(), "apptests", Guid.NewGuid().ToString("N"));
                 Application.persistentDataPath = Path.Combine(root, "files");
@@ -60,15 +60,22 @@ namespace Tests.Bridge
                 Assert.Equal(new[] { false, true, false }, new[] { RCD.get_authority("品牌").recommend, RCD.get_authority("品牌").brand, RCD.get_authority("品牌").diy });
                 Assert.Null(RCD.get_authority("名称"));
 
-                // The build step: the table's package among the app's assets (SaveAllBinaryFileToPackage writes it at /yd_res).
+                // The build step: the table's package among the app's assets (SaveToFile makes its folder).
                 DataPackage package = new DataPackage(DataPackage.CompressMode.GZip);
                 package.WriteDataBlock(RecordAccess.WriteToMemory(RCD.m_authority.Values), "OpenAuthority");
-                string packed = Application.streamingAssetsPath + RCD.binaryPackagePath;
-                Directory.CreateDirectory(Path.GetDirectoryName(packed));
+                string packed = RCD.filepath.Replace("jar:file://", "").Replace("!/assets", "/StreamingAssets") + RCD.binaryPackagePath;
                 package.SaveToFile(packed);
-                RCD.m_authority.Clear();
-                new GameObject("runner").AddComponent<BackgroundWorker>().StartCoroutine(RCD.LoadAllBinaryFile_www());
-                Assert.True(host.Until(() => RCD.get_authority("自定义场景") != null));
+                try
+                {
+                    // The app's start: UIManagerController loads the table.
+                    RCD.m_authority.Clear();
+                    Program.Start(host.Address, false);
+                    Assert.True(host.Until(() => RCD.get_authority("自定义场景") != null));
+                }
+                finally
+                {
+                    File.Delete(packed);
+                }
                 Assert.True(RCD.get_authority("自定义场景").diy);
                 Assert.Equal(3, RCD.m_authority.Count);
             }
@@ -108,6 +115,8 @@ namespace Tests.Bridge
                 Color natural = TbUtils.HexToColor("C8A165");
                 Assert.Equal(new object[] { (Color)new Color32(200, 161, 101, 255), "C8A165", Color.white }, new object[] { natural, TbUtils.ColorToHex(natural), TbUtils.HexToColor("") });
                 Assert.Equal("a+b,c", new[] { "a b", "c" }.ConcatStringArrayWith(","));
+                Assert.Equal("a+b;c", new[] { "a b", "c" }.ConcatStringArrayWith(";"));
+                Assert.Equal("a b;c", new[] { "a b", "c" }.ConcatStringArrayNoEncodingWith(";"));
 
                 JSONNode work = JSONNode.Parse((string)Kit.Call(host, "_onGet_DesignWork_3DScene_Data_Json", () => bridge.Tb_Get_DesignWork_3DScene_Data("31"))[3]);
                 TbEmptyScene_UseBund_Depend_Obj used = TbUtils.Get_UseBund_DepObj(work["empty_scene"]["used_bunds"])[0];

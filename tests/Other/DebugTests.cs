@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -17,15 +18,21 @@ namespace Tests.Other
         [Fact]
         public void FpsOverlayIsWhiteAtSpeedAndRedBelowThirty()
         {
-            using (OtherHost h = new OtherHost(false))
+            using (OtherHost h = new OtherHost())
             {
-                ShowFPS fps = new GameObject("FPS").AddComponent<ShowFPS>();
-                fps.Show = true;
+                Program.Execute("sceneobj FPS ShowFPS Show=true");
+                ShowFPS fps = GameObject.Find("FPS").GetComponent<ShowFPS>();
                 RunFor(h, 0.7, 5);
                 Assert.Equal(Color.white, fps.FPSStyle.normal.textColor);
                 RunFor(h, 1.2, 60);
                 Assert.Equal(Color.red, fps.FPSStyle.normal.textColor);
                 Assert.Equal(40, fps.FPSStyle.fontSize);
+
+                // FPSTest has an id of its own: ShowFPS does not listen to the camera change that LoadingPanel listens to.
+                Dictionary<int, List<UtilEventHandler>> handlers = (Dictionary<int, List<UtilEventHandler>>)typeof(UtilGlobalEvent)
+                    .GetField("m_handlers", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(UtilGlobalEvent.Me);
+                Assert.Contains(handlers[(int)GlobalEvent.FPSTest], x => x.Target == fps);
+                Assert.DoesNotContain(handlers.GetValueOrDefault((int)GloablEvent.Camera_Change, new List<UtilEventHandler>()), x => x.Target == fps);
             }
         }
 
@@ -42,13 +49,13 @@ namespace Tests.Other
         [Fact]
         public void ErrorsGoOnScreenAndIntoTheLogFileUnderPersistentDataPath()
         {
-            using (OtherHost h = new OtherHost(false))
+            using (OtherHost h = new OtherHost())
             {
                 string dir = Application.persistentDataPath + "/yd_res/";
                 Directory.CreateDirectory(dir);
                 File.WriteAllText(dir + "outLog.txt", "old run");
                 Log.mLines.Clear();
-                new GameObject("Log").AddComponent<Log>();
+                Program.Execute("sceneobj Log Log");
                 h.Host.Frames(1);
                 Assert.False(File.Exists(dir + "outLog.txt"));
 
@@ -74,7 +81,8 @@ namespace Tests.Other
             using (OtherHost h = new OtherHost())
             {
                 h.LogIn();
-                Test test = new GameObject("Test").AddComponent<Test>();
+                Program.Execute("sceneobj Test Test");
+                Test test = GameObject.Find("Test").GetComponent<Test>();
                 h.Host.Frames(1);
                 h.Output();
 
@@ -113,7 +121,7 @@ namespace Tests.Other
         [Fact]
         public void DebugHotkeysOfUpdate2WriteTheFileAndRoundTripJson()
         {
-            using (OtherHost h = new OtherHost(false))
+            using (OtherHost h = new OtherHost())
             {
                 UIManagerController ui = UIManagerController.Me;
                 MethodInfo update2 = typeof(UIManagerController).GetMethod("Update2", BindingFlags.NonPublic | BindingFlags.Instance);
@@ -141,15 +149,14 @@ namespace Tests.Other
         [Fact]
         public void PointerAndDateLoggersWriteTheirLines()
         {
-            using (OtherHost h = new OtherHost(false))
+            using (OtherHost h = new OtherHost())
             {
-                new GameObject("Dater").AddComponent<TestScripts>();
+                Program.Execute("sceneobj Dater TestScripts");
                 Assert.Contains(h.Output(), l => l == "[Log] 16815.09:07:16");
 
-                GameObject list = new GameObject("List");
-                list.AddComponent<RectTransform>();
-                GameObject row = OtherHost.Place(list, "Row/Name");
-                NameButtonClick click = row.AddComponent<NameButtonClick>();
+                Program.Execute("sceneobj List RectTransform");
+                Program.Execute("sceneobj List/Row/Name NameButtonClick");
+                NameButtonClick click = GameObject.Find("List/Row/Name").GetComponent<NameButtonClick>();
                 h.Host.Frames(1);
                 h.Output();
                 click.OnPointerDown(new PointerEventData(null) { position = new Vector2(10, 10) });

@@ -48,15 +48,12 @@ namespace Tests.Other
         [Fact]
         public void SceneRootsAreHiddenAtStart()
         {
-            using (OtherHost h = new OtherHost(false))
+            using (OtherHost h = new OtherHost())
             {
-                GameObject world = new GameObject("WorldRoot");
-                GameObject entityRoot = OtherHost.Place(world, "EntityRoot");
-                OtherHost.Place(world, "Player/Camera");
-                new GameObject("EntityManager").AddComponent<EntityManager>();
-                world.AddComponent<WorldRootController>();
-                GameObject road = new GameObject("Road");
-                road.AddComponent<RoadDirection>();
+                Program.Execute("roots");
+                Program.Execute("sceneobj Road RoadDirection");
+                GameObject world = Program.Place("WorldRoot");
+                GameObject entityRoot = Program.Place("WorldRoot/EntityRoot");
                 h.Host.Frames(1);
 
                 Assert.False(world.activeSelf);

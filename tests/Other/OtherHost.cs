@@ -1,11 +1,10 @@
-// Test helpers of area H: the start objects as the first scene holds them, the console the app writes to, the keyboard,
-// and the objects of the 3D scene that the 360° share looks up (as the scene holds and wires them).
+// Test helpers of area H: the app started as the Player starts it, the console the app writes to, the keyboard, and the
+// scene objects placed with the Player's verbs (one copy of the scene-building).
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Oblavel;
-using Oblavel.HomeBarNative;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -17,23 +16,19 @@ namespace Tests.Other
         readonly StringWriter _out = new StringWriter();
         readonly TextWriter _console;
 
-        // A fresh engine: UIManagerController first (timer, event bus, workers), then the bridge and the native object,
-        // the bridge pointed at the server and started.
-        public OtherHost(bool withServer = true)
+        // A fresh engine and server, and the Player's start objects (UIManagerController first: timer, event bus, workers),
+        // after the bridge's app_login and the start's read of the feature-table package have answered.
+        public OtherHost()
         {
-            Host = new Host(withServer);
+            Host = new Host();
             _console = Console.Out;
             Console.SetOut(_out);
             Application.platform = RuntimePlatform.Android;
             QualitySettings.SetQualityLevel(2);
-            new GameObject("UIManagerController").AddComponent<UIManagerController>();
-            if (withServer)
-            {
-                new GameObject("TbServerBridge").AddComponent<TbServerBridge>();
-                new GameObject("TbHomeBarNativeObj").AddComponent<TbHomeBarNativeObj>();
-                TbServerBridge.Singleton.Set_ServerIp(Host.Address);
-                Host.Until(() => TbServerBridge.Singleton.P_IsServerBridgeInit);
-            }
+            Program.Start(Host.Address, false);
+            Host.Until(() => TbServerBridge.Singleton.P_IsServerBridgeInit
+                && (RCD.m_authority.Count > 0 || _out.ToString().Contains("Load Binary Record Data Package failed!")));
+            Output();
         }
 
         public void LogIn()
@@ -50,13 +45,11 @@ namespace Tests.Other
             return lines;
         }
 
-        // The keyboard: the key is down for the next frame.
+        // The keyboard (the Player's `key`): the key is down for the next frame.
         public void Key(KeyCode key)
         {
-            Input.SetKey(key, true);
-            Host.Frames(1);
-            Input.SetKey(key, false);
-            Host.Frames(1);
+            Program.Execute("key " + key);
+            Host.Frames(2);
         }
 
         public void Dispose()
@@ -65,72 +58,18 @@ namespace Tests.Other
             Host.Dispose();
         }
 
-        // The object at a path under a root, made with its missing parents.
+        // The object at a path under a scene root, made with its missing parents (the Player's placing).
         public static GameObject Place(GameObject root, string path)
         {
-            GameObject go = root;
-            foreach (string name in path.Split('/'))
-            {
-                Transform child = go.transform.Find(name);
-                if (child == null)
-                {
-                    child = new GameObject(name).transform;
-                    child.SetParent(go.transform, false);
-                }
-                go = child.gameObject;
-            }
-            return go;
+            return Program.Place(root.name + "/" + path);
         }
 
-        // The 3D scene's share parts: main camera with the occlusion camera under WorldRoot/Player, the Scene3D panel with its
-        // HUD, share-choice and share-platform buttons, the loading panel, and the cubemap maker.
+        // The Player's `sharescene`: the 3D scene's share parts.
         public Scene3D ShareScene()
         {
-            GameObject world = new GameObject("WorldRoot");
-            GameObject camera = Place(world, "Player/Camera");
-            camera.tag = "MainCamera";
-            camera.AddComponent<Camera>();
-            camera.AddComponent<IOCcam>();
-
-            GameObject panel = new GameObject("Scene3D");
-            panel.SetActive(false);
-            Place(panel, "ShuiYin");
-            Place(panel, "HUDButton/Hud");
-            GameObject hudBtn = Place(panel, "HUDButton/HudBtn");
-            hudBtn.AddComponent<CanvasGroup>();
-            hudBtn.AddComponent<HorizontalLayoutGroup>();
-            Place(panel, "HUDButton/HudBtn/QuickGo").AddComponent<RectTransform>();
-            Scene3D scene = panel.AddComponent<Scene3D>();
-            foreach (string name in new[] { "ShareChoose/Space_0", "ShareChoose/Space_1" })
-            {
-                GameObject button = Place(panel, name);
-                button.AddComponent<Button>().onClick.AddListener(() => scene.Share360Choose(button));
-            }
-            foreach (string name in new[] { "SharePlatForm/Platform_0", "SharePlatForm/Platform_1", "SharePlatForm/Platform_2" })
-            {
-                GameObject button = Place(panel, name);
-                button.AddComponent<Button>().onClick.AddListener(() => scene.SelectionPlatform(button));
-            }
-            Place(panel, "ShareChoose").SetActive(false);
-            Place(panel, "SharePlatForm").SetActive(false);
-            Place(panel, "HUDButton").AddComponent<HUDAnimator>();
-            panel.SetActive(true);
-
-            GameObject loading = new GameObject("LoadingPanel");
-            loading.SetActive(false);
-            Place(loading, "LoadingImg/Img0");
-            Place(loading, "background");
-            Place(loading, "Bg");
-            Place(loading, "Download/CancelDownload");
-            Place(loading, "Download/DownloadProgress/Value").AddComponent<Text>();
-            Place(loading, "Download/DownloadProgress/Detail").AddComponent<Text>();
-            Place(loading, "Download/DownloadProgress/ProgressBar1_bg").AddComponent<Image>();
-            loading.AddComponent<LoadingPanel>();
-            loading.SetActive(true);
-
-            new GameObject("CubemapMaker2").AddComponent<CubemapMaker2>();
+            Program.Execute("sharescene");
             Host.Frames(2);
-            return scene;
+            return Scene3D.Me;
         }
 
         public static void Tap(GameObject panel, string path)

@@ -92,32 +92,43 @@ namespace Tests.Other
                 Assert.False(LoadingPanel.Me.transform.Find("Download").gameObject.activeSelf);
             }
         }
+        // All rooms of a loaded design (house 501: living room, bedroom): this room, then the player goes to the next room's
+        // station, its products load, that room is captured, and the share platforms are offered.
         [Fact]
-        public void Share360OfAllRoomsCapturesThisRoomThenGoesToTheNextRoom()
+        public void Share360OfAllRoomsCapturesEachRoomOfTheLoadedDesign()
         {
             using (OtherHost h = new OtherHost())
             {
                 h.LogIn();
-                TSingleton<UtilParam>.Me.startOption = Start3DSceneOption.Start_DesignSet;
-                TSingleton<UtilParam>.Me.channel = 2;
-                Scene3D scene = h.ShareScene();
-                GameObject house = new GameObject("House");
-                foreach (string station in new[] { "zhandian-0", "zhandian-2", "zhandian-11", "zhandian-3" })
+                foreach (string verb in new[] { "world", "house", "hud", "sharescene", "scene3d" })
                 {
-                    GameObject zhan = OtherHost.Place(house, "men/" + station);
-                    zhan.layer = LayerMask.NameToLayer("DoorTrigger");
-                    zhan.transform.position = new Vector3(int.Parse(station.Split('-')[1]), 0f, 5f);
+                    Program.Execute(verb);
                 }
-                Util.SceneRoot = house;
-                scene.Share360();
+                int loads = 0;
+                On_DesignSet_Load_AllProducts_InChannel_Finished onLoaded = (set, channel, failed) => loads++;
+                TbDesignSet_SceneData_Obj._on_DesignSet_Load_AllProducts_InChannel_Finished += onLoaded;
+                try
+                {
+                    TbServerBridge.Singleton.TbCommand_To_Load_Scene("31", Start3DSceneOption.Start_DesignSet, EditOption.CanEdit, 0, false);
+                    Assert.True(h.Host.Until(() => loads == 1));
+                    h.Host.Frames(120);
+                    Scene3D scene = Scene3D.Me;
+                    scene.Share360();
+                    h.Output();
 
-                OtherHost.Tap(scene.gameObject, "ShareChoose/Space_1");
-                Assert.True(CubemapMaker2.Instance.is_All);
-                Assert.Equal(new[] { 0, 3 }, scene.SpaceId.ToArray());
-                Assert.True(h.Host.Until(() => Util.PlayerRoot.transform.position == new Vector3(0f, 0f, 5f)));
-                Assert.Equal(6, h.Output().Count(l => l.StartsWith("[Error] url upload=")));
-                Assert.True(scene.IsShare);
-                Util.SceneRoot = null;
+                    OtherHost.Tap(scene.gameObject, "ShareChoose/Space_1");
+                    Assert.True(CubemapMaker2.Instance.is_All);
+                    Assert.True(h.Host.Until(() => scene.transform.Find("SharePlatForm").gameObject.activeSelf));
+                }
+                finally
+                {
+                    TbDesignSet_SceneData_Obj._on_DesignSet_Load_AllProducts_InChannel_Finished -= onLoaded;
+                }
+                Assert.Equal(12, h.Output().Count(l => l.StartsWith("[Error] url upload=")));
+                Assert.Empty(Scene3D.Me.SpaceId);
+                Assert.False(Scene3D.Me.IsShare);
+                Assert.Equal(new Vector3(3.6f, 0f, -2f), Util.PlayerRoot.transform.position);
+                Assert.NotEqual("", Scene3D.Me.Share360Url);
             }
         }
     }

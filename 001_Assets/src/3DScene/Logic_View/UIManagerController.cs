@@ -64,6 +64,7 @@ public class UIManagerController : MonoBehaviour
 		}
 
         TbServerBridge._on_Load3DScene_Requested += this.onLoad3DSceneRequested;
+        LoadData();
 
     }
 

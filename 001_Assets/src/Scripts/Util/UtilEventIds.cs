@@ -10,6 +10,12 @@ public enum GloablEvent
     Camera_Change = 205,
 }
 
+// ShowFPS's own event (its handler stops the FPS check); Camera_Change's id has another meaning for LoadingPanel.
+public enum GlobalEvent
+{
+    FPSTest = 206,
+}
+
 public enum EventCode
 {
     ERROR_WHILE_INSTANCE_ONE_ENTITY = 100,

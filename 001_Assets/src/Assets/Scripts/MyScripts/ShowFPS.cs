@@ -34,7 +34,7 @@ namespace TestCenter.Utils
             TbDesignSet_SceneData_Obj._on_DesignSet_Load_AllProducts_InChannel_Finished += onDesignSetLoadAllProductsInChannelFinished;
 
             //当切换到户型大图之后，停止检测
-            TSingletonX<UtilGlobalEvent>.Me.RegisterEvent((int)GloablEvent.Camera_Change, onCameraChange);
+            TSingletonX<UtilGlobalEvent>.Me.RegisterEvent((int)GlobalEvent.FPSTest, onCameraChange);
         }
 
         void onCameraChange(object arg)

@@ -42,6 +42,7 @@ public class DataPackage
 
     public void SaveToFile(string path)
     {
+        Directory.CreateDirectory(Path.GetDirectoryName(path));
         using (BinaryWriter writer = new BinaryWriter(new GZipStream(File.Create(path), CompressionLevel.Optimal)))
         {
             writer.Write(m_blocks.Count);

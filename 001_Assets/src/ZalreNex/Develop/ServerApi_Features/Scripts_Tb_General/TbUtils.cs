@@ -31,7 +31,7 @@ namespace Oblavel
                 if (j == src.Length - 1)
                     sb.Append(WWW.EscapeURL(src[j], _finalEncod));   // 最后一个不用加","
                 else
-                    sb.Append(WWW.EscapeURL(src[j], _finalEncod) + ",");
+                    sb.Append(WWW.EscapeURL(src[j], _finalEncod) + withWhat);
             }
             return sb.ToString();
         }
@@ -47,7 +47,7 @@ namespace Oblavel
                 if (j == src.Length - 1)
                     sb.Append(src[j]);   // 最后一个不用加","
                 else
-                    sb.Append(src[j] + ",");
+                    sb.Append(src[j] + withWhat);
             }
             return sb.ToString();
         }
