@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using Oblavel;
 using UnityEngine;
 using Xunit;
@@ -21,11 +20,8 @@ namespace Tests.Native
         {
             using (NativeHost n = new NativeHost(false))
             {
-                // Scene3D never unsubscribes from this event: handlers of Scene3Ds that earlier tests destroyed are dropped.
-                typeof(TbUCamObj).GetField("_onTbScreenShotCompleted", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
                 string gallery = Path.Combine(Application.persistentDataPath, "gallery");
                 AndroidJavaObject.Answers["TbGetGalleryPath"] = gallery;
-                new GameObject("TbUCamObject").AddComponent<TbUCamObj>();
                 List<object> done = new List<object>();
                 Action<object> onShot = who => done.Add(who);
                 TbUCamObj._onTbScreenShotCompleted += onShot;
@@ -56,7 +52,6 @@ namespace Tests.Native
         {
             using (NativeHost n = new NativeHost(false))
             {
-                new GameObject("TbUCamObject").AddComponent<TbUCamObj>();
                 TbUCamObj cam = TbUCamObj.Singleton;
                 List<string> saved = new List<string>();
                 Action<string> onSaved = path => saved.Add(path);

@@ -26,7 +26,6 @@ namespace Tests.Native
 
         static OblavelEMObject StartChat(NativeHost n)
         {
-            new GameObject("OblavelEMObject").AddComponent<OblavelEMObject>();
             OblavelEMObject.Singleton.Initialize(false);
             n.Output();
             return OblavelEMObject.Singleton;
@@ -38,7 +37,6 @@ namespace Tests.Native
         {
             using (NativeHost n = new NativeHost(false))
             {
-                new GameObject("OblavelEMObject").AddComponent<OblavelEMObject>();
                 OblavelEMObject chat = OblavelEMObject.Singleton;
                 chat.Initialize(false);
                 Assert.Equal(new[]
@@ -74,7 +72,6 @@ namespace Tests.Native
         {
             using (NativeHost n = new NativeHost(false))
             {
-                new GameObject("OblavelEMObject").AddComponent<OblavelEMObject>();
                 OblavelEMObject chat = OblavelEMObject.Singleton;
                 chat.LogIn("h0_13800000001", "111111");
                 chat.SendTxtMessage("h0_13800000002", TbEmMsgChatType.Chat, "hi");

@@ -14,18 +14,16 @@ namespace Tests.Native
     {
         const string Bridge = "com.oblavel.tbhomebarnative.TbHomeBarNativeBridge.GetInstance.";
 
-        // D1: the server bridge's Awake reaches TbHomeBarNativeObj.Singleton, which makes the object the native side
-        // addresses and tells the Java bridge the activity, bundle id and data path.
+        // D1: at the start, the server bridge's Awake reaches TbHomeBarNativeObj.Singleton, the object the native side
+        // addresses, which tells the Java bridge the activity, bundle id and data path.
         [Fact]
         public void D1_HomeBarBridgeStartsWithItsContext()
         {
             using (NativeHost n = new NativeHost(false))
             {
-                new GameObject("TbServerBridge").AddComponent<TbServerBridge>();
-
                 GameObject obj = GameObject.Find("TbHomeBarNativeObj");
                 Assert.Same(obj.GetComponent<TbHomeBarNativeObj>(), TbServerBridge.Singleton.P_TbNativeObj);
-                List<string> calls = n.NativeCalls();
+                List<string> calls = n.StartCalls;
                 Assert.Contains("com.oblavel.tbhomebarnative.TbHomeBarNativeBridge.GetInstance()", calls);
                 Assert.Contains(Bridge + "SetContext(com.unity3d.player.UnityPlayer.currentActivity, \"com.oblavel.app\", \""
                     + Application.persistentDataPath + "\")", calls);
@@ -41,18 +39,13 @@ namespace Tests.Native
         {
             using (NativeHost n = new NativeHost(false))
             {
-                new GameObject("TbHomeBarNativeObj").AddComponent<TbHomeBarNativeObj>();
-                new GameObject("TbUCamObject").AddComponent<TbUCamObj>();
-                new GameObject("OblavelEMObject").AddComponent<OblavelEMObject>();
-                new GameObject("TbServerBridge").AddComponent<TbServerBridge>();
-
                 Assert.Same(TbHomeBarNativeObj.Singleton, TbHomeBarNativeObj.Singleton);
                 Assert.Same(TbUCamObj.Singleton, TbUCamObj.Singleton);
                 OblavelEMObject.Singleton.Initialize(false);
                 Assert.Single(UnityEngine.Object.FindObjectsOfType<TbHomeBarNativeObj>());
                 Assert.Single(UnityEngine.Object.FindObjectsOfType<TbUCamObj>());
                 Assert.Single(UnityEngine.Object.FindObjectsOfType<OblavelEMObject>());
-                List<string> calls = n.NativeCalls();
+                List<string> calls = n.StartCalls.Concat(n.NativeCalls()).ToList();
                 Assert.Single(calls, c => c.EndsWith("TbHomeBarNativeBridge.GetInstance()"));
                 Assert.Single(calls, c => c.EndsWith("TbUCamObject.GetInstance()"));
                 Assert.Single(calls, c => c.EndsWith("OblavelEMObject.GetTEMObjectInstance.Initialize()"));
@@ -265,7 +258,6 @@ namespace Tests.Native
                 OnNativeCallBack_ComeBackFrom_DetailPage_Product onBack = (obj, id) => seen.Add("back " + id);
                 TbServerBridge._on_Load3DScene_Requested += onLoad;
                 TbHomeBarNativeObj._OnNativeCallBack_ComeBackFrom_DetailPage_Product += onBack;
-                new GameObject("UIManagerController").AddComponent<UIManagerController>();
                 NativeHost.BuildScene3D();
                 n.NativeAppLogIn("13800000001", "111111");
                 try
@@ -439,7 +431,6 @@ namespace Tests.Native
         {
             using (NativeHost n = new NativeHost(false))
             {
-                new GameObject("TbUCamObject").AddComponent<TbUCamObj>();
                 TbUCamObj cam = TbUCamObj.Singleton;
                 TbHomeBarNativeObj bar = TbHomeBarNativeObj.Singleton;
                 n.Output();

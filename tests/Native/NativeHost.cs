@@ -1,5 +1,6 @@
-// Test helpers of the native bridge area: the start objects as the first scene holds them, the native app's own sign-in,
-// its envelope, the 3D scene objects a native command reaches, and the calls the Android stand-in received.
+// Test helpers of the native bridge area: the app started as the Player starts it, the native app's own sign-in, its
+// envelope and messages, the 3D scene objects a native command reaches (the Player's verb), and the calls the Android
+// stand-in received.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -8,7 +9,6 @@ using System.Net.Http;
 using System.Text.Json;
 using Oblavel;
 using UnityEngine;
-using UnityEngine.UI;
 
 namespace Tests.Native
 {
@@ -19,20 +19,24 @@ namespace Tests.Native
         readonly TextWriter _console;
         public string Session, MsgId, AuthCode;
 
-        // A fresh engine and server; the server bridge started (app_login answered) as after the first scene's Start.
+        // A fresh engine and server, and the Player's start objects (as the first scene holds them); with startBridge, after
+        // the server bridge's start (app_login answered).
         public NativeHost(bool startBridge = true)
         {
             Host = new Host();
             AndroidJavaObject.Answers.Clear();
             _console = Console.Out;
             Console.SetOut(_out);
+            Program.Start(Host.Address, false);
             if (startBridge)
             {
-                new GameObject("TbServerBridge").AddComponent<TbServerBridge>();
-                TbServerBridge.Singleton.Set_ServerIp(Host.Address);
                 Host.Until(() => TbServerBridge.Singleton.P_IsServerBridgeInit);
             }
+            StartCalls = NativeCalls();
         }
+
+        // The calls the device received while the start objects woke.
+        public readonly List<string> StartCalls;
 
         // What the app wrote since the last call: the log and each "[native] class.method(args)" line the device received.
         public List<string> Output()
@@ -69,46 +73,18 @@ namespace Tests.Native
                 + AuthCode + "\",\"is_login\":\"" + isLogin + "\",\"user_type\":\"" + userType + "\",\"param\":" + param + "}";
         }
 
-        // UnitySendMessage(objectName, method, text).
+        // UnitySendMessage(objectName, method, text), as the Player sends it.
         public void Native(string objectName, string method, string text)
         {
-            GameObject.Find(objectName).SendMessage(method, text);
+            Program.Execute(objectName + " " + method + " " + text);
         }
 
-        // The objects of the phone app's 3D scene that a native command's handler looks up: MainLogic and the
-        // single-product panel JhShowProInfoManager with the children its Awake finds.
+        // The Player's `native_scene` and `scene3d`: the objects of the phone app's 3D scene that a native command's handler
+        // looks up, and those that the 3D scene's load (UIManagerController's) looks up.
         public static void BuildScene3D()
         {
-            // MainLogic's own panels (its Start) are the goods panel's, not looked up here: it stays disabled.
-            new GameObject("MainLogic").AddComponent<MainLogic>().enabled = false;
-            Child(Child(new GameObject("WorldRoot"), "EntityRoot"), "Product");
-            GameObject panel = new GameObject("JhShowProInfoManager");
-            GameObject show = Child(panel, "Cancvas_SingleShow");
-            Child(panel, "start");
-            // The three views' scripts are fetched but not used by the panel's Awake; EquipView would stay subscribed to
-            // the bridge after the test (it never unsubscribes), so they are left out.
-            foreach (string view in new[] { "GroupView", "DateView", "EquipView" })
-            {
-                Child(show, view);
-            }
-            GameObject info = Child(show, "ProductInfoBg");
-            foreach (string text in new[] { "ProductNameTe", "BrandTe", "MaterialTe", "WeightTe", "SizeTe", "StyleTe", "ColorTe", "UserByTe" })
-            {
-                Child(info, text).AddComponent<Text>();
-            }
-            info.AddComponent<SingleShpwProductInfo>();
-            foreach (string button in new[] { "SingleViewBackBtn", "ProductDetailsBtn", "AddToShoppingCartBtn", "CollectTog" })
-            {
-                Child(show, button).AddComponent<Button>();
-            }
-            panel.AddComponent<JhShowProInfoManager>();
-        }
-
-        static GameObject Child(GameObject parent, string name)
-        {
-            GameObject go = new GameObject(name);
-            go.transform.SetParent(parent.transform);
-            return go;
+            Program.Execute("native_scene");
+            Program.Execute("scene3d");
         }
 
         public void Dispose()
