@@ -17,6 +17,10 @@ namespace UnityEngine
             {
                 throw new ArgumentException("The Object you want to instantiate is null.");
             }
+            if (!EngineLoop.OnMainThread("Instantiate"))
+            {
+                return null;
+            }
             GameObject source = original as GameObject ?? (original as Component)?.gameObject;
             if (source == null)
             {

@@ -43,7 +43,11 @@ namespace UnityEngine
             {
                 Console.Out.WriteLine(prefix + text);
             }
-            Application.RaiseLog(text, stackTrace ?? "", type);
+            // Unity's logMessageReceived is raised on the main thread only.
+            if (EngineLoop.IsMainThread)
+            {
+                Application.RaiseLog(text, stackTrace ?? "", type);
+            }
         }
     }
 

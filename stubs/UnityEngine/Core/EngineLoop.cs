@@ -10,6 +10,8 @@ namespace UnityEngine
         static readonly List<MonoBehaviour> s_Behaviours = new List<MonoBehaviour>();
         static readonly List<KeyValuePair<Object, float>> s_PendingDestroy = new List<KeyValuePair<Object, float>>();
         static readonly Queue<Action> s_Posted = new Queue<Action>();
+        // The thread that runs the frames (the last to Reset or Step): the scene is walked and changed on it only.
+        static int s_MainThread = Environment.CurrentManagedThreadId;
 
         // Set by Application.Quit; the Player stops when it sees it.
         public static bool QuitRequested
@@ -27,6 +29,7 @@ namespace UnityEngine
 
         public static void Step(float deltaTime = 1f / 60f)
         {
+            s_MainThread = Environment.CurrentManagedThreadId;
             Time.s_FrameCount++;
             Time.s_DeltaTime = deltaTime;
             Time.s_Time += deltaTime;
@@ -52,6 +55,23 @@ namespace UnityEngine
             Coroutines.RunPhase(true);
             RunPendingDestroys();
             Input.EndFrame();
+        }
+
+        internal static bool IsMainThread
+        {
+            get { return Environment.CurrentManagedThreadId == s_MainThread; }
+        }
+
+        // As in Unity, a scene call from another thread (a worker, the GC's finalizer) fails with an error and the caller
+        // goes on: nothing thrown there can end the process.
+        internal static bool OnMainThread(string api)
+        {
+            if (IsMainThread)
+            {
+                return true;
+            }
+            Debug.LogError(api + " can only be called from the main thread.");
+            return false;
         }
 
         static bool Live(MonoBehaviour mb)
@@ -135,6 +155,7 @@ namespace UnityEngine
 
         public static void Reset()
         {
+            s_MainThread = Environment.CurrentManagedThreadId;
             // An OnDestroy may make new objects (a spawning singleton asked for during teardown): they go too.
             for (int pass = 0; pass < 10 && s_Roots.Count > 0; pass++)
             {
@@ -169,6 +190,10 @@ namespace UnityEngine
 
         internal static void Register(GameObject go)
         {
+            if (!OnMainThread("Creating a GameObject"))
+            {
+                return;
+            }
             s_Roots.Add(go.transform);
         }
 
@@ -226,7 +251,7 @@ namespace UnityEngine
 
         internal static void ScheduleDestroy(Object obj, float delay)
         {
-            if (!Object.IsAlive(obj))
+            if (!Object.IsAlive(obj) || !OnMainThread("Destroy"))
             {
                 return;
             }
@@ -235,7 +260,7 @@ namespace UnityEngine
 
         internal static void DestroyNow(Object obj)
         {
-            if (!Object.IsAlive(obj))
+            if (!Object.IsAlive(obj) || !OnMainThread("DestroyImmediate"))
             {
                 return;
             }
@@ -260,7 +285,7 @@ namespace UnityEngine
         internal static void MarkDontDestroyOnLoad(Object target)
         {
             GameObject go = target as GameObject ?? (target as Component)?.gameObject;
-            if (go != null)
+            if (go != null && OnMainThread("DontDestroyOnLoad"))
             {
                 go.transform.root.m_GameObject.m_DontDestroyOnLoad = true;
             }
@@ -290,6 +315,10 @@ namespace UnityEngine
 
         internal static GameObject FindGameObject(string name)
         {
+            if (!OnMainThread("Find"))
+            {
+                return null;
+            }
             if (name.IndexOf('/') < 0)
             {
                 foreach (Transform t in Walk(true))
@@ -324,6 +353,10 @@ namespace UnityEngine
         internal static GameObject[] FindGameObjectsWithTag(string tag)
         {
             List<GameObject> list = new List<GameObject>();
+            if (!OnMainThread("FindGameObjectsWithTag"))
+            {
+                return list.ToArray();
+            }
             foreach (Transform t in Walk(true))
             {
                 if (t.m_GameObject.tag == tag)
@@ -337,6 +370,10 @@ namespace UnityEngine
         internal static Object[] FindObjects(Type type, bool firstOnly)
         {
             List<Object> list = new List<Object>();
+            if (!OnMainThread("FindObjectOfType"))
+            {
+                return list.ToArray();
+            }
             foreach (Transform t in Walk(true))
             {
                 if (type.IsInstanceOfType(t.m_GameObject))

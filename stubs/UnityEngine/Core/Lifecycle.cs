@@ -99,6 +99,10 @@ namespace UnityEngine
 
         internal static Component AddComponent(GameObject go, Type type)
         {
+            if (!EngineLoop.OnMainThread("AddComponent"))
+            {
+                return null;
+            }
             if (!Object.IsAlive(go))
             {
                 Debug.LogError("AddComponent on a destroyed GameObject.");

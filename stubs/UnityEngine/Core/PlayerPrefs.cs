@@ -46,7 +46,10 @@ namespace UnityEngine
         public static void SetString(string key, string value)
         {
             Values[key] = value;
-            File.WriteAllText(FilePath, JsonSerializer.Serialize(s_Values));
+            // Written whole and then renamed, so that another process of the app never reads a half-written file.
+            string temp = FilePath + "." + System.Guid.NewGuid().ToString("N");
+            File.WriteAllText(temp, JsonSerializer.Serialize(s_Values));
+            File.Move(temp, FilePath, true);
         }
     }
 }

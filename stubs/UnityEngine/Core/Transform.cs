@@ -134,7 +134,7 @@ namespace UnityEngine
 
         public void SetParent(Transform p, bool worldPositionStays)
         {
-            if (p == m_Parent)
+            if (p == m_Parent || !EngineLoop.OnMainThread("SetParent"))
             {
                 return;
             }
