@@ -30,7 +30,7 @@ public static partial class Program
     static void Verb_sceneobj(string args)
     {
         string[] parts = args.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
-        Type type = App.GetType(parts[1]) ?? typeof(GameObject).Assembly.GetType("UnityEngine." + parts[1]);
+        Type type = App.GetType(parts[1]) ?? typeof(ETCJoystick).Assembly.GetType(parts[1]) ?? typeof(GameObject).Assembly.GetType("UnityEngine." + parts[1]);
         GameObject go = Place(parts[0]);
         Component c = go.GetComponents<Component>().FirstOrDefault(type.IsInstanceOfType) ?? go.AddComponent(type);
         for (int i = 2; i < parts.Length; i++)
