@@ -18,6 +18,9 @@ namespace StandInServer
 {
     public sealed partial class ServerStandIn
     {
+        // upload_360img: each share's page and the faces it holds, in the order they came
+        readonly Dictionary<string, List<string>> _panoFaces = new Dictionary<string, List<string>>();
+
         Dictionary<string, Func<Req, JsonNode>> ActTable()
         {
             return new Dictionary<string, Func<Req, JsonNode>>
@@ -100,7 +103,8 @@ namespace StandInServer
                 ["order_info"] = r => Arr(MyOrders(r).Where(o => r.P("order_name") == null || S(o, "order_name") == r.P("order_name")).Select(OrderInfo)),
                 ["Confirm_order"] = ConfirmOrder,
                 // wall/floor material bundles
-                ["ab_relation"] = r => Arr(All("ab_relations").Select(a => With(Pick(a, "id", "name"), "s_list", new JsonArray()))),
+                // a relation's children are its categories, theirs the sub-categories (TbUtils.GetAbRelationNode reads s_list down)
+                ["ab_relation"] = r => Arr(All("ab_relations").Select(a => With(Pick(a, "id", "name"), "s_list", Arr(All("ab_cats").Where(c => S(c, "relation_id") == S(a, "id")).Select(c => Pick(c, "id", "name", "s_list")))))),
                 ["ab_cat"] = r => _db["ab_cats"],
                 ["relation_to_cat"] = r => Arr(All("ab_cats").Where(c => S(c, "relation_id") == r.P("relation_id")).Select(c => Pick(c, "id", "name", "s_list"))),
                 ["ab_list"] = AbList,
@@ -115,7 +119,7 @@ namespace StandInServer
                 ["work_detail"] = WorkDetail,
                 ["new_work_detail"] = NewWorkDetail,
                 ["get_work_space"] = r => Arr(Work(r.P("work_id"))["rooms"].AsArray().Select(m => new JsonObject { ["space_id"] = S(m, "space_id"), ["space_name"] = S(m, "name") })),
-                ["get_work_ab"] = r => With(Work(r.P("work_id"))["scene"].DeepClone().AsObject(), "camera_effect", ""),
+                ["get_work_ab"] = r => With(Work(r.P("work_id"))["scene"].DeepClone().AsObject(), "camera_effect", S(Work(r.P("work_id")), "camera_effect")),
                 ["up_work_json"] = UpWorkJson,
                 ["update_work"] = UpdateWork,
                 ["search_work"] = r => _db["lookups"]["query_list"],
@@ -640,7 +644,7 @@ namespace StandInServer
         {
             var o = AbObj(S(h, "house_id"), S(h, "name"), S(h, "ab"), "UnityEditor.SceneAsset", S(h, "house_img"), "0.00", null, S(h, "house_type_name"), "", h["deps"]);
             o["player_trans"] = h["player_trans"].DeepClone();
-            o["camera_effect"] = "";
+            o["camera_effect"] = S(h, "camera_effect");
             return o;
         }
 
@@ -875,18 +879,44 @@ namespace StandInServer
             return o;
         }
 
+        // The app posts a share's six faces one a request (CubemapMaker2.Send360ToServer), each with the work and room it
+        // shows: the faces of one work's room gather on one page, a face sent again replacing the older one.
         JsonNode Upload360(Req r)
         {
-            int n = ++_counter;
-            var page = new StringBuilder("<html><body>");
+            string share = "pano_" + r.P("work_id") + "_" + r.P("space_id");
+            if (!_panoFaces.TryGetValue(share, out var faces))
+            {
+                _panoFaces[share] = faces = new List<string>();
+            }
             foreach (var face in r.Files)
             {
-                string name = "pano_" + n + "_" + face.Key + ".jpg";
+                string name = share + "_" + face.Key + ".jpg";
                 _uploads[name] = face.Value;
+                if (!faces.Contains(name))
+                {
+                    faces.Add(name);
+                }
+            }
+            var page = new StringBuilder("<html><body>");
+            foreach (string name in faces)
+            {
                 page.Append("<img src=\"").Append(BaseUrl).Append("files/").Append(name).Append("\">");
             }
-            _uploads["pano_" + n + ".html"] = Encoding.UTF8.GetBytes(page.Append("</body></html>").ToString());
-            return new JsonObject { ["result"] = r.Files.Count > 0 ? 1 : 0, ["url"] = "pano_" + n + ".html" };
+            _uploads[share + ".html"] = Encoding.UTF8.GetBytes(page.Append("</body></html>").ToString());
+            return new JsonObject { ["result"] = r.Files.Count > 0 ? 1 : 0, ["url"] = share + ".html" };
+        }
+
+        // The images this server holds: each file its data names (with what the app wrote) and the pictures that the acts
+        // name after its goods, wall/floor bundles and materials. Uploads are served before this is asked.
+        bool HoldsImage(string name)
+        {
+            lock (_gate)
+            {
+                return _db.ToJsonString().Contains("\"" + name + "\"")
+                    || All("goods").Any(g => name == "goods_" + S(g, "goods_id") + ".png" || name == "goods_" + S(g, "goods_id") + "_1.png")
+                    || All("abs").Any(a => name == "ab_" + S(a, "ab_id") + ".png")
+                    || All("materials").Any(m => name == "material_" + S(m, "material_id") + ".png");
+            }
         }
 
         // ---- small helpers over the data ----

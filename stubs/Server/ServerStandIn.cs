@@ -268,7 +268,7 @@ namespace StandInServer
             {
                 return (Encoding.UTF8.GetBytes(string.Join("\n", lines) + "\n"), "application/octet-stream");
             }
-            return ext == ".png" || ext == ".jpg" ? (Png, "image/png") : (null, null);
+            return (ext == ".png" || ext == ".jpg") && HoldsImage(name) ? (Png, "image/png") : (null, null);
         }
 
         // The asset server's streamed models (WWWHelp.ResourceIP): a product's model JSON (a mesh and its collider mesh, their

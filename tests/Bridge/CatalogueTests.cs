@@ -95,6 +95,9 @@ namespace Tests.Bridge
                 TbServerBridge bridge = Kit.Start(host);
                 TbAbRelationNode[] relations = (TbAbRelationNode[])Kit.Call(host, "_onGetABRelation", bridge.Tb_GetABRelation)[3];
                 Assert.Equal(new[] { "Wall", "Floor", "Curtain", "Fabric" }, Array.ConvertAll(relations, r => r.P_Name));
+                TbAbRelationNode finishes = relations[0].P_SubNode[0];
+                Assert.Equal(new object[] { "Wall finishes", relations[0], "Paint,Wallpaper", finishes }, new object[] { finishes.P_Name, finishes.P_ParentNode,
+                    string.Join(",", Array.ConvertAll(finishes.P_SubNode, n => n.P_Name)), finishes.P_SubNode[1].P_ParentNode });
                 Assert.Equal(4, JSONNode.Parse((string)Kit.Call(host, "_onGetMattTexABCat", bridge.Tb_GetMattTexABCat)[3]).Count);
                 TbAbCategoryInfoLite[] floors = (TbAbCategoryInfoLite[])Kit.Call(host, "_onGetRelationToABCategory", () => bridge.Tb_RelationToABCategory("2"))[3];
                 Assert.Equal(new[] { "Oak boards", "Parquet" }, Array.ConvertAll(floors[0].P_Children, c => c.P_Name));

@@ -86,7 +86,7 @@ namespace Tests.Bridge
                 Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "goods_101.png".GetHashCode() + ".jpg")));
                 HTTPResponse2 cached = Download(host, url);
                 Assert.Equal(new object[] { false, first.Data }, new object[] { cached.IsSuccess, cached.Data });
-                HTTPResponse2 none = Download(host, "http://127.0.0.1:1/files/goods_101.png");
+                HTTPResponse2 none = Download(host, "http://" + host.Address + "/files/missing.png");
                 Assert.Equal(new object[] { false, null }, new object[] { none.IsSuccess, none.Data });
             }
         }

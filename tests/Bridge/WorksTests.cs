@@ -152,12 +152,15 @@ namespace Tests.Bridge
                 object[] work = Kit.Call(host, "_onGet_DesignWork_3DScene_Data_Json", () => bridge.Tb_Get_DesignWork_3DScene_Data("31", caller));
                 Assert.Equal(new object[] { "501", 3, caller }, new[] { JSONNode.Parse((string)work[3])["empty_scene"]["AB_id"].Value, JSONNode.Parse((string)work[3])["included_prod"].Count, work[4] });
                 Assert.NotNull(TSingleton<UtilParam>.Me.data);
+                Assert.Equal("http://" + host.Address + "/files/lut_warm.png", (string)work[5]);
 
                 object[] house = Kit.Call(host, "_onGet_AB_Detail_HouseEmptyScene", () => bridge.Tb_Get_AB_Detail_HouseEmptyScene("501", caller));
                 TbAssetBundle_Data_Obj scene = (TbAssetBundle_Data_Obj)house[3];
                 Assert.Equal(new object[] { "house_501", AssetType.SceneObj, 3, "1.6", caller },
                     new[] { scene.P_AB_Name, scene.P_Obj_Type, scene.P_Depend_Objs.Length, ((JSONNode)house[4])["posY"].Value, house[5] });
                 Assert.EndsWith("/files/house_501.unity3d", scene.P_File_URL);
+                string lut = (string)Kit.Call(host, "_onGet_AB_Detail_HouseEmptyScene", () => bridge.Tb_Get_AB_Detail_HouseEmptyScene("502", caller))[6];
+                Assert.True(HttpHelper.IsWebResourceAvailable(lut), lut);
 
                 TbAssetBundle_Data_Obj sofa = (TbAssetBundle_Data_Obj)Kit.Call(host, "_onGet_AB_Detail_Goods", () => bridge.Tb_Get_AB_Detail_Goods("101", caller))[3];
                 Assert.Equal(new object[] { "sofa_oak_2", AssetType.GameObj, true }, new object[] { sofa.P_AB_Name, sofa.P_Obj_Type, sofa.Pb_HasDependancy });

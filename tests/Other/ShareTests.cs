@@ -1,5 +1,6 @@
 using System.Linq;
 using System.Net.Http;
+using System.Text.RegularExpressions;
 using Oblavel;
 using UnityEngine;
 using Xunit;
@@ -32,7 +33,10 @@ namespace Tests.Other
                 Assert.Equal("0", LoadingPanel.Me.percent.text);
                 using (HttpClient http = new HttpClient())
                 {
-                    Assert.Contains("<img", http.GetStringAsync(scene.Share360Url).Result);
+                    // the six faces, posted one a request, all on the share's one page
+                    string[] faces = Regex.Matches(http.GetStringAsync(scene.Share360Url).Result, "<img src=\"([^\"]+)\"").Select(m => m.Groups[1].Value).ToArray();
+                    Assert.Equal(System.Enum.GetNames(typeof(EnumDir)), faces.Select(f => f.Split('_').Last().Replace(".jpg", "")));
+                    Assert.All(faces, f => Assert.True(http.GetAsync(f).Result.IsSuccessStatusCode));
                 }
 
                 OtherHost.Tap(scene.gameObject, "SharePlatForm/Platform_2");

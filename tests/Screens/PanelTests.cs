@@ -102,7 +102,7 @@ namespace Tests.Screens
 
                 bool? ok = null;
                 Texture2D tex = null;
-                ut.LoadTexture2DByPath("http://" + s.Host.Address + "/files/goods_1.png", (b, t) => { ok = b; tex = t; });
+                ut.LoadTexture2DByPath("http://" + s.Host.Address + "/files/goods_101.png", (b, t) => { ok = b; tex = t; });
                 Assert.True(s.Until(() => ok.HasValue));
                 Assert.True(ok.Value);
                 Assert.NotNull(tex);
