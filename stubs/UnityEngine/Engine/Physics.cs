@@ -1,4 +1,5 @@
-// Stand-in for Unity's physics: colliders with real world bounds, Physics.Raycast against those bounds, layers; no simulation.
+// Stand-in for Unity's physics: colliders with real world bounds, Physics.Raycast against a box or mesh collider's own
+// (oriented) box and against the world bounds of the others, layers; no simulation.
 using System;
 using System.Collections.Generic;
 
@@ -20,6 +21,13 @@ namespace UnityEngine
         internal virtual bool Hollow
         {
             get { return false; }
+        }
+
+        // The box in the object's own space that a ray meets, where the collider is one.
+        internal virtual bool LocalBox(out Bounds box)
+        {
+            box = new Bounds();
+            return false;
         }
     }
 
@@ -61,6 +69,12 @@ namespace UnityEngine
         public override Bounds bounds
         {
             get { return Renderer.WorldBounds(new Bounds(center, size), transform); }
+        }
+
+        internal override bool LocalBox(out Bounds box)
+        {
+            box = new Bounds(center, size);
+            return true;
         }
 
         void Fit()
@@ -117,6 +131,13 @@ namespace UnityEngine
         internal override bool Hollow
         {
             get { return !convex; }
+        }
+
+        internal override bool LocalBox(out Bounds box)
+        {
+            Mesh mesh = sharedMesh;
+            box = mesh == null ? new Bounds() : mesh.bounds;
+            return mesh != null;
         }
     }
 
@@ -309,7 +330,7 @@ namespace UnityEngine
             }
         }
 
-        // Every active, enabled collider in the mask whose world bounds the ray meets within maxDistance.
+        // Every active, enabled collider in the mask that the ray meets within maxDistance.
         static List<RaycastHit> Cast(Vector3 origin, Vector3 direction, float maxDistance, int layerMask)
         {
             List<RaycastHit> hits = new List<RaycastHit>();
@@ -335,7 +356,21 @@ namespace UnityEngine
                 return false;
             }
             direction = direction.normalized;
-            if (!HitBox(collider.bounds, origin, direction, collider.Hollow, out distance, out normal) || distance > maxDistance)
+            Bounds local;
+            Matrix4x4 toLocal = collider.transform.worldToLocalMatrix;
+            if (collider.LocalBox(out local) && toLocal.m33 != 0f)
+            {
+                // The ray in the collider's own space: the same parameter reaches the same point, so it is the world distance.
+                Vector3 o = toLocal.MultiplyPoint3x4(origin);
+                if (!HitBox(local, o, toLocal.MultiplyPoint3x4(origin + direction) - o, collider.Hollow, out distance, out normal) || distance > maxDistance)
+                {
+                    return false;
+                }
+                normal = new Vector3(toLocal.m00 * normal.x + toLocal.m10 * normal.y + toLocal.m20 * normal.z,
+                    toLocal.m01 * normal.x + toLocal.m11 * normal.y + toLocal.m21 * normal.z,
+                    toLocal.m02 * normal.x + toLocal.m12 * normal.y + toLocal.m22 * normal.z).normalized;
+            }
+            else if (!HitBox(collider.bounds, origin, direction, collider.Hollow, out distance, out normal) || distance > maxDistance)
             {
                 return false;
             }
