@@ -1,5 +1,6 @@
-// Host verbs for the 3D scene loading (area C): the scene's part (the objects a scene file would hold) and a look at
-// the objects that a load put into the scene.
+// Host verbs for the 3D scene loading (area C): the 3D scene's part (the objects its scene file would hold) and a look at
+// the objects that a load put into the scene. Houses and products themselves come from the server's bundles through the
+// app's load path (TbServerBridge.TbCommand_To_Load_Scene).
 using System;
 using UnityEngine;
 using UnityEngine.UI;
@@ -7,22 +8,57 @@ using Object = UnityEngine.Object;
 
 public static partial class Program
 {
-    // `scene3d`: the app's scene objects that the 3D-scene load looks up: the world root (player, its main camera with the
-    // colour effect, touch root, entity roots) and the UI root (the loading panel with the children its Awake finds, the
-    // design and guidance panels, the catalogue's MainLogic). The first scene keeps them and the start objects across the
-    // 3D scene's load (LoadSceneMode.Single), and its UIManagerController (with its message tip), made after them,
-    // registers the panels (in its Awake).
+    // `scene3d`: what the 3D scene holds: the world root (the player with the CharacterController and its main camera 1.6 m
+    // up with the occlusion and colour effects, the touch root, the move and rotate gizmos with their handles on layer
+    // MoveController, the entity roots), the safety plane that LoadingPanel puts under the house (NewPlaneForPlayer, a
+    // trigger box with NewPlaneForResetPlayer) and the UI root (the loading panel with the children its Awake finds, the design and
+    // guidance panels, the layout converter, and the 3D HUD). The first scene keeps them and the start objects across the
+    // house's load (LoadSceneMode.Single). Its UIManagerController takes the place of the start one (whose OnDestroy
+    // clears the global events, so it goes before the panels register theirs) and registers the panels in its Awake.
     static void Verb_scene3d(string args)
     {
+        Scene3D();
+        Console.WriteLine("[player] scene3d: WorldRoot (Player/Camera, EasyTouch, TranController, RotationController, EntityRoot), "
+            + "UIRoot/UICamera (LoadingPanel, DesignUI, GuidancePanel, AddEntity, Scene3D, TouchPad), UIManagerController");
+    }
+
+    public static void Scene3D()
+    {
+        GameObject old = GameObject.Find("/UIManagerController");
+        if (old != null)
+        {
+            Object.DestroyImmediate(old);
+        }
+        GameObject player = ScenePlace("WorldRoot/Player");
+        player.tag = "Player";
+        SceneAdd<CharacterController>(player).center = new Vector3(0f, 1f, 0f);
         GameObject camera = ScenePlace("WorldRoot/Player/Camera");
         camera.tag = "MainCamera";
         SceneAdd<Camera>(camera);
+        SceneAdd<IOCcam>(camera);
         SceneAdd<AmplifyColorEffect>(camera);
-        SceneAdd<CharacterController>(camera.transform.parent.gameObject);
-        ScenePlace("WorldRoot/EasyTouch");
+        camera.transform.localPosition = new Vector3(0f, 1.6f, 0f);
+        SceneAdd<EasyTouch>(ScenePlace("WorldRoot/EasyTouch"));
+        foreach (string handle in new[] { "Move", "X", "Y", "Z", "Rotation" })
+        {
+            GameObject h = SceneBox("WorldRoot/TranController/" + handle, Vector3.one * 0.1f, "MoveController");
+            SceneAdd<MeshRenderer>(ScenePlace("WorldRoot/TranController/" + handle + "/render")).sharedMaterial = new Material(Shader.Find("Standard"));
+        }
+        foreach (string handle in new[] { "Forward", "Left", "Right" })
+        {
+            SceneBox("WorldRoot/RotationController/" + handle, new Vector3(0.2f, 0.05f, 0.2f), "MoveController");
+        }
         ScenePlace("WorldRoot/EntityRoot/Product");
         ScenePlace("WorldRoot/SceneEntity");
+        GameObject plane = ScenePlace("NewPlaneForPlayer");
+        BoxCollider box = SceneAdd<BoxCollider>(plane);
+        box.size = new Vector3(200f, 1f, 200f);
+        box.center = new Vector3(0f, -0.5f, 0f);
+        box.isTrigger = true;
+        SceneAdd<Rigidbody>(plane).isKinematic = true;
+        SceneAdd<NewPlaneForResetPlayer>(plane);
         SceneAdd<Camera>(ScenePlace("UIRoot/UICamera"));
+        SceneAdd<designconvert>(ScenePlace("UIRoot"));
         GameObject panel = ScenePlace("UIRoot/UICamera/LoadingPanel");
         for (int i = 0; i < 12; i++)
         {
@@ -40,10 +76,7 @@ public static partial class Program
         SceneAdd<LoadingPanel>(panel);
         SceneAdd<DesignUI>(ScenePlace("UIRoot/UICamera/DesignUI"));
         SceneAdd<GuidancePanel>(ScenePlace("UIRoot/UICamera/GuidancePanel"));
-        if (MainLogic.Instance == null)
-        {
-            ScenePlace("UIRoot/UICamera/AddEntity").AddComponent<MainLogic>().enabled = false;
-        }
+        Hud3D();
         foreach (Transform t in Object.FindObjectsOfType<Transform>())
         {
             if (t.parent == null)
@@ -51,19 +84,29 @@ public static partial class Program
                 Object.DontDestroyOnLoad(t.gameObject);
             }
         }
-        GameObject old = GameObject.Find("/UIManagerController");
-        if (old != null)
-        {
-            Object.DestroyImmediate(old);
-        }
-        Object.DontDestroyOnLoad(new GameObject("UIManagerController"));
+        GameObject manager = new GameObject("UIManagerController");
+        Object.DontDestroyOnLoad(manager);
         SceneAdd<Text>(ScenePlace("UIManagerController/UI/EffectMessageTip/Text"));
-        GameObject.Find("/UIManagerController").AddComponent<UIManagerController>();
-        Console.WriteLine("[player] scene3d: WorldRoot, UIRoot/UICamera/{LoadingPanel, DesignUI, GuidancePanel}, UIManagerController");
+        ScenePlace("UIManagerController/UICamera/WallBg").SetActive(false);
+        manager.AddComponent<UIManagerController>();
+    }
+
+    // A placeholder box (mesh, renderer, box collider) at that path, on a layer.
+    static GameObject SceneBox(string path, Vector3 size, string layer)
+    {
+        GameObject go = ScenePlace(path);
+        GameObject cube = GameObject.CreatePrimitive(PrimitiveType.Cube);
+        SceneAdd<MeshFilter>(go).sharedMesh = cube.GetComponent<MeshFilter>().sharedMesh;
+        SceneAdd<MeshRenderer>(go).sharedMaterial = new Material(Shader.Find("Standard"));
+        SceneAdd<BoxCollider>(go);
+        Object.DestroyImmediate(cube);
+        go.transform.localScale = size;
+        go.layer = LayerMask.NameToLayer(layer);
+        return go;
     }
 
     // `objects [Root/Path]`: the scene's root objects (or the one at that path, hidden children included) with their
-    // children: position, rotation, scale, layer, material, scripts and text.
+    // children: position, rotation, scale, layer, tag, material, scripts and text.
     static void Verb_objects(string args)
     {
         string[] path = args.Split(new[] { '/' }, 2);
@@ -84,7 +127,8 @@ public static partial class Program
         string material = r == null || r.sharedMaterial == null ? "" : " material=" + r.sharedMaterial.name;
         string scripts = string.Join(",", Array.ConvertAll(t.GetComponents<MonoBehaviour>(), m => m.GetType().Name));
         Console.WriteLine("[player] " + new string(' ', depth * 2) + t.name + (t.gameObject.activeSelf ? "" : " (inactive)") + " pos=" + t.position
-            + " rot=" + t.eulerAngles + " scale=" + t.localScale + " layer=" + LayerMask.LayerToName(t.gameObject.layer) + material
+            + " rot=" + t.eulerAngles + " scale=" + t.localScale + " layer=" + LayerMask.LayerToName(t.gameObject.layer)
+            + (t.tag != "Untagged" ? " tag=" + t.tag : "") + material
             + (scripts.Length > 0 ? " scripts=" + scripts : "") + (text != null ? " text=\"" + text.text + "\"" : ""));
         foreach (Transform child in t)
         {

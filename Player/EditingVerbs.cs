@@ -1,20 +1,16 @@
-// Host verbs for the editing jobs (area E): the scene objects the 3D scene and its HUD hold (world roots, the rooms of house
-// 501 built into its loaded scene, what a product's bundle holds), and the devices (touch, mouse, UI pointer).
+// Host verbs for the editing jobs (area E): the 3D scene's HUD as its prefab holds it (built by `scene3d`), the NGUI size
+// panel and the scene-attached move gizmo, and the devices: touch, mouse, the UI pointer, sliders and popups, the player's
+// walk. Houses and products come from the server's bundles through the app's load path.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
-using Oblavel;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using Object = UnityEngine.Object;
 
 public static partial class Program
 {
-    static readonly Dictionary<string, string[]> s_EdModels = new Dictionary<string, string[]>();
-    static bool s_EdHouseHooked;
-
     static float[] EdNumbers(string args)
     {
         return args.Split(new[] { ' ', ',' }, StringSplitOptions.RemoveEmptyEntries)
@@ -22,421 +18,200 @@ public static partial class Program
     }
 
     // A screen point from "sx sy" or from a world point "x y z" (where the main camera sees it).
-    static Vector2 EdScreen(float[] n, int at)
+    public static Vector2 ScreenPoint(float[] n)
     {
-        return n.Length - at >= 3 ? (Vector2)Util.MainCamera.WorldToScreenPoint(new Vector3(n[at], n[at + 1], n[at + 2])) : new Vector2(n[at], n[at + 1]);
+        return n.Length >= 3 ? (Vector2)Util.MainCamera.WorldToScreenPoint(new Vector3(n[0], n[1], n[2])) : new Vector2(n[0], n[1]);
     }
 
-    static GameObject EdNode(GameObject parent, string path)
-    {
-        Transform t = parent == null ? null : parent.transform;
-        GameObject go = null;
-        foreach (string name in path.Split('/'))
-        {
-            Transform next = t == null ? (GameObject.Find(name) != null ? GameObject.Find(name).transform : null) : t.Find(name);
-            go = next != null ? next.gameObject : new GameObject(name);
-            if (next == null && t != null)
-            {
-                go.transform.SetParent(t, false);
-            }
-            t = go.transform;
-        }
-        return go;
-    }
-
-    // An object by name or path from a scene root (inactive objects below the root included).
-    static GameObject EdFind(string path)
+    // An object by its path from a scene root (hidden ones included).
+    public static GameObject Path(string path)
     {
         int slash = path.IndexOf('/');
-        GameObject root = GameObject.Find(slash < 0 ? path : path.Substring(0, slash));
+        GameObject root = GameObject.Find("/" + (slash < 0 ? path : path.Substring(0, slash)));
         Transform found = root == null ? null : slash < 0 ? root.transform : root.transform.Find(path.Substring(slash + 1));
         return found != null ? found.gameObject : Find(path);
     }
 
-    static T EdPart<T>(GameObject go) where T : Component
+    // The 3D scene's HUD under UIRoot/UICamera: the add-furniture panel (AddEntity with the catalogue MainLogic, its tree of
+    // category lists and thumbnail grids with their cells, the side bar's Furniture/Brand/Collect tabs, the category button
+    // templates its Inst_RButton and Inst_CNButton name), Scene3D with the edit toolbar (EditorTool and its buttons, the
+    // copy button, the comment box), the HUD's button row (HUDButton/HudBtn, shown per the 3D permissions), the message box, the rotation dial with its angle slider, the open-door button, the
+    // wall and curtain cancel buttons with their tiling sliders, the room list (QuickGo), the look-around touch pad and the
+    // joysticks (EasyTouchControls).
+    static void Hud3D()
     {
-        T c = go.GetComponent<T>();
-        return c != null ? c : go.AddComponent<T>();
-    }
-
-    static GameObject EdBox(GameObject parent, string path, Vector3 position, Quaternion rotation, Vector3 scale, string layer)
-    {
-        GameObject go = EdNode(parent, path);
-        GameObject cube = GameObject.CreatePrimitive(PrimitiveType.Cube);
-        EdPart<MeshFilter>(go).sharedMesh = cube.GetComponent<MeshFilter>().sharedMesh;
-        EdPart<MeshRenderer>(go).sharedMaterial = new Material(Shader.Find("Standard"));
-        EdPart<BoxCollider>(go);
-        Object.DestroyImmediate(cube);
-        go.transform.position = position;
-        go.transform.rotation = rotation;
-        go.transform.localScale = scale;
-        go.layer = LayerMask.NameToLayer(layer);
-        return go;
-    }
-
-    // world: the 3D scene's roots as Util finds them: WorldRoot/Player (CharacterController, tag Player) with its Camera
-    // (MainCamera, occlusion and colour effect, 1.6 m up), WorldRoot/EasyTouch, the gizmos TranController and
-    // RotationController (handles on layer MoveController), WorldRoot/EntityRoot/Product, UIRoot/UICamera; the screen
-    // turned landscape as the 3D scene is.
-    static void Verb_world(string args)
-    {
-        Screen.SetResolution(1920, 1080, true);
-        GameObject world = EdNode(null, "WorldRoot");
-        GameObject player = EdNode(world, "Player");
-        player.tag = "Player";
-        EdPart<CharacterController>(player);
-        player.transform.position = new Vector3(0f, 0f, -2f);
-        GameObject camera = EdNode(player, "Camera");
-        camera.tag = "MainCamera";
-        EdPart<Camera>(camera);
-        EdPart<IOCcam>(camera);
-        EdPart<AmplifyColorEffect>(camera);
-        camera.transform.localPosition = new Vector3(0f, 1.6f, 0f);
-        EdPart<EasyTouch>(EdNode(world, "EasyTouch"));
-        foreach (string handle in new[] { "Move", "X", "Y", "Z", "Rotation" })
+        const string add = "UIRoot/UICamera/AddEntity";
+        SceneAdd<Canvas>(ScenePlace(add));
+        SceneAdd<RectTransform>(ScenePlace(add + "/Tree"));
+        SceneAdd<TreeAnimator>(ScenePlace(add + "/Tree"));
+        SceneAdd<Text>(ScenePlace(add + "/Tree/SpaceName/Text"));
+        SceneAdd<Image>(ScenePlace(add + "/Tree/SpaceName/Image/pic"));
+        SceneAdd<Button>(ScenePlace(add + "/Tree/SpaceName/Image"));
+        foreach (string list in new[] { "Goods", "AB", "Collect", "Brand" })
         {
-            GameObject h = EdBox(world, "TranController/" + handle, Vector3.zero, Quaternion.identity, Vector3.one * 0.1f, "MoveController");
-            EdPart<MeshRenderer>(EdNode(h, "render")).sharedMaterial = new Material(Shader.Find("Standard"));
+            SceneAdd<RectTransform>(ScenePlace(add + "/Tree/NamePanel_" + list + "/BG"));
+            ScenePlace(add + "/Tree/NamePanel_" + list + "/BG/Grid");
+            SceneAdd<ScrollRect>(ScenePlace(add + "/Tree/TexturePanel_" + list));
+            SceneAdd<RectTransform>(ScenePlace(add + "/Tree/TexturePanel_" + list + "/TextureBG"));
         }
-        foreach (string handle in new[] { "Forward", "Left", "Right" })
+        SceneAdd<RectTransform>(ScenePlace(add + "/Tree/NamePanel_AB/Finish"));
+        ScenePlace(add + "/Tree/PicPanel_Brand/Grid");
+        for (int i = 0; i < 6; i++)
         {
-            EdBox(world, "RotationController/" + handle, Vector3.zero, Quaternion.identity, new Vector3(0.2f, 0.05f, 0.2f), "MoveController");
+            GameObject cell = ScenePlace(add + "/Tree/TexturePanel_Goods/TextureBG/" + i);
+            SceneAdd<RectTransform>(cell);
+            SceneAdd<Button>(cell);
+            DragInstanceButton drag = SceneAdd<DragInstanceButton>(cell);
+            drag.childImage = SceneAdd<Image>(ScenePlace(add + "/Tree/TexturePanel_Goods/TextureBG/" + i + "/Image"));
+            drag.childText = SceneAdd<Text>(ScenePlace(add + "/Tree/TexturePanel_Goods/TextureBG/" + i + "/Text"));
+            GameObject swatch = ScenePlace(add + "/Tree/TexturePanel_AB/TextureBG/mat" + i);
+            SceneAdd<RectTransform>(swatch);
+            SceneAdd<Image>(swatch);
+            ShowColorMatButton mat = SceneAdd<ShowColorMatButton>(swatch);
+            mat.childImage = SceneAdd<Image>(ScenePlace(add + "/Tree/TexturePanel_AB/TextureBG/mat" + i + "/Image"));
+            mat.childText = SceneAdd<Text>(ScenePlace(add + "/Tree/TexturePanel_AB/TextureBG/mat" + i + "/Text"));
         }
-        EdNode(world, "EntityRoot/Product");
-        EdPart<Camera>(EdNode(null, "UIRoot/UICamera"));
-        Console.WriteLine("[player] world built");
-    }
-
-    // house: house 501's scene content, built into the scene root when its load completes: living room (6 x 6 m at the
-    // origin, tag 客厅), dining room (west, 餐厅), bedroom (east, 主卧), walls 0.1 m thick with their up axis into the room,
-    // ceiling, the curtain, the door between living room and bedroom with a stand zone on each side, the layout markers;
-    // then what LoadingPanel does once the scene is in: Util.SceneRoot, tap components by layer, IntelligenceLayout.
-    static void Verb_house(string args)
-    {
-        if (!s_EdHouseHooked)
+        SceneAdd<GridAndLoopOnGoods>(ScenePlace(add + "/Tree/TexturePanel_Goods/TextureBG"));
+        SceneAdd<GridAndLoopOnAB>(ScenePlace(add + "/Tree/TexturePanel_AB/TextureBG"));
+        SceneAdd<ScrollViewDrag>(ScenePlace(add + "/Tree/TexturePanel_Goods"));
+        SceneAdd<RectTransform>(ScenePlace(add + "/MainButton"));
+        ScenePlace(add + "/Mask");
+        SceneAdd<RectTransform>(ScenePlace(add + "/InstanceGameObject"));
+        SceneAdd<RectTransform>(ScenePlace(add + "/SideBar"));
+        foreach (string tab in new[] { "Furniture", "Brand", "Collect" })
         {
-            s_EdHouseHooked = true;
-            TbEmptyScene_Rep_Obj._on_TbEmptyScene_Rep_Obj_LoadScene_Completed += (scene, downloadOnly, loaded) => EdRooms(scene.P_MainAssetObject);
+            SceneAdd<RectTransform>(ScenePlace(add + "/SideBar/" + tab));
+            SceneAdd<Image>(ScenePlace(add + "/SideBar/" + tab));
+            SceneAdd<Button>(ScenePlace(add + "/SideBar/" + tab));
+            SceneAdd<Image>(ScenePlace(add + "/SideBar/" + tab + "/icon"));
+            SceneAdd<Text>(ScenePlace(add + "/SideBar/" + tab + "/Text"));
         }
-        Console.WriteLine("[player] house content waits for the scene load");
-    }
+        SceneAdd<SideBarMenuButtonController>(ScenePlace(add + "/SideBar"));
+        GameObject rButton = ScenePlace(add + "/Templates/RButton");
+        SceneAdd<Button2>(rButton);
+        SceneAdd<Text>(ScenePlace(add + "/Templates/RButton/Name"));
+        ScenePlace(add + "/Templates/RButton/Line");
+        ScenePlace(add + "/Templates/RButton/Color");
+        GameObject cnButton = ScenePlace(add + "/Templates/CNButton");
+        SceneAdd<Button2>(cnButton);
+        SceneAdd<Text>(ScenePlace(add + "/Templates/CNButton/Text"));
+        rButton.SetActive(false);
+        cnButton.SetActive(false);
+        SceneAdd<AddEntity>(ScenePlace(add));
+        MainLogic logic = SceneAdd<MainLogic>(ScenePlace(add));
+        logic.Inst_RButton = rButton;
+        logic.Inst_CNButton = cnButton;
 
-    static void EdRooms(GameObject house)
-    {
-        Quaternion flat = Quaternion.LookRotation(Vector3.up, Vector3.back);
-        EdBox(house, "Rooms/Living/Floor", new Vector3(0f, -0.05f, 0f), flat, new Vector3(6f, 6f, 0.1f), "Floor").tag = "客厅";
-        EdBox(house, "Rooms/Dining/Floor", new Vector3(-4.5f, -0.05f, 0f), flat, new Vector3(3f, 6f, 0.1f), "Floor").tag = "餐厅";
-        EdBox(house, "Rooms/Bedroom/Floor", new Vector3(6f, -0.05f, 0f), flat, new Vector3(6f, 6f, 0.1f), "Floor").tag = "主卧";
-        EdWall(house, "Rooms/Living/Wall", new Vector3(-1.5f, 1.4f, 3f), Vector3.back, 9f, "客厅");
-        EdWall(house, "Rooms/Living/WallSouth", new Vector3(0f, 1.4f, -3f), Vector3.forward, 6f, "客厅");
-        EdWall(house, "Rooms/Living/WallEast", new Vector3(3f, 1.4f, 0f), Vector3.left, 6f, "客厅");
-        EdWall(house, "Rooms/Dining/WallSouth", new Vector3(-4.5f, 1.4f, -3f), Vector3.forward, 3f, "餐厅");
-        EdWall(house, "Rooms/Dining/WallWest", new Vector3(-6f, 1.4f, 0f), Vector3.right, 6f, "餐厅");
-        EdWall(house, "Rooms/Bedroom/WallNorth", new Vector3(6f, 1.4f, 3f), Vector3.back, 6f, "主卧");
-        EdWall(house, "Rooms/Bedroom/WallSouth", new Vector3(6f, 1.4f, -3f), Vector3.forward, 6f, "主卧");
-        EdWall(house, "Rooms/Bedroom/WallEast", new Vector3(9f, 1.4f, 0f), Vector3.left, 6f, "主卧");
-        EdBox(house, "Rooms/Living/Ceiling", new Vector3(1.5f, 2.85f, 0f), flat, new Vector3(15f, 6f, 0.1f), "Ceiling");
-        EdBox(house, "Rooms/Living/Curtain", new Vector3(0f, 1.4f, -2.9f), Quaternion.LookRotation(Vector3.up, Vector3.forward), new Vector3(2f, 0.05f, 2.6f), "Curtain");
-        GameObject door = EdBox(house, "men/door-0", new Vector3(3f, 1f, -2f), Quaternion.identity, new Vector3(0.1f, 2f, 1f), "DoorController");
-        GameObject living = EdZone(house, "men/zhandian-0", new Vector3(2.4f, 0f, -2f), 270f);
-        GameObject bedroom = EdZone(house, "men/zhandian-2", new Vector3(3.6f, 0f, -2f), 90f);
-        Button link = EdPart<Button>(door);
-        link.onClick.AddPersistentListener(living, "SetActive", true);
-        link.onClick.AddPersistentListener(bedroom, "SetActive", true);
-        EdPart<Button>(living).onClick.AddPersistentListener(door, "SetActive", true);
-        EdPart<Button>(bedroom).onClick.AddPersistentListener(door, "SetActive", true);
-        EdMarker(house, "sofa", new Vector3(0f, 0f, 2.2f), 180f, 9, 11);
-        EdMarker(house, "table", new Vector3(0f, 0f, 0.8f), 180f, 9, 12);
-        EdMarker(house, "tv", new Vector3(0f, 0f, -2.6f), 0f, 9, 13);
-        EdMarker(house, "lamp", new Vector3(0f, 2.8f, 0.5f), 0f, 9, 15);
-        EdMarker(house, "bed", new Vector3(6f, 0f, 2f), 180f, 15, 21);
-        Util.SceneRoot = house;
-        foreach (BoxCollider c in house.GetComponentsInChildren<BoxCollider>())
-        {
-            string layer = LayerMask.LayerToName(c.gameObject.layer);
-            if (layer == "Wall")
-            {
-                c.gameObject.AddComponent<WallTapMe>();
-            }
-            else if (layer == "Floor")
-            {
-                c.gameObject.AddComponent<FloorTapMe>();
-            }
-            else if (layer == "Ceiling")
-            {
-                c.gameObject.AddComponent<CeilingTapMe>();
-            }
-            else if (layer == "DoorTrigger")
-            {
-                c.gameObject.AddComponent<DoorTrigger>();
-            }
-            else if (layer == "Curtain")
-            {
-                c.gameObject.AddComponent<CurtainTapMe>();
-            }
-        }
-        house.transform.Find("TbSceneMarkers").gameObject.AddComponent<IntelligenceLayout>();
-        Console.WriteLine("[player] house rooms built in " + house.name);
-    }
-
-    static void EdWall(GameObject house, string path, Vector3 center, Vector3 inward, float length, string room)
-    {
-        EdBox(house, path, center, Quaternion.LookRotation(Vector3.up, inward), new Vector3(length, 0.1f, 2.8f), "Wall").tag = room;
-    }
-
-    static GameObject EdZone(GameObject house, string path, Vector3 position, float rotY)
-    {
-        GameObject zone = EdBox(house, path, position, Quaternion.Euler(0f, rotY, 0f), new Vector3(1.2f, 2f, 1f), "DoorTrigger");
-        BoxCollider box = zone.GetComponent<BoxCollider>();
-        box.center = new Vector3(0f, 0.5f, 0f);
-        box.isTrigger = true;
-        return zone;
-    }
-
-    static void EdMarker(GameObject house, string name, Vector3 position, float rotY, int spaceName, int category)
-    {
-        GameObject marker = EdNode(house, "TbSceneMarkers/" + name);
-        marker.transform.position = position;
-        marker.transform.rotation = Quaternion.Euler(0f, rotY, 0f);
-        marker.AddComponent<ProductMarkerInfo>().SetUpSelf(1, spaceName, UtilToolFunction.tag_to_channel(((BaseTag.spaceNameTag)spaceName).ToString()), 0, new List<int> { category });
-    }
-
-    // model <id> <tag> <sx> <sy> <sz> [typeName] [part ...]: what product <id>'s bundle holds: a box of that size with its pivot
-    // at the bottom, the placement tag, the type and the parts whose material can change; once such a product is loaded it
-    // also gets what LoadingPanel's load handler gives (BaseTag, layer Entity, tap components).
-    static void Verb_model(string args)
-    {
-        string[] a = args.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
-        if (s_EdModels.Count == 0)
-        {
-            TbProduct_Rep_Obj._on_TbProduct_Rep_Obj_LoadAsset_Completed += EdModelLoaded;
-        }
-        s_EdModels[a[0]] = a;
-        Console.WriteLine("[player] model " + a[0] + " " + a[1]);
-    }
-
-    static void EdModelLoaded(TbProduct_Rep_Obj rep, bool downloadOnly, bool loaded)
-    {
-        string[] a;
-        GameObject model = rep.P_MainAssetObject;
-        if (model == null || !s_EdModels.TryGetValue(rep.P_ID, out a))
-        {
-            return;
-        }
-        model.tag = a[1];
-        Mesh mesh = new Mesh();
-        Vector3[] corners = new Vector3[8];
-        for (int i = 0; i < 8; i++)
-        {
-            corners[i] = new Vector3((i & 1) == 0 ? -0.5f : 0.5f, (i & 2) == 0 ? 0f : 1f, (i & 4) == 0 ? -0.5f : 0.5f);
-        }
-        mesh.vertices = corners;
-        model.GetComponent<MeshFilter>().sharedMesh = mesh;
-        model.GetComponent<BoxCollider>().center = new Vector3(0f, 0.5f, 0f);
-        model.GetComponent<BoxCollider>().size = Vector3.one;
-        model.transform.localScale = new Vector3(float.Parse(a[2], CultureInfo.InvariantCulture), float.Parse(a[3], CultureInfo.InvariantCulture), float.Parse(a[4], CultureInfo.InvariantCulture));
-        for (int i = 6; i < a.Length; i++)
-        {
-            GameObject part = EdBox(model, a[i], model.transform.position, model.transform.rotation, Vector3.one, "Entity");
-            part.transform.localScale = Vector3.one;
-            Object.DestroyImmediate(part.GetComponent<BoxCollider>());
-        }
-        BaseTag bt = EdPart<BaseTag>(model);
-        bt.ID = rep.P_ID;
-        bt.typeName = a.Length > 5 ? (BaseTag.typeNameTag)Enum.Parse(typeof(BaseTag.typeNameTag), a[5]) : BaseTag.typeNameTag.Untagged;
-        bt.channel = (byte)rep.P_Channel;
-        bt.spaceName = (BaseTag.spaceNameTag)rep.P_SpaceName;
-        CoreUtility.setGameObject_layer(model.transform, LayerMask.NameToLayer("Entity"));
-        UtilToolFunction.AddFingerEvent(model);
-        Console.WriteLine("[player] product " + rep.P_ID + " loaded as " + model.name + " at " + model.transform.position);
-    }
-
-    // hud: the 3D scene's HUD as its prefab holds it: Scene3D with the edit toolbar (EditorTool and its buttons, the copy
-    // button), the comment box, the rotation dial with its angle slider, the open-door button; the look-around touch pad; the
-    // add-furniture panel (AddEntity, its tree and the catalogue MainLogic on it), the guidance, the loading overlay and tip.
-    static void Verb_hud(string args)
-    {
-        GameObject ui = EdNode(null, "UIRoot/UICamera");
-        GameObject add = EdNode(ui, "AddEntity");
-        foreach (string path in new[] { "Tree/TexturePanel_Goods/TextureBG", "Tree/NamePanel_Goods/BG/Grid", "Tree/TexturePanel_Collect/TextureBG",
-            "Tree/NamePanel_Collect/BG/Grid", "Tree/TexturePanel_AB/TextureBG", "Tree/NamePanel_AB/BG/Grid", "Tree/NamePanel_Brand/BG/Grid",
-            "Tree/TexturePanel_Brand/TextureBG", "Tree/PicPanel_Brand/Grid" })
-        {
-            EdNode(add, path);
-        }
-        EdPart<RectTransform>(EdNode(add, "Tree"));
-        EdPart<TreeAnimator>(EdNode(add, "Tree"));
-        EdPart<Text>(EdNode(add, "Tree/SpaceName/Text"));
-        EdPart<Image>(EdNode(add, "Tree/SpaceName/Image/pic"));
-        EdPart<Button>(EdNode(add, "Tree/SpaceName/Image"));
-        EdPart<RectTransform>(EdNode(add, "MainButton"));
-        EdPart<RectTransform>(EdNode(add, "InstanceGameObject"));
-        EdPart<Canvas>(add);
-        EdPart<AddEntity>(add);
-        GameObject hud = EdNode(ui, "Scene3D");
-        EdPart<Canvas>(hud);
-        EdPart<GraphicRaycaster>(hud);
+        const string hud = "UIRoot/UICamera/Scene3D";
+        SceneAdd<Canvas>(ScenePlace(hud));
+        SceneAdd<GraphicRaycaster>(ScenePlace(hud));
+        SceneAdd<RectTransform>(ScenePlace(hud + "/EditorTool"));
         foreach (string button in new[] { "Remove", "Replace", "Add", "Detail", "combine", "un-combine", "size", "OneKeyLayout" })
         {
-            EdNode(hud, "EditorTool/" + button).SetActive(false);
+            SceneAdd<Button>(ScenePlace(hud + "/EditorTool/" + button)).gameObject.SetActive(false);
         }
-        EdPart<Text>(EdNode(hud, "EditorTool/Comment/Text"));
-        EdNode(hud, "EditorTool/Comment").SetActive(false);
-        EdPart<RectTransform>(EdNode(hud, "EditorTool"));
-        GameObject copy = EdNode(hud, "EditorTool/Copy");
-        EdPart<RectTransform>(copy);
-        EdPart<Image>(copy);
-        EdPart<DragCopyButton>(copy);
-        EdPart<RectTransform>(EdNode(hud, "MsgBox/Scroller/Grid"));
-        EdPart<Text>(EdNode(hud, "MsgBox/UpText"));
-        EdNode(hud, "ShuiYin");
-        GameObject dial = EdNode(hud, "RotationUICircle");
-        EdPart<Text>(EdNode(dial, "rotation_angle"));
-        EdNode(dial, "rotation_image");
-        EdPart<RotationUICircle>(dial);
-        Slider slider = EdPart<Slider>(EdNode(dial, "slider"));
+        SceneAdd<Text>(ScenePlace(hud + "/EditorTool/Comment/Text"));
+        ScenePlace(hud + "/EditorTool/Comment").SetActive(false);
+        GameObject copy = ScenePlace(hud + "/EditorTool/Copy");
+        SceneAdd<RectTransform>(copy);
+        SceneAdd<Image>(copy);
+        SceneAdd<DragCopyButton>(copy);
+        SceneAdd<RectTransform>(ScenePlace(hud + "/MsgBox/Scroller/Grid"));
+        SceneAdd<Text>(ScenePlace(hud + "/MsgBox/UpText"));
+        ScenePlace(hud + "/ShuiYin");
+        GameObject dial = ScenePlace(hud + "/RotationUICircle");
+        SceneAdd<Text>(ScenePlace(hud + "/RotationUICircle/rotation_angle"));
+        ScenePlace(hud + "/RotationUICircle/rotation_image");
+        SceneAdd<RotationUICircle>(dial);
+        Slider slider = SceneAdd<Slider>(ScenePlace(hud + "/RotationUICircle/slider"));
         slider.maxValue = 24f;
-        RotationSlider rs = EdPart<RotationSlider>(slider.gameObject);
-        slider.onValueChanged.AddListener(v => rs.SliderValueChange());
+        RotationSlider angle = SceneAdd<RotationSlider>(slider.gameObject);
+        slider.onValueChanged.AddListener(v => angle.SliderValueChange());
         dial.SetActive(false);
-        GameObject open = EdNode(hud, "OpenDoor");
-        DoorLogic door = EdPart<DoorLogic>(open);
-        EdPart<Button>(open).onClick.AddListener(door.OpenDoor);
+        GameObject open = ScenePlace(hud + "/OpenDoor");
+        DoorLogic door = SceneAdd<DoorLogic>(open);
+        SceneAdd<Button>(open).onClick.AddListener(door.OpenDoor);
         open.SetActive(false);
         foreach (string name in new[] { "WallCancelSelectBtn", "CurtainSelectBtn" })
         {
-            GameObject cancel = EdNode(hud, name);
-            EdPart<Button>(cancel);
-            EdPart<Slider>(EdNode(cancel, "Slider")).value = 1f;
+            SceneAdd<Button>(ScenePlace(hud + "/" + name));
+            SceneAdd<Slider>(ScenePlace(hud + "/" + name + "/Slider")).value = 1f;
         }
-        EdPart<Scene3D>(hud);
-        EdPart<EditorTool>(EdNode(hud, "EditorTool"));
-        EdPart<GuidancePanel>(EdNode(null, "GuidancePanel"));
-        GameObject manager = UIManagerController.Me.gameObject;
-        EdNode(manager, "UICamera/WallBg").SetActive(false);
-        EdPart<Text>(EdNode(manager, "UI/EffectMessageTip/Text"));
-        GameObject loading = EdNode(ui, "LoadingPanel");
-        for (int i = 0; i < 3; i++)
+        SceneAdd<CanvasGroup>(ScenePlace(hud + "/HUDButton/HudBtn"));
+        SceneAdd<HorizontalLayoutGroup>(ScenePlace(hud + "/HUDButton/HudBtn"));
+        foreach (string button in new[] { "Init", "QuickGo", "Save", "Share360", "Inscene", "jiesuan", "Help", "jietu", "Exit" })
         {
-            EdNode(loading, "LoadingImg/" + i);
+            SceneAdd<RectTransform>(ScenePlace(hud + "/HUDButton/HudBtn/" + button));
+            SceneAdd<Button>(ScenePlace(hud + "/HUDButton/HudBtn/" + button));
         }
-        EdNode(loading, "background");
-        EdPart<RectTransform>(EdNode(loading, "Download"));
-        EdPart<CanvasGroup>(EdNode(loading, "Download"));
-        EdPart<Text>(EdNode(loading, "Download/DownloadProgress/Value"));
-        EdPart<Text>(EdNode(loading, "Download/DownloadProgress/Detail"));
-        EdPart<Image>(EdNode(loading, "Download/DownloadProgress/ProgressBar1_bg"));
-        EdPart<LoadingPanel>(loading);
-        EdPart<AutoControlPlayer>(EdNode(ui, "TouchPad"));
-        EdPart<SideBarMenuButtonController>(EdNode(add, "SideBar")).ClickStateButton = SideBarMenuButtonController.StateButton.Furniture;
-        EdPart<MainLogic>(add);
-        Console.WriteLine("[player] hud built");
-    }
-
-    // catalogue <id[:category]> ...: the goods grid of the add-furniture panel (Furniture tab) shown with one draggable cell
-    // per product and the catalogue's data for it, as the goods list request leaves them (job F14).
-    static void Verb_catalogue(string args)
-    {
-        GameObject add = AddEntity.Me.gameObject;
-        GameObject panel = EdNode(add, "Tree/TexturePanel_Goods");
-        panel.SetActive(true);
-        EdPart<RectTransform>(panel);
-        EdPart<ScrollRect>(panel);
-        GameObject grid = EdNode(panel, "TextureBG");
-        grid.SetActive(true);
-        EdPart<RectTransform>(grid);
-        EdPart<GridAndLoopOnGoods>(grid);
-        string[] items = args.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
-        for (int i = 0; i < items.Length; i++)
-        {
-            string[] idAndCategory = items[i].Split(':');
-            FBXData data = new FBXData();
-            data.info = new TbProductInfoBase(idAndCategory[0], "goods " + idAndCategory[0], string.Empty, "0", i);
-            data.ChildID = idAndCategory.Length > 1 ? idAndCategory[1] : "0";
-            MainLogic.Instance.FBX_DataGoods.Add(data);
-            GameObject cell = EdNode(grid, i.ToString());
-            EdPart<RectTransform>(cell);
-            cell.transform.localPosition = new Vector3(50f + 100f * i, -50f, 0f);
-            EdPart<Button>(cell);
-            EdPart<Image>(EdNode(cell, "Image"));
-            EdPart<DragInstanceButton>(cell);
-        }
-        EdPart<ScrollViewDrag>(panel);
-        Console.WriteLine("[player] catalogue cells " + items.Length);
-    }
-
-    // swatches <abId> ...: the wall/curtain material grid with one swatch cell per material bundle (MainLogic.Mat_Data).
-    static void Verb_swatches(string args)
-    {
-        GameObject grid = EdNode(AddEntity.Me.gameObject, "Tree/TexturePanel_AB/TextureBG");
-        grid.transform.parent.gameObject.SetActive(true);
-        grid.SetActive(true);
-        EdPart<GridAndLoopOnAB>(grid).enabled = false;
-        string[] ids = args.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
-        for (int i = 0; i < ids.Length; i++)
-        {
-            MatData data = new MatData();
-            data.info = new TbMattOrTexABBasicInfo(ids[i], "material " + ids[i], string.Empty);
-            MainLogic.Instance.Mat_Data.Add(data);
-            int index = MainLogic.Instance.Mat_Data.Count - 1;
-            GameObject cell = EdNode(grid, "mat" + index);
-            cell.transform.localPosition = new Vector3(50f + 100f * index, -50f, 0f);
-            EdPart<Image>(cell);
-            EdPart<ShowColorMatButton>(cell);
-        }
-        Console.WriteLine("[player] swatches " + ids.Length);
+        SceneAdd<HUDAnimator>(ScenePlace(hud + "/HUDButton"));
+        SceneAdd<Scene3D>(ScenePlace(hud));
+        EditorTool tool = SceneAdd<EditorTool>(ScenePlace(hud + "/EditorTool"));
+        ScenePlace(hud + "/EditorTool/Add").GetComponent<Button>().onClick.AddListener(tool.AddBtn);
+        ScenePlace(hud + "/EditorTool/Remove").GetComponent<Button>().onClick.AddListener(tool.RemoveBtn);
+        ScenePlace(hud + "/EditorTool/size").GetComponent<Button>().onClick.AddListener(tool.SizeBtnClick);
+        ScenePlace(hud + "/EditorTool/combine").GetComponent<Button>().onClick.AddListener(tool.JoinCombine);
+        ScenePlace(hud + "/EditorTool/un-combine").GetComponent<Button>().onClick.AddListener(tool.UnCombine);
+        GameObject quickGo = ScenePlace(hud + "/QuickGo");
+        quickGo.SetActive(false);
+        SceneAdd<Text>(ScenePlace(hud + "/QuickGo/Scroll View/Viewport/Item/Text"));
+        SceneAdd<Image>(ScenePlace(hud + "/QuickGo/Scroll View/Viewport/Item/Image"));
+        ScenePlace(hud + "/QuickGo/Scroll View/Viewport/Item").SetActive(false);
+        ScenePlace(hud + "/QuickGo/Scroll View/Viewport/Content");
+        SceneAdd<QuickGoUI>(quickGo);
+        SceneAdd<AutoControlPlayer>(ScenePlace("UIRoot/UICamera/TouchPad"));
+        const string controls = "UIRoot/UICamera/EasyTouchControls";
+        SceneAdd<ETCJoystick>(ScenePlace(controls + "/JoystickRight"));
+        SceneAdd<JoystickrightControl>(ScenePlace(controls + "/JoystickRight"));
+        SceneAdd<PlayerAutoControl>(ScenePlace(controls + "/JoystickRight"));
+        SceneAdd<ETCJoystick>(ScenePlace(controls + "/JoystickLeftControl"));
+        SceneAdd<JoystickLeftControl>(ScenePlace(controls + "/JoystickLeftControl"));
+        SceneAdd<EasyTouchControls>(ScenePlace(controls));
     }
 
     // sizepanel: the NGUI size/material panel (SizeAndMaterialChoose) with the widgets its fields name.
     static void Verb_sizepanel(string args)
     {
-        GameObject panel = new GameObject("SizeAndMaterialChoose");
-        panel.SetActive(false);
-        SizeAndMaterialChoose choose = panel.AddComponent<SizeAndMaterialChoose>();
-        choose.ItemName = EdPart<UILabel>(EdNode(panel, "Name"));
-        choose.ItemPrice = EdPart<UILabel>(EdNode(panel, "Price"));
-        choose.ItemSizes = EdPart<UIPopupList>(EdNode(panel, "Sizes"));
-        choose.ItemMaterialType_1 = EdPart<UIButton>(EdNode(panel, "Type_0"));
-        EdPart<UILabel>(EdNode(panel, "Type_0/Label"));
-        choose.ItemMaterialType_2 = EdPart<UIButton>(EdNode(panel, "Type_1"));
-        EdPart<UILabel>(EdNode(panel, "Type_1/Label"));
-        choose.ItemBackGround = EdPart<UISprite>(EdNode(panel, "Bg"));
-        choose.ItemHeightBackGround = EdPart<UISprite>(EdNode(panel, "HeightBg"));
-        choose.MaterialName = EdPart<UILabel>(EdNode(panel, "MaterialName"));
-        choose.MaterialTypeTable = EdPart<UITable>(EdNode(panel, "Types"));
-        choose.MaterialListTable = EdPart<UITable>(EdNode(panel, "Swatches"));
-        for (int i = 0; i < 3; i++)
-        {
-            EdPart<UILabel>(EdNode(panel, "Types/ItemType_" + i + "/Label"));
-            EdPart<UITexture>(EdNode(panel, "Swatches/Texture_" + i));
-        }
-        choose.LoadingSprite = EdPart<UISprite>(EdNode(panel, "Loading"));
-        choose.LoadingSprite2 = EdPart<UISprite>(EdNode(panel, "Loading2"));
-        EdPart<LoadingCircle>(choose.LoadingSprite2.gameObject);
-        panel.SetActive(true);
+        SizePanel();
         Console.WriteLine("[player] size panel built");
     }
 
-    // gizmo: the move gizmo (ObjectTranController on WorldRoot/TranController, scene-attached) put on the selection.
+    public static SizeAndMaterialChoose SizePanel()
+    {
+        GameObject panel = ScenePlace("SizeAndMaterialChoose");
+        panel.SetActive(false);
+        SizeAndMaterialChoose choose = SceneAdd<SizeAndMaterialChoose>(panel);
+        choose.ItemName = SceneAdd<UILabel>(ScenePlace("SizeAndMaterialChoose/Name"));
+        choose.ItemPrice = SceneAdd<UILabel>(ScenePlace("SizeAndMaterialChoose/Price"));
+        choose.ItemSizes = SceneAdd<UIPopupList>(ScenePlace("SizeAndMaterialChoose/Sizes"));
+        choose.ItemMaterialType_1 = SceneAdd<UIButton>(ScenePlace("SizeAndMaterialChoose/Type_0"));
+        SceneAdd<UILabel>(ScenePlace("SizeAndMaterialChoose/Type_0/Label"));
+        choose.ItemMaterialType_2 = SceneAdd<UIButton>(ScenePlace("SizeAndMaterialChoose/Type_1"));
+        SceneAdd<UILabel>(ScenePlace("SizeAndMaterialChoose/Type_1/Label"));
+        choose.ItemBackGround = SceneAdd<UISprite>(ScenePlace("SizeAndMaterialChoose/Bg"));
+        choose.ItemHeightBackGround = SceneAdd<UISprite>(ScenePlace("SizeAndMaterialChoose/HeightBg"));
+        choose.MaterialName = SceneAdd<UILabel>(ScenePlace("SizeAndMaterialChoose/MaterialName"));
+        choose.MaterialTypeTable = SceneAdd<UITable>(ScenePlace("SizeAndMaterialChoose/Types"));
+        choose.MaterialListTable = SceneAdd<UITable>(ScenePlace("SizeAndMaterialChoose/Swatches"));
+        for (int i = 0; i < 3; i++)
+        {
+            SceneAdd<UILabel>(ScenePlace("SizeAndMaterialChoose/Types/ItemType_" + i + "/Label"));
+            SceneAdd<UITexture>(ScenePlace("SizeAndMaterialChoose/Swatches/Texture_" + i));
+        }
+        choose.LoadingSprite = SceneAdd<UISprite>(ScenePlace("SizeAndMaterialChoose/Loading"));
+        choose.LoadingSprite2 = SceneAdd<UISprite>(ScenePlace("SizeAndMaterialChoose/Loading2"));
+        SceneAdd<LoadingCircle>(choose.LoadingSprite2.gameObject);
+        panel.SetActive(true);
+        return choose;
+    }
+
+    // gizmo: the move gizmo (ObjectTranController, scene-attached on WorldRoot/TranController; no code adds it) put on the
+    // selected furniture.
     static void Verb_gizmo(string args)
     {
         Util.TranController.transform.position = Util.SpecialEntity.transform.position;
-        EdPart<ObjectTranController>(Util.TranController);
+        SceneAdd<ObjectTranController>(Util.TranController);
         Console.WriteLine("[player] gizmo at " + Util.TranController.transform.position);
-    }
-
-    // plane: the safety plane under the house as LoadingPanel.NewPlaneForPlayer means it (a trigger box with NewPlaneForResetPlayer).
-    static void Verb_plane(string args)
-    {
-        GameObject plane = EdNode(null, "NewPlaneForPlayer");
-        BoxCollider box = EdPart<BoxCollider>(plane);
-        box.size = new Vector3(200f, 1f, 200f);
-        box.center = new Vector3(0f, -0.5f, 0f);
-        box.isTrigger = true;
-        EdPart<Rigidbody>(plane).isKinematic = true;
-        plane.transform.position = new Vector3(0f, -0.01f, 0f);
-        EdPart<NewPlaneForResetPlayer>(plane);
-        Console.WriteLine("[player] safety plane at " + plane.transform.position);
     }
 
     // player <x> <y> <z> [rotY]: the player walks (is moved) there, facing rotY.
@@ -453,7 +228,7 @@ public static partial class Program
     // tap <x y z | sx sy>: a finger taps the screen (EasyTouch picks through the main camera).
     static void Verb_tap(string args)
     {
-        Gesture g = EasyTouch.RaiseSimpleTap(EdScreen(EdNumbers(args), 0));
+        Gesture g = EasyTouch.RaiseSimpleTap(ScreenPoint(EdNumbers(args)));
         Console.WriteLine("[player] tap picked " + (g.pickedObject == null ? "nothing" : g.pickedObject.name));
     }
 
@@ -461,19 +236,20 @@ public static partial class Program
     static void Verb_mouse(string args)
     {
         string[] a = args.Split(new[] { ' ' }, 2);
-        Input.SetMouse(EdScreen(EdNumbers(a[1]), 0), a[0] != "up");
+        Input.SetMouse(ScreenPoint(EdNumbers(a[1])), a[0] != "up");
     }
 
-    // touch <sx sy> [<sx sy>]: fingers on the screen (none: lifted).
+    // touch <sx sy> [<sx sy>] [began|moved|ended]: fingers on the screen (none: lifted).
     static void Verb_touch(string args)
     {
-        float[] n = EdNumbers(args);
+        TouchPhase phase = args.Contains("began") ? TouchPhase.Began : args.Contains("ended") ? TouchPhase.Ended : TouchPhase.Moved;
+        float[] n = EdNumbers(string.Join(" ", args.Split(' ').Where(a => a.Length > 0 && !char.IsLetter(a[0]))));
         List<Touch> touches = new List<Touch>();
         for (int i = 0; i + 1 < n.Length; i += 2)
         {
             Touch t = new Touch();
             t.position = new Vector2(n[i], n[i + 1]);
-            t.phase = TouchPhase.Moved;
+            t.phase = phase;
             touches.Add(t);
         }
         Input.SetTouches(touches.ToArray());
@@ -484,15 +260,18 @@ public static partial class Program
     static void Verb_pointer(string args)
     {
         string[] a = args.Split(new[] { ' ' }, 3);
-        GameObject go = EdFind(a[0]);
-        Vector2 position = EdScreen(EdNumbers(a[2]), 0);
-        Input.SetMouse(position, a[1] != "up" && a[1] != "end" && a[1] != "click");
+        Pointer(Path(a[0]), a[1], ScreenPoint(EdNumbers(a[2])));
+    }
+
+    public static void Pointer(GameObject go, string what, Vector2 position)
+    {
+        Input.SetMouse(position, what != "up" && what != "end" && what != "click");
         PointerEventData data = new PointerEventData(EventSystem.current);
         data.position = position;
         data.pressPosition = position;
         foreach (Component c in go.GetComponents<Component>())
         {
-            switch (a[1])
+            switch (what)
             {
                 case "down": (c as IPointerDownHandler)?.OnPointerDown(data); break;
                 case "up": (c as IPointerUpHandler)?.OnPointerUp(data); break;
@@ -508,26 +287,20 @@ public static partial class Program
     static void Verb_slide(string args)
     {
         string[] a = args.Split(new[] { ' ' }, 2);
-        EdFind(a[0]).GetComponent<Slider>().value = float.Parse(a[1], CultureInfo.InvariantCulture);
+        Path(a[0]).GetComponent<Slider>().value = float.Parse(a[1], CultureInfo.InvariantCulture);
     }
 
     // popup <object path> <item>: the user picks an item of an NGUI popup list.
     static void Verb_popup(string args)
     {
         string[] a = args.Split(new[] { ' ' }, 2);
-        EdFind(a[0]).GetComponent<UIPopupList>().value = a[1].Trim();
-    }
-
-    // onekey <themeId>: the one-key design of the theme finished (the app's global event whose trigger is not in the repo).
-    static void Verb_onekey(string args)
-    {
-        UtilGlobalEvent.Me.TriggerEvent((int)EventCode.ONE_KEY_LAYOUT_DESIGN_FINISH, args.Trim());
+        Path(a[0]).GetComponent<UIPopupList>().value = a[1].Trim();
     }
 
     // show <object path>: prints where an object is (position, rotation, layer, tag, active, material, text, slider value).
     static void Verb_show(string args)
     {
-        GameObject go = EdFind(args.Trim());
+        GameObject go = Path(args.Trim());
         Renderer r = go.GetComponent<Renderer>();
         Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "[player] {0} at ({1:F3}, {2:F3}, {3:F3}) rot ({4:F1}, {5:F1}, {6:F1}) layer {7} tag {8} active {9}{10}",
             go.name, go.transform.position.x, go.transform.position.y, go.transform.position.z, go.transform.eulerAngles.x,

@@ -63,7 +63,7 @@ namespace StandInServer
                 ["house_to_work"] = r => new JsonObject { ["works_list"] = Arr(All("works").Where(w => S(w, "house_id") == r.P("house_id") && S(w, "status") == "1").Select(w => new JsonObject { ["id"] = S(w, "id"), ["name"] = S(w, "name"), ["thumb"] = S(w, "work_img"), ["type"] = Lookup("design_types_list", S(w, "design_type_id")) })) },
                 // goods
                 ["goods_cat"] = r => _db["goods_cats"],
-                ["space_to_cat"] = r => CatTree("goods_cats", (r.P("is_collect") == "1" ? CollectedGoods(r) : All("goods")).Where(g => string.IsNullOrEmpty(r.P("space_id")) || S(g, "goods_space") == r.P("space_id")).Select(g => S(g, "cat_id"))),
+                ["space_to_cat"] = r => CatTree("goods_cats", (r.P("is_collect") == "1" ? CollectedGoods(r) : All("goods")).Where(g => string.IsNullOrEmpty(r.P("space_id")) || S(g, "space") == r.P("space_id")).Select(g => S(g, "cat_id"))),
                 ["collect_to_cat"] = r => CatTree("goods_cats", CollectedGoods(r).Select(g => S(g, "cat_id"))),
                 ["supplier_to_cat"] = r => CatTree("goods_cats", All("goods").Where(g => S(g, "suppliers_id") == r.P("supplier_id")).Select(g => S(g, "cat_id"))),
                 ["goods_list"] = GoodsList,

@@ -237,8 +237,9 @@ namespace StandInServer
             }
         }
 
-        // Bundles are text files listing their assets: a house its scene path and the scene's objects ("path|layer"), a product
-        // its prefab and the prefab's parts, a wall/floor bundle its material or texture; images are a blank PNG.
+        // Bundles are text files listing their assets (the format is in stubs/UnityEngine/Engine/Assets.cs): a house its scene
+        // path and the scene's objects (rooms, doors, layout markers), a product its prefab and the prefab's parts, a
+        // wall/floor bundle its material or texture; images are a blank PNG.
         (byte[], string) ServeFile(string name)
         {
             string ext = Path.GetExtension(name), asset = Path.GetFileNameWithoutExtension(name);
@@ -259,9 +260,11 @@ namespace StandInServer
                         return (null, null);
                     }
                     string type = S(ab, "type");
-                    lines.Add(house != null ? "Assets/Scenes/" + asset + ".unity" : goods != null ? asset + ".prefab" : asset + (type == "Texture2D" ? ".png" : ".mat"));
+                    lines.Add(house != null ? "Assets/Scenes/" + asset + ".unity" : goods != null ? asset + ".prefab" + Prefab(goods) : asset + (type == "Texture2D" ? ".png" : ".mat"));
                     lines.AddRange((house?["scene_objects"]?.AsArray() ?? new JsonArray()).Select(o => S(o)));
-                    lines.AddRange((goods?["deps"]?.AsArray() ?? new JsonArray()).SelectMany(d => d["targets"].AsArray()).Select(t => S(t, "Struct_Path")));
+                    lines.AddRange((goods?["model"]?.AsArray() ?? new JsonArray()).Select(part => asset + "/" + S(part)));
+                    lines.AddRange((goods?["deps"]?.AsArray() ?? new JsonArray()).SelectMany(d => d["targets"].AsArray()).Select(t => S(t, "Struct_Path"))
+                        .Where(path => !lines.Any(l => l.Split('|')[0] == path)));
                 }
             }
             if (ext == ".unity3d")
@@ -269,6 +272,16 @@ namespace StandInServer
                 return (Encoding.UTF8.GetBytes(string.Join("\n", lines) + "\n"), "application/octet-stream");
             }
             return ext == ".png" || ext == ".jpg" ? (Png, "image/png") : (null, null);
+        }
+
+        // A product prefab's root: its placement tag and its body, a box of the goods' size (length x depth x height in mm)
+        // standing on its pivot; the collider is the body's unless the prefab's parts carry their own.
+        static string Prefab(JsonNode goods)
+        {
+            double[] mm = S(goods, "goods_size").Split('x').Select(double.Parse).ToArray();
+            string tag = S(goods, "tag");
+            return "|Default" + (tag.Length > 0 ? "|tag=" + tag : "") + FormattableString.Invariant($"|mesh=0,{mm[2] / 2000},0,{mm[0] / 1000},{mm[2] / 1000},{mm[1] / 1000}")
+                + (goods["model"] != null ? "|nocollider" : "");
         }
 
         // The asset server's streamed models (WWWHelp.ResourceIP): a product's model JSON (a mesh and its collider mesh, their

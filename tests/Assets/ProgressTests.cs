@@ -43,13 +43,13 @@ namespace Tests.Assets
             using (World w = new World())
             {
                 Application.platform = RuntimePlatform.WindowsEditor;
-                GameObject bars = World.Child(GameObject.Find("UIRoot"), "ProgressBarManager");
-                GameObject item = World.Child(World.Child(bars, "ProgressView"), "SliderItem");
-                World.Child(item, "Text").AddComponent<Text>();
-                World.Child(item, "Slider").AddComponent<Slider>();
-                Transform grid = World.Child(bars.transform.Find("ProgressView").gameObject, "Grid").transform;
-                Text remaining = World.Child(bars, "ShowNumberTe").AddComponent<Text>();
-                bars.AddComponent<ProgressBarManager>();
+                Program.Execute("sceneobj UIRoot/ProgressBarManager/ProgressView/SliderItem/Text UI.Text");
+                Program.Execute("sceneobj UIRoot/ProgressBarManager/ProgressView/SliderItem/Slider UI.Slider");
+                Program.Execute("sceneobj UIRoot/ProgressBarManager/ProgressView/Grid RectTransform");
+                Program.Execute("sceneobj UIRoot/ProgressBarManager/ShowNumberTe UI.Text");
+                Program.Execute("sceneobj UIRoot/ProgressBarManager ProgressBarManager");
+                Transform grid = GameObject.Find("UIRoot/ProgressBarManager/ProgressView/Grid").transform;
+                Text remaining = GameObject.Find("UIRoot/ProgressBarManager/ShowNumberTe").GetComponent<Text>();
 
                 int mostSliders = 0;
                 TbServerBridge.Singleton.TbCommand_To_Load_Scene("31", Start3DSceneOption.Start_DesignSet, EditOption.CanEdit, 0, false);

@@ -56,7 +56,7 @@ namespace Tests.Assets
                 Assert.Equal("Warm oak living", set.P_DesignSet_Name);
                 Assert.Equal(new[] { "101", "104" }, set.DicGet_ChannelToAllProds_GetProductList_InChannel(0).ConvertAll(p => p.P_ID).ToArray());
                 Assert.Equal("108", set.DicGet_ChannelToAllProds_GetProductList_InChannel(1)[0].P_ID);
-                Assert.Equal(new Vector3(0, 1.6f, -3), World.Manager.AskToGet_PlayerTransInfo(0).Pos);
+                Assert.Equal(new Vector3(0, 0, -2.5f), World.Manager.AskToGet_PlayerTransInfo(0).Pos);
                 Assert.Equal("3", set.DicGetLocalId_Prods_To_LocalId(World.Product("108")));
                 Assert.Equal("basic", seen[0]);
                 Assert.Contains(seen, s => s.EndsWith(" left 0"));
@@ -97,7 +97,7 @@ namespace Tests.Assets
                 Assert.Null(GameObject.Find("house_501"));
                 Assert.NotNull(GameObject.Find("house_502/Rooms/Bedroom/Floor"));
                 Assert.Equal(1, World.Manager.AskToGet_ProductsCount());
-                Assert.Equal(new Vector3(1, 1.6f, -2), World.Manager.AskToGet_PlayerTransInfo(0).Pos);
+                Assert.Equal(new Vector3(1, 0, -2), World.Manager.AskToGet_PlayerTransInfo(0).Pos);
             }
         }
 
@@ -112,7 +112,7 @@ namespace Tests.Assets
                 Assert.NotNull(GameObject.Find("house_502/Rooms/Bedroom/Wall").GetComponent<WallTapMe>());
                 Assert.NotNull(GameObject.Find("house_502/Rooms/Bedroom/Floor").GetComponent<FloorTapMe>());
                 Assert.NotNull(Util.SceneRoot.GetComponent<IntelligenceLayout>());
-                Assert.Equal(new Vector3(1, 1.6f, -2), Util.PlayerRoot.transform.position);
+                Assert.Equal(new Vector3(1, 0, -2), Util.PlayerRoot.transform.position);
                 Assert.Equal(90f, Util.PlayerRoot.transform.eulerAngles.y, 3);
                 Assert.Equal(ScreenOrientation.LandscapeLeft, Screen.orientation);
             }
@@ -137,7 +137,7 @@ namespace Tests.Assets
                 LoadingPanel.Me.LoadWhichChannel(1);
                 w.Until(() => finished.Contains(1) && World.Product("108").Pb_IsMainGameObjectLoaded, "room 1 loaded");
                 Assert.True(waited);
-                Assert.Equal(new Vector3(-3, 0, 1), World.Product("108").P_MainAssetObject.transform.position);
+                Assert.Equal(new Vector3(-4.5f, 0, 1), World.Product("108").P_MainAssetObject.transform.position);
                 Assert.False(World.Product("101").Pb_IsMainGameObjectLoaded);
                 Assert.Equal(new byte[] { 1 }, rooms.ToArray());
                 Assert.Equal(1, UtilParam.Me.channel);

@@ -1,7 +1,6 @@
 // Test helper: a fresh app for one test of area C. It clears the static events of the loading types and the app's
-// parameters (a new process would start without them; cleared again at the end), builds the objects the app's scenes hold
-// that the loading code looks up (world roots, player camera, UI camera with the loading, design and guidance panels), then
-// the start components the Player creates, pointed at the in-process server stand-in.
+// parameters (a new process would start without them; cleared again at the end), then starts the app as the Player does
+// (its start objects pointed at the in-process server stand-in, and the 3D scene's objects of its `scene3d`).
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -31,51 +30,9 @@ namespace Tests.Assets
             Host = new Host();
             Application.logMessageReceived += OnLog;
 
-            GameObject world = new GameObject("WorldRoot");
-            Object.DontDestroyOnLoad(world);
-            GameObject player = Child(world, "Player");
-            player.AddComponent<CharacterController>();
-            GameObject camera = Child(player, "Camera");
-            camera.tag = "MainCamera";
-            camera.AddComponent<Camera>();
-            camera.AddComponent<AmplifyColorEffect>();
-            Child(world, "EasyTouch");
-            Child(Child(world, "EntityRoot"), "Product");
-            Child(world, "SceneEntity");
-
-            GameObject uiRoot = new GameObject("UIRoot");
-            Object.DontDestroyOnLoad(uiRoot);
-            GameObject uiCamera = Child(uiRoot, "UICamera");
-            uiCamera.AddComponent<Camera>();
-            GameObject panel = Child(uiCamera, "LoadingPanel");
-            GameObject imgs = Child(panel, "LoadingImg");
-            for (int i = 0; i < 12; i++)
-            {
-                GameObject img = Child(imgs, "img" + i);
-                img.AddComponent<Image>();
-                img.SetActive(false);
-            }
-            GameObject download = Child(panel, "Download");
-            download.AddComponent<RectTransform>();
-            download.AddComponent<CanvasGroup>();
-            GameObject progress = Child(download, "DownloadProgress");
-            Child(progress, "Value").AddComponent<Text>();
-            Child(progress, "Detail").AddComponent<Text>();
-            Child(progress, "ProgressBar1_bg").AddComponent<Image>();
-            Child(download, "CancelDownload");
-            Child(panel, "background");
-            Child(Child(panel, "TipErrorMsg"), "Detail").AddComponent<Text>();
-            panel.AddComponent<LoadingPanel>();
-            Child(uiCamera, "DesignUI").AddComponent<DesignUI>();
-            Child(uiCamera, "GuidancePanel").AddComponent<GuidancePanel>();
-            Child(uiCamera, "AddEntity").AddComponent<MainLogic>().enabled = false;
-
-            // The start objects outlive the 3D scene's load (LoadSceneMode.Single); the managers wake before the bridge looks them up.
-            Child(Child(Child(Start<UIManagerController>().gameObject, "UI"), "EffectMessageTip"), "Text").AddComponent<Text>();
-            Start<TbAssetsManager>();
-            Start<WWWHelp>();
-            Start<TbServerBridge>().Set_ServerIp(Host.Address);
-            WWWHelp.ResourceIP = "http://" + Host.Address;
+            // The start objects as the Player creates them, then the 3D scene as its `scene3d` places it.
+            Program.Start(Host.Address, false);
+            Program.Execute("scene3d");
             Until(() => TbServerBridge.Singleton.P_IsServerBridgeInit, "bridge start");
             if (login)
             {
@@ -133,19 +90,6 @@ namespace Tests.Assets
                 + ", downloading=" + (WWWHelp.Instance != null && WWWHelp.Instance.isLoadingOrDispoing);
         }
 
-        public static GameObject Child(GameObject parent, string name)
-        {
-            GameObject go = new GameObject(name);
-            go.transform.SetParent(parent.transform, false);
-            return go;
-        }
-
-        static T Start<T>() where T : Component
-        {
-            GameObject go = new GameObject(typeof(T).Name);
-            Object.DontDestroyOnLoad(go);
-            return go.AddComponent<T>();
-        }
 
         void OnLog(string condition, string stackTrace, LogType type)
         {

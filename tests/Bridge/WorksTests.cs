@@ -155,7 +155,7 @@ namespace Tests.Bridge
 
                 object[] house = Kit.Call(host, "_onGet_AB_Detail_HouseEmptyScene", () => bridge.Tb_Get_AB_Detail_HouseEmptyScene("501", caller));
                 TbAssetBundle_Data_Obj scene = (TbAssetBundle_Data_Obj)house[3];
-                Assert.Equal(new object[] { "house_501", AssetType.SceneObj, 3, "1.6", caller },
+                Assert.Equal(new object[] { "house_501", AssetType.SceneObj, 3, "0", caller },
                     new[] { scene.P_AB_Name, scene.P_Obj_Type, scene.P_Depend_Objs.Length, ((JSONNode)house[4])["posY"].Value, house[5] });
                 Assert.EndsWith("/files/house_501.unity3d", scene.P_File_URL);
 

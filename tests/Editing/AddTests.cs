@@ -13,11 +13,8 @@ namespace Tests.Editing
         {
             using (Scene s = new Scene())
             {
-                s.Hud();
-                Scene.Loading();
-                ScrollViewDrag drag = s.Catalogue("104", "105");
-                s.Model("104", "OnFloor", new Vector3(0.8f, 0.42f, 0.8f));
-                GameObject cell = AddEntity.Me.transform.Find("Tree/TexturePanel_Goods/TextureBG/0").gameObject;
+                ScrollViewDrag drag = s.Catalogue();
+                GameObject cell = s.Category("Goods", "1", "12")[0];
                 int heard107 = 0;
                 UtilGlobalEvent.Me.RegisterEvent(107, o => heard107++);
 
@@ -52,18 +49,11 @@ namespace Tests.Editing
         {
             using (Scene s = new Scene())
             {
-                Scene3D hud = s.Hud();
-                hud.gameObject.AddComponent<Canvas>();
-                TbProduct_Rep_Obj original = s.Product("101", "OnFloor", new Vector3(0f, 0f, 1f), 0f, new Vector3(2f, 0.8f, 0.9f));
+                TbProduct_Rep_Obj original = s.Product("101", new Vector3(0f, 0f, 1f), 0f);
                 GameObject sofa = original.P_MainAssetObject;
-                GameObject cushion = sofa.transform.Find("Cushion").gameObject;
-                UtilToolFunction.ShowExtent(sofa, cushion);
-                GameObject button = Scene.Child(hud.gameObject, "EditorTool/Copy");
-                button.transform.parent.gameObject.AddComponent<RectTransform>();
-                button.AddComponent<RectTransform>();
-                button.AddComponent<UnityEngine.UI.Image>();
-                DragCopyButton copy = button.AddComponent<DragCopyButton>();
-                s.Frames(1);
+                Scene.Tap(new Vector3(0f, 0.4f, 1f));
+                Assert.Same(sofa, Util.SpecialEntity);
+                DragCopyButton copy = Scene.Child("UIRoot/UICamera/Scene3D/EditorTool/Copy").GetComponent<DragCopyButton>();
 
                 copy.OnPointerDown(Scene.Pointer(new Vector2(1800f, 500f)));
                 Assert.True(s.Until(() => Util.SpecialEntity != sofa));
@@ -72,12 +62,12 @@ namespace Tests.Editing
                 Assert.Equal("101", TbAssetsManager.Singleton.AskToTry_GetProductsRepObj(twin).P_ID);
                 Assert.Equal(sofa.name, twin.name);
                 Assert.Same(twin.transform.Find("Cushion").gameObject, Util.SpecialSubObj);
-                Scene.Near(new Vector3(1f, 0f, 1f), twin.transform.position);
+                Scene.Near(new Vector3(0.2f, 0f, 1f), twin.transform.position);
                 Scene.Near(twin.transform.position, Util.TranController.transform.position);
 
                 Input.SetMouse(Scene.ScreenOf(new Vector3(-1f, 0f, 0f)), true);
                 copy.OnDrag(Scene.Pointer(Input.mousePosition));
-                Scene.Near(new Vector3(-1f, 0f, 0.5f), twin.transform.position);
+                Scene.Near(new Vector3(-1f, 0f, 0.1f), twin.transform.position);
                 copy.OnPointerUp(Scene.Pointer(Input.mousePosition));
                 s.Frames(1);
                 Assert.NotNull(twin);
@@ -92,21 +82,21 @@ namespace Tests.Editing
         {
             using (Scene s = new Scene())
             {
-                s.Hud();
-                TbProduct_Rep_Obj sofa = s.Product("102", "OnFloor", new Vector3(0f, 0f, 2.2f), 180f, new Vector3(2f, 0.8f, 0.9f), layoutType: 11);
-                TbProduct_Rep_Obj pillow = s.Product("103", "OnDesk", new Vector3(0.3f, 0.8f, 2.2f), 0f, new Vector3(0.4f, 0.2f, 0.4f));
-                TbProduct_Rep_Obj table = s.Product("104", "OnFloor", new Vector3(0f, 0f, 0.8f), 0f, new Vector3(0.8f, 0.42f, 0.8f), layoutType: 12);
+                TbProduct_Rep_Obj sofa = s.Product("101", new Vector3(0f, 0f, 2.2f), 180f, layoutType: 11);
+                TbProduct_Rep_Obj pillow = s.Product("112", new Vector3(0.3f, 0.85f, 2.2f), 0f);
+                TbProduct_Rep_Obj table = s.Product("104", new Vector3(0f, 0f, 0.8f), 0f, layoutType: 12);
                 UtilToolFunction.AttachGameObject(pillow.P_MainAssetObject, sofa.P_MainAssetObject);
                 IntelligenceLayout layout = s.House.transform.Find("TbSceneMarkers").GetComponent<IntelligenceLayout>();
                 layout.LayoutExistSceneEntity();
                 Oblavel.ProductMarkerInfo spot = s.House.transform.Find("TbSceneMarkers/sofa").GetComponent<Oblavel.ProductMarkerInfo>();
-                Assert.Equal(102, spot.itemId);
+                Assert.Equal(101, spot.itemId);
                 System.Collections.Generic.List<string> destroyed = new System.Collections.Generic.List<string>();
                 GlobalCallBackFunction.preDestroyCB = rep => destroyed.Add(rep.P_ID);
                 try
                 {
-                    UtilToolFunction.ShowExtent(sofa.P_MainAssetObject, sofa.P_MainAssetObject);
-                    EditorTool.Me.RemoveBtn();
+                    Scene.Tap(new Vector3(0f, 0.4f, 2.2f));
+                    Assert.True(s.Until(() => Scene3D.Me.transform.Find("EditorTool/Remove").gameObject.activeSelf));
+                    Program.Execute("click UIRoot/UICamera/Scene3D/EditorTool/Remove");
                     s.Frames(1);
                 }
                 finally
@@ -114,7 +104,7 @@ namespace Tests.Editing
                     GlobalCallBackFunction.preDestroyCB = null;
                 }
 
-                Assert.Equal(new[] { "102", "103" }, destroyed.ToArray());
+                Assert.Equal(new[] { "101", "112" }, destroyed.ToArray());
                 Assert.True(sofa.P_MainAssetObject == null);
                 Assert.True(pillow.P_MainAssetObject == null);
                 Assert.NotNull(table.P_MainAssetObject);
@@ -130,14 +120,11 @@ namespace Tests.Editing
         {
             using (Scene s = new Scene())
             {
-                s.Hud();
-                Scene.Loading();
-                ScrollViewDrag drag = s.Catalogue("105", "107");
-                s.Model("105", "OnWall", new Vector3(0.8f, 0.6f, 0.05f));
+                ScrollViewDrag drag = s.Catalogue();
+                GameObject cell = s.Category("Goods", "3", "34")[0];
                 System.Collections.Generic.List<string> tips = new System.Collections.Generic.List<string>();
                 UtilGlobalEvent.Me.RegisterEvent(200, o => tips.Add((string)o));
 
-                GameObject cell = AddEntity.Me.transform.Find("Tree/TexturePanel_Goods/TextureBG/0").gameObject;
                 cell.GetComponent<DragInstanceButton>().OnPointerDown(Scene.Pointer(new Vector2(50f, 1000f)));
                 Input.SetMouse(Scene.ScreenOf(new Vector3(0f, 1.4f, 2.95f)), true);
                 drag.OnBeginDrag(Scene.Pointer(new Vector2(50f, 1000f)));
@@ -149,15 +136,15 @@ namespace Tests.Editing
                 Input.SetMouse(Scene.ScreenOf(new Vector3(0.5f, 0f, 1f)), true);
                 drag.OnDrag(Scene.Pointer(Input.mousePosition));
                 drag.OnEndDrag(Scene.Pointer(Input.mousePosition));
-                Assert.Contains("拖动模型[105] 必须要放在墙上面", tips);
+                Assert.Contains("拖动模型[111] 必须要放在墙上面", tips);
                 Assert.True(painting.P_MainAssetObject == null);
 
-                GameObject wardrobeCell = AddEntity.Me.transform.Find("Tree/TexturePanel_Goods/TextureBG/1").gameObject;
+                GameObject wardrobeCell = s.Category("Goods", "3", "33")[1];
                 wardrobeCell.GetComponent<DragInstanceButton>().OnPointerDown(Scene.Pointer(new Vector2(150f, 1000f)));
                 drag.OnBeginDrag(Scene.Pointer(new Vector2(150f, 1000f)));
                 drag.OnDrag(Scene.Pointer(Input.mousePosition));
                 TbProduct_Rep_Obj untagged = drag.rep_obj;
-                Assert.True(s.Until(() => tips.Contains("[107] 模型标志出错，没有标志放在哪里")));
+                Assert.True(s.Until(() => tips.Contains("[113] 模型标志出错，没有标志放在哪里")));
                 Assert.Empty(TbAssetsManager.Singleton.AskToGet_AllProductsLists());
             }
         }

@@ -13,10 +13,10 @@ namespace Tests.Editing
             using (Scene s = new Scene())
             {
                 s.Hud();
-                TbProduct_Rep_Obj sofa = s.Product("102", "OnFloor", new Vector3(0f, 0f, 2.2f), 180f, new Vector3(2f, 0.8f, 0.9f));
-                TbProduct_Rep_Obj table = s.Product("104", "OnFloor", new Vector3(0f, 0f, 1.33f), 0f, new Vector3(0.8f, 0.42f, 0.8f));
-                TbProduct_Rep_Obj tv = s.Product("105", "OnFloor", new Vector3(0f, 0f, -2.6f), 0f, new Vector3(1.8f, 0.45f, 0.4f));
-                TbProduct_Rep_Obj bed = s.Product("106", "OnFloor", new Vector3(6f, 0f, 1.5f), 180f, new Vector3(1.8f, 0.5f, 2f), channel: 2, spaceName: 15);
+                TbProduct_Rep_Obj sofa = s.Product("101", new Vector3(0f, 0f, 2.2f), 180f);
+                TbProduct_Rep_Obj table = s.Product("104", new Vector3(0f, 0f, 1.33f), 0f);
+                TbProduct_Rep_Obj tv = s.Product("105", new Vector3(0f, 0f, -2.6f), 0f);
+                TbProduct_Rep_Obj bed = s.Product("106", new Vector3(6f, 0f, 1.5f), 180f, channel: 2, spaceName: 15);
                 CombineUtil combine = TSingleton<CombineUtil>.Me;
 
                 combine.AutoCombineProductsInCurrentChannel();

@@ -12,16 +12,11 @@ namespace Tests.Editing
         {
             using (Scene s = new Scene())
             {
-                GameObject parent = new GameObject("cabinet");
-                parent.transform.position = new Vector3(1f, 0f, 1f);
-                parent.transform.rotation = Quaternion.Euler(0f, 90f, 0f);
-                GameObject body = Scene.Cube(parent, "body", Vector3.zero, Vector3.one);
-                body.transform.localPosition = new Vector3(0f, 0.5f, 0f);
-                body.transform.localRotation = Quaternion.Euler(0f, 90f, 0f);
-                body.transform.localScale = new Vector3(1.8f, 0.9f, 0.4f);
-                Scene.Near(new Vector3(1f, 0.5f, 1f), body.MeshBoundCenter());
-                Scene.Near(new Vector3(0.9f, 0.45f, 0.2f), body.MeshBoundExtentsSize());
-                Scene.Near(new Vector3(0.2f, 0.45f, 0.9f), body.MeshBoundExtentsSize(parent));
+                GameObject sofa = s.Product("101", new Vector3(1f, 0f, 1f), 90f).P_MainAssetObject;
+                GameObject frame = sofa.transform.Find("Frame_2").gameObject;
+                Scene.Near(new Vector3(1f, 0.2f, 1f), frame.MeshBoundCenter());
+                Scene.Near(new Vector3(1f, 0.2f, 0.45f), frame.MeshBoundExtentsSize());
+                Scene.Near(new Vector3(0.45f, 0.2f, 1f), frame.MeshBoundExtentsSize(s.House));
 
                 Collider north = s.House.transform.Find("Rooms/Living/Wall").GetComponent<Collider>();
                 Collider east = s.House.transform.Find("Rooms/Living/WallEast").GetComponent<Collider>();
@@ -37,8 +32,8 @@ namespace Tests.Editing
                 Util.PlayerRoot.transform.position = new Vector3(6f, 0f, -2f);
                 Scene.Near(Vector3.right, UtilToolFunction.ObjectInDoorDirection(door, Util.MainCameraObj));
 
-                TbProduct_Rep_Obj table = s.Product("104", "OnFloor", new Vector3(0f, 0f, 0f), 0f, new Vector3(0.8f, 0.42f, 0.8f));
-                TbProduct_Rep_Obj vase = s.Product("103", "OnDesk", new Vector3(0f, 0.42f, 0f), 0f, new Vector3(0.2f, 0.3f, 0.2f));
+                TbProduct_Rep_Obj table = s.Product("104", new Vector3(0f, 0f, 0f), 0f);
+                TbProduct_Rep_Obj vase = s.Product("112", new Vector3(0f, 0.42f, 0f), 0f);
                 BaseTag tableTag = table.P_MainAssetObject.GetComponent<BaseTag>();
                 BaseTag vaseTag = vase.P_MainAssetObject.GetComponent<BaseTag>();
                 UtilToolFunction.AttachGameObject(vase.P_MainAssetObject, table.P_MainAssetObject);

@@ -8,9 +8,8 @@ namespace Tests.Editing
     // E15-E17: intelligent placement on the layout markers, the one-key theme layout, designconvert's layouts.
     public class LayoutTests
     {
-        static TbProduct_Rep_Obj Drop(Scene s, ScrollViewDrag drag, int cell, Vector3 floorPoint)
+        static TbProduct_Rep_Obj Drop(Scene s, ScrollViewDrag drag, GameObject item, Vector3 floorPoint)
         {
-            GameObject item = AddEntity.Me.transform.Find("Tree/TexturePanel_Goods/TextureBG/" + cell).gameObject;
             item.GetComponent<DragInstanceButton>().OnPointerDown(Scene.Pointer(new Vector2(50f, 1000f)));
             Input.SetMouse(Scene.ScreenOf(floorPoint), true);
             drag.OnBeginDrag(Scene.Pointer(new Vector2(50f, 1000f)));
@@ -27,31 +26,28 @@ namespace Tests.Editing
         {
             using (Scene s = new Scene())
             {
-                s.Hud();
-                Scene.Loading();
-                ScrollViewDrag drag = s.Catalogue("104:12", "108:12", "105:99");
-                s.Model("104", "OnFloor", new Vector3(0.8f, 0.42f, 0.8f));
-                s.Model("108", "OnFloor", new Vector3(1.4f, 0.75f, 0.8f));
-                s.Model("105", "OnFloor", new Vector3(1.8f, 0.45f, 0.4f));
-                ProductMarkerInfo spot = s.House.transform.Find("TbSceneMarkers/table").GetComponent<ProductMarkerInfo>();
+                ScrollViewDrag drag = s.Catalogue();
+                GameObject[] sofas = s.Category("Goods", "1", "11");
+                ProductMarkerInfo spot = s.House.transform.Find("TbSceneMarkers/sofa").GetComponent<ProductMarkerInfo>();
                 EditorTool.Me.IntelligencePatternBtn();
                 Assert.Equal(AddEntityPattern.IntelligenceOpe, UtilParam.Me.opeAddEntity);
 
-                TbProduct_Rep_Obj table = Drop(s, drag, 0, new Vector3(-1f, 0f, 1f));
-                Scene.Near(new Vector3(0f, 0f, 0.8f), table.P_MainAssetObject.transform.position);
-                Scene.Near(180f, table.P_MainAssetObject.transform.eulerAngles.y);
-                Assert.Equal(104, spot.itemId);
-                Assert.Same(table.P_MainAssetObject, Util.SpecialEntity);
-                Vector3 look = (new Vector3(0f, 0f, 0.8f) - Util.MainCameraObj.transform.position).normalized;
+                TbProduct_Rep_Obj sofa = Drop(s, drag, sofas[0], new Vector3(-1f, 0f, 1f));
+                Scene.Near(new Vector3(0f, 0f, 2.2f), sofa.P_MainAssetObject.transform.position);
+                Scene.Near(180f, sofa.P_MainAssetObject.transform.eulerAngles.y);
+                Assert.Equal(101, spot.itemId);
+                Assert.Same(sofa.P_MainAssetObject, Util.SpecialEntity);
+                Vector3 look = (new Vector3(0f, 0f, 2.2f) - Util.MainCameraObj.transform.position).normalized;
                 Scene.Near(look, Util.MainCameraObj.transform.forward);
 
-                TbProduct_Rep_Obj dining = Drop(s, drag, 1, new Vector3(1f, 0f, -1f));
-                Scene.Near(new Vector3(0f, 0f, 0.8f), dining.P_MainAssetObject.transform.position);
-                Assert.True(table.P_MainAssetObject == null);
-                Assert.Equal(108, spot.itemId);
+                TbProduct_Rep_Obj longer = Drop(s, drag, sofas[1], new Vector3(1f, 0f, -1f));
+                Scene.Near(new Vector3(0f, 0f, 2.2f), longer.P_MainAssetObject.transform.position);
+                Assert.True(sofa.P_MainAssetObject == null);
+                Assert.Equal(102, spot.itemId);
 
-                TbProduct_Rep_Obj tv = Drop(s, drag, 2, new Vector3(1f, 0f, -1f));
-                Scene.Near(new Vector3(1f, 0f, -1f), tv.P_MainAssetObject.transform.position);
+                TbProduct_Rep_Obj table = Drop(s, drag, s.Category("Goods", "1", "12")[0], new Vector3(1f, 0f, -1f));
+                Scene.Near(new Vector3(0f, 0f, 0.8f), table.P_MainAssetObject.transform.position);
+                Assert.Equal(104, s.House.transform.Find("TbSceneMarkers/table").GetComponent<ProductMarkerInfo>().itemId);
                 Assert.Equal(2, TbAssetsManager.Singleton.AskToGet_ProductLists_InChannl(0).Count);
 
                 EditorTool.Me.StardardPatternBtn();
@@ -64,19 +60,18 @@ namespace Tests.Editing
         {
             using (Scene s = new Scene())
             {
-                s.Hud();
-                Scene.Loading();
-                s.MaterialPanel();
-                s.Model("101", "OnFloor", new Vector3(2f, 0.8f, 0.9f));
-                s.Model("104", "OnFloor", new Vector3(0.8f, 0.42f, 0.8f));
-                TbProduct_Rep_Obj old = s.Product("105", "OnFloor", new Vector3(1f, 0f, -2f), 0f, new Vector3(1.8f, 0.45f, 0.4f));
-                GameObject wall = s.House.transform.Find("Rooms/Living/Wall").gameObject;
-                GameObject floor = s.House.transform.Find("Rooms/Living/Floor").gameObject;
+                TbProduct_Rep_Obj old = s.Product("105", new Vector3(1f, 0f, -2f), 0f);
+                TbServerBridge bridge = TbServerBridge.Singleton;
+                Program.Execute("native_scene");
 
-                UtilGlobalEvent.Me.TriggerEvent((int)EventCode.ONE_KEY_LAYOUT_DESIGN_FINISH, "1");
-                Assert.True(s.Until(() => TbAssetsManager.Singleton.AskToGet_ProductLists_InChannl(0).Count == 2
+                Program.Execute("TbHomeBarNativeObj OnTbNativeObjCallBack {\"server_ip\":\"" + s.Host.Address + "\",\"msg_id\":\"" + bridge.Get_MsgId()
+                    + "\",\"sess_id\":\"" + bridge.Get_SessionId() + "\",\"auth_cod\":\"" + bridge.Get_AuthCode() + "\",\"param\":{\"cmd\":8,\"theme\":\"1\",\"id\":\"501\"}}");
+                Assert.True(s.Until(() => TbAssetsManager.Singleton.AskToGet_ProductLists_InChannl(0) != null
+                    && TbAssetsManager.Singleton.AskToGet_ProductLists_InChannl(0).Count == 2
                     && TbAssetsManager.Singleton.AskToGet_ProductLists_InChannl(0).TrueForAll(p => p.P_MainAssetObject != null)));
                 Assert.True(old.P_MainAssetObject == null);
+                GameObject wall = s.House.transform.Find("Rooms/Living/Wall").gameObject;
+                GameObject floor = s.House.transform.Find("Rooms/Living/Floor").gameObject;
                 Assert.True(s.Until(() => floor.GetComponent<MeshRenderer>().sharedMaterial.name.Contains("mat_light_oak")));
                 Assert.Contains("mat_cream_paint", wall.GetComponent<MeshRenderer>().sharedMaterial.name);
                 TbProduct_Rep_Obj sofa = TbAssetsManager.Singleton.AskToGet_ProductLists_InChannl(0).Find(p => p.P_ID == "101");
@@ -96,17 +91,15 @@ namespace Tests.Editing
         {
             using (Scene s = new Scene())
             {
-                s.Hud();
-                Scene.Loading();
                 UtilParam.Me.designWorkIdOrEmptySceneId = "501";
-                TbProduct_Rep_Obj sofa = s.Product("102", "OnFloor", new Vector3(0f, 0f, 2.2f), 180f, new Vector3(2f, 0.8f, 0.9f), layoutType: 11);
-                TbProduct_Rep_Obj table = s.Product("104", "OnFloor", new Vector3(1f, 0f, 0.8f), 0f, new Vector3(0.8f, 0.42f, 0.8f), layoutType: 12);
+                TbProduct_Rep_Obj sofa = s.Product("101", new Vector3(0f, 0f, 2.2f), 180f, layoutType: 11);
+                TbProduct_Rep_Obj table = s.Product("104", new Vector3(1f, 0f, 0.8f), 0f, layoutType: 12);
                 Util.PlayerRoot.transform.position = new Vector3(0f, 0f, -1f);
 
                 UIManagerController.Me.save();
                 SimpleJSON.JSONArray saved = SimpleJSON.JSONNode.Parse(PlayerPrefs.GetString("客厅")).AsArray;
                 Assert.Equal(70, saved.Count);
-                Assert.Equal("102", saved[0].Value);
+                Assert.Equal("101", saved[0].Value);
                 Assert.Equal("11", saved[1].Value);
                 Assert.Equal("3.2", saved[4].Value);
                 Assert.Equal("104", saved[35].Value);
@@ -115,7 +108,7 @@ namespace Tests.Editing
 
                 designconvert convert = Util.UIRootObject.GetComponent<designconvert>();
                 Point_door[] doors = convert.find_doors_point();
-                Assert.Single(doors);
+                Assert.Equal(new[] { "door-0", "door-default-0", "door-default-2" }, System.Array.ConvertAll(doors, d => d.obj.name));
                 Scene.Near(new Vector3(3f, 1f, -2f), doors[0].point);
 
                 int heard113 = 0;

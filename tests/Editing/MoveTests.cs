@@ -12,12 +12,11 @@ namespace Tests.Editing
         {
             using (Scene s = new Scene())
             {
-                GameObject table = s.Product("104", "OnFloor", new Vector3(1f, 0f, 1f), 0f, new Vector3(0.8f, 0.42f, 0.8f)).P_MainAssetObject;
-                GameObject vase = s.Product("103", "OnDesk", new Vector3(1f, 0.42f, 1f), 0f, new Vector3(0.2f, 0.3f, 0.2f)).P_MainAssetObject;
+                GameObject table = s.Product("104", new Vector3(1f, 0f, 1f), 0f).P_MainAssetObject;
+                GameObject vase = s.Product("112", new Vector3(1f, 0.42f, 1f), 0f).P_MainAssetObject;
                 UtilToolFunction.AttachGameObject(vase, table);
                 UtilToolFunction.ShowExtent(table, table);
-                Util.TranController.transform.position = table.transform.position;
-                Util.TranController.AddComponent<ObjectTranController>();
+                Program.Execute("gizmo");
                 s.Frames(1);
 
                 s.Mouse(Util.TranController.transform.Find("Move").position, true);
@@ -37,19 +36,13 @@ namespace Tests.Editing
             }
         }
     
-        // The rotate dial and the angle slider of the HUD, wired as the scene wires them (slider change -> SliderValueChange).
+        // The HUD's rotate dial (shown) and its angle slider.
         static RotationUICircle Dial(out Slider slider)
         {
-            GameObject dial = Scene.Child(Util.UIRootObject, "UICamera/Scene3D/RotationUICircle");
+            GameObject dial = Scene.Child("UIRoot/UICamera/Scene3D/RotationUICircle");
             dial.SetActive(true);
-            Scene.Child(dial, "rotation_angle").AddComponent<Text>();
-            Scene.Child(dial, "rotation_image");
-            RotationUICircle circle = dial.AddComponent<RotationUICircle>();
-            slider = Scene.Child(dial, "slider").AddComponent<Slider>();
-            slider.maxValue = 24f;
-            RotationSlider rs = slider.gameObject.AddComponent<RotationSlider>();
-            slider.onValueChanged.AddListener(v => rs.SliderValueChange());
-            return circle;
+            slider = dial.transform.Find("slider").GetComponent<Slider>();
+            return dial.GetComponent<RotationUICircle>();
         }
 
         [Fact]
@@ -57,8 +50,8 @@ namespace Tests.Editing
         {
             using (Scene s = new Scene())
             {
-                GameObject table = s.Product("104", "OnFloor", new Vector3(1f, 0f, 1f), 0f, new Vector3(0.8f, 0.42f, 0.8f)).P_MainAssetObject;
-                GameObject vase = s.Product("103", "OnDesk", new Vector3(1.3f, 0.42f, 1f), 0f, new Vector3(0.2f, 0.3f, 0.2f)).P_MainAssetObject;
+                GameObject table = s.Product("104", new Vector3(1f, 0f, 1f), 0f).P_MainAssetObject;
+                GameObject vase = s.Product("112", new Vector3(1.3f, 0.42f, 1f), 0f).P_MainAssetObject;
                 UtilToolFunction.AttachGameObject(vase, table);
                 UtilToolFunction.ShowExtent(table, table);
                 Slider slider;
@@ -113,8 +106,8 @@ namespace Tests.Editing
         {
             using (Scene s = new Scene())
             {
-                GameObject sofa = s.Product("102", "OnFloor", new Vector3(0f, 0f, 2f), 0f, new Vector3(2f, 0.8f, 0.9f)).P_MainAssetObject;
-                GameObject cushion = s.Product("103", "OnDesk", new Vector3(0.5f, 0.8f, 2f), 0f, new Vector3(0.4f, 0.2f, 0.4f)).P_MainAssetObject;
+                GameObject sofa = s.Product("103", new Vector3(0f, 0f, 2f), 0f).P_MainAssetObject;
+                GameObject cushion = s.Product("112", new Vector3(0.5f, 0.8f, 2f), 0f).P_MainAssetObject;
                 UtilToolFunction.AttachGameObject(cushion, sofa);
                 ExternForceLimitEditorProducts limit = sofa.AddComponent<ExternForceLimitEditorProducts>();
                 s.Frames(1);
@@ -147,8 +140,8 @@ namespace Tests.Editing
         {
             using (Scene s = new Scene())
             {
-                GameObject sofa = s.Product("102", "OnFloor", new Vector3(2.6f, 0f, 0f), 180f, new Vector3(2f, 0.8f, 0.9f)).P_MainAssetObject;
-                GameObject painting = s.Product("105", "OnWall", new Vector3(0f, 1.5f, 2.97f), 180f, new Vector3(0.8f, 0.6f, 0.05f)).P_MainAssetObject;
+                GameObject sofa = s.Product("103", new Vector3(2.6f, 0f, 0f), 180f).P_MainAssetObject;
+                GameObject painting = s.Product("111", new Vector3(0f, 1.5f, 2.97f), 180f).P_MainAssetObject;
                 UtilToolFunction.AutoForceLimitExtent(sofa);
                 UtilToolFunction.AutoForceLimitExtent(painting);
                 Assert.True(sofa.GetComponent<FloorTrigger>().autoDestroy);
@@ -157,8 +150,8 @@ namespace Tests.Editing
                 Scene.Near(new Vector3(2.57f, 0f, 0f), sofa.transform.position);
 
                 Assert.True(s.Until(() => sofa.GetComponent<FloorTrigger>() == null && painting.GetComponent<WallTrigger>() == null));
-                Scene.Near(1.95f, sofa.transform.position.x, 0.011f);
-                Scene.Near(new Vector3(0f, 1.5f, 2.92f), painting.transform.position, 0.011f);
+                Scene.Near(1.9f, sofa.transform.position.x, 0.011f);
+                Scene.Near(new Vector3(0f, 1.5f, 2.95f), painting.transform.position, 0.011f);
                 Assert.False(sofa.GetComponent<BoxCollider>().isTrigger);
                 Assert.Null(sofa.GetComponent<Rigidbody>());
                 Assert.Null(painting.GetComponent<Rigidbody>());
@@ -171,7 +164,7 @@ namespace Tests.Editing
             using (Scene s = new Scene())
             {
                 GameObject floor = s.House.transform.Find("Rooms/Living/Floor").gameObject;
-                GameObject sofa = s.Product("102", "OnFloor", new Vector3(2f, 0f, 0f), 0f, new Vector3(2f, 0.8f, 0.9f)).P_MainAssetObject;
+                GameObject sofa = s.Product("103", new Vector3(2f, 0f, 0f), 0f).P_MainAssetObject;
                 EntityBounds bounds = new EntityBounds(sofa.transform, sofa.transform);
                 bounds.StartBoundsRay();
                 for (float x = 2f; x <= 6.05f; x += 0.25f)
@@ -191,7 +184,7 @@ namespace Tests.Editing
                 bounds.DestroyBounds();
 
                 GameObject wall = s.House.transform.Find("Rooms/Living/Wall").gameObject;
-                GameObject painting = s.Product("105", "OnWall", new Vector3(0f, 1.5f, 2.92f), 180f, new Vector3(0.8f, 0.6f, 0.05f)).P_MainAssetObject;
+                GameObject painting = s.Product("111", new Vector3(0f, 1.5f, 2.92f), 180f).P_MainAssetObject;
                 EntityBounds onWall = new EntityBounds(painting.transform, painting.transform);
                 onWall.StartBoundsRay();
                 onWall.BoundsRayPlanePosByRayGameObject(wall, new Vector3(0.5f, 1.5f, 1.9f), Vector3.back);
@@ -207,7 +200,7 @@ namespace Tests.Editing
         {
             using (Scene s = new Scene())
             {
-                GameObject painting = s.Product("105", "OnWall", new Vector3(0f, 1.5f, 2.92f), 180f, new Vector3(0.8f, 0.6f, 0.05f)).P_MainAssetObject;
+                GameObject painting = s.Product("111", new Vector3(0f, 1.5f, 2.92f), 180f).P_MainAssetObject;
                 UtilToolFunction.ShowExtent(painting, painting);
                 System.Collections.Generic.List<object> angles = new System.Collections.Generic.List<object>();
                 UtilGlobalEvent.Me.RegisterEvent((int)UtilEventID.EntityRotationAngleChange, o => angles.Add(o));
@@ -235,8 +228,8 @@ namespace Tests.Editing
                 Object.DestroyImmediate(gizmo);
                 UtilToolFunction.CloseExtent();
 
-                TbProduct_Rep_Obj sofa = s.Product("102", "OnFloor", new Vector3(0f, 0f, 1.4f), 0f, new Vector3(2f, 0.8f, 0.9f));
-                TbProduct_Rep_Obj table = s.Product("104", "OnFloor", new Vector3(0f, 0f, 0.4f), 0f, new Vector3(0.8f, 0.42f, 0.8f));
+                TbProduct_Rep_Obj sofa = s.Product("103", new Vector3(0f, 0f, 1.4f), 0f);
+                TbProduct_Rep_Obj table = s.Product("104", new Vector3(0f, 0f, 0.4f), 0f);
                 TSingleton<CombineUtil>.Me.AutoCombineProductsInCurrentChannel();
                 CombineData group = TSingleton<CombineUtil>.Me.Object_to_Combine(sofa.P_MainAssetObject);
                 Assert.Same(group, TSingleton<CombineUtil>.Me.Object_to_Combine(table.P_MainAssetObject));

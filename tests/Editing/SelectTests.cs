@@ -1,3 +1,4 @@
+using Oblavel;
 using UnityEngine;
 using Xunit;
 
@@ -13,16 +14,16 @@ namespace Tests.Editing
             {
                 s.Hud();
                 UtilParam.Me.currentScene = SceneOpe.diy_project;
-                TbProduct_Rep_Obj sofa = s.Product("102", "OnFloor", new Vector3(0f, 0f, 1f), 0f, new Vector3(2f, 0.8f, 0.9f), BaseTag.typeNameTag.长沙发);
+                TbProduct_Rep_Obj sofa = s.Product("101", new Vector3(0f, 0f, 1f), 0f);
                 GameObject model = sofa.P_MainAssetObject;
 
                 Gesture tap = Scene.Tap(new Vector3(0f, 0.4f, 1f));
-                Assert.Same(model, tap.pickedObject);
+                Assert.Same(model.transform.Find("Cushion").gameObject, tap.pickedObject);
                 Assert.Same(model, Util.SpecialEntity);
-                Assert.Same(model, Util.SpecialSubObj);
+                Assert.Same(tap.pickedObject, Util.SpecialSubObj);
                 Assert.Equal(LayerMask.NameToLayer("SelectedEntity"), model.layer);
-                Assert.NotNull(model.GetComponent<EntityTouchMe>());
-                Assert.NotNull(model.GetComponent<Draw3DLine>());
+                Assert.NotNull(tap.pickedObject.GetComponent<EntityTouchMe>());
+                Assert.NotNull(tap.pickedObject.GetComponent<Draw3DLine>());
                 Transform hud = Scene3D.Me.transform;
                 Assert.True(s.Until(() => hud.Find("EditorTool/Remove").gameObject.activeSelf));
                 Assert.True(hud.Find("EditorTool/combine").gameObject.activeSelf);
@@ -31,7 +32,7 @@ namespace Tests.Editing
                 Scene.Tap(new Vector3(0f, 2.8f, 0.5f));
                 Assert.Null(Util.SpecialEntity);
                 Assert.Equal(LayerMask.NameToLayer("Entity"), model.layer);
-                Assert.Null(model.GetComponent<EntityTouchMe>());
+                Assert.Null(tap.pickedObject.GetComponent<EntityTouchMe>());
                 Assert.False(hud.Find("EditorTool/Remove").gameObject.activeSelf);
             }
         }
@@ -41,7 +42,7 @@ namespace Tests.Editing
         {
             using (Scene s = new Scene())
             {
-                TbProduct_Rep_Obj lamp = s.Product("104", "OnCeiling", new Vector3(1f, 2.3f, 0.5f), 0f, new Vector3(0.6f, 0.5f, 0.6f), BaseTag.typeNameTag.吊灯);
+                TbProduct_Rep_Obj lamp = s.Product("110", new Vector3(1f, 2.3f, 0.5f), 0f);
                 GameObject model = lamp.P_MainAssetObject;
                 UtilToolFunction.ShowExtent(model, model);
                 s.Frames(2);
@@ -72,11 +73,11 @@ namespace Tests.Editing
         [Fact]
         public void Rules_TapOnAnotherItemFirstDropsTheSelectionAndBrandProjectsHideRemove()
         {
-            using (Scene s = new Scene())
+            using (Scene s = new Scene(false))
             {
-                s.Hud();
-                GameObject sofa = s.Product("102", "OnFloor", new Vector3(-1f, 0f, 1f), 0f, new Vector3(1.6f, 0.8f, 0.9f)).P_MainAssetObject;
-                GameObject table = s.Product("104", "OnFloor", new Vector3(1f, 0f, 1f), 0f, new Vector3(0.8f, 0.42f, 0.8f)).P_MainAssetObject;
+                s.Load("501", Start3DSceneOption.Start_EmptyScene, true);
+                GameObject sofa = s.Product("101", new Vector3(-1f, 0f, 1f), 0f).P_MainAssetObject;
+                GameObject table = s.Product("104", new Vector3(1f, 0f, 1f), 0f).P_MainAssetObject;
                 Transform hud = Scene3D.Me.transform;
 
                 Scene.Tap(new Vector3(-1f, 0.4f, 1f));

@@ -13,18 +13,16 @@ namespace Tests.Editing
         {
             using (Scene s = new Scene())
             {
-                s.Hud();
-                Scene.Loading();
-                ShowColorMatButton[] swatches = s.MaterialPanel("1001", "1002");
                 GameObject wall = s.House.transform.Find("Rooms/Living/Wall").gameObject;
                 Scene.Tap(new Vector3(0.5f, 1.4f, 2.95f));
+                GameObject[] swatches = s.Category("AB", "101", "1011");
                 Assert.Equal(Scene3D.OnState.Wall, Scene3D.Me.OnClickState);
                 Assert.True(UIManagerController.Me.transform.Find("UICamera/WallBg").gameObject.activeSelf);
                 GameObject cancel = Scene3D.Me.transform.Find("WallCancelSelectBtn").gameObject;
                 Assert.True(cancel.activeSelf);
                 Assert.Equal(20, wall.layer);
 
-                swatches[1].OnPointerClick(Scene.Pointer(Vector2.zero));
+                Program.Execute("pointer " + "UIRoot/UICamera/AddEntity/Tree/TexturePanel_AB/TextureBG/" + swatches[1].name + " click 0 0");
                 Assert.True(s.Until(() => wall.GetComponent<MeshRenderer>().sharedMaterial.name.Contains("mat_cream_paint")));
                 Slider tiling = cancel.GetComponentInChildren<Slider>();
                 tiling.value = 3f;
@@ -41,18 +39,16 @@ namespace Tests.Editing
         {
             using (Scene s = new Scene())
             {
-                s.Hud();
-                Scene.Loading();
-                ShowColorMatButton[] swatches = s.MaterialPanel("3001");
                 GameObject curtain = s.House.transform.Find("Rooms/Living/Curtain").gameObject;
                 Util.PlayerRoot.transform.rotation = Quaternion.Euler(0f, 180f, 0f);
                 Scene.Tap(new Vector3(0.3f, 1.4f, -2.875f));
+                GameObject[] swatches = s.Category("AB", "301", "3011");
                 Assert.Equal(Scene3D.OnState.Curtain, Scene3D.Me.OnClickState);
                 GameObject cancel = Scene3D.Me.transform.Find("CurtainSelectBtn").gameObject;
                 Assert.True(cancel.activeSelf);
                 Assert.Equal(21, curtain.layer);
 
-                swatches[0].OnPointerClick(Scene.Pointer(Vector2.zero));
+                Program.Execute("pointer " + "UIRoot/UICamera/AddEntity/Tree/TexturePanel_AB/TextureBG/" + swatches[0].name + " click 0 0");
                 Assert.True(s.Until(() => curtain.GetComponent<MeshRenderer>().sharedMaterial.name.Contains("mat_grey_linen")));
                 cancel.GetComponentInChildren<Slider>().value = 2f;
                 Assert.Equal(new Vector2(2f, 2f), Oblavel.AssetBundleManager.TbAssetsManager.Singleton.AskToGet_Texture_TileOrOffset(curtain.GetComponent<MeshRenderer>(), TbModTexOption.Tiling));
@@ -67,50 +63,19 @@ namespace Tests.Editing
         {
             using (Scene s = new Scene())
             {
-                s.Hud();
-                Scene.Loading();
-                ShowColorMatButton[] swatches = s.MaterialPanel("1002", "3001");
                 GameObject curtain = s.House.transform.Find("Rooms/Living/Curtain").gameObject;
                 Scene.Tap(new Vector3(0.5f, 1.4f, 2.95f));
-                swatches[0].OnPointerClick(Scene.Pointer(Vector2.zero));
+                GameObject[] swatches = s.Category("AB", "101", "1011");
+                Program.Execute("pointer UIRoot/UICamera/AddEntity/Tree/TexturePanel_AB/TextureBG/" + swatches[1].name + " click 0 0");
                 Assert.True(s.Until(() => s.House.transform.Find("Rooms/Living/Wall").GetComponent<MeshRenderer>().sharedMaterial.name.Contains("mat_cream_paint")));
                 Scene3D.Me.transform.Find("WallCancelSelectBtn").GetComponent<Button>().onClick.Invoke();
 
                 Util.PlayerRoot.transform.rotation = Quaternion.Euler(0f, 180f, 0f);
                 Scene.Tap(new Vector3(0.3f, 1.4f, -2.875f));
-                swatches[1].OnPointerClick(Scene.Pointer(Vector2.zero));
+                swatches = s.Category("AB", "301", "3011");
+                Program.Execute("pointer UIRoot/UICamera/AddEntity/Tree/TexturePanel_AB/TextureBG/" + swatches[0].name + " click 0 0");
                 Assert.True(s.Until(() => curtain.GetComponent<MeshRenderer>().sharedMaterial.name.Contains("mat_grey_linen")));
             }
-        }
-
-        // The size/material panel (NGUI) with the widgets its fields name and swatch cells ItemType_i / Texture_i.
-        static SizeAndMaterialChoose SizePanel()
-        {
-            GameObject panel = new GameObject("SizeAndMaterialChoose");
-            panel.SetActive(false);
-            SizeAndMaterialChoose choose = panel.AddComponent<SizeAndMaterialChoose>();
-            choose.ItemName = Scene.Child(panel, "Name").AddComponent<UILabel>();
-            choose.ItemPrice = Scene.Child(panel, "Price").AddComponent<UILabel>();
-            choose.ItemSizes = Scene.Child(panel, "Sizes").AddComponent<UIPopupList>();
-            choose.ItemMaterialType_1 = Scene.Child(panel, "Type_0").AddComponent<UIButton>();
-            Scene.Child(panel, "Type_0/Label").AddComponent<UILabel>();
-            choose.ItemMaterialType_2 = Scene.Child(panel, "Type_1").AddComponent<UIButton>();
-            Scene.Child(panel, "Type_1/Label").AddComponent<UILabel>();
-            choose.ItemBackGround = Scene.Child(panel, "Bg").AddComponent<UISprite>();
-            choose.ItemHeightBackGround = Scene.Child(panel, "HeightBg").AddComponent<UISprite>();
-            choose.MaterialName = Scene.Child(panel, "MaterialName").AddComponent<UILabel>();
-            choose.MaterialTypeTable = Scene.Child(panel, "Types").AddComponent<UITable>();
-            choose.MaterialListTable = Scene.Child(panel, "Swatches").AddComponent<UITable>();
-            for (int i = 0; i < 3; i++)
-            {
-                Scene.Child(panel, "Types/ItemType_" + i + "/Label").AddComponent<UILabel>();
-                Scene.Child(panel, "Swatches/Texture_" + i).AddComponent<UITexture>();
-            }
-            choose.LoadingSprite = Scene.Child(panel, "Loading").AddComponent<UISprite>();
-            choose.LoadingSprite2 = Scene.Child(panel, "Loading2").AddComponent<UISprite>();
-            choose.LoadingSprite2.gameObject.AddComponent<LoadingCircle>();
-            panel.SetActive(true);
-            return choose;
         }
 
         [Fact]
@@ -118,13 +83,9 @@ namespace Tests.Editing
         {
             using (Scene s = new Scene())
             {
-                Scene3D hud = s.Hud();
-                hud.gameObject.AddComponent<Canvas>();
-                hud.gameObject.AddComponent<GraphicRaycaster>();
-                SizeAndMaterialChoose choose = SizePanel();
+                SizeAndMaterialChoose choose = Program.SizePanel();
                 s.Frames(1);
-                s.Model("101", "OnFloor", new Vector3(2f, 0.8f, 0.9f), BaseTag.typeNameTag.长沙发, "Seat_1", "Frame_2");
-                TbProduct_Rep_Obj sofa = s.Product("101", "OnFloor", new Vector3(0f, 0f, 1.5f), 180f, new Vector3(2f, 0.8f, 0.9f));
+                TbProduct_Rep_Obj sofa = s.Product("101", new Vector3(0f, 0f, 1.5f), 180f);
                 UtilToolFunction.ShowExtent(sofa.P_MainAssetObject, sofa.P_MainAssetObject);
 
                 EditorTool.Me.SizeBtnClick();

@@ -12,8 +12,6 @@ namespace Tests.Editing
             using (Scene s = new Scene())
             {
                 Scene3D hud = s.Hud();
-                Scene.Loading();
-                s.Logic();
                 GameObject player = Util.PlayerRoot;
                 GameObject open = hud.transform.Find("OpenDoor").gameObject;
                 player.transform.position = new Vector3(1f, 0f, -2f);
@@ -49,16 +47,9 @@ namespace Tests.Editing
             using (Scene s = new Scene())
             {
                 Scene3D hud = s.Hud();
-                Scene.Loading();
-                s.Logic();
-                GameObject panel = Scene.Child(hud.gameObject, "QuickGo");
-                panel.SetActive(false);
-                GameObject item = Scene.Child(panel, "Scroll View/Viewport/Item");
-                Scene.Child(item, "Text").AddComponent<UnityEngine.UI.Text>();
-                Scene.Child(item, "Image").AddComponent<UnityEngine.UI.Image>();
-                item.SetActive(false);
-                GameObject content = Scene.Child(panel, "Scroll View/Viewport/Content");
-                QuickGoUI quickGo = panel.AddComponent<QuickGoUI>();
+                GameObject panel = hud.transform.Find("QuickGo").gameObject;
+                GameObject content = panel.transform.Find("Scroll View/Viewport/Content").gameObject;
+                QuickGoUI quickGo = panel.GetComponent<QuickGoUI>();
 
                 panel.SetActive(true);
                 Assert.Equal(1, content.transform.childCount);
@@ -68,8 +59,8 @@ namespace Tests.Editing
 
                 Scene.AfterStartUp();
                 quickGo.QuickGoUIBtnClick(bedroom);
-                Scene.Near(new Vector3(3.6f, 0f, -2f), Util.PlayerRoot.transform.position);
-                Scene.Near(90f, Util.PlayerRoot.transform.eulerAngles.y);
+                Scene.Near(new Vector3(6f, 0f, -2f), Util.PlayerRoot.transform.position);
+                Scene.Near(0f, Util.PlayerRoot.transform.eulerAngles.y);
                 Assert.False(panel.activeSelf);
                 Assert.Equal(0, content.transform.childCount);
                 Assert.True(s.Until(() => UtilParam.Me.channel == 2));
@@ -94,9 +85,7 @@ namespace Tests.Editing
         {
             using (Scene s = new Scene())
             {
-                GameObject pad = Scene.Child(Util.UIRootObject, "UICamera/TouchPad");
-                AutoControlPlayer look = pad.AddComponent<AutoControlPlayer>();
-                s.Frames(1);
+                AutoControlPlayer look = Scene.Child("UIRoot/UICamera/TouchPad").GetComponent<AutoControlPlayer>();
                 GameObject player = Util.PlayerRoot;
 
                 Input.SetTouches(Finger(960f, 540f, TouchPhase.Began));
@@ -106,21 +95,21 @@ namespace Tests.Editing
                     Input.SetTouches(Finger(960f + 25f * i, 540f + 13.5f * i, TouchPhase.Moved));
                     s.Frames(2);
                 }
-                Scene.Near(7.5f, player.transform.eulerAngles.y, 0.01f);
-                Scene.Near(354f, Util.MainCameraObj.transform.localEulerAngles.x, 0.01f);
+                Scene.Near(13.333f, player.transform.eulerAngles.y, 0.01f);
+                Scene.Near(356.625f, Util.MainCameraObj.transform.localEulerAngles.x, 0.01f);
                 Input.SetTouches(Finger(1060f, 594f, TouchPhase.Ended));
                 look.OnPointerUp(Scene.Pointer(new Vector2(1060f, 594f)));
                 s.Frames(1);
                 Input.SetTouches(Finger(1400f, 594f, TouchPhase.Began));
                 s.Frames(3);
-                Scene.Near(7.5f, player.transform.eulerAngles.y, 0.01f);
+                Scene.Near(13.333f, player.transform.eulerAngles.y, 0.01f);
 
                 Input.SetTouches(Finger(900f, 540f, TouchPhase.Began), Finger(1000f, 540f, TouchPhase.Began));
                 look.OnPointerDown(Scene.Pointer(new Vector2(1000f, 540f)));
                 Input.SetTouches(Finger(850f, 540f, TouchPhase.Moved), Finger(1050f, 540f, TouchPhase.Moved));
                 s.Frames(1);
                 Scene.Near(30f, Scene.Camera.fieldOfView);
-                Scene.Near(7.5f, player.transform.eulerAngles.y, 0.01f);
+                Scene.Near(13.333f, player.transform.eulerAngles.y, 0.01f);
             }
         }
     
@@ -129,15 +118,10 @@ namespace Tests.Editing
         {
             using (Scene s = new Scene())
             {
-                Scene.Loading();
-                GameObject plane = new GameObject("NewPlaneForPlayer");
-                BoxCollider box = plane.AddComponent<BoxCollider>();
-                box.size = new Vector3(200f, 1f, 200f);
-                box.center = new Vector3(0f, -0.5f, 0f);
-                box.isTrigger = true;
-                plane.AddComponent<Rigidbody>().isKinematic = true;
-                plane.transform.position = new Vector3(0f, -0.01f, 0f);
-                NewPlaneForResetPlayer safety = plane.AddComponent<NewPlaneForResetPlayer>();
+                GameObject plane = Scene.Child("NewPlaneForPlayer");
+                BoxCollider box = plane.GetComponent<BoxCollider>();
+                NewPlaneForResetPlayer safety = plane.GetComponent<NewPlaneForResetPlayer>();
+                Scene.Near(new Vector3(0f, -0.01f, 0f), plane.transform.position);
                 System.Collections.Generic.List<string> tips = new System.Collections.Generic.List<string>();
                 UtilGlobalEvent.Me.RegisterEvent(200, o => tips.Add((string)o));
                 GameObject player = Util.PlayerRoot;
@@ -150,7 +134,7 @@ namespace Tests.Editing
                     player.transform.position = new Vector3(1f, -0.8f, 1f);
                     s.Frames(2);
                     Assert.Equal(fall, tips.Count);
-                    Assert.True(player.transform.position.y > 0f);
+                    Scene.Near(new Vector3(0f, 0f, -2.5f), player.transform.position);
                 }
                 Assert.Equal("检测角色穿过地板碰撞器", tips[0]);
                 Assert.Equal("检测到木有设置地板碰撞器", tips[3]);
@@ -179,15 +163,9 @@ namespace Tests.Editing
         {
             using (Scene s = new Scene())
             {
-                GameObject controls = Scene.Child(Util.UIRootObject, "UICamera/EasyTouchControls");
-                controls.AddComponent<EasyTouchControls>();
-                GameObject right = Scene.Child(controls, "JoystickRight");
-                ETCJoystick rightStick = right.AddComponent<ETCJoystick>();
-                right.AddComponent<JoystickrightControl>();
-                PlayerAutoControl auto = right.AddComponent<PlayerAutoControl>();
-                GameObject left = Scene.Child(controls, "JoystickLeftControl");
-                left.AddComponent<ETCJoystick>();
-                left.AddComponent<JoystickLeftControl>();
+                GameObject right = Scene.Child("UIRoot/UICamera/EasyTouchControls/JoystickRight");
+                ETCJoystick rightStick = right.GetComponent<ETCJoystick>();
+                PlayerAutoControl auto = right.GetComponent<PlayerAutoControl>();
                 System.Collections.Generic.List<object> tips = new System.Collections.Generic.List<object>();
                 UtilGlobalEvent.Me.RegisterEvent(200, o => tips.Add(o));
                 GameObject player = Util.PlayerRoot;
@@ -203,7 +181,7 @@ namespace Tests.Editing
                 s.Frames(2);
                 Vector3 step = player.transform.position - start;
                 Scene.Near(0.5f / 60f, step.magnitude, 0.0005f);
-                Scene.Near(new Vector3(1f, 0f, 4.95f).normalized, step.normalized, 0.01f);
+                Scene.Near((new Vector3(1f, 0f, 2.95f) - start).normalized, step.normalized, 0.01f);
                 Assert.True(rightStick.enabled);
                 Assert.Equal(new object[] { "已经到达了终点" }, tips.ToArray());
             }

@@ -158,11 +158,14 @@ namespace UnityEngine
     public sealed class CharacterController : Collider
     {
         public float slopeLimit { get; set; } = 45f;
+        public Vector3 center { get; set; }
+        public float height { get; set; } = 2f;
+        public float radius { get; set; } = 0.5f;
 
-        // Unity's default capsule: radius 0.5, height 2, around the object's origin.
+        // The capsule's box (Unity's default: radius 0.5, height 2, around the object's origin).
         public override Bounds bounds
         {
-            get { return Renderer.WorldBounds(new Bounds(Vector3.zero, new Vector3(1f, 2f, 1f)), transform); }
+            get { return Renderer.WorldBounds(new Bounds(center, new Vector3(2f * radius, height, 2f * radius)), transform); }
         }
 
         // Moves the transform by the motion; nothing blocks it.

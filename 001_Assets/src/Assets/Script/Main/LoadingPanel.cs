@@ -1413,6 +1413,7 @@ public class LoadingPanel : PanelBase
             }
 
             UtilToolFunction.CheckDoorHeight();
+            NewPlaneForPlayer();
         }
 
         QuickGoSpaceFromChannel((int)UtilParam.Me.channel);
