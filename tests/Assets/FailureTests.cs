@@ -50,6 +50,22 @@ namespace Tests.Assets
         }
 
         [Fact]
+        public void C10_AWorkTheServerDoesNotKnowShowsTheErrorTipAndRetryAsksAgain()
+        {
+            using (World w = new World())
+            {
+                int requests = 0;
+                TbServerBridge._onGet_DesignWork_3DScene_Data_Json += (s, e, m, r, from, lut) => requests++;
+                TbServerBridge.Singleton.TbCommand_To_Load_Scene("999", Start3DSceneOption.Start_DesignSet, EditOption.CanEdit, 0, false);
+                w.Until(() => Tip.text == "_on_DesignSet_PrepareData_Failed(999)", "the error tip");
+                Assert.False(LoadingPanel.Me.transform.Find("Download").gameObject.activeSelf);
+
+                LoadingPanel.Me.RebuildResource();
+                w.Until(() => requests == 2, "the retried request");
+            }
+        }
+
+        [Fact]
         public void BundleThatFailsToDownloadShowsTheErrorTip()
         {
             using (World w = new World())

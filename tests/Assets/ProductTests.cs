@@ -90,6 +90,10 @@ namespace Tests.Assets
                 Assert.True(World.Manager.AskToRemove_Product(tv));
                 Assert.False(World.Manager.AskToRemove_Product(tv));
                 Assert.Equal(3, World.Manager.AskToGet_ProductsCount());
+                World.Manager.AskToRemove_ChannelProduct(1);
+                Assert.Null(World.Product("108"));
+                Assert.Equal(0, World.Manager.AskToGet_ProductCounts_InChannl(1));
+                Assert.Equal(2, World.Manager.AskToGet_ProductsCount());
                 World.Manager.AskToRemove_ChannelProduct(0);
                 Assert.Equal(0, World.Manager.AskToGet_ProductsCount());
                 Assert.Equal(1, World.Manager.AskTo_CopyThenClear_CurrentProducts().Length + 1);

@@ -7,6 +7,8 @@ namespace UnityEngine
     public static class EngineLoop
     {
         static readonly List<Transform> s_Roots = new List<Transform>();
+        // The thread that runs the frames: Unity's object queries answer only there (elsewhere, e.g. in a finalizer, they find nothing).
+        static int s_LoopThread;
         static readonly List<MonoBehaviour> s_Behaviours = new List<MonoBehaviour>();
         static readonly List<KeyValuePair<Object, float>> s_PendingDestroy = new List<KeyValuePair<Object, float>>();
         static readonly Queue<Action> s_Posted = new Queue<Action>();
@@ -27,6 +29,7 @@ namespace UnityEngine
 
         public static void Step(float deltaTime = 1f / 60f)
         {
+            s_LoopThread = Environment.CurrentManagedThreadId;
             Time.s_FrameCount++;
             Time.s_DeltaTime = deltaTime;
             Time.s_Time += deltaTime;
@@ -337,6 +340,10 @@ namespace UnityEngine
         internal static Object[] FindObjects(Type type, bool firstOnly)
         {
             List<Object> list = new List<Object>();
+            if (s_LoopThread != 0 && Environment.CurrentManagedThreadId != s_LoopThread)
+            {
+                return list.ToArray();
+            }
             foreach (Transform t in Walk(true))
             {
                 if (type.IsInstanceOfType(t.m_GameObject))

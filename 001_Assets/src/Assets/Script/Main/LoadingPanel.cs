@@ -135,6 +135,7 @@ public class LoadingPanel : PanelBase
             TbEmptyScene_Rep_Obj._on_TbEmptyScene_Rep_Obj_SceneBundle_DownloadProgress_Changed += this.onTbEmptySceneRepObjSceneBundleDownloadProgressChanged;
 
             TbDesignSet_SceneData_Obj._on_DesignSet_AllDataReady_FromInit += this.OnDesignSetAllDataReadyFromInit;
+            TbDesignSet_SceneData_Obj._on_DesignSet_PrepareData_Failed += TbDesignSet_SceneData_Obj__on_DesignSet_PrepareData_Failed;
 
             TbProduct_Rep_Obj._on_TbProduct_Rep_Obj_PrepareData_Failed += TbProduct_Rep_Obj__on_TbProduct_Rep_Obj_PrepareData_Failed;
             TbProduct_Rep_Obj._on_TbProduct_Rep_Obj_LoadAsset_Completed += this.OnTbProductRepObjLoadAssetCompleted;
@@ -313,6 +314,14 @@ public class LoadingPanel : PanelBase
         Debug.LogError(string.Format("TbEmptyScene_Rep_Obj__on_TbEmptyScene_Rep_Obj_PrepareData_Failed({0})", whichEmptyScene.P_ID));
         resError = ResourceLoadErrorMsg._on_TbEmptyScene_Rep_Obj_PrepareData_Failed;
         LoadResourceError(string.Format("_on_TbEmptyScene_Rep_Obj_PrepareData_Failed({0})", whichEmptyScene.P_ID), false);
+        CloseDownLoadPanel();
+    }
+
+    void TbDesignSet_SceneData_Obj__on_DesignSet_PrepareData_Failed(TbDesignSet_SceneData_Obj whichDesignSetDataObj)
+    {
+        Debug.LogError(string.Format("TbDesignSet_SceneData_Obj__on_DesignSet_PrepareData_Failed({0})", whichDesignSetDataObj.DesignWorkId));
+        resError = ResourceLoadErrorMsg._on_TbEmptyScene_Rep_Obj_PrepareData_Failed;
+        LoadResourceError(string.Format("_on_DesignSet_PrepareData_Failed({0})", whichDesignSetDataObj.DesignWorkId), false);
         CloseDownLoadPanel();
     }
 
@@ -530,6 +539,7 @@ public class LoadingPanel : PanelBase
         TbEmptyScene_Rep_Obj._on_TbEmptyScene_Rep_Obj_SceneBundle_DownloadProgress_Changed -= this.onTbEmptySceneRepObjSceneBundleDownloadProgressChanged;
 
         TbDesignSet_SceneData_Obj._on_DesignSet_AllDataReady_FromInit -= this.OnDesignSetAllDataReadyFromInit;
+        TbDesignSet_SceneData_Obj._on_DesignSet_PrepareData_Failed -= TbDesignSet_SceneData_Obj__on_DesignSet_PrepareData_Failed;
 
         TbProduct_Rep_Obj._on_TbProduct_Rep_Obj_LoadAsset_Completed -= this.OnTbProductRepObjLoadAssetCompleted;
         TbProduct_Rep_Obj._on_TbProduct_Rep_Obj_Download_Failed -= TbProduct_Rep_Obj__on_TbProduct_Rep_Obj_Download_Failed;

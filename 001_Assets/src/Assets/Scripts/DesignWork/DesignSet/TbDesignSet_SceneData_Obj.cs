@@ -526,6 +526,7 @@ public class TbDesignSet_SceneData_Obj
                 _channelToAllProds[prodRepObj.P_Channel].Remove(prodRepObj);
             }
         }
+        foreach (List<TbProduct_Rep_Obj> inChannel in _channelToAllProds.Values) inChannel.Remove(prodRepObj);
         prodRepObj.ShutDown_RepObj_Completely();
         _productsRepObjs.Remove(prodRepObj);
         return true;
@@ -579,7 +580,7 @@ public class TbDesignSet_SceneData_Obj
             tmplist.AddRange(_productsRepObjs);
             foreach (TbProduct_Rep_Obj productTmp in tmplist)
             {
-                if (productTmp.P_Channel == channel)
+                if (productTmp.P_Channel == channel || _channelToAllProds.ContainsKey(channel) && _channelToAllProds[channel].Contains(productTmp))
                 {
                     DesignSet_Remove_ProductRepObj(productTmp);
                 }
