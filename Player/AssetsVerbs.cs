@@ -105,6 +105,27 @@ public static partial class Program
         return go;
     }
 
+    // `partmaterial <product id> <bundle id>`: the chosen material or texture bundle put on the first changeable part group of a
+    // product in the scene (job C13: TbAssetsManager's part-material entry points have no caller in the app).
+    static void Verb_partmaterial(string args)
+    {
+        string[] a = args.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+        Oblavel.AssetBundleManager.TbAssetsManager manager = Oblavel.AssetBundleManager.TbAssetsManager.Singleton;
+        TbProduct_Rep_Obj rep = manager.AskToGet_AllProductsLists().Find(p => p.P_ID == a[0]);
+        TbAssetBundle_Depend_Targets_Group part = manager.AskToTry_GetDependTargetGroup_For_Product(rep.P_MainAssetObject)[0];
+        TbAssetBundle_Data_Obj data = new TbAssetBundle_Data_Obj(a[1]);
+        data._on_TTbAssetBundle_Data_Obj_Set += ready => manager.AskToAssign_MaterialOrTexture_ToDependTargetsGroup(rep, part, ready);
+        Console.WriteLine("[player] bundle " + a[1] + " asked for part " + part.P_TargetGrp[0].P_Target_Name + " of " + a[0]);
+    }
+
+    // `streammodel <bundle name>`: a model streamed from the asset server as JSON meshes and materials (job C18: nothing in the
+    // app constructs WWW3).
+    static void Verb_streammodel(string args)
+    {
+        string name = args.Trim();
+        new WWW3(WWWHelp.ResourceIP + "/GameObject/" + name + ".unity3d.json", "1", w => Console.WriteLine("[player] streamed " + w.CurrentGameObject.name), name);
+    }
+
     // `objects [Root/Path]`: the scene's root objects (or the one at that path, hidden children included) with their
     // children: position, rotation, scale, layer, tag, material, scripts and text.
     static void Verb_objects(string args)

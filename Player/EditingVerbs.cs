@@ -225,6 +225,36 @@ public static partial class Program
         }
     }
 
+    // longtap <x y z | sx sy>: a long tap on the screen handed to the right joystick's auto-walk (job E22:
+    // PlayerAutoControl.TriggerLongTapEvent has no caller in the app); the walk steps while the pad is held (`touch`).
+    static void Verb_longtap(string args)
+    {
+        Path("UIRoot/UICamera/EasyTouchControls/JoystickRight").GetComponent<PlayerAutoControl>().TriggerLongTapEvent(ScreenPoint(EdNumbers(args)));
+    }
+
+    // screenrotate <object path> <start|move|exit> [<x y z | sx sy>]: a finger turns the object about its up axis by its angle
+    // around the object on the screen (job E5: TbScreenSpaceRotateController has no caller in the app).
+    static TbScreenSpaceRotateController s_ScreenRotate;
+
+    static void Verb_screenrotate(string args)
+    {
+        string[] a = args.Split(new[] { ' ' }, 3);
+        s_ScreenRotate = a[1] == "start" ? new TbScreenSpaceRotateController() : s_ScreenRotate;
+        if (a[1] == "start")
+        {
+            s_ScreenRotate.Tb_ScreenSpaceRotate_OnStart(Path(a[0]).transform, Vector3.up, ScreenPoint(EdNumbers(a[2])), Util.MainCamera);
+        }
+        else if (a[1] == "move")
+        {
+            s_ScreenRotate.Tb_ScreenSpaceRotate(ScreenPoint(EdNumbers(a[2])));
+        }
+        else
+        {
+            s_ScreenRotate.Tb_ScreenSpaceRotate_OnExit();
+        }
+        Console.WriteLine("[player] " + a[0] + " rot " + Path(a[0]).transform.eulerAngles);
+    }
+
     // tap <x y z | sx sy>: a finger taps the screen (EasyTouch picks through the main camera).
     static void Verb_tap(string args)
     {
