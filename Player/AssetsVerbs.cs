@@ -12,7 +12,7 @@ public static partial class Program
     // up with the occlusion and colour effects, the touch root, the move and rotate gizmos with their handles on layer
     // MoveController, the entity roots), the safety plane that LoadingPanel puts under the house (NewPlaneForPlayer, a
     // trigger box with NewPlaneForResetPlayer) and the UI root (the loading panel with the children its Awake finds, the design and
-    // guidance panels, the layout converter, and the 3D HUD). The first scene keeps them and the start objects across the
+    // guidance panels, and the 3D HUD). The first scene keeps them and the start objects across the
     // house's load (LoadSceneMode.Single). Its UIManagerController takes the place of the start one (whose OnDestroy
     // clears the global events, so it goes before the panels register theirs) and registers the panels in its Awake.
     static void Verb_scene3d(string args)
@@ -58,7 +58,6 @@ public static partial class Program
         SceneAdd<Rigidbody>(plane).isKinematic = true;
         SceneAdd<NewPlaneForResetPlayer>(plane);
         SceneAdd<Camera>(ScenePlace("UIRoot/UICamera"));
-        SceneAdd<designconvert>(ScenePlace("UIRoot"));
         GameObject panel = ScenePlace("UIRoot/UICamera/LoadingPanel");
         for (int i = 0; i < 12; i++)
         {

@@ -61,11 +61,7 @@ namespace Tests.Editing
             using (Scene s = new Scene())
             {
                 TbProduct_Rep_Obj old = s.Product("105", new Vector3(1f, 0f, -2f), 0f);
-                TbServerBridge bridge = TbServerBridge.Singleton;
-                Program.Execute("native_scene");
-
-                Program.Execute("TbHomeBarNativeObj OnTbNativeObjCallBack {\"server_ip\":\"" + s.Host.Address + "\",\"msg_id\":\"" + bridge.Get_MsgId()
-                    + "\",\"sess_id\":\"" + bridge.Get_SessionId() + "\",\"auth_cod\":\"" + bridge.Get_AuthCode() + "\",\"param\":{\"cmd\":8,\"theme\":\"1\",\"id\":\"501\"}}");
+                s.NativeTheme("1", "501");
                 Assert.True(s.Until(() => TbAssetsManager.Singleton.AskToGet_ProductLists_InChannl(0) != null
                     && TbAssetsManager.Singleton.AskToGet_ProductLists_InChannl(0).Count == 2
                     && TbAssetsManager.Singleton.AskToGet_ProductLists_InChannl(0).TrueForAll(p => p.P_MainAssetObject != null)));
@@ -87,11 +83,28 @@ namespace Tests.Editing
         }
     
         [Fact]
+        public void E16_AThemeWithARoomLayoutIsLaidOutByDesignconvertAndTheRoomCombined()
+        {
+            using (Scene s = new Scene())
+            {
+                s.NativeTheme("3", "501");
+                System.Func<string, TbProduct_Rep_Obj> product = id => TbAssetsManager.Singleton.AskToGet_AllProductsLists().Find(p => p.P_ID == id);
+                CombineUtil combine = TSingleton<CombineUtil>.Me;
+                Assert.True(s.Until(() => combine.all_combine_list.Count > 0 && product("101") != null && product("104") != null
+                    && product("101").P_MainAssetObject != null && product("104").P_MainAssetObject != null));
+                Assert.Equal(0, designconvert.Me.runing);
+                Scene.Near(new Vector3(0f, 0f, 2.2f), product("101").P_MainAssetObject.transform.position);
+                Scene.Near(180f, product("101").P_MainAssetObject.transform.eulerAngles.y);
+                Scene.Near(new Vector3(0f, 0f, 1.33f), product("104").P_MainAssetObject.transform.position);
+                Assert.Same(combine.Object_to_Combine(product("101").P_MainAssetObject), combine.Object_to_Combine(product("104").P_MainAssetObject));
+            }
+        }
+
+        [Fact]
         public void E17_SaveKeepsTheRoomsLayoutAndLoadClearsTheProductsAndFindsTheDoors()
         {
             using (Scene s = new Scene())
             {
-                UtilParam.Me.designWorkIdOrEmptySceneId = "501";
                 TbProduct_Rep_Obj sofa = s.Product("101", new Vector3(0f, 0f, 2.2f), 180f, layoutType: 11);
                 TbProduct_Rep_Obj table = s.Product("104", new Vector3(1f, 0f, 0.8f), 0f, layoutType: 12);
                 Util.PlayerRoot.transform.position = new Vector3(0f, 0f, -1f);
@@ -117,6 +130,16 @@ namespace Tests.Editing
                 Assert.Equal(1, heard113);
                 Assert.Empty(TbAssetsManager.Singleton.AskToGet_AllProductsLists());
                 Assert.True(s.Until(() => sofa.P_MainAssetObject == null && table.P_MainAssetObject == null));
+
+                // the record is laid out again: one of each product, in its place and turned as saved
+                Assert.True(s.Until(() => TbAssetsManager.Singleton.AskToGet_AllProductsLists().Count == 2
+                    && TbAssetsManager.Singleton.AskToGet_AllProductsLists().TrueForAll(p => p.P_MainAssetObject != null && p.P_MainAssetObject.transform.position != Vector3.zero)));
+                s.Frames(60);
+                TbProduct_Rep_Obj sofaAgain = TbAssetsManager.Singleton.AskToGet_AllProductsLists().Find(p => p.P_ID == "101");
+                Assert.Equal(2, TbAssetsManager.Singleton.AskToGet_AllProductsLists().Count);
+                Scene.Near(new Vector3(0f, 0f, 2.2f), sofaAgain.P_MainAssetObject.transform.position);
+                Scene.Near(180f, sofaAgain.P_MainAssetObject.transform.eulerAngles.y);
+                Assert.Equal(11, sofaAgain.P_LayoutType);
             }
         }
     }

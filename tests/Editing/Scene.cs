@@ -44,6 +44,17 @@ namespace Tests.Editing
             Frames(2);
         }
 
+        // The native app asks for a theme in a house (TbNativeCommand.Request3D_ThemeToMyHome) with the bridge's own session;
+        // its 3D scene objects (`native_scene`) are placed first.
+        public void NativeTheme(string themeId, string houseId)
+        {
+            TbServerBridge bridge = TbServerBridge.Singleton;
+            Program.Execute("native_scene");
+            Program.Execute("TbHomeBarNativeObj OnTbNativeObjCallBack {\"server_ip\":\"" + Host.Address + "\",\"msg_id\":\"" + bridge.Get_MsgId()
+                + "\",\"sess_id\":\"" + bridge.Get_SessionId() + "\",\"auth_cod\":\"" + bridge.Get_AuthCode()
+                + "\",\"param\":{\"cmd\":8,\"theme\":\"" + themeId + "\",\"id\":\"" + houseId + "\"}}");
+        }
+
         // The loaded house's root (the scene bundle's root object).
         public GameObject House
         {

@@ -1,4 +1,5 @@
-// designconvert's layout records: Design_upload keeps the channel's products (by space, on this device), Design_load lays a record list out again.
+// designconvert's layout records: Design_upload keeps the channel's products (by space, on this device, and as the record
+// list to lay out next), Design_load lays a record list out again.
 using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
@@ -20,6 +21,7 @@ public partial class designconvert
             space = hit.collider.tag;
         }
         JSONArray content = new JSONArray();
+        List<string> laidOut = new List<string>();
         List<TbProduct_Rep_Obj> products = TbAssetsManager.Singleton.AskToGet_ProductLists_InChannl(TSingleton<UtilParam>.Me.channel);
         if (null != products)
         {
@@ -41,10 +43,12 @@ public partial class designconvert
                 foreach (string field in record)
                 {
                     content.Add(new JSONData(field ?? string.Empty));
+                    laidOut.Add(field ?? string.Empty);
                 }
             }
         }
         PlayerPrefs.SetString(space, content.ToString());
+        fstrread = laidOut.ToArray();
 
         string designId = TSingleton<UtilParam>.Me.designWorkIdOrEmptySceneId ?? string.Empty;
         JSONNode spaces = JSONNode.Parse(PlayerPrefs.GetString(designId, "[]"));
@@ -90,17 +94,24 @@ public partial class designconvert
         runing = loadmodelname.Count > 0 ? 1 : 0;
     }
 
-    // A product asked for by Design_Display has loaded: put it in its place; once the batch is all in, go on to the next one.
+    // A product asked for by Design_Display (which marks its record 2, asked) has loaded: put it in the first place of the
+    // layout that names it and is not filled yet (1); once the batch is all in, go on to the next one. A copy that loads when
+    // its places are filled, still where it was asked for (the origin), goes again.
     private void OnTbProductRepObjLoadAssetCompleted(TbProduct_Rep_Obj whichProductObj, bool wasDownloadOnly, bool isLoaded)
     {
-        if (runing != 1 || !isLoaded || null == loadmodelname)
+        if (!isLoaded || null == loadmodelname || null == hadload || null == whichProductObj.P_MainAssetObject)
         {
             return;
         }
-        int batchEnd = Mathf.Min(modeli + loadnum, loadmodelname.Count - 1);
-        for (int i = modeli; i <= batchEnd; i++)
+        bool asked = false;
+        for (int i = 0; i < loadmodelname.Count; i++)
         {
-            if (hadload[i] == 0 && loadmodelname[i].ToString() == whichProductObj.P_ID)
+            if (loadmodelname[i].ToString() != whichProductObj.P_ID)
+            {
+                continue;
+            }
+            asked = true;
+            if (hadload[i] != 1)
             {
                 Transform place = ((GameObject)loadmodel[i]).transform;
                 whichProductObj.SetTransform_Pos(place.position);
@@ -112,12 +123,23 @@ public partial class designconvert
                     whichProductObj.P_LayoutType = layoutType;
                 }
                 hadload[i] = 1;
+                asked = false;
                 break;
             }
         }
+        if (asked && whichProductObj.P_MainAssetObject.transform.position == Vector3.zero)
+        {
+            TbAssetsManager.Singleton.AskToRemove_Product(whichProductObj);
+            return;
+        }
+        if (runing != 1)
+        {
+            return;
+        }
+        int batchEnd = Mathf.Min(modeli + loadnum, loadmodelname.Count - 1);
         for (int i = modeli; i <= batchEnd; i++)
         {
-            if (hadload[i] == 0)
+            if (hadload[i] != 1)
             {
                 return;
             }

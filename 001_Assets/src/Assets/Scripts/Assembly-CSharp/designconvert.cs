@@ -432,6 +432,7 @@ static int sigh = 1;
                             com.welvilin.SingletonSpawningMonoBehaviour<Oblavel.AssetBundleManager.TbAssetsManager>.Singleton.AskToAdd_NewProduct
                     (loadmodelname[modeli + i].ToString()
                         , TSingleton<UtilParam>.Me.spaceName, (int)TSingleton<UtilParam>.Me.channel, Vector3.zero, Vector3.zero, true);
+                            hadload[modeli + i] = 2;
                         }
                     }
                     if (modeli == modelilast)
