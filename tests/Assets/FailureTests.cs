@@ -66,6 +66,17 @@ namespace Tests.Assets
         }
 
         [Fact]
+        public void ARequestErrorShowsItsTipOnceThe3DSceneIsIn()
+        {
+            using (World w = new World())
+            {
+                UtilToolFunction.JsonRequireError(TbAbsoluteData.ErrType.RequestNotAvailable);
+                Text tip = UIManagerController.Me.transform.Find("UI/EffectMessageTip/Text").GetComponent<Text>();
+                Assert.Equal("请确保网络畅通，收不到网络事件Error:RequestNotAvailable", tip.text);
+            }
+        }
+
+        [Fact]
         public void BundleThatFailsToDownloadShowsTheErrorTip()
         {
             using (World w = new World())
