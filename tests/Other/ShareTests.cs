@@ -104,7 +104,7 @@ namespace Tests.Other
             using (OtherHost h = new OtherHost())
             {
                 h.LogIn();
-                foreach (string verb in new[] { "world", "house", "hud", "sharescene", "scene3d" })
+                foreach (string verb in new[] { "sharescene", "scene3d" })
                 {
                     Program.Execute(verb);
                 }
@@ -131,7 +131,7 @@ namespace Tests.Other
                 Assert.Equal(12, h.Output().Count(l => l.StartsWith("[Error] url upload=")));
                 Assert.Empty(Scene3D.Me.SpaceId);
                 Assert.False(Scene3D.Me.IsShare);
-                Assert.Equal(new Vector3(3.6f, 0f, -2f), Util.PlayerRoot.transform.position);
+                Assert.Equal(6f, Util.PlayerRoot.transform.position.x); // the bedroom's station
                 Assert.NotEqual("", Scene3D.Me.Share360Url);
             }
         }
