@@ -214,43 +214,21 @@ public static partial class Program
         hand.transform.rotation = Quaternion.LookRotation(at - hand.transform.position);
     }
 
-    // The Mojing VR parts of the 3D scene (catalogue, 3D camera and the Mojing rig, Scene3D panel, furniture and material menus,
-    // centre cross, VR tip, VR 3D UI), then the 3D scene's own part (scene3d), whose UIManagerController registers the panels.
+    // The 3D scene (scene3d: the world and UI roots, the HUD and the panels its UIManagerController registers) with its Mojing
+    // VR parts: the Mojing rig under WorldRoot/MojingRoot (off until VR mode), the furniture and material menus, the centre
+    // cross, the VR tip and the VR 3D UI.
     public static void VrMojingScene()
     {
-        ScenePlace("UIRoot/UICamera/AddEntity/Mask");
-        VrAdd<RectTransform>("UIRoot/UICamera/AddEntity/MainButton");
-        VrAdd<RectTransform>("UIRoot/UICamera/AddEntity/Tree");
-        VrAdd<TreeAnimator>("UIRoot/UICamera/AddEntity/Tree");
-        VrAdd<AddEntity>("UIRoot/UICamera/AddEntity");
-        if (MainLogic.Instance == null)
-        {
-            string tree = "UIRoot/UICamera/AddEntity/MainLogic/Tree/";
-            VrAdd<Image>(tree + "SpaceName/Image/pic");
-            VrAdd<Button>(tree + "SpaceName/Image");
-            foreach (string panel in new[] { "Goods", "Collect", "AB", "Brand" })
-            {
-                ScenePlace(tree + "TexturePanel_" + panel + "/TextureBG");
-                ScenePlace(tree + "NamePanel_" + panel + "/BG/Grid");
-            }
-            ScenePlace(tree + "PicPanel_Brand/Grid");
-            VrAdd<MainLogic>("UIRoot/UICamera/AddEntity/MainLogic");
-        }
-
-        // The world: the player with its 3D camera, and the Mojing rig (off until VR mode) under MojingRoot.
-        VrAdd<CharacterController>("WorldRoot/Player");
-        VrAdd<Mojing1stController>("WorldRoot/Player").enabled = false;
-        VrAdd<Camera>("WorldRoot/Player/Camera").transform.localPosition = new Vector3(0, 1.6f, 0);
-        VrAdd<IOCcam>("WorldRoot/Player/Camera");
-        ScenePlace("WorldRoot/EasyTouch");
-        ScenePlace("WorldRoot/EntityRoot/Product");
+        Scene3D();
+        Mojing1stController walker = VrAdd<Mojing1stController>("WorldRoot/Player");
+        walker.enabled = false;
         VrInactive("WorldRoot/MojingRoot/Mojing");
         VrAdd<Mojing>("WorldRoot/MojingRoot/Mojing");
         VrInactive("WorldRoot/MojingRoot/IntegrateInputManager");
         VrAdd<MojingInputManager>("WorldRoot/MojingRoot/IntegrateInputManager");
         VrInactive("WorldRoot/MojingRoot/MojingMain");
         VrAdd<VRCamera>("WorldRoot/MojingRoot/MojingMain");
-        VrAdd<Mojing1stController>("WorldRoot/Player").cameraRig = ScenePlace("WorldRoot/MojingRoot/MojingMain").transform;
+        walker.cameraRig = ScenePlace("WorldRoot/MojingRoot/MojingMain").transform;
         VrAdd<MojingVRHead>(VrHead);
         VrAdd<Camera>(VrHead + "/Main Camera");
         VrAdd<MojingEye>(VrHead + "/Main Camera");
@@ -263,20 +241,8 @@ public static partial class Program
         VrAdd<RotationAngle>(VrHead + "/Canvas/VRMoveAndRotation");
         VrAdd<Text>(VrHead + "/Canvas/VRMoveAndRotation/Text");
         ScenePlace("WorldRoot/MojingRoot/Product");
-        VrAdd<Camera>("UIRoot/UICamera");
         VrController vr = VrAdd<VrController>("WorldRoot/MojingRoot");
         vr.laser = ScenePlace(VrHead + "/Laser").transform;
-
-        // The 3D scene panel with what entering VR and a finished load look up.
-        VrInactive("UIRoot/UICamera/Scene3D");
-        ScenePlace("UIRoot/UICamera/Scene3D/ShuiYin");
-        VrAdd<Image>("UIRoot/UICamera/Scene3D/OpenDoor/Image");
-        ScenePlace("UIRoot/UICamera/Scene3D/MsgBox/Scroller/Grid");
-        VrAdd<CanvasGroup>("UIRoot/UICamera/Scene3D/HudBtn");
-        VrAdd<HorizontalLayoutGroup>("UIRoot/UICamera/Scene3D/HudBtn");
-        VrAdd<EditorTool>("UIRoot/UICamera/Scene3D/EditorTool");
-        VrAdd<Scene3D>("UIRoot/UICamera/Scene3D");
-        ScenePlace("UIRoot/UICamera/Scene3D").SetActive(true);
 
         // The furniture menu (move/rotate, replace with its goods list, detail, collect, delete) and the controller's input.
         string menu = "UIRoot/VRMenu/Menu";
@@ -437,12 +403,10 @@ public static partial class Program
         ringItem.transform.SetParent(ScenePlace("Prefabs").transform, false);
         ringItem.GetComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard"));
         ring.m_itemObj = ringItem;
-        ScenePlace("Prefabs").transform.position = new Vector3(0, -100, 0);
+        VrPrefabs();
         ring.m_selectedPosIndex = 3;
         VrAdd<ReplaceListController>(v + "ReplaceView");
         VrAdd<Vr3DUI>("UIRoot/Vr3DUI");
-
-        Verb_scene3d("");
         // The 3D scene's scripts have used its camera while it was on: Util holds it (GameObject.Find misses it in VR).
         _ = Util.MainCameraObj;
     }
@@ -471,7 +435,7 @@ public static partial class Program
         VrAdd<SteamVRUiEvent>(ui + "Item/go");
         ScenePlace(ui + "Content");
         VrAdd<SwitchSpaceThroughDoor>("Prefabs/SteamVR_UI/QuickGoSpace");
-        ScenePlace("Prefabs").transform.position = new Vector3(0, -100, 0);
+        VrPrefabs();
         SteamVRController vive = VrAdd<SteamVRController>("UIRoot");
         vive.m_CameraRig = ScenePlace("Prefabs/[CameraRig]");
         vive.m_SteamVR = ScenePlace("Prefabs/[SteamVR]");
@@ -498,6 +462,14 @@ public static partial class Program
             VrAdd<LoadingImage>(button).ButtonToSelect = b;
         }
         return menu;
+    }
+
+    // The prefabs that the VR scripts instantiate: out of sight, and kept (as the scene's roots are) across the house's load.
+    static void VrPrefabs()
+    {
+        GameObject prefabs = ScenePlace("Prefabs");
+        prefabs.transform.position = new Vector3(0, -100, 0);
+        Object.DontDestroyOnLoad(prefabs);
     }
 
     // A gaze button of the VR 3D UI: a small box on the VrUI layer that the centre cross's ray can rest on.

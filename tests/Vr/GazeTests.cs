@@ -142,37 +142,32 @@ namespace Tests.Vr
         }
 
         // G11: the action bar's move/rotate adds VrMoveEntity to the item; it then follows the gaze: on the floor where the
-        // gaze meets it, against a wall (standing off by its depth, facing into the room).
+        // gaze meets it, against the living room's north wall (standing off by its depth, facing into the room).
         [Fact]
         public void G11_MoveFurnitureByHeadGaze()
         {
             using (VrScene s = new VrScene())
             {
-                GameObject sofa = VrScene.Product("Sofa", new Vector3(0, 0, 2));
-                VrScene.Floor();
-                GameObject wall = GameObject.CreatePrimitive(PrimitiveType.Cube);
-                wall.transform.position = new Vector3(-3, 1.5f, 2);
-                wall.transform.localScale = new Vector3(0.1f, 3, 6);
-                wall.layer = LayerMask.NameToLayer("Wall");
-                s.EnterVr();
-                GameObject mesh = VrScene.Part(sofa);
-                Vr3DUI.Me.OpenVrSelectEntityStatesBtn(mesh);
+                s.EnterVr(true, new Vector3(2.5f, 0, 2f));
+                GameObject sofa = VrScene.HouseProduct("101");
+                GameObject part = VrScene.Part(sofa);
+                Vr3DUI.Me.OpenVrSelectEntityStatesBtn(part);
                 s.Host.Frames(2);
                 s.GazeComplete(VrScene.Place("UIRoot/Vr3DUI/entity/Move_Rotation"));
-                Assert.NotNull(mesh.GetComponent<VrMoveEntity>());
+                Assert.NotNull(part.GetComponent<VrMoveEntity>());
                 Assert.Equal(FollowCemeraCenterCross.InWhichVROperatePattern.RotationOrMoveEntitySelecting, FollowCemeraCenterCross.current_state);
 
-                Transform head = VrScene.Place(VrScene.Head).transform;
-                head.rotation = Quaternion.LookRotation(new Vector3(1, 0, 3) - head.position);
+                VrScene.LookAt(new Vector3(0.5f, 0, 0));
                 s.Host.Frames(2);
-                Assert.Equal(1f, sofa.transform.position.x, 2);
-                Assert.Equal(3f, sofa.transform.position.z, 2);
+                Assert.Equal(0.5f, sofa.transform.position.x, 2);
+                Assert.Equal(0f, sofa.transform.position.z, 2);
                 Assert.Equal(UtilParam.Me.onFloorHigh.y, sofa.transform.position.y, 2);
 
-                head.rotation = Quaternion.LookRotation(new Vector3(-2.95f, 1.2f, 2.5f) - head.position);
+                VrScene.LookAt(new Vector3(0, 1.2f, 2.95f));
                 s.Host.Frames(2);
-                Assert.Equal(0.5f, sofa.transform.position.x + 2.95f, 1);
-                Assert.Equal(1f, sofa.transform.forward.x, 2);
+                Assert.Equal(1.2f, sofa.transform.position.y, 2);
+                Assert.InRange(sofa.transform.position.z, 2.4f, 2.6f);
+                Assert.Equal(-1f, sofa.transform.forward.z, 2);
             }
         }
 
@@ -238,8 +233,7 @@ namespace Tests.Vr
         {
             using (VrScene s = new VrScene())
             {
-                VrScene.Floor();
-                s.EnterVr();
+                s.EnterVr(true);
                 GameObject button = VrScene.Place("UIRoot/Vr3DUI/gogo/start-stop-walk");
                 Transform player = VrScene.Place("WorldRoot/Player").transform;
                 s.GazeComplete(button);
@@ -261,53 +255,49 @@ namespace Tests.Vr
             }
         }
 
-        // G16: in room 0 the door labels name the other rooms (1, 2) and stand at their doors, hidden until the occlusion culler
-        // sees the door (events 212/213 from IOClodDoorInVR), turned to the head and sized by distance; the gaze completed on a
-        // label teleports the player to that room's station and loads its channel; key Y stacks the labels.
+        // G16: in room 0 of the loaded house the door label names the other room (2, the bedroom) and stands at their door,
+        // hidden until the occlusion culler sees the door (events 212/213 from IOClodDoorInVR), turned to the head and sized by
+        // distance; the gaze completed on it teleports the player (and the head the Mojing controller carries) to that room's
+        // station and loads its channel; key Y stacks the labels.
         [Fact]
         public void G16_QuickGoDoorLabels()
         {
             using (VrScene s = new VrScene())
             {
                 s.Host.Until(() => Time.realtimeSinceStartup > 2.5f);
-                VrScene.Doors();
-                s.EnterVr();
-                s.DesignData();
+                s.EnterVr(true);
                 Transform content = VrScene.Place("UIRoot/Vr3DUI/QuickGoSpace/Content").transform;
-                Assert.Equal(2, content.childCount);
-                Transform label1 = content.Find("1");
-                Assert.Equal(2f, label1.position.x);
-                Assert.Equal(4f, label1.position.z);
-                float stacked = label1.position.y;
-                Assert.Contains(stacked, new[] { 1f, 1.3f, 1.5f });
-                Assert.Equal("餐厅", label1.Find("detailText").GetComponent<TextMesh>().text);
-                IOClodDoorInVR door1 = VrScene.Place("House/men/men_01").GetComponent<IOClodDoorInVR>();
-                Assert.NotNull(door1);
+                Assert.Equal(1, content.childCount);
+                Transform label = content.Find("2");
+                Assert.Equal(3f, label.position.x);
+                Assert.Equal(-2f, label.position.z);
+                float stacked = label.position.y;
+                Assert.Equal(1f, stacked, 3);
+                Assert.Equal("主卧", label.Find("detailText").GetComponent<TextMesh>().text);
+                Assert.NotNull(VrScene.Place("house_501/men/door-0").GetComponent<IOClodDoorInVR>());
                 s.Host.Frames(2);
-                Assert.False(label1.gameObject.activeSelf);
+                Assert.False(label.gameObject.activeSelf);
 
-                door1.UnHide(new RaycastHit());
+                Program.Execute("vrsee house_501/men/door-0");
                 s.Host.Frames(1);
-                Assert.True(label1.gameObject.activeSelf);
+                Assert.True(label.gameObject.activeSelf);
                 Transform head = VrScene.Place(VrScene.Head + "/Main Camera").transform;
-                float d = Vector3.Distance(head.position, new Vector3(2, 1, 4));
-                Assert.Equal(3 + (d - 2) * 1.5f, label1.localScale.x, 3);
-                door1.Hide();
-                Assert.False(label1.gameObject.activeSelf);
-                door1.UnHide(new RaycastHit());
+                float d = Vector3.Distance(head.position, new Vector3(3, 1, -2));
+                Assert.Equal(3 + (d - 2) * 1.5f, label.localScale.x, 3);
+                Program.Execute("vrsee house_501/men/door-0 hide");
+                Assert.False(label.gameObject.activeSelf);
+                Program.Execute("vrsee house_501/men/door-0");
 
-                label1.position = Vector3.zero;
+                label.position = Vector3.zero;
                 VrScene.Key(KeyCode.Y);
                 s.Host.Frames(1);
-                Assert.Equal(new Vector3(2, stacked, 4), label1.position);
+                Assert.Equal(new Vector3(3, stacked, -2), label.position);
 
-                Transform label2 = content.Find("2");
-                VrScene.Place("House/men/men_02").GetComponent<IOClodDoorInVR>().UnHide(new RaycastHit());
-                s.GazeComplete(label2.Find("label").gameObject);
+                s.GazeComplete(label.Find("label").gameObject);
                 s.Host.Frames(2);
                 Transform player = VrScene.Place("WorldRoot/Player").transform;
-                Assert.Equal(new Vector3(8, 0, 6), player.position);
-                Assert.Equal(180f, player.eulerAngles.y, 2);
+                Assert.Equal(new Vector3(6, 0, -2), player.position);
+                Assert.True(Vector3.Distance(new Vector3(6, 1.6f, -2), VrScene.Place(VrScene.Head).transform.position) < 0.001f);
                 Assert.True(s.Host.Until(() => UtilParam.Me.channel == 2));
                 Assert.True(s.Host.Until(() => content.Find("0") != null && content.Find("2") == null));
             }

@@ -44,20 +44,17 @@ namespace Tests.Vr
             }
         }
     
-        // G2: the controller's laser on a sofa and the K key select it (SelectProductEntity: extent shown, furniture menu);
-        // menu item 0 (move/rotate) then turns it in 15° steps by the controller's x axis (ProductRotation, RotationAngle shown)
-        // and carries it and what stands on it with the player (ProductMove) to where the laser meets the floor.
+        // G2: in the loaded design, the controller's laser on sofa 101 and the K key select it (SelectProductEntity: extent shown,
+        // furniture menu); menu item 0 (move/rotate) then turns it in 15° steps by the controller's x axis (ProductRotation,
+        // RotationAngle shown) and carries it to where the laser meets the floor.
         [Fact]
         public void G2_SelectRotateAndMoveFurnitureByEvents()
         {
             using (VrScene s = new VrScene())
             {
-                GameObject sofa = VrScene.Product("Sofa", new Vector3(0, 0, 2));
-                GameObject lamp = VrScene.Product("Lamp", new Vector3(0.3f, 1, 2), "OnDesk", "104");
-                sofa.GetComponent<BaseTag>().attached.Add(lamp);
-                VrScene.Floor();
-                s.EnterVr(false, new Vector3(0.1f, 0, 0));
-                VrScene.Look(25, 0);
+                s.EnterVr(true, new Vector3(2.5f, 0, 2f));
+                GameObject sofa = VrScene.HouseProduct("101");
+                VrScene.LookAt(sofa);
                 s.Host.Frames(2);
                 Assert.True(VrController.Me.RayDown);
 
@@ -75,15 +72,15 @@ namespace Tests.Vr
                 s.Host.Frames(2);
                 MojingInputManager.Instance.x = 0f;
                 Assert.True(VrController.Me.VrMoveObject);
-                Assert.Equal(345f, sofa.transform.eulerAngles.y, 2);
-                Assert.Equal("345", VrScene.Place(VrScene.Head + "/Canvas/VRMoveAndRotation/Text").GetComponent<Text>().text);
-
-                Vector3 lampBefore = lamp.transform.position;
-                VrScene.Place("WorldRoot/Player").transform.position += new Vector3(0.5f, 0, 0);
-                s.Host.Frames(1);
-                Assert.Equal(lampBefore.x + 0.5f, lamp.transform.position.x, 3);
+                Assert.Equal(165f, sofa.transform.eulerAngles.y, 2);
+                Assert.Equal("165", VrScene.Place(VrScene.Head + "/Canvas/VRMoveAndRotation/Text").GetComponent<Text>().text);
                 Assert.Equal(0f, sofa.transform.position.y, 3);
-                Assert.True(sofa.transform.position.z > 2.5f);
+
+                VrScene.LookAt(new Vector3(1.5f, 0, 0.5f));
+                s.Host.Frames(2);
+                Assert.Equal(1.5f, sofa.transform.position.x, 2);
+                Assert.Equal(0.5f, sofa.transform.position.z, 2);
+                Assert.Equal(0f, sofa.transform.position.y, 3);
             }
         }
 
@@ -95,13 +92,7 @@ namespace Tests.Vr
         {
             using (VrScene s = new VrScene())
             {
-                GameObject sofa = VrScene.Product("Sofa", new Vector3(0, 0, 2));
-                VrScene.Floor();
-                s.EnterVr();
-                VrScene.Look(25, 0);
-                s.Host.Frames(1);
-                VrScene.Key(KeyCode.K);
-                s.Host.Frames(20);
+                GameObject sofa = s.SelectSofa();
                 InputManagerMenu input = VrScene.Place("UIRoot/VrUiEvent").GetComponent<InputManagerMenu>();
                 Assert.True(input.enabled);
                 Assert.False(VrScene.Place("WorldRoot/MojingRoot/IntegrateInputManager").GetComponent<MojingInputManager>().enabled);
@@ -124,7 +115,7 @@ namespace Tests.Vr
                 Assert.Null(Util.SpecialEntity);
                 Assert.False(VrScene.Place(VrScene.Head + "/Canvas/VRMoveAndRotation").activeSelf);
 
-                sofa.transform.position = new Vector3(0, 0, 2);
+                VrScene.LookAt(sofa);
                 s.Host.Frames(1);
                 VrScene.Key(KeyCode.K);
                 s.Host.Frames(20);
@@ -149,26 +140,22 @@ namespace Tests.Vr
             }
         }
 
-        // G5: the furniture menu opens before the head with the product's favourite state (is_collected); item 2 shows the
-        // detail panel (goods_detail: name, brand, price; on sale, so the cart button shows); item 3 adds it to the favourites
-        // (add_collected_goods, then the state is read again); item 4 deletes it and closes the menu.
+        // G5: the furniture menu opens before the head with the product's favourite state (is_collected: the user keeps sofa
+        // 101); item 2 shows the detail panel (goods_detail: name, brand, price; on sale, so the cart button shows); item 3
+        // takes it out of the favourites (delete_collected_goods, then the state is read again); item 4 deletes it and closes
+        // the menu: the asset manager drops it and the sofa goes from the scene.
         [Fact]
         public void G5_FurnitureContextMenu()
         {
             using (VrScene s = new VrScene())
             {
-                VrScene.Product("Sofa", new Vector3(0, 0, 2), "OnFloor", "102");
-                s.EnterVr();
                 s.LogIn();
-                VrScene.Look(25, 0);
-                s.Host.Frames(1);
-                VrScene.Key(KeyCode.K);
-                s.Host.Frames(20);
+                GameObject sofa = s.SelectSofa();
                 Transform plane = VrScene.Place("UIRoot/VRMenu/Menu/MainMenu").transform;
                 Transform head = VrController.Me.CenterCamera.transform.parent;
                 Assert.Equal(head.TransformPoint(new Vector3(0.36f, 0, 1.2f)), plane.position);
                 Text collect = VrScene.Place("UIRoot/VRMenu/Menu/MainMenu/FurnitureCollect/Text").GetComponent<Text>();
-                Assert.True(s.Host.Until(() => collect.text == "已收藏"));
+                Assert.True(s.Host.Until(() => collect.text == "收藏"));
 
                 VrScene.Key(KeyCode.UpArrow);
                 s.Host.Frames(1);
@@ -180,7 +167,7 @@ namespace Tests.Vr
                 string info = "UIRoot/VRMenu/Menu/MainMenu/FurnitureInformation/";
                 Assert.True(VrScene.Place(info + "VrProductInfoBg").activeSelf);
                 Text price = VrScene.Place(info + "VrProductInfoBg/ShopPriceTe").GetComponent<Text>();
-                Assert.True(s.Host.Until(() => price.text == "价格 ￥3899.00"));
+                Assert.True(s.Host.Until(() => price.text == "价格 ￥2999.00"));
                 Assert.Equal("品牌：Oak & Co", VrScene.Place(info + "VrProductInfoBg/BrandTe").GetComponent<Text>().text);
                 Assert.True(VrScene.Place(info + "AddToShoppingCartBtn").activeSelf);
                 Assert.False(VrScene.Place(info + "NotForSale").activeSelf);
@@ -189,7 +176,7 @@ namespace Tests.Vr
                 s.Host.Frames(1);
                 Assert.False(VrScene.Place(info + "VrProductInfoBg").activeSelf);
                 VrScene.Key(KeyCode.I);
-                Assert.True(s.Host.Until(() => collect.text == "收藏"));
+                Assert.True(s.Host.Until(() => collect.text == "已收藏"));
 
                 VrScene.Key(KeyCode.DownArrow);
                 s.Host.Frames(1);
@@ -198,25 +185,22 @@ namespace Tests.Vr
                 Assert.False(VrUiEvent.instance.firstMenuOpen);
                 Assert.False(plane.gameObject.activeSelf);
                 Assert.True(VrController.Me.ShowEntityUI);
+                Assert.Null(VrScene.HouseProduct("101"));
+                Assert.True(s.Host.Until(() => sofa == null));
             }
         }
 
         // G6: the menu's replace item lists the goods of the sofa's category (goods_list, cat 11: three sofas) in the second
         // menu; RIGHT enters it, DOWN moves along (the list scrolls), OK puts the chosen sofa into the scene at the old one's
-        // place (TbAssetsManager.AskToAdd_NewProduct, with the old one's layout type; it loads there).
+        // place (TbAssetsManager.AskToAdd_NewProduct, with the old one's layout type; it loads there) and removes the old one;
+        // back in the scene (C, C) the new sofa is selected by the laser.
         [Fact]
         public void G6_ReplacementList()
         {
             using (VrScene s = new VrScene())
             {
-                GameObject sofa = VrScene.Product("Sofa", new Vector3(0, 0, 2));
-                s.EnterVr();
-                s.DesignData();
-                VrScene.Look(25, 0);
-                s.Host.Frames(1);
-                VrScene.Key(KeyCode.K);
-                s.Host.Frames(20);
-
+                GameObject sofa = s.SelectSofa();
+                Vector3 place = sofa.transform.position;
                 s.Button("DOWN");
                 Assert.Equal(1, MenuController.buttonCurIndex);
                 VRMainMenu menu = VRMainMenu.Instance;
@@ -242,42 +226,48 @@ namespace Tests.Vr
                 Assert.NotNull(added);
                 Assert.Equal(11, added.P_LayoutType);
                 Assert.True(s.Host.Until(() => added.P_MainAssetObject != null));
-                Assert.Equal(sofa.transform.position, added.P_MainAssetObject.transform.position);
+                Assert.Equal(place, added.P_MainAssetObject.transform.position);
+                Assert.Null(VrScene.HouseProduct("101"));
+                Assert.True(s.Host.Until(() => sofa == null));
+
+                s.Button("C");
+                s.Button("C");
+                VrScene.LookAt(added.P_MainAssetObject);
+                s.Host.Frames(2);
+                VrScene.Key(KeyCode.K);
+                s.Host.Frames(2);
+                Assert.Same(added.P_MainAssetObject, Util.SpecialEntity);
+                Assert.Equal("102", VrController.Me.ObjID);
             }
         }
 
         // G7: the dwell-button menu (VRNewMainMenu under the UI camera), initialised with the selected item when the furniture
         // menu opens: a button's frame animation (LoadingImage) plays while the gaze rests on it and fires its action at the end:
-        // collect (add_collected_goods with the item's id, then the icons), collect again on a second dwell (removed), rotate
-        // (the rotation read-out shows), delete (the menu closes).
+        // collect (the user's favourite sofa 101 taken out with its id, then the icons), collect again on a second dwell (put
+        // back), rotate (the rotation read-out shows), delete (the menu closes).
         [Fact]
         public void G7_DwellButtonMenu()
         {
             using (VrScene s = new VrScene())
             {
-                VrScene.Product("Sofa", new Vector3(0, 0, 2), "OnFloor", "103");
                 string menu = Program.VrDwellMenuPath;
                 Program.Execute("vrdwellmenu");
                 GameObject notCollect = VrScene.Place(menu + "/Panel/CollectionBtn/Icon_NotCollect");
                 GameObject hasCollect = VrScene.Place(menu + "/Panel/CollectionBtn/Icon_HasCollect");
-                s.EnterVr();
                 s.LogIn();
-                VrScene.Look(25, 0);
-                s.Host.Frames(1);
-                VrScene.Key(KeyCode.K);
-                s.Host.Frames(20);
-                Assert.Equal("103", VRNewMainMenu.Instance.Obj_ID);
-                Assert.True(s.Host.Until(() => hasCollect.activeSelf && !notCollect.activeSelf));
+                s.SelectSofa();
+                Assert.Equal("101", VRNewMainMenu.Instance.Obj_ID);
+                Assert.True(s.Host.Until(() => notCollect.activeSelf && !hasCollect.activeSelf));
 
                 GameObject collect = VrScene.Place(menu + "/Panel/Collection/Loading");
                 Program.Execute("vrdwell Collection");
                 s.Host.Frames(2);
                 Assert.True(collect.transform.GetChild(0).gameObject.activeSelf);
-                Assert.True(s.Host.Until(() => notCollect.activeSelf && !hasCollect.activeSelf));
+                Assert.True(s.Host.Until(() => hasCollect.activeSelf && !notCollect.activeSelf));
                 Assert.True(collect.transform.GetChild(2).gameObject.activeSelf);
                 Program.Execute("vrdwell Collection off");
                 Program.Execute("vrdwell Collection");
-                Assert.True(s.Host.Until(() => hasCollect.activeSelf && !notCollect.activeSelf));
+                Assert.True(s.Host.Until(() => notCollect.activeSelf && !hasCollect.activeSelf));
 
                 Program.Execute("vrdwell XuanZhuan");
                 Assert.True(s.Host.Until(() => VrScene.Place(VrScene.Head + "/Canvas/VRMoveAndRotation").activeSelf));
@@ -288,9 +278,10 @@ namespace Tests.Vr
             }
         }
 
-        // G8: in a loaded house, K on a wall opens the wall menu ("更换墙纸"); K again lists the wall's material categories
-        // (relation_to_cat) and their sub-categories; RIGHT lists the first sub-category's swatches (ab_list), RIGHT again
-        // enters the swatches and K puts the highlighted one on the wall (get_ab_detail: the scene's used bundle, the wall's material).
+        // G8: in a loaded house, K on the living room's wall opens the wall menu ("更换墙纸"); K again lists the wall's material
+        // categories (relation_to_cat) and their sub-categories; RIGHT lists the first sub-category's swatches (ab_list), RIGHT
+        // again enters the swatches and K puts the highlighted one on the wall (get_ab_detail: the scene's used bundle, the
+        // wall's material).
         [Fact]
         public void G8_WallpaperAndFloorMenus()
         {

@@ -12,26 +12,13 @@ namespace Tests.Vr
 {
     public class RuleTests
     {
-        // Selecting the sofa in front of the head with the laser and K (the furniture menu opens).
-        static GameObject SelectSofa(VrScene s, string id = "102")
-        {
-            GameObject sofa = VrScene.Product("Sofa", new Vector3(0, 0, 2), "OnFloor", id);
-            VrScene.Floor();
-            s.EnterVr(false, new Vector3(0.1f, 0, 0));
-            VrScene.Look(25, 0);
-            s.Host.Frames(1);
-            VrScene.Key(KeyCode.K);
-            s.Host.Frames(20);
-            return sofa;
-        }
-
         // Without a login the favourite item asks the native app for its login view (and a toast); nothing is sent.
         [Fact]
         public void FavouriteNeedsLogin()
         {
             using (VrScene s = new VrScene())
             {
-                SelectSofa(s);
+                s.SelectSofa();
                 Text collect = VrScene.Place("UIRoot/VRMenu/Menu/MainMenu/FurnitureCollect/Text").GetComponent<Text>();
                 string before = collect.text;
                 TextWriter console = Console.Out;
@@ -59,15 +46,15 @@ namespace Tests.Vr
         {
             using (VrScene s = new VrScene())
             {
-                GameObject sofa = SelectSofa(s);
+                GameObject sofa = s.SelectSofa();
                 VrScene.Key(KeyCode.I);
                 s.Host.Frames(1);
                 MojingInputManager.Instance.x = 1f;
                 s.Host.Frames(4);
-                Assert.Equal(0f, sofa.transform.eulerAngles.y, 2);
+                Assert.Equal(180f, sofa.transform.eulerAngles.y, 2);
                 s.Host.Frames(1);
                 MojingInputManager.Instance.x = 0f;
-                Assert.Equal(345f, sofa.transform.eulerAngles.y, 2);
+                Assert.Equal(165f, sofa.transform.eulerAngles.y, 2);
             }
         }
 
@@ -77,7 +64,7 @@ namespace Tests.Vr
         {
             using (VrScene s = new VrScene())
             {
-                SelectSofa(s);
+                s.SelectSofa();
                 CrossPlatformInputManager.SetButton("UP", true);
                 s.Host.Frames(6);
                 Assert.Equal(0, MenuController.buttonCurIndex);
@@ -93,8 +80,8 @@ namespace Tests.Vr
         {
             using (VrScene s = new VrScene())
             {
-                GameObject floor = VrScene.Floor();
-                s.EnterVr();
+                s.EnterVr(true, new Vector3(-1f, 0, -1f));
+                GameObject floor = GameObject.Find("house_501/Rooms/Living/Floor");
                 VrScene.Look(60, 0);
                 s.Host.Frames(1);
                 Assert.True(VrController.Me.RayDown);

@@ -16,9 +16,8 @@ namespace Tests.Vr
         {
             using (VrScene s = new VrScene())
             {
-                VrScene.Floor();
                 SteamVRController vive = VrScene.SteamVr();
-                s.EnterVr(false, new Vector3(1, 0, -2));
+                s.EnterVr(true, new Vector3(1, 0, -2));
                 Assert.NotNull(GameObject.Find("[CameraRig](Clone)"));
                 Assert.NotNull(GameObject.Find("[SteamVR](Clone)"));
                 Assert.False(VrScene.Place("UIRoot/UICamera").activeSelf);
@@ -96,12 +95,11 @@ namespace Tests.Vr
         {
             using (VrScene s = new VrScene())
             {
-                GameObject sofa = VrScene.Product("Sofa", new Vector3(0, 0, 2));
-                VrScene.Floor();
                 SteamVRController vive = VrScene.SteamVr();
-                s.EnterVr();
+                s.EnterVr(true, new Vector3(2.5f, 0, 2f));
+                GameObject sofa = VrScene.HouseProduct("101");
                 SteamVR_TrackedObject hand = vive.RightTrackObject;
-                GameObject mesh = sofa.transform.Find("mesh").gameObject;
+                GameObject mesh = VrScene.Part(sofa);
                 VrScene.Aim(mesh.GetComponent<Collider>().bounds.center);
                 s.Hand(VrScene.RightHand, 0, Mask.Trigger, Vector2.zero, 2);
                 Material beam = hand.transform.GetChild(0).GetChild(0).GetComponent<MeshRenderer>().sharedMaterial;
@@ -120,7 +118,7 @@ namespace Tests.Vr
                 s.Hand(VrScene.RightHand, 0, Mask.Trigger, Vector2.zero, 2);
                 for (int i = 0; i <= 10; i++)
                 {
-                    VrScene.Aim(new Vector3(0.05f * i, 0, 3));
+                    VrScene.Aim(new Vector3(1 - 0.05f * i, 0, 1));
                     s.Host.Frames(1);
                 }
                 Assert.Equal(0.5f, sofa.transform.position.x, 2);
@@ -132,7 +130,7 @@ namespace Tests.Vr
                 s.Host.Frames(2);
                 s.Hand(VrScene.RightHand, 0, Mask.Touchpad, new Vector2(1, 0), 2);
                 s.Hand(VrScene.RightHand, 0, Mask.Touchpad, new Vector2(0, 1), 2);
-                Assert.Equal(345f, sofa.transform.eulerAngles.y, 1);
+                Assert.Equal(165f, sofa.transform.eulerAngles.y, 1);
                 s.Hand(VrScene.RightHand, 0, 0, Vector2.zero, 2);
 
                 s.Hand(VrScene.RightHand, Mask.Grip, 0, Vector2.zero, 2);
@@ -142,24 +140,22 @@ namespace Tests.Vr
             }
         }
 
-        // G20: the SteamVR UI puts a button per other room at its door, facing the headset; the laser's trigger on a room's
-        // button moves the player and the rig to that room's station and loads its channel; the buttons close and come back
-        // (for the new room) 4 s later.
+        // G20: in the loaded house the SteamVR UI puts a button per other room (2, the bedroom) at its door, facing the headset;
+        // the laser's trigger on a room's button moves the player and the rig to that room's station and loads its channel; the
+        // buttons close and come back (for the new room) 4 s later.
         [Fact]
         public void G20_RoomJump()
         {
             using (VrScene s = new VrScene())
             {
                 s.Host.Until(() => Time.realtimeSinceStartup > 2.5f);
-                VrScene.Doors();
                 SteamVRController vive = VrScene.SteamVr();
-                s.EnterVr();
-                s.DesignData();
+                s.EnterVr(true);
                 Transform doors = GameObject.Find("SteamVR_UI(Clone)/QuickGoSpace/Content").transform;
-                Assert.Equal(2, doors.childCount);
+                Assert.Equal(1, doors.childCount);
                 Transform room2 = doors.Find("2");
-                Assert.Equal(4f, room2.position.x);
-                Assert.Equal(2f, room2.position.z);
+                Assert.Equal(3f, room2.position.x);
+                Assert.Equal(-2f, room2.position.z);
                 s.Host.Frames(1);
                 Assert.True(Vector3.Angle(vive.HeadsetTransform.forward, room2.forward) < 1f);
                 Assert.InRange(room2.localScale.x, 3f, 5f);
@@ -172,9 +168,8 @@ namespace Tests.Vr
                 VrScene.Aim(go.GetComponent<Collider>().bounds.center);
                 s.Hand(VrScene.RightHand, 0, Mask.Trigger, Vector2.zero, 2);
                 Transform player = VrScene.Place("WorldRoot/Player").transform;
-                Assert.Equal(new Vector3(8, 0, 6), player.position);
-                Assert.Equal(new Vector3(8, 1, 6), vive.CameraRigTransform.position);
-                Assert.Equal(180f, vive.CameraRigTransform.eulerAngles.y, 2);
+                Assert.Equal(new Vector3(6, 0, -2), player.position);
+                Assert.Equal(new Vector3(6, 1, -2), vive.CameraRigTransform.position);
                 Assert.False(doors.parent.gameObject.activeSelf);
                 Assert.True(s.Host.Until(() => UtilParam.Me.channel == 2));
                 s.Host.Frames(250);

@@ -94,6 +94,19 @@ namespace Tests.Vr
             Host.Frames(5);
         }
 
+        // In the loaded design, the user stands beside sofa 101 (at 2.5, 0, 2), points the laser at it and presses K: the sofa
+        // is selected and its furniture menu opens.
+        public GameObject SelectSofa()
+        {
+            EnterVr(true, new Vector3(2.5f, 0, 2f));
+            GameObject sofa = HouseProduct("101");
+            LookAt(sofa);
+            Host.Frames(2);
+            Key(KeyCode.K);
+            Host.Frames(20);
+            return sofa;
+        }
+
         // A product of the loaded design, as the asset manager holds it.
         public static GameObject HouseProduct(string id)
         {
@@ -186,76 +199,6 @@ namespace Tests.Vr
         public static void Aim(Vector3 at)
         {
             Program.VrAim(false, at);
-        }
-
-        // Until the house bundle holds them (its parts carrying the colliders, its doors and floors): a piece of furniture as
-        // the scene holds it (a root with its tag and BaseTag, a mesh child with a collider), a floor, the house's doors.
-        public static GameObject Product(string name, Vector3 position, string tag = "OnFloor", string id = "101")
-        {
-            GameObject root = new GameObject(name);
-            root.transform.position = position;
-            root.tag = tag;
-            root.AddComponent<BaseTag>();
-            BaseTag bt = root.GetComponent<BaseTag>();
-            bt.ID = id;
-            bt.LayoutType = id == "104" ? 12 : 11;
-            GameObject mesh = GameObject.CreatePrimitive(PrimitiveType.Cube);
-            mesh.name = "mesh";
-            mesh.transform.SetParent(root.transform, false);
-            mesh.transform.localPosition = new Vector3(0, 0.5f, 0);
-            root.transform.setGameObject_layer(LayerMask.NameToLayer("Entity"));
-            return root;
-        }
-
-        public static GameObject Floor()
-        {
-            GameObject floor = GameObject.CreatePrimitive(PrimitiveType.Cube);
-            floor.name = "Floor";
-            floor.transform.SetParent(new GameObject("House").transform, false);
-            floor.transform.localScale = new Vector3(20, 0.1f, 20);
-            floor.transform.position = new Vector3(0, -0.05f, 0);
-            floor.layer = LayerMask.NameToLayer("Floor");
-            return floor;
-        }
-
-        public static GameObject Doors()
-        {
-            GameObject house = new GameObject("House");
-            Util.SceneRoot = house;
-            GameObject men = new GameObject("men");
-            men.transform.SetParent(house.transform, false);
-            foreach (int room in new[] { 0, 1, 2 })
-            {
-                GameObject station = new GameObject("door-default-" + room);
-                station.transform.SetParent(men.transform, false);
-                station.layer = LayerMask.NameToLayer("DoorTrigger");
-                station.transform.position = new Vector3(room * 4, 0, 6);
-                station.transform.rotation = Quaternion.Euler(0, room * 90, 0);
-            }
-            Door(men, "men_01", new Vector3(2, 1, 4), 0, 1);
-            Door(men, "men_02", new Vector3(4, 1, 2), 0, 2);
-            return house;
-        }
-
-        static void Door(GameObject men, string name, Vector3 position, int roomA, int roomB)
-        {
-            GameObject door = new GameObject(name);
-            door.transform.SetParent(men.transform, false);
-            door.layer = LayerMask.NameToLayer("DoorController");
-            door.transform.position = position;
-            door.AddComponent<BoxCollider>().size = new Vector3(1, 2, 0.2f);
-            UnityEngine.UI.Button button = door.AddComponent<UnityEngine.UI.Button>();
-            button.onClick.AddPersistentListener(new GameObject("room-" + roomA), "SetActive", true);
-            button.onClick.AddPersistentListener(new GameObject("room-" + roomB), "SetActive", true);
-        }
-
-        // The data of the design "Warm oak living" (work 31): its scene and products known (their bundle details read), nothing loaded.
-        public void DesignData()
-        {
-            Host.Until(() => TbServerBridge.Singleton.P_IsServerBridgeInit);
-            TbAssetsManager.Singleton.AskToLoad_DesignSet("31");
-            Assert.True(Host.Until(() => TbAssetsManager.Singleton.AskToGet_AllProductsLists() != null
-                && TbAssetsManager.Singleton.AskToGet_AllProductsLists().TrueForAll(p => p.Pb_IsDataReady)));
         }
     }
 }
