@@ -13,7 +13,6 @@ using Object = UnityEngine.Object;
 public static partial class Program
 {
     static readonly Dictionary<string, string[]> s_EdModels = new Dictionary<string, string[]>();
-    static bool s_EdHouseHooked;
 
     static float[] EdNumbers(string args)
     {
@@ -113,12 +112,15 @@ public static partial class Program
     // then what LoadingPanel does once the scene is in: Util.SceneRoot, tap components by layer, IntelligenceLayout.
     static void Verb_house(string args)
     {
-        if (!s_EdHouseHooked)
-        {
-            s_EdHouseHooked = true;
-            TbEmptyScene_Rep_Obj._on_TbEmptyScene_Rep_Obj_LoadScene_Completed += (scene, downloadOnly, loaded) => EdRooms(scene.P_MainAssetObject);
-        }
+        TbEmptyScene_Rep_Obj._on_TbEmptyScene_Rep_Obj_LoadScene_Completed -= EdHouseLoaded;
+        TbEmptyScene_Rep_Obj._on_TbEmptyScene_Rep_Obj_LoadScene_Completed += EdHouseLoaded;
         Console.WriteLine("[player] house content waits for the scene load");
+    }
+
+    static void EdHouseLoaded(TbEmptyScene_Rep_Obj scene, bool downloadOnly, bool loaded)
+    {
+        TbEmptyScene_Rep_Obj._on_TbEmptyScene_Rep_Obj_LoadScene_Completed -= EdHouseLoaded;
+        EdRooms(scene.P_MainAssetObject);
     }
 
     static void EdRooms(GameObject house)
@@ -251,86 +253,10 @@ public static partial class Program
         Console.WriteLine("[player] product " + rep.P_ID + " loaded as " + model.name + " at " + model.transform.position);
     }
 
-    // hud: the 3D scene's HUD as its prefab holds it: Scene3D with the edit toolbar (EditorTool and its buttons, the copy
-    // button), the comment box, the rotation dial with its angle slider, the open-door button; the look-around touch pad; the
-    // add-furniture panel (AddEntity, its tree and the catalogue MainLogic on it), the guidance, the loading overlay and tip.
+    // hud: the 3D scene's HUD as its scene holds it (built in ScreensVerbs.cs).
     static void Verb_hud(string args)
     {
-        GameObject ui = EdNode(null, "UIRoot/UICamera");
-        GameObject add = EdNode(ui, "AddEntity");
-        foreach (string path in new[] { "Tree/TexturePanel_Goods/TextureBG", "Tree/NamePanel_Goods/BG/Grid", "Tree/TexturePanel_Collect/TextureBG",
-            "Tree/NamePanel_Collect/BG/Grid", "Tree/TexturePanel_AB/TextureBG", "Tree/NamePanel_AB/BG/Grid", "Tree/NamePanel_Brand/BG/Grid",
-            "Tree/TexturePanel_Brand/TextureBG", "Tree/PicPanel_Brand/Grid" })
-        {
-            EdNode(add, path);
-        }
-        EdPart<RectTransform>(EdNode(add, "Tree"));
-        EdPart<TreeAnimator>(EdNode(add, "Tree"));
-        EdPart<Text>(EdNode(add, "Tree/SpaceName/Text"));
-        EdPart<Image>(EdNode(add, "Tree/SpaceName/Image/pic"));
-        EdPart<Button>(EdNode(add, "Tree/SpaceName/Image"));
-        EdPart<RectTransform>(EdNode(add, "MainButton"));
-        EdPart<RectTransform>(EdNode(add, "InstanceGameObject"));
-        EdPart<Canvas>(add);
-        EdPart<AddEntity>(add);
-        GameObject hud = EdNode(ui, "Scene3D");
-        EdPart<Canvas>(hud);
-        EdPart<GraphicRaycaster>(hud);
-        foreach (string button in new[] { "Remove", "Replace", "Add", "Detail", "combine", "un-combine", "size", "OneKeyLayout" })
-        {
-            EdNode(hud, "EditorTool/" + button).SetActive(false);
-        }
-        EdPart<Text>(EdNode(hud, "EditorTool/Comment/Text"));
-        EdNode(hud, "EditorTool/Comment").SetActive(false);
-        EdPart<RectTransform>(EdNode(hud, "EditorTool"));
-        GameObject copy = EdNode(hud, "EditorTool/Copy");
-        EdPart<RectTransform>(copy);
-        EdPart<Image>(copy);
-        EdPart<DragCopyButton>(copy);
-        EdPart<RectTransform>(EdNode(hud, "MsgBox/Scroller/Grid"));
-        EdPart<Text>(EdNode(hud, "MsgBox/UpText"));
-        EdNode(hud, "ShuiYin");
-        GameObject dial = EdNode(hud, "RotationUICircle");
-        EdPart<Text>(EdNode(dial, "rotation_angle"));
-        EdNode(dial, "rotation_image");
-        EdPart<RotationUICircle>(dial);
-        Slider slider = EdPart<Slider>(EdNode(dial, "slider"));
-        slider.maxValue = 24f;
-        RotationSlider rs = EdPart<RotationSlider>(slider.gameObject);
-        slider.onValueChanged.AddListener(v => rs.SliderValueChange());
-        dial.SetActive(false);
-        GameObject open = EdNode(hud, "OpenDoor");
-        DoorLogic door = EdPart<DoorLogic>(open);
-        EdPart<Button>(open).onClick.AddListener(door.OpenDoor);
-        open.SetActive(false);
-        foreach (string name in new[] { "WallCancelSelectBtn", "CurtainSelectBtn" })
-        {
-            GameObject cancel = EdNode(hud, name);
-            EdPart<Button>(cancel);
-            EdPart<Slider>(EdNode(cancel, "Slider")).value = 1f;
-        }
-        EdPart<Scene3D>(hud);
-        EdPart<EditorTool>(EdNode(hud, "EditorTool"));
-        EdPart<GuidancePanel>(EdNode(null, "GuidancePanel"));
-        GameObject manager = UIManagerController.Me.gameObject;
-        EdNode(manager, "UICamera/WallBg").SetActive(false);
-        EdPart<Text>(EdNode(manager, "UI/EffectMessageTip/Text"));
-        GameObject loading = EdNode(ui, "LoadingPanel");
-        for (int i = 0; i < 3; i++)
-        {
-            EdNode(loading, "LoadingImg/" + i);
-        }
-        EdNode(loading, "background");
-        EdPart<RectTransform>(EdNode(loading, "Download"));
-        EdPart<CanvasGroup>(EdNode(loading, "Download"));
-        EdPart<Text>(EdNode(loading, "Download/DownloadProgress/Value"));
-        EdPart<Text>(EdNode(loading, "Download/DownloadProgress/Detail"));
-        EdPart<Image>(EdNode(loading, "Download/DownloadProgress/ProgressBar1_bg"));
-        EdPart<LoadingPanel>(loading);
-        EdPart<AutoControlPlayer>(EdNode(ui, "TouchPad"));
-        EdPart<SideBarMenuButtonController>(EdNode(add, "SideBar")).ClickStateButton = SideBarMenuButtonController.StateButton.Furniture;
-        EdPart<MainLogic>(add);
-        Console.WriteLine("[player] hud built");
+        ScHud(args);
     }
 
     // catalogue <id[:category]> ...: the goods grid of the add-furniture panel (Furniture tab) shown with one draggable cell

@@ -68,6 +68,10 @@ public static partial class Program
         Console.WriteLine("[player] server " + server);
 
         Start(server, true);
+        if (Array.IndexOf(args, "--ui") >= 0 && Array.IndexOf(args, "--ui") + 1 < args.Length)
+        {
+            Execute("ui " + args[Array.IndexOf(args, "--ui") + 1]);
+        }
         new Thread(ReadInput) { IsBackground = true }.Start();
         while (true)
         {

@@ -11,19 +11,16 @@ namespace Tests.Screens
     {
         static Stage Start()
         {
-            Stage s = new Stage(uiCamera: Hud.Build);
+            Stage s = new Stage(true, true, "world", "house", "hud");
             s.Frames(2);
             return s;
         }
 
-        // The player's camera over a room's floor (a collider on the Floor layer, tagged with the room's name).
-        static void StandIn(string room)
+        // The player walks into a room of house 501 (its floor tagged with the room's name), loaded as an empty scene.
+        static void StandIn(Stage s, string room)
         {
-            Stage.Go(null, "WorldRoot/Player/Camera").transform.position = new Vector3(0, 1.6f, 0);
-            GameObject floor = Stage.Go(null, "WorldRoot/SceneEntity/Floor_" + room);
-            floor.AddComponent<BoxCollider>().size = new Vector3(10, 0.1f, 10);
-            floor.layer = LayerMask.NameToLayer("Floor");
-            floor.tag = room;
+            s.Open("501", Start3DSceneOption.Start_EmptyScene);
+            s.Run(room == "主卧" ? "player 6 0 0" : "player 0 0 0");
         }
 
         static Transform Tree
@@ -41,7 +38,7 @@ namespace Tests.Screens
         {
             using (Stage s = Start())
             {
-                StandIn("主卧");
+                StandIn(s, "主卧");
                 EditorTool.Me.AddBtn();
                 Assert.Equal(Scene3D.OnState.Fitment, Scene3D.Me.OnClickState);
                 Assert.Equal("主卧", Stage.TextOf(Tree, "SpaceName/Text"));
@@ -70,7 +67,7 @@ namespace Tests.Screens
         {
             using (Stage s = Start())
             {
-                StandIn("客厅");
+                StandIn(s, "客厅");
                 MainLogic.Instance.vipId = "1";
                 EditorTool.Me.AddBtn();
                 Transform bar = AddEntity.Me.transform.Find("MainButton");

@@ -59,26 +59,13 @@ namespace Tests.Screens
         {
             using (Stage s = new Stage())
             {
-                foreach (string bubble in new[] { "UIPrefabs/ChatMyTextItemUI", "UIPrefabs/ChatOppositeTextItemUI" })
-                {
-                    Transform t = Stage.Prefab(bubble).transform;
-                    Stage.Build(t, "HeadImaMask:Image\nMessageBg:RectTransform\nMessageBg/Text:Text,ContentSizeFitter");
-                    t.gameObject.AddComponent<LayoutElement>();
-                }
                 App app = new App(s);
                 s.LogIn();
-                TbDesignerInfoLite designer = null;
-                OnGetDesignerDetail got = (a, b, c, d) => designer = d;
-                TbServerBridge._onGetDesignerDetail += got;
-                s.Bridge.Tb_DesignerDetail("2");
-                Assert.True(s.Until(() => designer != null));
-                TbServerBridge._onGetDesignerDetail -= got;
-
                 App.Tab(app, "MessageBtn").GetComponent<Toggle>().isOn = true;
                 Transform chat = app.Message.Find("MessageChatPanel");
                 Transform view = chat.Find("ChatViewGrid");
-                MessagePanelManager.Instance.ToChat(designer, app.Message.Find("MessageMainPanel"));
-                Assert.True(chat.gameObject.activeSelf);
+                s.Run("chatwith 2");
+                Assert.True(s.Until(() => chat.gameObject.activeSelf));
                 Assert.Equal("Chen Jing", Stage.TextOf(chat, "TopBg/Name"));
                 Assert.Equal(2, view.childCount);
                 Assert.Equal("您好，请问有什么能够帮到您", Stage.TextOf(view.GetChild(1), "MessageBg/Text"));

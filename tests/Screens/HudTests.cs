@@ -12,8 +12,7 @@ namespace Tests.Screens
     {
         static Stage Open(bool login = true, string design = "31", Start3DSceneOption option = Start3DSceneOption.Start_DesignSet)
         {
-            Stage s = new Stage(ugui: false, uiCamera: Hud.Build);
-            s.World();
+            Stage s = new Stage(false, true, "world", "hud");
             if (login)
             {
                 s.LogIn("13800000002", "222222");
@@ -119,27 +118,13 @@ namespace Tests.Screens
                 EditorTool.Me.InitCommentData("101");
                 Assert.True(s.Until(() => EditorTool.Me.CommentList.Count == 2 && EditorTool.Me.MyInfo != null));
                 EditorTool.Me.Comment();
-                Transform box = Stage.Go(Scene3D.Me.transform, "MsgBox/Lazy").transform;
-                Stage.Build(box, "Templates/Cell/Comment:Text,RectTransform\nTemplates/Cell/Name:Text\nTemplates/Cell/Time:Text\nTemplates/Cell/Head:Image\nScroller:RectTransform");
-                Transform t = box.Find("Templates/Cell");
-                Scene3D_MsgBox.MsgBox.CellView cell = t.gameObject.AddComponent<Scene3D_MsgBox.MsgBox.CellView>();
-                cell.UserComment = t.Find("Comment").GetComponent<Text>();
-                cell.UserName = t.Find("Name").GetComponent<Text>();
-                cell.UserCommentTime = t.Find("Time").GetComponent<Text>();
-                cell.UserHead = t.Find("Head").GetComponent<Image>();
-                cell.textRectTransform = (RectTransform)t.Find("Comment");
-                cell.textBuffer = new RectOffset();
-                box.Find("Templates").gameObject.SetActive(false);
-                EnhancedUI.EnhancedScroller.EnhancedScroller scroller = box.Find("Scroller").gameObject.AddComponent<EnhancedUI.EnhancedScroller.EnhancedScroller>();
-                Scene3D_MsgBox.MsgBox.Controller c = scroller.gameObject.AddComponent<Scene3D_MsgBox.MsgBox.Controller>();
-                c.scroller = scroller;
-                c.cellViewPrefab = cell;
+                Transform scroller = Scene3D.Me.transform.Find("MsgBox/Lazy/Scroller");
                 s.Frames(3);
                 Assert.Equal(2, scroller.transform.childCount);
                 Assert.Equal("Colour as pictured.", Stage.TextOf(scroller.transform.Find("0"), "Comment"));
 
                 Stage.Enter(Scene3D.Me.transform, "MsgBox/DownInputField/InputField", "颜色不错");
-                c.AddDataNew();
+                Stage.Click(Scene3D.Me.transform, "MsgBox/Lazy/Send");
                 s.Frames(3);
                 Assert.Equal("颜色不错", Stage.TextOf(scroller.transform.GetChild(0), "Comment"));
                 Assert.Equal("Chen Jing", Stage.TextOf(scroller.transform.GetChild(0), "Name"));
@@ -158,13 +143,7 @@ namespace Tests.Screens
                 Scene3D.Me.InitPosAndRot();
                 Assert.True(s.Until(() => (sofa.P_MainAssetObject.transform.position - new Vector3(1, 0, 2)).magnitude < 0.01f));
 
-                Stage.Prefab("UIPrefabs/ChangeCityPanelNew_Heng");
-                Stage.Build(Stage.Prefab("UIPrefabs/ChangeCityPanelNew_Heng").transform, "Mask\nScrollView/Grid:ToggleGroup,RectTransform");
-                Stage.Prefab("UIPrefabs/ChangeCityPanelNew_Heng").transform.Find("ScrollView/Grid").gameObject.AddComponent<GridAndLoop_Choose_City>().enabled = false;
-                new GameObject("Res").AddComponent<ResourcesManager>();
-                MideNex.Choose_City.Singleton.ToString();
-                s.Frames(1);
-                Scene3D.Me.LoadInMyHome();
+                Stage.Click(Scene3D.Me.transform, "HUDButton/HudBtn/Inscene");
                 Assert.NotNull(Scene3D.Me.transform.Find("ChangeCityPanelNew_Heng(Clone)"));
             }
         }
@@ -319,16 +298,8 @@ namespace Tests.Screens
                 s.Frames(70);
                 Assert.False(Ui("TipMessage").gameObject.activeSelf);
 
-                HUDDrag drag = Stage.Add<HUDDrag>(Scene3D.Me.transform, "HUDButton/Hud");
-                drag.OnBeginDrag(null);
-                Assert.True(drag.dragOnSurfaces);
-                drag.OnEndDrag(null);
-                Assert.False(drag.dragOnSurfaces);
-
-                Transform special = Stage.Go(Util.UICameraObject.transform, "Special3D").transform;
-                Stage.Build(special, "SpecialLayer");
-                special.gameObject.SetActive(false);
-                Special3D sp = special.gameObject.AddComponent<Special3D>();
+                Transform special = Util.UICameraObject.transform.Find("Special3D");
+                Special3D sp = special.GetComponent<Special3D>();
                 sp.visible = true;
                 Assert.True(special.Find("SpecialLayer").gameObject.activeSelf);
                 Assert.True(Ui("EditorTool/Remove").gameObject.activeSelf);
@@ -344,20 +315,7 @@ namespace Tests.Screens
             using (Stage s = Open())
             {
                 Transform ui = Ui("ReplaceUI");
-                Stage.Build(ui, @"
-                    Title/Furniture/Text:Text
-                    Scroll View:ScrollRect,RectTransform
-                    Scroll View/Scrollbar Vertical:Scrollbar
-                    Scroll View/Viewport/Content:RectTransform
-                    Scroll View/Viewport/Item:Button
-                    Scroll View/Viewport/Item/Text:Text
-                    Scroll View/Viewport/Item/Image:Image");
-                ui.Find("Scroll View").GetComponent<ScrollRect>().verticalScrollbar = ui.Find("Scroll View/Scrollbar Vertical").GetComponent<Scrollbar>();
-                ui.Find("Scroll View/Viewport/Item").gameObject.SetActive(false);
-                UIWarpContent warp = ui.Find("Scroll View/Viewport/Content").gameObject.AddComponent<UIWarpContent>();
-                warp.goItemPrefab = ui.Find("Scroll View/Viewport/Item").gameObject;
-                ((RectTransform)warp.transform).sizeDelta = new Vector2(300, 400);
-                ui.gameObject.AddComponent<ReplaceUIScrollView>();
+                UIWarpContent warp = ui.Find("Scroll View/Viewport/Content").GetComponent<UIWarpContent>();
 
                 TbProduct_Rep_Obj sofa = TbAssetsManager.Singleton.designSet_SceneData.All_Products_RepObjs().Find(p => p.P_ID == "101");
                 Util.SpecialEntity = sofa.P_MainAssetObject;

@@ -1,12 +1,11 @@
-// Test helper for the screen tests: the start objects as the first scene holds them, the UGUI screen mode, the UI objects a
-// screen looks up (built by path), and the lines the app writes (log and native calls).
+// Test helper for the screen tests: the app started as the Player starts it (its start objects, the UI type, the screens
+// its verbs place), the lines the app writes (log and native calls), and the user's taps and typing on a screen.
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using Oblavel;
 using Oblavel.AssetBundleManager;
-using Oblavel.HomeBarNative;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -26,8 +25,8 @@ namespace Tests.Screens
         readonly StringWriter m_Out = new StringWriter();
         readonly TextWriter m_Console = Console.Out;
 
-        // Starts the engine, the server and the start objects; ugui = the app's UGUI screens (any UI type other than NativeUI).
-        public Stage(bool ugui = true, bool uiManager = true, bool wait = true, Action<Transform> uiCamera = null)
+        // Starts the engine, the server and the Player's start (ugui: `--ui unity`), then runs the Player's verb lines.
+        public Stage(bool ugui = true, bool wait = true, params string[] verbs)
         {
             // A new process starts without the handlers and parameters that earlier tests left in static fields.
             foreach (Type type in Fresh)
@@ -47,58 +46,19 @@ namespace Tests.Screens
             Host = new Host();
             Console.SetOut(m_Out);
             Application.logMessageReceived += Trace;
-            Bridge = new GameObject("TbServerBridge").AddComponent<TbServerBridge>();
-            new GameObject("TbAssetsManager").AddComponent<TbAssetsManager>();
-            new GameObject("WWWHelp").AddComponent<WWWHelp>();
-            new GameObject("TbHomeBarNativeObj").AddComponent<TbHomeBarNativeObj>();
-            new GameObject("TbUCamObj").AddComponent<TbUCamObj>();
-            OblavelEMObject.Singleton.Initialize(false);
-            Bridge.Set_ServerIp(Host.Address);
-            WWWHelp.ResourceIP = "http://" + Host.Address;
+            Program.Start(Host.Address, false);
+            Bridge = TbServerBridge.Singleton;
             if (ugui)
             {
-                typeof(TbServerBridge).GetField("_usingUIType", BindingFlags.NonPublic | BindingFlags.Instance)
-                    .SetValue(Bridge, Enum.ToObject(typeof(AppUIType), 1));
+                Program.Execute("ui unity");
             }
-            if (uiManager)
+            foreach (string verb in verbs)
             {
-                // The UI camera's panels that UIManagerController registers at Awake: the loading panel and the design panel.
-                LoadingPanel(Go(null, "UIRoot/UICamera").transform);
-                Add<DesignUI>(null, "UIRoot/UICamera/DesignUI");
-                if (uiCamera != null)
-                {
-                    uiCamera(Go(null, "UIRoot/UICamera").transform);
-                }
-                new GameObject("UIManagerController").AddComponent<UIManagerController>();
+                Program.Execute(verb);
             }
             if (wait)
             {
                 Until(() => Bridge.P_IsServerBridgeInit);
-            }
-        }
-
-        // The world roots that the 3D scene's code looks up (player and camera, entity root, easy-touch root) and the message tip
-        // objects; every object made so far outlives the 3D scene's load (LoadSceneMode.Single), as the first scene's objects do.
-        public void World()
-        {
-            Build(Go(null, "WorldRoot").transform, "Player\nPlayer/Camera\nEasyTouch\nEntityRoot/Product\nEntityRoot/EntityCamera\nSceneEntity");
-            GameObject camera = GameObject.Find("WorldRoot/Player/Camera");
-            camera.tag = "MainCamera";
-            camera.AddComponent<Camera>();
-            camera.AddComponent<AmplifyColorEffect>();
-            GameObject.Find("WorldRoot/Player").AddComponent<CharacterController>();
-            if (GameObject.Find("WorldRoot/EntityRoot/EntityCamera").GetComponent<Camera>() == null)
-            {
-                GameObject.Find("WorldRoot/EntityRoot/EntityCamera").AddComponent<Camera>();
-            }
-            Add<Text>(GameObject.Find("UIManagerController").transform, "UI/EffectMessageTip/Text");
-            Add<Text>(global::LoadingPanel.Me.transform, "TipErrorMsg/Detail");
-            foreach (Transform t in UnityEngine.Object.FindObjectsOfType<Transform>())
-            {
-                if (t.parent == null)
-                {
-                    UnityEngine.Object.DontDestroyOnLoad(t.gameObject);
-                }
             }
         }
 
@@ -141,106 +101,17 @@ namespace Tests.Screens
             Host.Frames(n);
         }
 
+        // A Player line (a verb, a call, a native message).
+        public void Run(string line)
+        {
+            Program.Execute(line);
+        }
+
         // Logs the user in through the bridge (as the login screen does) and waits for the reply.
         public void LogIn(string phone = "13800000001", string password = "111111")
         {
             Bridge.Tb_UserLogIn(phone, password);
             Until(() => Bridge.P_IsUserLogIn);
-        }
-
-        // A GameObject at path under parent (null: a scene root), made where missing.
-        public static GameObject Go(Transform parent, string path)
-        {
-            Transform t = parent;
-            foreach (string name in path.Split('/'))
-            {
-                Transform next = t == null ? null : t.Find(name);
-                if (next == null)
-                {
-                    GameObject go = t == null && GameObject.Find(name) != null ? GameObject.Find(name) : null;
-                    if (go == null)
-                    {
-                        go = new GameObject(name);
-                        if (t != null)
-                        {
-                            go.transform.SetParent(t);
-                        }
-                    }
-                    next = go.transform;
-                }
-                t = next;
-            }
-            return t.gameObject;
-        }
-
-        public static T Add<T>(Transform parent, string path) where T : Component
-        {
-            GameObject go = Go(parent, path);
-            return go.GetComponent<T>() ?? go.AddComponent<T>();
-        }
-
-        // Builds "path:Comp,Comp" lines under root (Button, Text, Image, InputField, Toggle, Dropdown, ScrollRect, LayoutElement,
-        // ContentSizeFitter, CanvasGroup, RectTransform); a path alone is a plain object.
-        public static void Build(Transform root, string spec)
-        {
-            foreach (string raw in spec.Split('\n'))
-            {
-                string line = raw.Trim();
-                if (line.Length == 0)
-                {
-                    continue;
-                }
-                string[] parts = line.Split(':');
-                GameObject go = Go(root, parts[0].Trim());
-                if (parts.Length < 2)
-                {
-                    continue;
-                }
-                foreach (string comp in parts[1].Split(','))
-                {
-                    Type type = UiType(comp.Trim());
-                    if (System.Array.Find(go.GetComponents<Component>(), c => type.IsInstanceOfType(c)) == null)
-                    {
-                        go.AddComponent(type);
-                    }
-                }
-            }
-        }
-
-        static Type UiType(string name)
-        {
-            switch (name)
-            {
-                case "Button": return typeof(Button);
-                case "Text": return typeof(Text);
-                case "Image": return typeof(Image);
-                case "InputField": return typeof(InputField);
-                case "Toggle": return typeof(Toggle);
-                case "Dropdown": return typeof(Dropdown);
-                case "ScrollRect": return typeof(ScrollRect);
-                case "LayoutElement": return typeof(LayoutElement);
-                case "ContentSizeFitter": return typeof(ContentSizeFitter);
-                case "CanvasGroup": return typeof(CanvasGroup);
-                case "RectTransform": return typeof(RectTransform);
-                case "HorizontalLayoutGroup": return typeof(HorizontalLayoutGroup);
-                case "Button2": return typeof(Button2);
-                case "ToggleGroup": return typeof(ToggleGroup);
-                case "Scrollbar": return typeof(Scrollbar);
-                case "WhetherVisible": return typeof(WhetherVisible);
-                default: throw new ArgumentException("no UI type " + name);
-            }
-        }
-
-        // The placeholder prefab that Resources.Load gives for path: a test builds on it what the code expects of the prefab.
-        public static GameObject Prefab(string path)
-        {
-            return (GameObject)Resources.Load(path);
-        }
-
-        public static T Find<T>(string path) where T : Component
-        {
-            GameObject go = GameObject.Find(path);
-            return go == null ? null : go.GetComponent<T>();
         }
 
         public static void Click(Transform root, string path)
@@ -256,24 +127,6 @@ namespace Tests.Screens
         public static string TextOf(Transform root, string path)
         {
             return root.Find(path).GetComponent<Text>().text;
-        }
-
-        // The loading overlay that ApplicationUiTool.ShowLoadingStatu shows (LoadingPanel and the children its Awake finds).
-        public static LoadingPanel LoadingPanel(Transform parent)
-        {
-            GameObject go = Go(parent, "LoadingPanel");
-            for (int i = 0; i < 12; i++)
-            {
-                Go(go.transform, "LoadingImg/" + i);
-            }
-            Build(go.transform, @"
-                background
-                Download:RectTransform,CanvasGroup
-                Download/CancelDownload
-                Download/DownloadProgress/Value:Text
-                Download/DownloadProgress/Detail:Text
-                Download/DownloadProgress/ProgressBar1_bg:Image");
-            return go.AddComponent<LoadingPanel>();
         }
 
         public void Dispose()

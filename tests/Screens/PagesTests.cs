@@ -14,58 +14,29 @@ namespace Tests.Screens
     // F18 design grids, F19 city chooser, F33 first-run guide, F34 design panel, F35 page buttons and search field.
     public class PagesTests
     {
-        static List<TbDesignWorkInfo> Works(Stage s)
-        {
-            s.LogIn("13800000002", "222222");
-            TbDesignWorkInfo[] got = null;
-            OnGetMyDesignWorks seen = (a, b, c, o, i, infos) => got = infos;
-            TbServerBridge._onGetMyDesignWorks += seen;
-            s.Bridge.Tb_GetMyDesignWorks(ShowMyWorkOption.Both);
-            s.Until(() => got != null);
-            TbServerBridge._onGetMyDesignWorks -= seen;
-            return new List<TbDesignWorkInfo>(got);
-        }
-
         [Fact]
-        public void F18_DesignerAndDiscoverGridsShowTheSavedWorks()
+        public void F18_DesignerAndDiscoverGridsShowTheWorksTheServerListed()
         {
             using (Stage s = new Stage())
             {
-                List<TbDesignWorkInfo> works = Works(s);
-                Assert.True(works.Count >= 2);
-                DataSave.Data_DesignWork.Clear();
-                DataSave.Data_DesignWeeklyNew.Clear();
-                foreach (TbDesignWorkInfo w in works)
-                {
-                    DataSave.Data_DesignWork.Add(new DataSave.DesignWorks { Info = w, texture = new Texture2D(8, 8) });
-                    DataSave.Data_DesignWeeklyNew.Add(new DataSave.DesignWeeklyNew { Info = w });
-                }
-                new GameObject("PageManager").AddComponent<PageManager>();
-
-                Stage.Build(Stage.Go(null, "Designer").transform, "View:ScrollRect,RectTransform\nView/Content:RectTransform");
-                Transform dGrid = Stage.Go(null, "Designer/View/Content/Grid").transform;
-                Stage.Build(Stage.Go(null, "Discover").transform, "View:ScrollRect,RectTransform\nView/Grid:RectTransform");
-                Transform sGrid = Stage.Go(null, "Discover/View/Grid").transform;
-                foreach (Transform grid in new[] { dGrid, sGrid })
-                {
-                    for (int i = 0; i < 4; i++)
-                    {
-                        Stage.Build(grid, "Cell" + i + ":WhetherVisible\nCell" + i + "/Title:Text\nCell" + i + "/Image:Image");
-                    }
-                }
-                GridAndLoop_Designer d = dGrid.gameObject.AddComponent<GridAndLoop_Designer>();
-                d.maxIndex = works.Count;
-                GridAndLoop_DiscoverSub ds = sGrid.gameObject.AddComponent<GridAndLoop_DiscoverSub>();
-                ds.maxIndex = works.Count;
+                s.Run("TbServerBridge.Tb_GetDesignWorks(\"2\")");
+                s.Run("TbServerBridge.Tb_GetDesignWeeklyNew()");
+                Assert.True(s.Until(() => DataSave.Data_DesignWork.Count >= 2 && DataSave.Data_DesignWeeklyNew.Count >= 2
+                    && DataSave.Data_DesignWork.TrueForAll(w => w.texture != null)));
+                List<DataSave.DesignWorks> works = DataSave.Data_DesignWork;
+                s.Run("homepages");
                 s.Frames(2);
 
+                Transform dGrid = GameObject.Find("AppCanvas/DesignMyHomePanel/Main/Designer/View/Content/Grid").transform;
+                Transform sGrid = GameObject.Find("AppCanvas/DesignMyHomePanel/Main/Discover/View/Grid").transform;
                 foreach (Transform grid in new[] { dGrid, sGrid })
                 {
-                    Assert.Equal(works[0].Name, Stage.TextOf(grid, "0/Title"));
-                    Assert.Equal(works[1].Name, Stage.TextOf(grid, "1/Title"));
+                    Assert.Equal(works[0].Info.Name, Stage.TextOf(grid, "0/Title"));
+                    Assert.Equal(works[1].Info.Name, Stage.TextOf(grid, "1/Title"));
                     Assert.NotNull(grid.Find("0/Image").GetComponent<Image>().sprite);
-                    Assert.False(grid.GetChild(works.Count).gameObject.activeSelf);
+                    Assert.False(grid.GetChild(grid.childCount - 1).gameObject.activeSelf);
                 }
+                GridAndLoop_Designer d = dGrid.GetComponent<GridAndLoop_Designer>();
                 Assert.Equal(1, d.getRealIndex(new Vector2(50, -150)));
                 Assert.False(d.enabled);
             }
@@ -76,15 +47,6 @@ namespace Tests.Screens
         {
             using (Stage s = new Stage())
             {
-                Transform panel = Stage.Prefab("UIPrefabs/ChangeCityPanelNew").transform;
-                Stage.Build(panel, "Mask\nScrollView/Grid:ToggleGroup,RectTransform");
-                Transform grid = panel.Find("ScrollView/Grid");
-                for (int i = 0; i < 4; i++)
-                {
-                    Stage.Build(grid, "Row" + i + ":Toggle\nRow" + i + "/AddressTe:Text");
-                    grid.Find("Row" + i).gameObject.AddComponent<Choose_City_ItemBtn>();
-                }
-                grid.gameObject.AddComponent<GridAndLoop_Choose_City>().enabled = false;
                 App app = new App(s);
                 s.LogIn();
 
@@ -122,18 +84,10 @@ namespace Tests.Screens
         [Fact]
         public void F33_GuidePagesSnapThenSkipFadesAndShowsTheMainUi()
         {
-            using (Stage s = new Stage(uiCamera: ui => Stage.Add<GuidancePanel>(ui, "GuidancePanel")))
+            using (Stage s = new Stage(true, true, "guide"))
             {
-                Transform guide = Stage.Go(null, "Canvas/StartGuidance").transform;
-                Stage.Build(guide, "SelectTog");
-                guide.gameObject.AddComponent<ScrollRect>();
-                guide.gameObject.AddComponent<CanvasGroup>();
-                guide = Stage.Go(null, "Canvas/StartGuidance").transform;
-                for (int i = 0; i < 4; i++)
-                {
-                    Stage.Build(guide, "Grid/Page" + i + ":Button\nGrid/Page" + i + "/Close:Button\nSelectTog/" + i + ":Toggle");
-                }
-                StartGuidance g = guide.gameObject.AddComponent<StartGuidance>();
+                Transform guide = GuidancePanel.Me.transform.Find("StartGuidance");
+                StartGuidance g = guide.GetComponent<StartGuidance>();
                 Assert.Equal(ScreenOrientation.LandscapeLeft, UnityEngine.Screen.orientation);
                 ScrollRect sr = guide.GetComponent<ScrollRect>();
 
@@ -179,46 +133,11 @@ namespace Tests.Screens
         {
             using (Stage s = new Stage())
             {
-                PageManager pages = new GameObject("PageManager").AddComponent<PageManager>();
-                Stage.Build(pages.transform, "BrandSub/Top/Title:Text");
-                pages.BrandSubPanel = pages.transform.Find("BrandSub");
+                s.Run("homepages");
+                PageManager pages = PageManager.GetInstance();
                 PageManager.SouSuo.Clear();
-                Transform page = Stage.Go(null, "Page").transform;
-                Stage.Build(page, @"
-                    Brands/12:Button
-                    Brands/12/Title:Text
-                    Spaces/9/List/Row/305:Button
-                    Works/77/Scheme:Button
-                    Designers/88/Card/Info/HeadImage:Button
-                    Filters/风格/List/现代:Toggle
-                    Filters/风格/List/北欧:Toggle
-                    Bar/Home:Button
-                    Bar/Home/Highlight
-                    Bar/Find:Button
-                    Bar/Find/Highlight
-                    Back:Button
-                    Collect:Button
-                    Find:Button
-                    Share:Button
-                    Sure:Button
-                    Buy:Button
-                    Search:InputField");
-                page.Find("Brands/12/Title").GetComponent<Text>().text = "Oak & Co";
-                page.Find("Brands/12").gameObject.AddComponent<BrandItemBtn>();
-                page.Find("Spaces/9/List/Row/305").gameObject.AddComponent<FurnitureItem>();
-                page.Find("Works/77/Scheme").gameObject.AddComponent<SchemeItemBtn>();
-                page.Find("Designers/88/Card/Info/HeadImage").gameObject.AddComponent<DesignerItemBtn>();
-                page.Find("Filters/风格/List/现代").gameObject.AddComponent<SchemeCategorySubItemBtn>();
-                page.Find("Filters/风格/List/北欧").gameObject.AddComponent<SchemeCategorySubItemBtn>();
-                HomeMenuBarBtn home = page.Find("Bar/Home").gameObject.AddComponent<HomeMenuBarBtn>();
-                page.Find("Bar/Find").gameObject.AddComponent<HomeMenuBarBtn>();
-                page.Find("Back").gameObject.AddComponent<BackBtn>();
-                page.Find("Collect").gameObject.AddComponent<CollectBtn>();
-                page.Find("Find").gameObject.AddComponent<FindBtn>();
-                page.Find("Share").gameObject.AddComponent<ShareBtn>();
-                page.Find("Sure").gameObject.AddComponent<SureBtn>();
-                page.Find("Buy").gameObject.AddComponent<BuyBtn>();
-                page.Find("Search").gameObject.AddComponent<SearchInputField>();
+                Transform page = pages.transform.Find("Page");
+                HomeMenuBarBtn home = page.Find("Bar/Home").GetComponent<HomeMenuBarBtn>();
                 s.Frames(1);
 
                 List<string> raised = new List<string>();

@@ -11,29 +11,27 @@ namespace Tests.Screens
         [Fact]
         public void F1_PanelsUnderTheUiCameraAreShownAndHiddenByName()
         {
-            using (Stage s = new Stage(uiManager: false))
+            using (Stage s = new Stage(false, true, "scene3d"))
             {
-                PanelBase a = Stage.Add<PanelBase>(null, "UIRoot/UICamera/Scene3D");
-                PanelBase b = Stage.Add<PanelBase>(null, "UIRoot/UICamera/LoadingPanel");
-                PanelBase c = Stage.Add<PanelBase>(null, "UIRoot/UICamera/DesignUI");
-                Stage.Go(null, "UIRoot/UICamera/NotAPanel");
-                UIManagerController ui = new GameObject("UIManagerController").AddComponent<UIManagerController>();
-
-                Assert.Same(b, ui.GetPanel("LoadingPanel"));
+                UIManagerController ui = UIManagerController.Me;
+                PanelBase a = LoadingPanel.Me;
+                PanelBase b = DesignUI.Me;
+                PanelBase c = GuidancePanel.Me;
+                Assert.Same(a, ui.GetPanel("LoadingPanel"));
                 Assert.Null(ui.GetPanel("NotAPanel"));
                 ui.CloseUI();
                 Assert.False(a.visible || b.visible || c.visible);
-                Assert.Same(a, ui.ShowPanel("Scene3D"));
-                Assert.True(a.visible);
-                Assert.Null(ui.ShowPanel("Nothing"));
-                ui.ShowPanel("DesignUI");
-                ui.ShowXPanelCloseOther("LoadingPanel");
+                Assert.Same(b, ui.ShowPanel("DesignUI"));
                 Assert.True(b.visible);
-                Assert.False(a.visible || c.visible);
+                Assert.Null(ui.ShowPanel("Nothing"));
+                ui.ShowPanel("GuidancePanel");
+                ui.ShowXPanelCloseOther("LoadingPanel");
+                Assert.True(a.visible);
+                Assert.False(b.visible || c.visible);
                 ui.CloseXPanelShowOther("LoadingPanel");
-                Assert.False(b.visible);
-                Assert.True(a.visible && c.visible);
-                Assert.Same(c, ui.ClosePanel("DesignUI"));
+                Assert.False(a.visible);
+                Assert.True(b.visible && c.visible);
+                Assert.Same(c, ui.ClosePanel("GuidancePanel"));
                 Assert.False(c.visible);
             }
         }
@@ -43,30 +41,27 @@ namespace Tests.Screens
         {
             using (Stage s = new Stage())
             {
+                App app = new App(s);
+                s.LogIn();
                 ApplicationUiTool ut = ApplicationUiTool.Singleton;
-                Transform main = Stage.Go(null, "Canvas/Main").transform;
-                Transform detail = Stage.Go(null, "Canvas/Detail").transform;
-                Stage.Build(detail, "BackBtn:Button\nOtherBack:Button");
-                detail.Find("BackBtn").gameObject.AddComponent<OnBackButtonClickEvent>();
-                ut.RegisterBackBtnEvent(detail, "OtherBack");
-                ut.panelList.Add(main);
-
-                ut.PanelPush(main, detail);
+                App.Tab(app, "PersonalCenterBtn").GetComponent<Toggle>().isOn = true;
+                Transform main = app.Personal.Find("PersonalCenterPanel");
+                Transform detail = app.Personal.Find("PersonalDatePanel");
+                Stage.Click(main, "Bg/InfoBtn");
                 Assert.False(main.gameObject.activeSelf);
                 Assert.True(detail.gameObject.activeSelf);
-                Stage.Click(detail, "BackBtn");
+                Assert.Equal(2, ut.panelList.Count);
+                Stage.Click(detail, "TopBg/BackBtn");
                 Assert.True(main.gameObject.activeSelf);
                 Assert.False(detail.gameObject.activeSelf);
                 Assert.Single(ut.panelList);
 
-                ut.PanelPush(main, detail, false);
-                Stage.Click(detail, "OtherBack");
+                Stage.Click(detail, "TopBg/BackBtn");
                 Assert.Single(ut.panelList);
-                ut.PanelPop();
                 Assert.Contains("再按一次退出程序", s.Output);
                 Assert.False(EngineLoop.QuitRequested);
                 s.Frames(1);
-                ut.PanelPop();
+                Stage.Click(detail, "TopBg/BackBtn");
                 Assert.True(EngineLoop.QuitRequested);
             }
         }
@@ -76,29 +71,34 @@ namespace Tests.Screens
         {
             using (Stage s = new Stage())
             {
+                App app = new App(s);
                 ApplicationUiTool ut = ApplicationUiTool.Singleton;
-                Transform p = Stage.Go(null, "Canvas/P").transform;
-                Stage.Build(p, "A:Button\nB:Toggle\nC:InputField\nD:Image\nE:Text");
+                Transform p = app.Personal.Find("PersonalSettingPanel/Bg");
                 int clicks = 0;
-                Button a = ut.GetButton(() => clicks++, p, "A");
+                Button a = ut.GetButton(() => clicks++, p, "AboutBtn");
                 a.onClick.Invoke();
                 Assert.Equal(1, clicks);
                 Assert.Null(ut.GetButton(() => clicks++, p));
-                Assert.NotNull(ut.GetToggle(p, "B"));
-                Assert.NotNull(ut.GetInputField(p, "C"));
-                Assert.NotNull(ut.GetImage(p, "D"));
-                Assert.NotNull(ut.GetText(p, "E"));
+                Assert.NotNull(ut.GetToggle(p, "ReceiveInformTog"));
+                Assert.NotNull(ut.GetInputField(app.Personal, "PersonalDatePanel/ChangeNamePanel/NameInput"));
+                Assert.NotNull(ut.GetImage(app.Personal, "PersonalCenterPanel/Bg/Name/HeadImaBg/HeadIma"));
+                Assert.NotNull(ut.GetText(app.Personal, "PersonalCenterPanel/Bg/Name/Name"));
 
-                ut.InitPanel(p, 1, 2);
-                Assert.Equal(new[] { false, true, true, false, false }, Active(p));
-                ut.InitPanel(p, 4, 2);
-                Assert.Equal(new[] { false, true, true, false, false }, Active(p));
-                GameObject copy = ut.AddChild(p.gameObject, p.Find("E").gameObject);
+                Transform pages = app.Personal;
+                ut.InitPanel(pages, 1, 2);
+                Assert.Equal(new[] { false, true, true, false, false }, Active(pages, 5));
+                ut.InitPanel(pages, pages.childCount - 1, 2);
+                Assert.Equal(new[] { false, true, true, false, false }, Active(pages, 5));
+                Transform grid = app.Personal.Find("PersonalIndentSuperPanel/AllIndentSV/Grid");
+                GameObject row = app.Personal.Find("PersonalIndentSuperPanel/NullIndentItem").gameObject;
+                GameObject copy = ut.AddChild(grid.gameObject, row);
                 Assert.True(copy.activeSelf);
-                Assert.Equal(6, p.childCount);
-                ut.ClearChild(p, 3);
+                ut.AddChild(grid.gameObject, row);
+                ut.AddChild(grid.gameObject, row);
+                Assert.Equal(3, grid.childCount);
+                ut.ClearChild(grid, 1);
                 s.Frames(1);
-                Assert.Equal(3, p.childCount);
+                Assert.Equal(1, grid.childCount);
 
                 bool? ok = null;
                 Texture2D tex = null;
@@ -121,23 +121,22 @@ namespace Tests.Screens
         {
             using (Stage s = new Stage())
             {
-                Toggle tog = Stage.Add<Toggle>(null, "Canvas/Tog");
-                OnToggleChangeEvent ev = tog.gameObject.AddComponent<OnToggleChangeEvent>();
-                GameObject on = Stage.Go(null, "Canvas/On");
-                GameObject off = Stage.Go(null, "Canvas/Off");
-                ev.onStatuGo = on;
-                ev.offStatuGo = off;
-                tog.isOn = true;
-                Assert.True(on.activeSelf);
-                Assert.False(off.activeSelf);
-                tog.isOn = false;
-                Assert.False(on.activeSelf);
-                Assert.True(off.activeSelf);
+                App app = new App(s);
+                s.LogIn();
+                App.Tab(app, "PersonalCenterBtn").GetComponent<Toggle>().isOn = true;
+                Stage.Click(app.Personal, "PersonalCenterPanel/Bg/SettingBtn");
+                Transform tog = app.Personal.Find("PersonalSettingPanel/Bg/ReceiptPushTog");
+                s.Run("toggle AppCanvas/DesignerPersonalCenterPanel/PersonalSettingPanel/Bg/ReceiptPushTog on");
+                Assert.True(tog.Find("On").gameObject.activeSelf);
+                Assert.False(tog.Find("Off").gameObject.activeSelf);
+                s.Run("toggle AppCanvas/DesignerPersonalCenterPanel/PersonalSettingPanel/Bg/ReceiptPushTog off");
+                Assert.False(tog.Find("On").gameObject.activeSelf);
+                Assert.True(tog.Find("Off").gameObject.activeSelf);
 
-                ResourcesManager rm = new GameObject("Res").AddComponent<ResourcesManager>();
-                GameObject prefab = rm.GetUiObjByUiType(ResourcesUiType.ChatMyTextItemUI);
+                GameObject prefab = ResourcesManager.instance.GetUiObjByUiType(ResourcesUiType.ChatMyTextItemUI);
                 Assert.Equal("ChatMyTextItemUI", prefab.name);
-                Assert.Same(prefab, Stage.Prefab("UIPrefabs/ChatMyTextItemUI"));
+                Assert.Same(prefab, Resources.Load("UIPrefabs/ChatMyTextItemUI"));
+                Assert.Null(ResourcesManager.instance.GetUiObjByUiType(ResourcesUiType.Null));
             }
         }
 
@@ -196,9 +195,9 @@ namespace Tests.Screens
             }
         }
 
-        static bool[] Active(Transform p)
+        static bool[] Active(Transform p, int n)
         {
-            bool[] a = new bool[p.childCount];
+            bool[] a = new bool[n];
             for (int i = 0; i < a.Length; i++)
             {
                 a[i] = p.GetChild(i).gameObject.activeSelf;

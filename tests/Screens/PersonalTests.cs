@@ -47,7 +47,7 @@ namespace Tests.Screens
                 string photo = Path.Combine(Application.persistentDataPath, "head.png");
                 Directory.CreateDirectory(Application.persistentDataPath);
                 File.WriteAllBytes(photo, new Texture2D(40, 30).EncodeToPNG());
-                GameObject.Find("TbUCamObj").SendMessage("OnPhotoSaveReturn", photo);
+                s.Run("TbUCamObject OnPhotoSaveReturn " + photo);
                 Image head = P(app, "PersonalDatePanel/Bg/HeadBtn/HeadIma").GetComponent<Image>();
                 Assert.True(s.Until(() => head.sprite != null && head.sprite.texture.width == 40));
                 Assert.Same(head.sprite, P(app, "PersonalCenterPanel/Bg/Name/HeadImaBg/HeadIma").GetComponent<Image>().sprite);
@@ -59,13 +59,6 @@ namespace Tests.Screens
         {
             using (Stage s = new Stage())
             {
-                GameObject tile = Stage.Prefab("UIPrefabs/MyWorkPublishFinishItemUI");
-                Stage.Build(tile.transform, "ShowIma:Image\nTime:Text\nDes:Text");
-                tile.AddComponent<Button>();
-                tile.AddComponent<MyWorksPublishItemUI>();
-                GameObject row = Stage.Prefab("UIPrefabs/SceneListItemUI");
-                Stage.Build(row.transform, "DesigneWorkTe:Text\nSaveTimeTe:Text\nPublishBtn:Button\nTo3DSceneBtn:Button");
-                row.AddComponent<SceneListItemUI>();
                 App app = new App(s);
                 s.LogIn("13800000002", "222222");
 
@@ -198,7 +191,7 @@ namespace Tests.Screens
         [Fact]
         public void F11_AccountSettingsLookupListsAndLogout()
         {
-            using (Stage s = new Stage(wait: false))
+            using (Stage s = new Stage(true, false))
             {
                 App app = new App(s);
                 PersonalCenterPanelManager pcm = PersonalCenterPanelManager.instance;
@@ -229,18 +222,11 @@ namespace Tests.Screens
         [Fact]
         public void F8_AWorkIsEditedWithRoomsAndPhotoThenPublished()
         {
-            using (Stage s = new Stage(wait: false))
+            using (Stage s = new Stage(true, false))
             {
-                GameObject row = Stage.Prefab("UIPrefabs/SceneListItemUI");
-                Stage.Build(row.transform, "DesigneWorkTe:Text\nSaveTimeTe:Text\nPublishBtn:Button\nTo3DSceneBtn:Button");
-                row.AddComponent<SceneListItemUI>();
                 App app = new App(s);
-                GameObject room = Stage.Prefab("UIPrefabs/EditPublishCenterChildItemUI");
-                Stage.Build(room.transform, "DesInput:InputField\nChildNameInput:InputField\nShowIma:Image,Button");
-                room.AddComponent<EditPublishCenterChildItemUI>();
-                Transform edit = Stage.Go(app.Personal, "PersonalPublishPanel/EditPublishCenterP/Grid/WorkItem").transform;
-                Stage.Build(edit, "StyleDropdown:Dropdown\nAreaDropdown:Dropdown\nPriceDropdown:Dropdown\nDesInput:InputField\nShowIma:Image,Button");
-                EditPublishCenterItemUI item = edit.gameObject.AddComponent<EditPublishCenterItemUI>();
+                Transform edit = app.Personal.Find("PersonalPublishPanel/EditPublishCenterP/Grid/WorkItem");
+                EditPublishCenterItemUI item = edit.GetComponent<EditPublishCenterItemUI>();
                 PersonalCenterPanelManager pcm = PersonalCenterPanelManager.instance;
                 Assert.True(s.Until(() => pcm.PriceInfosDic.Count > 0 && pcm.DesignStyleInfosDic.Count > 0 && pcm.AreaStyleInfosDic.Count > 0));
                 s.LogIn("13800000002", "222222");
@@ -265,7 +251,7 @@ namespace Tests.Screens
                 Stage.Click(edit, "ShowIma");
                 string photo = Path.Combine(Application.persistentDataPath, "cover.png");
                 File.WriteAllBytes(photo, new Texture2D(64, 48).EncodeToPNG());
-                GameObject.Find("TbUCamObj").SendMessage("OnPhotoSaveReturn", photo);
+                s.Run("TbUCamObject OnPhotoSaveReturn " + photo);
                 Assert.Equal("designeWork31.jpg", item.WorkThumbUrl);
                 Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "PublishContent", "designeWork31.jpg")));
                 Assert.True(s.Until(() => edit.Find("ShowIma").GetComponent<Image>().sprite != null));

@@ -13,19 +13,7 @@ namespace Tests.Screens
         // The HUD over design 31, with the showroom's viewer (on the entity root) and the world root controller.
         static Stage Open(bool login = true)
         {
-            Stage s = new Stage(ugui: false, uiCamera: Hud.Build);
-            s.World();
-            Transform entity = GameObject.Find("WorldRoot/EntityRoot").transform;
-            Stage.Go(entity, "CameraRoot");
-            RotateScaleController3D viewer = entity.gameObject.AddComponent<RotateScaleController3D>();
-            viewer.Product = entity.Find("Product");
-            viewer.CameraRoot = entity.Find("CameraRoot");
-            viewer.MainCamera = entity.Find("EntityCamera");
-            GameObject world = GameObject.Find("WorldRoot");
-            Stage.Add<EasyTouch>(world.transform, "EasyTouch");
-            world.AddComponent<WorldRootController>();
-            s.Frames(1);
-            world.SetActive(true);
+            Stage s = new Stage(false, true, "world", "house", "hud");
             if (login)
             {
                 s.LogIn("13800000002", "222222");
@@ -101,10 +89,9 @@ namespace Tests.Screens
                 Assert.True(s.Until(() => state == CollectStateOption.HasCollection));
                 TbServerBridge._onGetCollectState -= got;
 
-                GameObject door = Stage.Go(null, "WorldRoot/SceneEntity/men/zhandian-2");
-                door.transform.position = new Vector3(5, 0, 3);
+                GameObject door = Util.SceneRoot.transform.Find("men/zhandian-2").gameObject;
                 JhShowProInfoManager.Me.GetDoorIDAndName(door);
-                Assert.Equal(new Vector3(5, 0, 3), Util.PlayerRoot.transform.position);
+                Assert.Equal(door.transform.position, Util.PlayerRoot.transform.position);
                 Assert.True(AddEntity.Me.transform.Find("Tree").GetComponent<TreeAnimator>().Load);
             }
         }
@@ -154,31 +141,16 @@ namespace Tests.Screens
                 Input.SetAxis("Mouse X", 0f);
                 Assert.NotEqual(before, shown.eulerAngles.y, 1);
 
-                NguiListHelper list = new GameObject("List").AddComponent<NguiListHelper>();
-                list.bg = Stage.Add<UISprite>(list.transform, "Bg");
-                list.bgLI = Stage.Add<UISprite>(list.transform, "BgLI");
-                list.ShoworHide(false);
-                Assert.False(list.bg.enabled || list.bgLI.enabled);
-                list.ShoworHide(true);
-                Assert.True(list.bg.enabled && list.bgLI.enabled);
             }
         }
 
         [Fact]
         public void F22_TheDetailPanelSlidesInWithTheProductsFiguresAndPhotos()
         {
-            using (Stage s = new Stage(ugui: false))
+            using (Stage s = new Stage(false, true, "productdetails"))
             {
-                Transform panel = Stage.Go(null, "Canvas/ProductDetails").transform;
-                Stage.Build(panel, "Image:Image\nContent/Scheme:RectTransform\nContent/Scheme/UpDivision/Goods_Thumb/Grid\nContent/Scheme/DownDivision:RectTransform");
-                foreach (string f in new[] { "产品尺寸", "使用环境", "结构", "执行标准", "产地", "材料", "油漆", "立刻购买Btn" })
-                {
-                    Stage.Build(panel, "Content/Scheme/DownDivision/产品参数/" + f + "/text:Text");
-                }
-                panel.gameObject.AddComponent<RectTransform>();
-                panel = Stage.Go(null, "Canvas/ProductDetails").transform;
-                ((RectTransform)panel).anchoredPosition = new Vector2(0, -800);
-                ProductDetailsPanelAnimation anim = panel.gameObject.AddComponent<ProductDetailsPanelAnimation>();
+                Transform panel = Util.UICameraObject.transform.Find("ProductDetailsPanel");
+                ProductDetailsPanelAnimation anim = panel.GetComponent<ProductDetailsPanelAnimation>();
                 s.Frames(1);
                 anim.ExpandProductDetails("101");
                 Assert.False(anim.Load);

@@ -35,6 +35,43 @@ public class DataSave : MonoBehaviour
 
     void Start()
     {
+        TbServerBridge._onGetDesignWorksReturn += OnGetDesignWorks;
+        TbServerBridge._onGetDesignWorksWeeklyReturn += OnGetDesignWorksWeekly;
+    }
+
+    void OnDestroy()
+    {
+        TbServerBridge._onGetDesignWorksReturn -= OnGetDesignWorks;
+        TbServerBridge._onGetDesignWorksWeeklyReturn -= OnGetDesignWorksWeekly;
+    }
+
+    // The works answers fill the lists that the designer and discover grids show, each with its thumbnail.
+    void OnGetDesignWorks(RequestState reqState, TbAbsoluteData.ErrType err, string msg, TbDesignWorkInfo[] infos)
+    {
+        if (reqState == RequestState.Ok && err == TbAbsoluteData.ErrType.E_Err_NoErr && infos != null)
+        {
+            Data_DesignWork.Clear();
+            foreach (TbDesignWorkInfo info in infos)
+            {
+                DesignWorks data = new DesignWorks { Index = Data_DesignWork.Count, Info = info };
+                Data_DesignWork.Add(data);
+                ApplicationUiTool.Singleton.LoadTexture2DByPath(info.ThumbUrl, (ok, tex) => data.texture = tex);
+            }
+        }
+    }
+
+    void OnGetDesignWorksWeekly(RequestState reqState, TbAbsoluteData.ErrType err, string msg, TbDesignWorkInfo[] infos)
+    {
+        if (reqState == RequestState.Ok && err == TbAbsoluteData.ErrType.E_Err_NoErr && infos != null)
+        {
+            Data_DesignWeeklyNew.Clear();
+            foreach (TbDesignWorkInfo info in infos)
+            {
+                DesignWeeklyNew data = new DesignWeeklyNew { Index = Data_DesignWeeklyNew.Count, Info = info };
+                Data_DesignWeeklyNew.Add(data);
+                ApplicationUiTool.Singleton.LoadTexture2DByPath(info.ThumbUrl, (ok, tex) => data.texture = tex);
+            }
+        }
     }
 
     void Update()

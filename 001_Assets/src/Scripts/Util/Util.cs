@@ -1,4 +1,5 @@
-// The app's scene roots: each is found by its path in the scene on first use (SceneRoot and the Special* selection are set by callers).
+// The app's scene roots: each is found by its path on first use, below its root even while that root is hidden
+// (SceneRoot and the Special* selection are set by callers).
 using UnityEngine;
 
 public static class Util
@@ -25,7 +26,11 @@ public static class Util
     {
         if (null == cached)
         {
-            cached = GameObject.Find(path);
+            // Scene3D.quanjing hides WorldRoot before SceneEntity is first looked up
+            int slash = path.IndexOf('/');
+            GameObject root = slash < 0 ? null : path.StartsWith("UIRoot/") ? UIRootObject : MainRootObj;
+            Transform t = null == root ? null : root.transform.Find(path.Substring(slash + 1));
+            cached = null != t ? t.gameObject : GameObject.Find(path);
         }
         return cached;
     }

@@ -24,6 +24,7 @@ public class ResourcesManager : MonoBehaviour
         switch (uiType)
         {
             case ResourcesUiType.Null:
+                obj = null;
                 break;
             case ResourcesUiType.SelectCityAddressItemUI:
                 obj = Resources.Load("UIPrefabs/SelectCityAddressItemUI") as GameObject;

@@ -45,6 +45,7 @@ namespace Oblavel
         private string _LoginCode;
         private UserType _userType;
         private TbUserInfo _userInfo;
+        [SerializeField]
         private AppUIType _usingUIType = AppUIType.NativeUI;
 
         private bool _isNetworkOk;

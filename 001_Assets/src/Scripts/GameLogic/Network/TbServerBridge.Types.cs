@@ -5,7 +5,8 @@ namespace Oblavel
 {
     public enum AppUIType
     {
-        NativeUI
+        NativeUI,
+        UnityUI
     }
 
     public enum EditOption
