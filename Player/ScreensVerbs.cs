@@ -65,7 +65,6 @@ public static partial class Program
         PersonalDatePanel/ChangeNamePanel/NameInput:InputField
         PersonalDatePanel/ChangeHeadImaPanel/OpenPhotoAlaumBtn:Button
         PersonalDatePanel/ChangeHeadImaPanel/OpenPhotoBtn:Button
-        PersonalIndentSuperPanel/TopBg/BackBtn:Button,OnBackButtonClickEvent
         PersonalIndentSuperPanel/TopMenuBg/AllIndentSuperTog:Toggle
         PersonalIndentSuperPanel/TopMenuBg/YetButSuperTog:Toggle
         PersonalIndentSuperPanel/TopMenuBg/WaitBuySuperTog:Toggle
@@ -143,7 +142,14 @@ public static partial class Program
         PersonalPublishPanel/EditPublishCenterP/Grid/WorkItem/AreaDropdown:Dropdown
         PersonalPublishPanel/EditPublishCenterP/Grid/WorkItem/PriceDropdown:Dropdown
         PersonalPublishPanel/EditPublishCenterP/Grid/WorkItem/DesInput:InputField
-        PersonalPublishPanel/EditPublishCenterP/Grid/WorkItem/ShowIma:Image,Button";
+        PersonalPublishPanel/EditPublishCenterP/Grid/WorkItem/ShowIma:Image,Button
+        PersonalIndentSuperPanel/NowBuyP/TopBg/BackBtn:Button,OnBackButtonClickEvent
+        PersonalIndentSuperPanel/SelectAcceptAddressP/TopBg/BackBtn:Button,OnBackButtonClickEvent
+        PersonalIndentSuperPanel/EditAcceptAddressP/TopBg/BackBtn:Button,OnBackButtonClickEvent
+        PersonalMyAccountPanel/TopBg/BackBtn:Button,OnBackButtonClickEvent
+        PersonalCouponPanel/TopBg/BackBtn:Button,OnBackButtonClickEvent
+        PersonalSettingPanel/TopBg/BackBtn:Button,OnBackButtonClickEvent
+        PersonalIndentSuperPanel/TopBg/BackBtn:Button,OnBackButtonClickEvent";
 
     const string ScMessage = @"
         MessageMainPanel/Grid
@@ -433,7 +439,7 @@ public static partial class Program
     // hud (Verb_hud): the 3D scene's UI under UIRoot/UICamera as its scene holds it, each button wired to the method its inspector names:
     // Scene3D (HUD bar with its HUDAnimator, view mode, edit toolbar with EditorTool, comment box and grid, save dialog,
     // share choice, help pages, replace list, quick-go list, settlement lists, rotation dial, open-door and wall/curtain
-    // cancel buttons), the special-layer overlay (Special3D), the add-furniture panel (AddEntity with its side bar, tree, grids and cells, MainLogic and its button
+    // cancel buttons), the design panel's load button, the special-layer overlay (Special3D), the add-furniture panel (AddEntity with its side bar, tree, grids and cells, MainLogic and its button
     // templates), the product details panel, the touch pad and controls; the showroom (JhShowProInfoManager) and the product
     // viewer (see viewer); then the UI root's panels (scene3d) are registered by the UIManagerController made after them.
     static void ScHud(string args)
@@ -506,6 +512,8 @@ public static partial class Program
         {
             scene.Find(hidden).gameObject.SetActive(false);
         }
+        Transform design = ScBuild(ui, "DesignUI", "LoadBtn:Button");
+        design.Find("LoadBtn").GetComponent<Button>().onClick.AddPersistentListener(SceneAdd<DesignUI>(design.gameObject), "LoadScene");
         Transform details = ScBuild(ui, "ProductDetails", ":Main_ProductDetails");
         details.gameObject.SetActive(false);
         Transform special = ScBuild(ui, "Special3D", "SpecialLayer");
@@ -754,6 +762,48 @@ public static partial class Program
         ScBuild(panel, "", ":ProductDetailsPanelAnimation");
         panel.gameObject.SetActive(true);
         Console.WriteLine("[player] product details panel at UIRoot/UICamera/ProductDetailsPanel");
+    }
+
+    // photo <w> <h>: the device's camera or album saves a w x h picture and the native side reports its path to the app.
+    static void Verb_photo(string args)
+    {
+        float[] n = EdNumbers(args);
+        string path = System.IO.Path.Combine(Application.persistentDataPath, "photo_" + DateTime.Now.Ticks + ".png");
+        System.IO.Directory.CreateDirectory(Application.persistentDataPath);
+        System.IO.File.WriteAllBytes(path, new Texture2D((int)n[0], (int)n[1]).EncodeToPNG());
+        Object.FindObjectOfType<TbUCamObj>().gameObject.SendMessage("OnPhotoSaveReturn", path);
+    }
+
+    // clickrow <list path> <index> [<path in the row>]: the user taps a row of a list (rows copied from one prefab share
+    // their name), or a button or toggle in it (a tap flips a toggle).
+    static void Verb_clickrow(string args)
+    {
+        string[] a = ScPathAndRest(args);
+        string[] rest = a[1].Split(new[] { ' ' }, 2);
+        Transform row = Find(a[0]).transform.GetChild(int.Parse(rest[0]));
+        GameObject target = (rest.Length > 1 ? row.Find(rest[1]) : row).gameObject;
+        if (target.GetComponent<Toggle>() != null)
+        {
+            target.GetComponent<Toggle>().isOn = !target.GetComponent<Toggle>().isOn;
+        }
+        else
+        {
+            target.GetComponent<Button>().onClick.Invoke();
+        }
+    }
+
+    // mousedrag <dx> <dy> <frames>: the user drags the mouse with its left button held, moving (dx, dy) each frame.
+    static void Verb_mousedrag(string args)
+    {
+        float[] n = EdNumbers(args);
+        for (int i = 0; i < (int)n[2]; i++)
+        {
+            Input.SetMouseButton(0, true);
+            Input.SetAxis("Mouse X", n[0]);
+            Input.SetAxis("Mouse Y", n[1]);
+            Frame();
+        }
+        Input.SetMouseButton(0, false);
     }
 
     // toggle <path> on|off: the user switches a toggle.

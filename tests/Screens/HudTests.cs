@@ -212,19 +212,25 @@ namespace Tests.Screens
         {
             using (Stage s = Open())
             {
-                Scene3D.Me.Help();
+                Stage.Click(Ui(""), "HUDButton/HudBtn/Help");
                 Assert.True(Ui("HelpUI").gameObject.activeSelf);
                 Assert.True(Ui("HelpUI/0").gameObject.activeSelf);
                 Assert.False(Ui("HelpUI/2").gameObject.activeSelf);
-                Scene3D.Me.OnDetalBtnClick(2);
+                Stage.Click(Ui(""), "HelpUI/0/Btn2");
                 Assert.True(Ui("HelpUI/0").gameObject.activeSelf && Ui("HelpUI/2").gameObject.activeSelf);
                 Assert.False(Ui("HelpUI/1").gameObject.activeSelf);
+
+                Stage.Click(Ui(""), "ViewMode/quanjing");
+                Assert.False(Util.MainRootObj.activeSelf);
+                Assert.True(Util.EntityRoot.activeSelf);
+                Assert.NotNull(Util.EntityProductRoot.transform.Find("SceneEntity(Clone)"));
+                Assert.True(RotateScaleController3D.Instance.isStart);
 
                 TreeAnimator tree = AddEntity.Me.transform.Find("Tree").GetComponent<TreeAnimator>();
                 tree.Load = true;
                 tree.ExpandTree();
                 Assert.Equal(835f, ((RectTransform)tree.transform).anchoredPosition.x);
-                Scene3D.Me.manyou();
+                Stage.Click(Ui(""), "ViewMode/manyou");
                 Assert.True(tree.Load);
                 Assert.Equal(0f, ((RectTransform)tree.transform).anchoredPosition.x);
                 Scene3D.Me.ConvertVirtual();

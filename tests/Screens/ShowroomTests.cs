@@ -145,6 +145,32 @@ namespace Tests.Screens
         }
 
         [Fact]
+        public void F24_F26_ASelectedProductsDetailShowsItAloneAndTheNativeDetailSwitchMovesItsList()
+        {
+            using (Stage s = Open())
+            {
+                TbProduct_Rep_Obj table = TbAssetsManager.Singleton.designSet_SceneData.All_Products_RepObjs().Find(p => p.P_ID == "104");
+                Util.SpecialEntity = table.P_MainAssetObject;
+                Util.SpecialSubObj = table.P_MainAssetObject;
+                Stage.Click(Scene3D.Me.transform, "EditorTool/Detail");
+                Assert.True(s.Until(() => RotateScaleController3D.Instance.isStart));
+                Assert.Same(Util.EntityProductRoot.transform, table.P_MainAssetObject.transform.parent);
+                Assert.True(Show("").gameObject.activeSelf);
+                Assert.Contains("U2A_OpenGoodsDetail(\"104\", true)", s.Output);
+
+                NguiListHelper list = GameObject.Find("UIManagerController").transform.Find("Horizontal(Clone)/Scroll View/Grid").GetComponent<NguiListHelper>();
+                s.Run("TbHomeBarNativeObj OnShowOrHideDetail true");
+                Assert.False(list.bg.enabled || list.bgLI.enabled);
+                s.Run("TbHomeBarNativeObj OnShowOrHideDetail false");
+                Assert.True(list.bg.enabled && list.bgLI.enabled);
+
+                Stage.Click(Show(""), "SingleViewBackBtn");
+                Assert.False(RotateScaleController3D.Instance.isStart);
+                Assert.False(Show("").gameObject.activeSelf);
+            }
+        }
+
+        [Fact]
         public void F22_TheDetailPanelSlidesInWithTheProductsFiguresAndPhotos()
         {
             using (Stage s = new Stage(false, true, "productdetails"))
