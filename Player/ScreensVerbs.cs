@@ -5,9 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Reflection;
-using Assets.Scripts.UI.Btn;
 using Assets.Scripts.UI.Manager;
-using Assets.Scripts.UI.MyInputField;
 using MideNex;
 using Oblavel;
 using UnityEngine;
@@ -524,9 +522,8 @@ public static partial class Program
         Verb_scene3d("");
         scene.gameObject.SetActive(true);
         details.gameObject.SetActive(true);
-        GameObject manager = UIManagerController.Me.gameObject;
         ScenePlace("UIManagerController/UICamera/WallBg").SetActive(false);
-        ScShowroom(manager.transform);
+        ScShowroom();
         Verb_viewer("");
         Console.WriteLine("[player] hud built: UIRoot/UICamera/{Scene3D, AddEntity, ProductDetails, EasyTouchControls, TouchPad}, "
             + "UIManagerController/UICamera (showroom), WorldRoot/EntityRoot (viewer)");
@@ -631,7 +628,7 @@ public static partial class Program
 
     // The single-product showroom as the UI root holds it: JhShowProInfoManager on its UI camera, with the showroom panel
     // (Cancvas_SingleShow, the panel UtilToolFunction shows) and its info panel and change board (group, variant and related views).
-    static void ScShowroom(Transform manager)
+    static void ScShowroom()
     {
         Transform show = ScenePlace("UIManagerController/UICamera").transform;
         show.gameObject.SetActive(false);

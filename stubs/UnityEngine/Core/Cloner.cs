@@ -177,6 +177,18 @@ namespace UnityEngine
             {
                 return false;
             }
+            if (engineField && type.IsValueType && !type.IsPrimitive && !type.IsEnum)
+            {
+                // a struct of the engine's state (a UnityEvent's persistent call) has its references remapped too
+                foreach (FieldInfo f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+                {
+                    if (TryCopyValue(f.GetValue(value), f.FieldType, true, map, out object field))
+                    {
+                        f.SetValue(copy, field);
+                    }
+                }
+                return true;
+            }
             if (type.IsPrimitive || type.IsEnum || value is string || type.IsValueType || type.IsPointer)
             {
                 return true;
