@@ -1,9 +1,7 @@
 // Test helper for the screen tests: the app started as the Player starts it (its start objects, the UI type, the screens
 // its verbs place), the lines the app writes (log and native calls), and the user's taps and typing on a screen.
 using System;
-using System.Collections.Generic;
 using System.IO;
-using System.Reflection;
 using Oblavel;
 using Oblavel.AssetBundleManager;
 using UnityEngine;
@@ -13,13 +11,6 @@ namespace Tests.Screens
 {
     public sealed class Stage : IDisposable
     {
-        static readonly Type[] Fresh =
-        {
-            typeof(TbServerBridge), typeof(OblavelEMObject), typeof(TbUCamObj), typeof(PlayerInfo), typeof(MideNex.Choose_City),
-            typeof(TbProduct_Rep_Obj), typeof(TbEmptyScene_Rep_Obj), typeof(TbDesignSet_SceneData_Obj), typeof(TbMaterial_Or_Texture_Rep_Obj),
-            typeof(TSingleton<UtilParam>),
-        };
-
         public readonly Host Host;
         public readonly TbServerBridge Bridge;
         readonly StringWriter m_Out = new StringWriter();
@@ -28,21 +19,6 @@ namespace Tests.Screens
         // Starts the engine, the server and the Player's start (ugui: `--ui unity`), then runs the Player's verb lines.
         public Stage(bool ugui = true, bool wait = true, params string[] verbs)
         {
-            // A new process starts without the handlers and parameters that earlier tests left in static fields.
-            foreach (Type type in Fresh)
-            {
-                foreach (FieldInfo f in type.GetFields(BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public))
-                {
-                    if (typeof(Delegate).IsAssignableFrom(f.FieldType) || (f.Name == "ms_instance" && type.IsGenericType))
-                    {
-                        f.SetValue(null, null);
-                    }
-                }
-            }
-            foreach (List<ButtonData> list in new[] { SaveData.Button_DataGoods, SaveData.Button_DataCollect, SaveData.Button_DataAB, SaveData.Button_DataBrand })
-            {
-                list.Clear();
-            }
             Host = new Host();
             Console.SetOut(m_Out);
             Application.logMessageReceived += Trace;
