@@ -434,12 +434,13 @@ public static partial class Program
         }
     }
 
-    // hud (Verb_hud): the 3D scene's UI under UIRoot/UICamera as its scene holds it, each button wired to the method its inspector names:
-    // Scene3D (HUD bar with its HUDAnimator, view mode, edit toolbar with EditorTool, comment box and grid, save dialog,
-    // share choice, help pages, replace list, quick-go list, settlement lists, rotation dial, open-door and wall/curtain
-    // cancel buttons), the design panel's load button, the special-layer overlay (Special3D), the add-furniture panel (AddEntity with its side bar, tree, grids and cells, MainLogic and its button
-    // templates), the product details panel, the touch pad and controls; the showroom (JhShowProInfoManager) and the product
-    // viewer (see viewer); then the UI root's panels (scene3d) are registered by the UIManagerController made after them.
+    // hud (Verb_hud): the 3D scene's UI under UIRoot/UICamera as its scene holds it, each button wired to the method its
+    // inspector names: Scene3D (HUD bar with its HUDAnimator, view mode, edit toolbar with EditorTool, comment box with its
+    // grid and list, save dialog, share choice, help pages, replace list, quick-go list, settlement lists, rotation dial,
+    // open-door and wall/curtain cancel buttons), the design panel's load button, the special-layer overlay (Special3D), the
+    // add-furniture panel (AddEntity with its side bar, tree, grids and cells, MainLogic and its button templates), the
+    // product details panel, the touch pad and controls, the city chooser; then the UI root's panels (scene3d), registered by
+    // the UIManagerController made after them; then the showroom (JhShowProInfoManager) and the product viewer (viewer).
     static void ScHud(string args)
     {
         Transform ui = ScenePlace("UIRoot/UICamera").transform;
