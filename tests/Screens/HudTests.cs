@@ -123,11 +123,16 @@ namespace Tests.Screens
                 Assert.Equal(2, scroller.transform.childCount);
                 Assert.Equal("Colour as pictured.", Stage.TextOf(scroller.transform.Find("0"), "Comment"));
 
+                bool posted = false;
+                OnAddGoodsComment onPosted = (state, err, msg, id) => posted = true;
+                TbServerBridge._onAddGoodsComment += onPosted;
                 Stage.Enter(Scene3D.Me.transform, "MsgBox/DownInputField/InputField", "颜色不错");
                 Stage.Click(Scene3D.Me.transform, "MsgBox/Lazy/Send");
                 s.Frames(3);
                 Assert.Equal("颜色不错", Stage.TextOf(scroller.transform.GetChild(0), "Comment"));
                 Assert.Equal("Chen Jing", Stage.TextOf(scroller.transform.GetChild(0), "Name"));
+                Assert.True(s.Until(() => posted));
+                TbServerBridge._onAddGoodsComment -= onPosted;
                 EditorTool.Me.InitCommentData("101");
                 Assert.True(s.Until(() => EditorTool.Me.CommentList.Count == 3));
             }
