@@ -11,15 +11,17 @@ public static partial class Program
     // `scene3d`: what the 3D scene holds: the world root (the player with the CharacterController and its main camera 1.6 m
     // up with the occlusion and colour effects, the touch root, the move and rotate gizmos with their handles on layer
     // MoveController, the entity roots), the safety plane that LoadingPanel puts under the house (NewPlaneForPlayer, a
-    // trigger box with NewPlaneForResetPlayer) and the UI root (the loading panel with the children its Awake finds, the design and
-    // guidance panels, and the 3D HUD). The first scene keeps them and the start objects across the
-    // house's load (LoadSceneMode.Single). Its UIManagerController takes the place of the start one (whose OnDestroy
-    // clears the global events, so it goes before the panels register theirs) and registers the panels in its Awake.
+    // trigger box with NewPlaneForResetPlayer) and the UI root (the loading panel with the children its Awake finds, the
+    // guidance panel, and the 3D HUD of ScHud). The first scene keeps them and the start objects across the house's load
+    // (LoadSceneMode.Single). Its UIManagerController takes the place of the start one (whose OnDestroy clears the global
+    // events, so it goes before the panels register theirs) and registers the panels in its Awake; the showroom on its UI
+    // camera and the product viewer on the entity root come last (ScHudWake).
     static void Verb_scene3d(string args)
     {
         Scene3D();
-        Console.WriteLine("[player] scene3d: WorldRoot (Player/Camera, EasyTouch, TranController, RotationController, EntityRoot), "
-            + "UIRoot/UICamera (LoadingPanel, DesignUI, GuidancePanel, AddEntity, Scene3D, TouchPad), UIManagerController");
+        Console.WriteLine("[player] scene3d: WorldRoot (Player/Camera, EasyTouch, TranController, RotationController, EntityRoot with the viewer), "
+            + "UIRoot/UICamera (LoadingPanel, DesignUI, GuidancePanel, AddEntity, Scene3D, ProductDetails, Special3D, EasyTouchControls, TouchPad), "
+            + "UIManagerController (showroom)");
     }
 
     public static void Scene3D()
@@ -73,9 +75,8 @@ public static partial class Program
         ScenePlace("UIRoot/UICamera/LoadingPanel/background");
         SceneAdd<Text>(ScenePlace("UIRoot/UICamera/LoadingPanel/TipErrorMsg/Detail"));
         SceneAdd<LoadingPanel>(panel);
-        SceneAdd<DesignUI>(ScenePlace("UIRoot/UICamera/DesignUI"));
         SceneAdd<GuidancePanel>(ScenePlace("UIRoot/UICamera/GuidancePanel"));
-        Hud3D();
+        ScHud();
         foreach (Transform t in Object.FindObjectsOfType<Transform>())
         {
             if (t.parent == null)
@@ -88,6 +89,7 @@ public static partial class Program
         SceneAdd<Text>(ScenePlace("UIManagerController/UI/EffectMessageTip/Text"));
         ScenePlace("UIManagerController/UICamera/WallBg").SetActive(false);
         manager.AddComponent<UIManagerController>();
+        ScHudWake();
     }
 
     // A placeholder box (mesh, renderer, box collider) at that path, on a layer.

@@ -124,7 +124,7 @@ public static partial class Program
     // sharescene: the 3D scene's parts that the 360° share looks up: the main camera (with the occlusion camera) under the player
     // root, the Scene3D panel with its HUD, its door button (OpenDoor) and its share-choice and share-platform buttons (wired
     // as the scene wires them), the loading panel with its download view, and the cubemap maker. Parts that another verb
-    // (scene3d, hud) placed already are kept.
+    // (scene3d) placed already are kept; after scene3d it adds the cubemap maker and the further platform buttons.
     static void Verb_sharescene(string args)
     {
         GameObject camera = Place("WorldRoot/Player/Camera");
@@ -189,7 +189,8 @@ public static partial class Program
         SceneAdd<LoadingPanel>(loading);
         loading.SetActive(newLoading || loading.activeSelf);
 
-        SceneAdd<CubemapMaker2>(Place("CubemapMaker2"));
+        // the first scene's objects outlive the house's load (after scene3d too)
+        UnityEngine.Object.DontDestroyOnLoad(SceneAdd<CubemapMaker2>(Place("CubemapMaker2")).gameObject);
         Console.WriteLine("[player] share scene placed");
     }
 

@@ -434,14 +434,14 @@ public static partial class Program
         }
     }
 
-    // hud (Verb_hud): the 3D scene's UI under UIRoot/UICamera as its scene holds it, each button wired to the method its
+    // The 3D scene's HUD under UIRoot/UICamera as its scene holds it (placed by scene3d), each button wired to the method its
     // inspector names: Scene3D (HUD bar with its HUDAnimator, view mode, edit toolbar with EditorTool, comment box with its
     // grid and list, save dialog, share choice, help pages, replace list, quick-go list, settlement lists, rotation dial,
     // open-door and wall/curtain cancel buttons), the design panel's load button, the special-layer overlay (Special3D), the
-    // add-furniture panel (AddEntity with its side bar, tree, grids and cells, MainLogic and its button templates), the
-    // product details panel, the touch pad and controls, the city chooser; then the UI root's panels (scene3d), registered by
-    // the UIManagerController made after them; then the showroom (JhShowProInfoManager) and the product viewer (viewer).
-    static void ScHud(string args)
+    // add-furniture panel (AddEntity with its side bar, tree, grids and cells, its drag handler, MainLogic and its button
+    // templates), the product details panel, the touch pad and the joysticks, the city chooser. The Scene3D panel and the
+    // details panel wake in ScHudWake, once the UIManagerController that registers them is made.
+    static void ScHud()
     {
         Transform ui = ScenePlace("UIRoot/UICamera").transform;
         ScCityChooser();
@@ -451,7 +451,7 @@ public static partial class Program
         ScGrid<DragInstanceButton, GridAndLoopOnBrandGoods>(add, "Tree/TexturePanel_Brand/TextureBG");
         ScGrid<ShowColorMatButton, GridAndLoopOnAB>(add, "Tree/TexturePanel_AB/TextureBG");
         ScGrid<BrandPic, GridAndLoopOnBrand>(add, "Tree/PicPanel_Brand/Grid");
-        add = ScBuild(add, "", "Tree:TreeAnimator\nMainButton:SideBarMenuButtonController\n:Canvas\n:AddEntity");
+        add = ScBuild(add, "", "Tree:TreeAnimator\nTree/TexturePanel_Goods:ScrollViewDrag\nMainButton:SideBarMenuButtonController\n:Canvas\n:AddEntity");
         add.Find("Templates").gameObject.SetActive(false);
         MainLogic logic = ScBuild(add, "", ":MainLogic").GetComponent<MainLogic>();
         logic.enabled = true;
@@ -473,7 +473,8 @@ public static partial class Program
         ScBuild(scene, "RotationUICircle", ":RotationUICircle\nslider:Slider,RotationSlider");
         Slider slider = scene.Find("RotationUICircle/slider").GetComponent<Slider>();
         slider.maxValue = 24f;
-        slider.onValueChanged.AddPersistentListener(slider.GetComponent<RotationSlider>(), "SliderValueChange");
+        RotationSlider angle = slider.GetComponent<RotationSlider>();
+        slider.onValueChanged.AddListener(v => angle.SliderValueChange());
         ScBuild(scene, "OpenDoor", ":DoorLogic");
         scene.Find("OpenDoor").GetComponent<Button>().onClick.AddPersistentListener(scene.Find("OpenDoor").GetComponent<DoorLogic>(), "OpenDoor");
         foreach (string cancel in new[] { "WallCancelSelectBtn", "CurtainSelectBtn" })
@@ -518,16 +519,17 @@ public static partial class Program
         Transform special = ScBuild(ui, "Special3D", "SpecialLayer");
         special.gameObject.SetActive(false);
         ScBuild(special, "", ":Special3D");
-        ScBuild(ui, "", "EasyTouchControls:EasyTouchControls\nTouchPad:AutoControlPlayer");
+        ScBuild(ui, "", "EasyTouchControls/JoystickRight:ETCJoystick,JoystickrightControl,PlayerAutoControl\n"
+            + "EasyTouchControls/JoystickLeftControl:ETCJoystick,JoystickLeftControl\nEasyTouchControls:EasyTouchControls\nTouchPad:AutoControlPlayer");
+    }
 
-        Verb_scene3d("");
-        scene.gameObject.SetActive(true);
-        details.gameObject.SetActive(true);
-        ScenePlace("UIManagerController/UICamera/WallBg").SetActive(false);
+    // The HUD's panels wake under the new UIManagerController; the showroom on its UI camera and the product viewer.
+    static void ScHudWake()
+    {
+        ScenePlace("UIRoot/UICamera/Scene3D").SetActive(true);
+        ScenePlace("UIRoot/UICamera/ProductDetails").SetActive(true);
         ScShowroom();
-        Verb_viewer("");
-        Console.WriteLine("[player] hud built: UIRoot/UICamera/{Scene3D, AddEntity, ProductDetails, EasyTouchControls, TouchPad}, "
-            + "UIManagerController/UICamera (showroom), WorldRoot/EntityRoot (viewer)");
+        ScViewer();
     }
 
     // The comment box's grid (MsgItemData cells with their inspector fields, recycled by GridAndLoopOnMsgBox) and its list on
@@ -607,13 +609,13 @@ public static partial class Program
         item.GetComponent<Button>().onClick.AddPersistentListener(list, "QuickGoUIBtnClick", item.gameObject);
     }
 
-    // A grid of ScCells cells (Text and Image children, the cell's inspector fields set), recycled by its disabled grid script.
+    // A grid of ScCells cells (buttons with Text and Image children, the cell's inspector fields set), recycled by its disabled grid script.
     static void ScGrid<TCell, TGrid>(Transform root, string path) where TCell : MonoBehaviour where TGrid : MonoBehaviour
     {
         Transform grid = ScBuild(root, path, "");
         for (int i = 0; i < ScCells; i++)
         {
-            Transform cell = ScBuild(grid, "Cell" + i, ":Image\nText:Text\nImage:Image\n:WhetherVisible");
+            Transform cell = ScBuild(grid, "Cell" + i, ":Image,Button\nText:Text\nImage:Image\n:WhetherVisible");
             TCell c = cell.gameObject.AddComponent<TCell>();
             foreach (string field in new[] { "childImage", "childText" })
             {
@@ -643,10 +645,10 @@ public static partial class Program
         show.gameObject.SetActive(true);
     }
 
-    // viewer: the single-product viewer on WorldRoot/EntityRoot: RotateScaleController3D with its MainCamera (EntityCamera),
+    // The single-product viewer on WorldRoot/EntityRoot: RotateScaleController3D with its MainCamera (EntityCamera),
     // CameraRoot and Product; WorldRootController on WorldRoot (held disabled: its Start would hide the WorldRoot the 3D scene
     // plays in); the NGUI root with the viewer's list prefab (Prefabs/NGUI/Horizontal: UIWrapContent, NguiListHelper, items).
-    static void Verb_viewer(string args)
+    static void ScViewer()
     {
         Transform entity = ScenePlace("WorldRoot/EntityRoot").transform;
         ScBuild(entity, "", "Product\nCameraRoot\nEntityCamera:Camera");
@@ -670,7 +672,6 @@ public static partial class Program
                 ScBuild(wrap, "Item" + i, "Label:UILabel\nTexture:UITexture");
             }
         }
-        Console.WriteLine("[player] viewer on WorldRoot/EntityRoot");
     }
 
     // chatwith <designerId>: the designer's list item (MessageItemUI's missing caller) opens the chat with that designer:

@@ -97,19 +97,23 @@ namespace Tests.Editing
                 Assert.Equal("fabric", choose.MaterialTypeTable.transform.Find("ItemType_0").GetComponentInChildren<UILabel>().text);
                 Assert.True(choose.MaterialListTable.transform.Find("Texture_1").gameObject.activeSelf);
 
+                // the other size is another product: the HUD's replace list swaps it in at the sofa's place and selects it
                 choose.ItemSizes.value = "2600x900x850";
                 Assert.Equal("2600x900x850", sofa.P_MainAssetObject.GetComponent<BaseTag>().size);
+                Assert.Equal("Oak sofa, three seats", choose.ItemName.text);
+                Assert.Equal("3899.00", choose.ItemPrice.text);
+                TbProduct_Rep_Obj big = null;
+                Assert.True(s.Until(() => Util.SpecialEntity != null && (big = Oblavel.AssetBundleManager.TbAssetsManager.Singleton.AskToTry_GetProductsRepObj(Util.SpecialEntity)) != null
+                    && big.P_ID == "102" && !Oblavel.AssetBundleManager.TbAssetsManager.Singleton.AskToGet_ProductLists_InChannl(0).Contains(sofa)));
+                Scene.Near(new Vector3(0f, 0f, 1.5f), big.P_MainAssetObject.transform.position);
                 GameObject velvet = choose.MaterialListTable.transform.Find("Texture_1").gameObject;
                 Scene.AfterStartUp();
                 velvet.SendMessage("OnClick", null);
                 Assert.Equal("材质选择：Velvet", choose.MaterialName.text);
-                BaseTag tag = sofa.P_MainAssetObject.GetComponent<BaseTag>();
+                BaseTag tag = big.P_MainAssetObject.GetComponent<BaseTag>();
                 Assert.True(s.Until(() => tag.materialID == 2));
-                Assert.NotNull(sofa.P_MainAssetObject.transform.Find("Seat_1").GetComponent<MeshRenderer>().sharedMaterial.GetTexture("_MainTex"));
-                Assert.True(s.Until(() => sofa.P_ID == "102"));
+                Assert.NotNull(big.P_MainAssetObject.transform.Find("Seat_1").GetComponent<MeshRenderer>().sharedMaterial.GetTexture("_MainTex"));
                 Assert.Equal("102", tag.ID);
-                Assert.Equal("3899.00", choose.ItemPrice.text);
-                Assert.Equal("Oak sofa, three seats", choose.ItemName.text);
 
                 choose.hide();
                 Assert.False(choose.IsShow);

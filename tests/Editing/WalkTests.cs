@@ -47,7 +47,7 @@ namespace Tests.Editing
             using (Scene s = new Scene())
             {
                 Scene3D hud = s.Hud();
-                GameObject panel = hud.transform.Find("QuickGo").gameObject;
+                GameObject panel = hud.transform.Find("QuickGoUI").gameObject;
                 GameObject content = panel.transform.Find("Scroll View/Viewport/Content").gameObject;
                 QuickGoUI quickGo = panel.GetComponent<QuickGoUI>();
 

@@ -104,7 +104,7 @@ namespace Tests.Other
             using (OtherHost h = new OtherHost())
             {
                 h.LogIn();
-                foreach (string verb in new[] { "sharescene", "scene3d" })
+                foreach (string verb in new[] { "scene3d", "sharescene" })
                 {
                     Program.Execute(verb);
                 }

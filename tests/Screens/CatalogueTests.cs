@@ -11,7 +11,7 @@ namespace Tests.Screens
     {
         static Stage Start()
         {
-            Stage s = new Stage(true, true, "world", "house", "hud");
+            Stage s = new Stage();
             s.Frames(2);
             return s;
         }

@@ -1,4 +1,4 @@
-// Test helper: the 3D scene's UI that the Player's `hud` verb places.
+// Test helper: the 3D scene's UI that the Player's `scene3d` places.
 using UnityEngine;
 
 namespace Tests.Screens

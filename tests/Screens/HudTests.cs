@@ -12,7 +12,7 @@ namespace Tests.Screens
     {
         static Stage Open(bool login = true, string design = "31", Start3DSceneOption option = Start3DSceneOption.Start_DesignSet)
         {
-            Stage s = new Stage(false, true, "world", "hud");
+            Stage s = new Stage(false, true, "scene3d");
             if (login)
             {
                 s.LogIn("13800000002", "222222");

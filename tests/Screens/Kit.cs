@@ -38,10 +38,11 @@ namespace Tests.Screens
             }
         }
 
-        // Opens a design (or a house) as the native app asks for it and waits until the house and the named products are loaded.
+        // Opens a design (or a house) as the native app asks for it (the Player's line) and waits until the house and the named
+        // products are loaded.
         public void Open(string id, Start3DSceneOption option, params string[] products)
         {
-            Bridge.TbCommand_To_Load_Scene(id, option, EditOption.CanEdit, 0, false);
+            Run("TbServerBridge.TbCommand_To_Load_Scene(\"" + id + "\", " + option + ", CanEdit, 0, false)");
             Until(() => TbAssetsManager.Singleton.AskToTry_GetCurrent_EmptyScene_Rep_Obj() != null
                 && TbAssetsManager.Singleton.AskToTry_GetCurrent_EmptyScene_Rep_Obj().Pb_IsSceneLoaded);
             Until(() => Array.TrueForAll(products, id => TbAssetsManager.Singleton.designSet_SceneData.All_Products_RepObjs()

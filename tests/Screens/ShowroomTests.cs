@@ -13,7 +13,7 @@ namespace Tests.Screens
         // The HUD over design 31, with the showroom's viewer (on the entity root) and the world root controller.
         static Stage Open(bool login = true)
         {
-            Stage s = new Stage(false, true, "world", "house", "hud");
+            Stage s = new Stage(false, true, "scene3d");
             if (login)
             {
                 s.LogIn("13800000002", "222222");
