@@ -338,8 +338,8 @@ public static partial class Program
     public const int ScCells = 6;
 
     // ui unity|native: the UI the app runs with, as the first scene sets it on the bridge (its serialized _usingUIType); with
-    // the Unity UI, also the screens that scene holds: the UI root (loading, design and guide panels, see scene3d) and the
-    // app's shell under AppCanvas, with the prefabs its screens load.
+    // the Unity UI, also the screens that scene holds: the 3D scene with its HUD (scene3d) and the app's shell under
+    // AppCanvas, with the prefabs its screens load.
     static void Verb_ui(string args)
     {
         AppUIType type = args.Trim() == "unity" ? AppUIType.UnityUI : AppUIType.NativeUI;
