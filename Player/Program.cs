@@ -152,8 +152,7 @@ public static partial class Program
         }
         catch (Exception e)
         {
-            Exception inner = e is TargetInvocationException && e.InnerException != null ? e.InnerException : e;
-            Console.WriteLine("[player] " + inner.GetType().Name + ": " + inner.Message);
+            Console.WriteLine("[player] " + e.GetType().Name + ": " + e.Message);
         }
         return true;
     }

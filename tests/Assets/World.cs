@@ -1,9 +1,7 @@
-// Test helper: a fresh app for one test of area C. It clears the static events of the loading types and the app's
-// parameters (a new process would start without them; cleared again at the end), then starts the app as the Player does
+// Test helper: a fresh app for one test of area C: the app started as the Player does
 // (its start objects pointed at the in-process server stand-in, and the 3D scene's objects of its `scene3d`).
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 using Oblavel;
 using Oblavel.AssetBundleManager;
 using UnityEngine;
@@ -14,19 +12,11 @@ namespace Tests.Assets
 {
     internal sealed class World : IDisposable
     {
-        static readonly Type[] Fresh =
-        {
-            typeof(Tb_Rep_Base), typeof(TbEmptyScene_Rep_Obj), typeof(TbProduct_Rep_Obj), typeof(TbMaterial_Or_Texture_Rep_Obj),
-            typeof(TbDesignSet_SceneData_Obj), typeof(TbAssetsManager), typeof(TbAssetBundleRecord), typeof(TbAssetBundle_Data_Obj),
-            typeof(TbServerBridge), typeof(TSingleton<UtilParam>),
-        };
-
         public readonly Host Host;
         public readonly List<string> Errors = new List<string>();
 
         public World(bool login = false)
         {
-            Clear();
             Host = new Host();
             Application.logMessageReceived += OnLog;
 
@@ -99,26 +89,10 @@ namespace Tests.Assets
             }
         }
 
-        // The loading types' static events (the destroyed panels of a test stay subscribed to them) and the app's parameters.
-        static void Clear()
-        {
-            foreach (Type type in Fresh)
-            {
-                foreach (FieldInfo f in type.GetFields(BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public))
-                {
-                    if (typeof(Delegate).IsAssignableFrom(f.FieldType) || f.Name == "ms_instance")
-                    {
-                        f.SetValue(null, null);
-                    }
-                }
-            }
-        }
-
         public void Dispose()
         {
             Application.logMessageReceived -= OnLog;
             Host.Dispose();
-            Clear();
         }
     }
 }
