@@ -167,7 +167,7 @@ namespace Tests.Screens
         }
 
         [Fact]
-        public void F29_SaveAsksTheNamesThenSavesAndShowsTheTip()
+        public void F29_SaveNewSavesTheWorkAndShowsTheTip()
         {
             using (Stage s = Open(login: false))
             {
@@ -181,14 +181,9 @@ namespace Tests.Screens
                 Assert.True(Ui("SaveProjectTip").gameObject.activeSelf);
                 Assert.True(Ui("SaveProjectTip/NewOrOverRideProject").gameObject.activeSelf);
 
-                bool asked = false;
-                OnGetMyWorkNames names = (a, b, c, d) => asked = true;
-                TbServerBridge._onGetMyWorkNames += names;
                 Stage.Enter(Scene3D.Me.transform, "SaveProjectTip/InputNewProjectName/ProjectText", "Oak living, v2");
                 Ui("SaveProjectTip/SuccessOrError/success").gameObject.SetActive(false);
                 Scene3D.Me.SaveNewProject();
-                Assert.True(s.Until(() => asked));
-                TbServerBridge._onGetMyWorkNames -= names;
                 Assert.True(s.Until(() => Ui("SaveProjectTip/SuccessOrError/success").gameObject.activeSelf));
                 Assert.NotEqual("31", TSingleton<UtilParam>.Me.newOrOverWrittenDesignWorkId);
                 Assert.False(string.IsNullOrEmpty(TSingleton<UtilParam>.Me.newOrOverWrittenDesignWorkId));

@@ -1,5 +1,6 @@
 using System.IO;
 using Oblavel;
+using Oblavel.AssetBundleManager;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -82,7 +83,10 @@ namespace Tests.Screens
                 Stage.Click(list.GetChild(1), "To3DSceneBtn");
                 TbServerBridge._on_Load3DScene_Requested -= seen;
                 Assert.Equal("32", requested);
-                Assert.Equal(Start3DSceneOption.Start_LoadToMyHome, option);
+                Assert.Equal(Start3DSceneOption.Start_MyWorks, option);
+                Assert.True(s.Until(() => TbAssetsManager.Singleton.AskToTry_GetCurrent_EmptyScene_Rep_Obj()?.Pb_IsSceneLoaded == true));
+                Assert.Equal("502", TbAssetsManager.Singleton.AskToTry_GetCurrent_EmptyScene_Rep_Obj().P_ID);
+                Assert.Equal(2, TbAssetsManager.Singleton.AskToGet_ProductLists_InChannl(2).Count);
             }
         }
 

@@ -1863,7 +1863,7 @@ public class PersonalCenterPanelManager : MonoBehaviour
 	public void OnSceneListItemTo3DSceneClick(TbDesignWorkInfo itemInfo)
 	{
 		//直接进入场景
-		tsb.TbCommand_To_Load_Scene(itemInfo.Id, Start3DSceneOption.Start_LoadToMyHome, EditOption.CanEdit);
+		tsb.TbCommand_To_Load_Scene(itemInfo.Id, Start3DSceneOption.Start_MyWorks, EditOption.CanEdit);
 	}
 	#endregion
 	#region 我的作品

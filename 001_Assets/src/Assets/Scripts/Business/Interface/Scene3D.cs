@@ -618,11 +618,11 @@ public class Scene3D : PanelBase
                 if (returnJsonString.Contains(currentSavedName.text))
                 {
                     Debug.LogError("是否替换原有方案");
-                }
                     
                     /// 当保存是使用SaveOneKeyLayout时，系统会覆盖该保存方案名，参看'assetsmanger'下的保存
                     TbAssetsManager.Singleton.AskToSave_SceneData(TbSaveOption.SaveNew,currentSavedName.text);
 
+                }
             }
         }
         else
@@ -781,7 +781,7 @@ public class Scene3D : PanelBase
         if (null != ProjectNameInputField)
         {
             /// 当保存是使用SaveOneKeyLayout时，系统会覆盖该保存方案名，参看'assetsmanger'下的保存
-            TbServerBridge.Singleton.Tb_GetMyWorkNames(ShowMyWorkOption.Both);
+            TbAssetsManager.Singleton.AskToSave_SceneData(TbSaveOption.SaveNew, ProjectNameInputField.text);
         }
     }
 
