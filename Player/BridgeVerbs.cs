@@ -60,9 +60,25 @@ public static partial class Program
     // `static Type.Method(args)`: a script calls a public static method of the app (e.g. RCD.LoadAllTextFile()), or with
     // `static Type.Singleton.Method(args)` a method of the object a static property gives (as the app's callers reach
     // OblavelEMObject.Singleton); the result is printed, and an IEnumerator runs as a coroutine on UIManagerController.
+    // `static Type.Field` prints a public static field, `static Type.Field = literal` sets it (as a script or the inspector
+    // would set DesignUI.ID) and prints it.
     static void Verb_static(string args)
     {
-        int paren = args.IndexOf('('), dot = args.LastIndexOf('.', paren);
+        int paren = args.IndexOf('('), equals = args.IndexOf('=');
+        if (paren < 0 || (equals > 0 && equals < paren))
+        {
+            string name = (equals > 0 ? args.Substring(0, equals) : args).Trim();
+            int last = name.LastIndexOf('.');
+            FieldInfo f = App.GetType(name.Substring(0, last)).GetField(name.Substring(last + 1), BindingFlags.Public | BindingFlags.Static | BindingFlags.FlattenHierarchy)
+                ?? throw new ArgumentException("no static field " + name);
+            if (equals > 0)
+            {
+                f.SetValue(null, Convert(args.Substring(equals + 1).Trim(), f.FieldType));
+            }
+            Console.WriteLine("[player] " + name + " = " + Format(f.GetValue(null), 0));
+            return;
+        }
+        int dot = args.LastIndexOf('.', paren);
         string target = args.Substring(0, dot);
         Type type = App.GetType(target);
         object instance = null;

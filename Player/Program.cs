@@ -468,6 +468,12 @@ public static partial class Program
         {
             return System.Convert.ToString(value, CultureInfo.InvariantCulture);
         }
+        // a small texture lists its pixels, bottom row first (as GetPixels gives them)
+        if (value is Texture2D && ((Texture2D)value).width * ((Texture2D)value).height <= 16)
+        {
+            Texture2D texture = (Texture2D)value;
+            return "Texture2D(" + texture.name + ", " + texture.width + "x" + texture.height + ": " + string.Join(", ", texture.GetPixels()) + ")";
+        }
         if (value is Object)
         {
             return t.Name + "(" + ((Object)value).name + ")";

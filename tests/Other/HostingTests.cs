@@ -72,10 +72,13 @@ namespace Tests.Other
         [Fact]
         public void NormalMapHelpersMakeNewTextures()
         {
-            Texture2D source = new Texture2D(3, 1, TextureFormat.ARGB32, false);
-            source.SetPixel(0, 0, new Color(0f, 0f, 0f, 1f));
-            source.SetPixel(1, 0, new Color(0.5f, 0.25f, 0f, 1f));
-            source.SetPixel(2, 0, new Color(1f, 1f, 1f, 1f));
+            // the source is an image read in: its PNG's pixels decoded, as the user's image file is
+            Texture2D drawn = new Texture2D(3, 1, TextureFormat.ARGB32, false);
+            drawn.SetPixel(0, 0, new Color(0f, 0f, 0f, 1f));
+            drawn.SetPixel(1, 0, new Color(0.6f, 0.2f, 0f, 1f));
+            drawn.SetPixel(2, 0, new Color(1f, 1f, 1f, 1f));
+            Texture2D source = new Texture2D(2, 2, TextureFormat.ARGB32, false);
+            source.LoadImage(drawn.EncodeToPNG());
 
             Texture2D bump = source.NormalMap(2f);
             Assert.NotSame(source, bump);
@@ -87,10 +90,10 @@ namespace Tests.Other
             Assert.Equal(source.NormalMap(50f).GetPixel(1, 0), source.NormalMap(10f).GetPixel(1, 0));
 
             Color swizzled = source.NormalMap().GetPixel(1, 0);
-            Assert.Equal(new Color(0f, 0.25f, 0f, 0.5f), swizzled);
+            Assert.Equal(new Color(0f, 0.2f, 0f, 0.6f), swizzled);
 
             Texture2D unity = source.NormalMapToUnityFormat();
-            Assert.Equal(new Color(0.25f, 0.25f, 0.25f, 0.5f), unity.GetPixel(1, 0));
+            Assert.Equal(new Color(0.2f, 0.2f, 0.2f, 0.6f), unity.GetPixel(1, 0));
             Assert.Equal(1, unity.mipmapCount);
         }
     }

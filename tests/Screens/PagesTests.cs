@@ -4,6 +4,7 @@ using Assets.Scripts.UI.Manager;
 using Assets.Scripts.UI.MyInputField;
 using MideNex;
 using Oblavel;
+using Oblavel.AssetBundleManager;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -115,15 +116,11 @@ namespace Tests.Screens
         {
             using (Stage s = new Stage())
             {
-                string id = null;
-                Start3DSceneOption option = Start3DSceneOption.Start_EmptyScene;
-                On_Load3DScene_Requested seen = (i, o, e, c, h) => { id = i; option = o; };
-                TbServerBridge._on_Load3DScene_Requested += seen;
-                DesignUI.ID = "31";
-                DesignUI.Me.LoadScene();
-                TbServerBridge._on_Load3DScene_Requested -= seen;
-                Assert.Equal("31", id);
-                Assert.Equal(Start3DSceneOption.Start_DesignSet, option);
+                s.Run("static DesignUI.ID = \"33\"");
+                s.Run("click UIRoot/UICamera/DesignUI/LoadBtn");
+                Assert.True(s.Until(() => GameObject.Find("tv_cabinet(Clone)") != null));
+                Assert.Equal(new Vector3(0f, 0f, 3f), GameObject.Find("tv_cabinet(Clone)").transform.position);
+                Assert.Equal("Study draft", TbAssetsManager.Singleton.designSet_SceneData.P_DesignSet_Name);
                 Assert.False(DesignUI.Me.visible);
             }
         }

@@ -38,7 +38,8 @@ namespace UnityEngine
         public TextureFormat format { get; private set; }
         public int mipmapCount { get; private set; }
 
-        // Reads the size from PNG or JPEG bytes and keeps the bytes; pixels are not decoded.
+        // Reads the size from PNG or JPEG bytes and keeps the bytes; the pixels of an 8-bit RGB or RGBA PNG (not interlaced)
+        // are decoded, those of other images are not.
         public bool LoadImage(byte[] data)
         {
             int w, h;
@@ -48,7 +49,7 @@ namespace UnityEngine
             }
             width = w;
             height = h;
-            m_Pixels = null;
+            m_Pixels = PngPixels(data, w, h);
             m_Image = (byte[])data.Clone();
             return true;
         }
@@ -182,6 +183,52 @@ namespace UnityEngine
                 }
             }
             return false;
+        }
+
+        // The IDAT chunks inflated, each row unfiltered (PNG filters 0-4), the top row last (Unity's y is up).
+        static Color[] PngPixels(byte[] d, int w, int h)
+        {
+            int channels = d[25] == 6 ? 4 : d[25] == 2 ? 3 : 0;
+            if (d[0] != 0x89 || d[24] != 8 || channels == 0 || d[28] != 0)
+            {
+                return null;
+            }
+            MemoryStream idat = new MemoryStream();
+            for (int i = 8; i + 8 <= d.Length; i += 12 + ((d[i] << 24) | (d[i + 1] << 16) | (d[i + 2] << 8) | d[i + 3]))
+            {
+                if (d[i + 4] == 'I' && d[i + 5] == 'D' && d[i + 6] == 'A' && d[i + 7] == 'T')
+                {
+                    idat.Write(d, i + 8, (d[i] << 24) | (d[i + 1] << 16) | (d[i + 2] << 8) | d[i + 3]);
+                }
+            }
+            idat.Position = 0;
+            int stride = w * channels;
+            byte[] raw = new byte[h * (stride + 1)], prev = new byte[stride], row = new byte[stride];
+            using (ZLibStream z = new ZLibStream(idat, CompressionMode.Decompress))
+            {
+                z.ReadExactly(raw, 0, raw.Length);
+            }
+            Color[] pixels = new Color[w * h];
+            for (int y = 0; y < h; y++)
+            {
+                int filter = raw[y * (stride + 1)];
+                for (int x = 0; x < stride; x++)
+                {
+                    int a = x >= channels ? row[x - channels] : 0, b = prev[x], c = x >= channels ? prev[x - channels] : 0;
+                    int pa = Math.Abs(b - c), pb = Math.Abs(a - c), pc = Math.Abs(a + b - 2 * c);
+                    int add = filter == 1 ? a : filter == 2 ? b : filter == 3 ? (a + b) / 2 : filter == 4 ? (pa <= pb && pa <= pc ? a : pb <= pc ? b : c) : 0;
+                    row[x] = (byte)(raw[y * (stride + 1) + 1 + x] + add);
+                }
+                for (int x = 0; x < w; x++)
+                {
+                    int at = x * channels;
+                    pixels[(h - 1 - y) * w + x] = new Color32(row[at], row[at + 1], row[at + 2], channels == 4 ? row[at + 3] : (byte)255);
+                }
+                byte[] done = prev;
+                prev = row;
+                row = done;
+            }
+            return pixels;
         }
 
         static byte[] Png(int width, int height, Color[] pixels)
