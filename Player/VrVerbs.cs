@@ -412,20 +412,21 @@ public static partial class Program
     }
 
     // SteamVR (HTC Vive) as the scene holds it: SteamVRController on UIRoot with its prefabs ([SteamVR], [CameraRig] with the
-    // head and the two controllers, devices 0, 1 and 2; the SteamVR UI with the room-jump door buttons).
+    // head and the two controllers, devices 0, 1 and 2, the head 0.6 m above the rig as the app's room jump takes it (the
+    // rig 1 m above the floor); the SteamVR UI with the room-jump door buttons).
     public static SteamVRController VrSteamScene()
     {
         string rig = "Prefabs/[CameraRig]/";
         SteamVR_TrackedObject head = VrAdd<SteamVR_TrackedObject>(rig + "Camera (head)");
         head.index = SteamVR_TrackedObject.EIndex.Hmd;
-        head.transform.localPosition = new Vector3(0, 1.7f, 0);
+        head.transform.localPosition = new Vector3(0, 0.6f, 0);
         VrAdd<Camera>(rig + "Camera (head)");
         SteamVR_TrackedObject left = VrAdd<SteamVR_TrackedObject>(rig + "Controller (left)");
         left.index = SteamVR_TrackedObject.EIndex.Device1;
-        left.transform.localPosition = new Vector3(-0.2f, 1.2f, 0.2f);
+        left.transform.localPosition = new Vector3(-0.2f, 0.1f, 0.2f);
         SteamVR_TrackedObject right = VrAdd<SteamVR_TrackedObject>(rig + "Controller (right)");
         right.index = SteamVR_TrackedObject.EIndex.Device2;
-        right.transform.localPosition = new Vector3(0.2f, 1.2f, 0.2f);
+        right.transform.localPosition = new Vector3(0.2f, 0.1f, 0.2f);
         ScenePlace("Prefabs/[SteamVR]");
         string ui = "Prefabs/SteamVR_UI/QuickGoSpace/";
         VrInactive("Prefabs/SteamVR_UI/QuickGoSpace");

@@ -141,8 +141,8 @@ namespace Tests.Vr
         }
 
         // G20: in the loaded house the SteamVR UI puts a button per other room (2, the bedroom) at its door, facing the headset;
-        // the laser's trigger on a room's button moves the player and the rig to that room's station and loads its channel; the
-        // buttons close and come back (for the new room) 4 s later.
+        // the laser's trigger on a room's button moves the player and the rig to that room's station (the head at 1.6 m, as on
+        // entering VR) and loads its channel; the buttons close and come back (for the new room) 4 s later.
         [Fact]
         public void G20_RoomJump()
         {
@@ -170,6 +170,7 @@ namespace Tests.Vr
                 Transform player = VrScene.Place("WorldRoot/Player").transform;
                 Assert.Equal(new Vector3(6, 0, -2), player.position);
                 Assert.Equal(new Vector3(6, 1, -2), vive.CameraRigTransform.position);
+                Assert.Equal(1.6f, vive.HeadsetTransform.position.y, 3);
                 Assert.False(doors.parent.gameObject.activeSelf);
                 Assert.True(s.Host.Until(() => UtilParam.Me.channel == 2));
                 s.Host.Frames(250);
