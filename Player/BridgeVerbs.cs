@@ -59,7 +59,9 @@ public static partial class Program
 
     // `static Type.Method(args)`: a script calls a public static method of the app (e.g. RCD.LoadAllTextFile()), or with
     // `static Type.Singleton.Method(args)` a method of the object a static property gives (as the app's callers reach
-    // OblavelEMObject.Singleton); the result is printed, and an IEnumerator runs as a coroutine on UIManagerController.
+    // OblavelEMObject.Singleton); the result is printed, and an IEnumerator runs as a coroutine on UIManagerController. An
+    // argument cast from an enum member as the app's code writes it, (int)UtilGlobalEvent.EventType.OpenVrSingleEntity, is
+    // that member's number.
     static void Verb_static(string args)
     {
         int paren = args.IndexOf('('), dot = args.LastIndexOf('.', paren);
@@ -74,7 +76,7 @@ public static partial class Program
             type = instance.GetType();
         }
         string method = args.Substring(dot + 1, paren - dot - 1);
-        List<string> values = SplitArgs(args.Substring(paren + 1, args.Length - paren - 2));
+        List<string> values = SplitArgs(args.Substring(paren + 1, args.Length - paren - 2)).Select(EnumNumber).ToList();
         MethodInfo m = type.GetMethods(BindingFlags.Public | (instance == null ? BindingFlags.Static : BindingFlags.Instance)).First(x => x.Name == method
             && x.GetParameters().Count(p => !p.IsOptional) <= values.Count && x.GetParameters().Length >= values.Count);
         object ret = m.Invoke(instance, m.GetParameters().Select((p, i) => i < values.Count ? Convert(values[i], p.ParameterType) : p.DefaultValue).ToArray());
@@ -86,6 +88,13 @@ public static partial class Program
         {
             Console.WriteLine("[player] " + method + " = " + Format(ret, 0));
         }
+    }
+
+    static string EnumNumber(string literal)
+    {
+        int dot = literal.LastIndexOf('.');
+        Type type = literal.StartsWith("(int)") ? App.GetTypes().FirstOrDefault(t => t.IsEnum && t.FullName.Replace('+', '.') == literal.Substring(5, dot - 5)) : null;
+        return type == null ? literal : ((Enum)Enum.Parse(type, literal.Substring(dot + 1))).ToString("D");
     }
 
     // `httphelper url`: a script downloads an image through the app's cached HttpHelper; its callback prints.

@@ -131,6 +131,15 @@ public static partial class Program
         VrAim(p[0] == "left", VrPoint(p[1]));
     }
 
+    // `vrputdown right`: the furniture that the controller's grip took up is put down where it is (SteamVRSpaceController.
+    // PutDownEntityInRay, which nothing in the app calls, on that hand's space controller in SteamVRController's interface).
+    static void Verb_vrputdown(string args)
+    {
+        const BindingFlags flags = BindingFlags.NonPublic | BindingFlags.Instance;
+        object intera = typeof(SteamVRController).GetField("intera", flags).GetValue(SteamVRController.Me);
+        ((SteamVRSpaceController)intera.GetType().GetField("m_space_" + args + "_raycast", flags).GetValue(intera)).PutDownEntityInRay();
+    }
+
     // `vrshow Path/To/Object [| Component.member]`: the object's active state, position, rotation and layer, or a member.
     static void Verb_vrshow(string args)
     {
