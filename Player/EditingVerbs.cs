@@ -89,7 +89,8 @@ public static partial class Program
     }
 
     // longtap <x y z | sx sy>: a long tap on the screen handed to the right joystick's auto-walk (job E22:
-    // PlayerAutoControl.TriggerLongTapEvent has no caller in the app); the walk steps while the pad is held (`touch`).
+    // PlayerAutoControl.TriggerLongTapEvent has no caller in the app); the walk goes on while a touch rests on the pad
+    // (`pointer UIRoot/UICamera/TouchPad down`).
     static void Verb_longtap(string args)
     {
         Path("UIRoot/UICamera/EasyTouchControls/JoystickRight").GetComponent<PlayerAutoControl>().TriggerLongTapEvent(ScreenPoint(EdNumbers(args)));

@@ -159,29 +159,29 @@ namespace Tests.Editing
         }
     
         [Fact]
-        public void E22_LongTapTargetsTheFloorAndTheWalkStepsTowardItWhileTheRightPadIsHeld()
+        public void E22_ALongTapWalksThePlayerToTheFloorBelowItWhileATouchRestsOnThePad()
         {
             using (Scene s = new Scene())
             {
-                GameObject right = Scene.Child("UIRoot/UICamera/EasyTouchControls/JoystickRight");
-                ETCJoystick rightStick = right.GetComponent<ETCJoystick>();
-                PlayerAutoControl auto = right.GetComponent<PlayerAutoControl>();
+                ETCJoystick rightStick = Scene.Child("UIRoot/UICamera/EasyTouchControls/JoystickRight").GetComponent<ETCJoystick>();
                 System.Collections.Generic.List<object> tips = new System.Collections.Generic.List<object>();
                 UtilGlobalEvent.Me.RegisterEvent(200, o => tips.Add(o));
                 GameObject player = Util.PlayerRoot;
                 Vector3 start = player.transform.position;
 
-                auto.TriggerLongTapEvent(Scene.ScreenOf(new Vector3(1f, 1.4f, 2.95f)));
+                Program.Execute("pointer UIRoot/UICamera/TouchPad down 1 1.4 2.95");
+                Program.Execute("longtap 1 1.4 2.95");
                 s.Frames(5);
                 Scene.Near(start, player.transform.position);
                 Assert.Null(GameObject.Find("NewQuad"));
 
-                auto.StartAutoPlayerAutoMove();
+                s.Frames(100);
+                Assert.NotNull(GameObject.Find("NewQuad"));
                 Assert.False(rightStick.enabled);
-                s.Frames(2);
-                Vector3 step = player.transform.position - start;
-                Scene.Near(0.5f / 60f, step.magnitude, 0.0005f);
-                Scene.Near((new Vector3(1f, 0f, 2.95f) - start).normalized, step.normalized, 0.01f);
+                Scene.Near((new Vector3(1f, 0f, 2.95f) - start).normalized, (player.transform.position - start).normalized, 0.01f);
+                s.Frames(1400);
+                Scene.Near(new Vector3(1f, 0f, 2.95f), player.transform.position, 0.1f);
+                Assert.Null(GameObject.Find("NewQuad"));
                 Assert.True(rightStick.enabled);
                 Assert.Equal(new object[] { "已经到达了终点" }, tips.ToArray());
             }

@@ -43,6 +43,7 @@ public class AutoControlPlayer : MonoBehaviour, IPointerDownHandler,IPointerUpHa
 
     public void _OnPointerDown(PointerEventData eventData)
     {
+        TSingleton<FingerManager>.Me.AddFingerID("JoystickRight");
         int count = TSingleton<FingerManager>.Me.GetTouchCount();
         if (count <= 1)
         {

@@ -27,6 +27,11 @@ public class FingerManager : TSingleton<FingerManager>
         return !ExistFingerID(fingerId);
     }
 
+    public void AddFingerID(string fingerId)
+    {
+        m_refCounts[fingerId] = GetFingerRefCount(fingerId) + 1;
+    }
+
     public int RemoveFingerID(string fingerId)
     {
         int count = GetFingerRefCount(fingerId);
