@@ -880,17 +880,19 @@ namespace StandInServer
         }
 
         // The app posts a share's six faces one a request (CubemapMaker2.Send360ToServer), each with the work and room it
-        // shows: the faces of one work's room gather on one page, a face sent again replacing the older one.
+        // shows: the faces of one work's room gather on one page (with is_all=1 those of all its rooms, on the work's page),
+        // a face sent again replacing the older one.
         JsonNode Upload360(Req r)
         {
-            string share = "pano_" + r.P("work_id") + "_" + r.P("space_id");
+            string room = "pano_" + r.P("work_id") + "_" + r.P("space_id");
+            string share = r.P("is_all") == "1" ? "pano_" + r.P("work_id") : room;
             if (!_panoFaces.TryGetValue(share, out var faces))
             {
                 _panoFaces[share] = faces = new List<string>();
             }
             foreach (var face in r.Files)
             {
-                string name = share + "_" + face.Key + ".jpg";
+                string name = room + "_" + face.Key + ".jpg";
                 _uploads[name] = face.Value;
                 if (!faces.Contains(name))
                 {

@@ -262,7 +262,7 @@ namespace StandInServer
                     string type = S(ab, "type");
                     lines.Add(house != null ? "Assets/Scenes/" + asset + ".unity" : goods != null ? asset + ".prefab" + Prefab(goods) : asset + (type == "Texture2D" ? ".png" : ".mat"));
                     lines.AddRange((house?["scene_objects"]?.AsArray() ?? new JsonArray()).Select(o => S(o)));
-                    lines.AddRange((goods?["model"]?.AsArray() ?? new JsonArray()).Select(part => asset + "/" + S(part)));
+                    lines.AddRange((goods?["model"]?.AsArray() ?? (goods != null ? new JsonArray(Body(goods)) : new JsonArray())).Select(part => asset + "/" + S(part)));
                     lines.AddRange((goods?["deps"]?.AsArray() ?? new JsonArray()).SelectMany(d => d["targets"].AsArray()).Select(t => S(t, "Struct_Path"))
                         .Where(path => !lines.Any(l => l.Split('|')[0] == path)));
                 }
@@ -274,14 +274,21 @@ namespace StandInServer
             return (ext == ".png" || ext == ".jpg") && HoldsImage(name) ? (Png, "image/png") : (null, null);
         }
 
-        // A product prefab's root: its placement tag and its body, a box of the goods' size (length x depth x height in mm)
-        // standing on its pivot; the collider is the body's unless the prefab's parts carry their own.
+        // A product prefab's root carries its placement tag and no mesh: its meshes are parts below it, the goods' "model" parts
+        // or else one body.
         static string Prefab(JsonNode goods)
         {
-            double[] mm = S(goods, "goods_size").Split('x').Select(double.Parse).ToArray();
             string tag = S(goods, "tag");
-            return "|Default" + (tag.Length > 0 ? "|tag=" + tag : "") + FormattableString.Invariant($"|mesh=0,{mm[2] / 2000},0,{mm[0] / 1000},{mm[2] / 1000},{mm[1] / 1000}")
-                + (goods["model"] != null ? "|nocollider" : "");
+            return "|Default" + (tag.Length > 0 ? "|tag=" + tag : "") + "|empty";
+        }
+
+        // A product's body: a box of the goods' size (length x depth x height in mm) standing on its pivot, or hanging below
+        // it for a ceiling product.
+        static string Body(JsonNode goods)
+        {
+            double[] mm = S(goods, "goods_size").Split('x').Select(double.Parse).ToArray();
+            double y = S(goods, "tag") == "OnCeiling" ? -mm[2] / 2000 : mm[2] / 2000;
+            return FormattableString.Invariant($"body|Default|mesh=0,{y},0,{mm[0] / 1000},{mm[2] / 1000},{mm[1] / 1000}");
         }
 
         // The asset server's streamed models (WWWHelp.ResourceIP): a product's model JSON (a mesh and its collider mesh, their

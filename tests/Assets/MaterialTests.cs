@@ -36,7 +36,7 @@ namespace Tests.Assets
                 Assert.Equal("4002", World.Product("101").DicGet_TargetGrp_to_AbDataObj_CurUsedBunds(part).P_ID);
                 MeshRenderer cushion = sofa.transform.Find("Cushion").GetComponent<MeshRenderer>();
                 w.Until(() => cushion.sharedMaterial.name == "mat_green_velvet", "the cushion's new material");
-                Assert.Equal("sofa_oak_2", sofa.GetComponent<MeshRenderer>().sharedMaterial.name);
+                Assert.Equal("Frame_2", sofa.transform.Find("Frame_2").GetComponent<MeshRenderer>().sharedMaterial.name);
             }
         }
 

@@ -144,7 +144,7 @@ namespace Tests.Assets
                 Assert.Equal(11, tag.LayoutType);
                 Assert.Equal("Coffee tables", tag.catName);
                 Assert.NotNull(table.P_MainAssetObject.GetComponent<IOClod>());
-                Assert.NotNull(table.P_MainAssetObject.GetComponent<EntityTapMe>());
+                Assert.NotNull(table.P_MainAssetObject.transform.Find("body").GetComponent<EntityTapMe>());
             }
         }
 

@@ -39,7 +39,7 @@ namespace Tests.Editing
                 Scene.Near(new Vector3(0.5f, 0f, 0.5f), table.transform.position);
                 Assert.Same(table, Util.SpecialEntity);
                 Assert.Equal(9, drag.rep_obj.P_SpaceName);
-                Assert.NotNull(table.GetComponent<FloorTrigger>());
+                Assert.NotNull(table.transform.Find("body").GetComponent<FloorTrigger>());
                 Assert.Same(drag.rep_obj, TbAssetsManager.Singleton.AskToTry_GetProductsRepObj(table));
             }
         }
@@ -49,7 +49,7 @@ namespace Tests.Editing
         {
             using (Scene s = new Scene())
             {
-                TbProduct_Rep_Obj original = s.Product("101", new Vector3(0f, 0f, 1f), 0f);
+                TbProduct_Rep_Obj original = s.Product("103", new Vector3(0f, 0f, 1f), 0f);
                 GameObject sofa = original.P_MainAssetObject;
                 Scene.Tap(new Vector3(0f, 0.4f, 1f));
                 Assert.Same(sofa, Util.SpecialEntity);
@@ -59,15 +59,15 @@ namespace Tests.Editing
                 Assert.True(s.Until(() => Util.SpecialEntity != sofa));
                 GameObject twin = Util.SpecialEntity;
                 Assert.Same(original, TbAssetsManager.Singleton.AskToTry_GetProductsRepObj(sofa));
-                Assert.Equal("101", TbAssetsManager.Singleton.AskToTry_GetProductsRepObj(twin).P_ID);
+                Assert.Equal("103", TbAssetsManager.Singleton.AskToTry_GetProductsRepObj(twin).P_ID);
                 Assert.Equal(sofa.name, twin.name);
-                Assert.Same(twin.transform.Find("Cushion").gameObject, Util.SpecialSubObj);
-                Scene.Near(new Vector3(0.2f, 0f, 1f), twin.transform.position);
+                Assert.Same(twin.transform.Find("body").gameObject, Util.SpecialSubObj);
+                Scene.Near(new Vector3(0.9f, 0f, 1f), twin.transform.position);
                 Scene.Near(twin.transform.position, Util.TranController.transform.position);
 
                 Input.SetMouse(Scene.ScreenOf(new Vector3(-1f, 0f, 0f)), true);
                 copy.OnDrag(Scene.Pointer(Input.mousePosition));
-                Scene.Near(new Vector3(-1f, 0f, 0.1f), twin.transform.position);
+                Scene.Near(new Vector3(-1f, 0f, 0.45f), twin.transform.position);
                 copy.OnPointerUp(Scene.Pointer(Input.mousePosition));
                 s.Frames(1);
                 Assert.NotNull(twin);

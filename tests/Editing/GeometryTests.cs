@@ -17,6 +17,8 @@ namespace Tests.Editing
                 Scene.Near(new Vector3(1f, 0.2f, 1f), frame.MeshBoundCenter());
                 Scene.Near(new Vector3(1f, 0.2f, 0.45f), frame.MeshBoundExtentsSize());
                 Scene.Near(new Vector3(0.45f, 0.2f, 1f), frame.MeshBoundExtentsSize(s.House));
+                GameObject lamp = s.Product("110", new Vector3(1f, 2.8f, 0f), 0f).P_MainAssetObject;
+                Scene.Near(new Vector3(1f, 2.55f, 0f), lamp.transform.Find("body").gameObject.MeshBoundCenter(lamp));
 
                 Collider north = s.House.transform.Find("Rooms/Living/Wall").GetComponent<Collider>();
                 Collider east = s.House.transform.Find("Rooms/Living/WallEast").GetComponent<Collider>();

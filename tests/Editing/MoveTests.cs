@@ -13,15 +13,16 @@ namespace Tests.Editing
             using (Scene s = new Scene())
             {
                 GameObject table = s.Product("104", new Vector3(1f, 0f, 1f), 0f).P_MainAssetObject;
+                GameObject body = table.transform.Find("body").gameObject;
                 GameObject vase = s.Product("112", new Vector3(1f, 0.42f, 1f), 0f).P_MainAssetObject;
                 UtilToolFunction.AttachGameObject(vase, table);
-                UtilToolFunction.ShowExtent(table, table);
+                UtilToolFunction.ShowExtent(table, body);
                 Program.Execute("gizmo");
                 s.Frames(1);
 
                 s.Mouse(Util.TranController.transform.Find("Move").position, true);
-                Assert.NotNull(table.GetComponent<FloorTrigger>());
-                Assert.True(table.GetComponent<BoxCollider>().isTrigger);
+                Assert.NotNull(body.GetComponent<FloorTrigger>());
+                Assert.True(body.GetComponent<BoxCollider>().isTrigger);
                 s.Mouse(new Vector3(-1f, 0f, 0.5f), true);
                 Scene.Near(new Vector3(-1f, 0f, 0.5f), table.transform.position);
                 Scene.Near(new Vector3(-1f, 0.42f, 0.5f), vase.transform.position);
@@ -30,8 +31,8 @@ namespace Tests.Editing
                 Scene.Near(new Vector3(-1f, 0.02f, 0.5f), table.transform.position);
                 Scene.Near(new Vector3(-1f, 0.44f, 0.5f), vase.transform.position);
                 Scene.Near(table.transform.position, Util.TranController.transform.position);
-                Assert.Null(table.GetComponent<FloorTrigger>());
-                Assert.False(table.GetComponent<BoxCollider>().isTrigger);
+                Assert.Null(body.GetComponent<FloorTrigger>());
+                Assert.False(body.GetComponent<BoxCollider>().isTrigger);
                 Assert.Equal(LayerMask.NameToLayer("Entity"), vase.layer);
             }
         }
@@ -51,16 +52,17 @@ namespace Tests.Editing
             using (Scene s = new Scene())
             {
                 GameObject table = s.Product("104", new Vector3(1f, 0f, 1f), 0f).P_MainAssetObject;
+                GameObject body = table.transform.Find("body").gameObject;
                 GameObject vase = s.Product("112", new Vector3(1.3f, 0.42f, 1f), 0f).P_MainAssetObject;
                 UtilToolFunction.AttachGameObject(vase, table);
-                UtilToolFunction.ShowExtent(table, table);
+                UtilToolFunction.ShowExtent(table, body);
                 Slider slider;
                 RotationUICircle dial = Dial(out slider);
                 s.Frames(1);
 
                 dial.OnPointerDown(Scene.Pointer(new Vector2(100f, 0f)));
                 s.Frames(1);
-                Assert.NotNull(table.GetComponent<ExternForceLimitEditorProducts>());
+                Assert.NotNull(body.GetComponent<ExternForceLimitEditorProducts>());
                 dial.OnDrag(Scene.Pointer(new Vector2(100f, 3f)));
                 Scene.Near(0f, table.transform.eulerAngles.y);
                 dial.OnDrag(Scene.Pointer(new Vector2(100f, 20f)));
@@ -71,12 +73,12 @@ namespace Tests.Editing
                 Scene.Near(22f, slider.value);
                 Assert.Equal("330", dial.transform.Find("rotation_angle").GetComponent<Text>().text);
                 dial.OnPointerUp(Scene.Pointer(new Vector2(90f, 60f)));
-                Assert.Null(table.GetComponent<ExternForceLimitEditorProducts>());
-                Assert.False(table.GetComponent<BoxCollider>().isTrigger);
+                Assert.Null(body.GetComponent<ExternForceLimitEditorProducts>());
+                Assert.False(body.GetComponent<BoxCollider>().isTrigger);
 
                 slider.value = 2f;
                 Scene.Near(30f, table.transform.eulerAngles.y);
-                Assert.NotNull(table.GetComponent<FloorTrigger>());
+                Assert.NotNull(body.GetComponent<FloorTrigger>());
             }
         }
     
@@ -109,7 +111,8 @@ namespace Tests.Editing
                 GameObject sofa = s.Product("103", new Vector3(0f, 0f, 2f), 0f).P_MainAssetObject;
                 GameObject cushion = s.Product("112", new Vector3(0.5f, 0.8f, 2f), 0f).P_MainAssetObject;
                 UtilToolFunction.AttachGameObject(cushion, sofa);
-                ExternForceLimitEditorProducts limit = sofa.AddComponent<ExternForceLimitEditorProducts>();
+                GameObject body = sofa.transform.Find("body").gameObject;
+                ExternForceLimitEditorProducts limit = body.AddComponent<ExternForceLimitEditorProducts>();
                 s.Frames(1);
 
                 limit.AfterMoveResult(new Vector3(0f, 0f, 0.7f));
@@ -131,7 +134,7 @@ namespace Tests.Editing
                 Object.DestroyImmediate(limit);
                 Scene.Near(new Vector3(0f, 0f, 2f), sofa.transform.position);
                 Scene.Near(new Vector3(0.5f, 0.8f, 2f), cushion.transform.position);
-                Assert.False(sofa.GetComponent<BoxCollider>().isTrigger);
+                Assert.False(body.GetComponent<BoxCollider>().isTrigger);
             }
         }
     
@@ -141,20 +144,21 @@ namespace Tests.Editing
             using (Scene s = new Scene())
             {
                 GameObject sofa = s.Product("103", new Vector3(2.6f, 0f, 0f), 180f).P_MainAssetObject;
+                GameObject body = sofa.transform.Find("body").gameObject;
                 GameObject painting = s.Product("111", new Vector3(0f, 1.5f, 2.97f), 180f).P_MainAssetObject;
                 UtilToolFunction.AutoForceLimitExtent(sofa);
                 UtilToolFunction.AutoForceLimitExtent(painting);
-                Assert.True(sofa.GetComponent<FloorTrigger>().autoDestroy);
-                Assert.True(painting.GetComponent<WallTrigger>().autoDestroy);
+                Assert.True(body.GetComponent<FloorTrigger>().autoDestroy);
+                Assert.True(painting.transform.Find("body").GetComponent<WallTrigger>().autoDestroy);
                 s.Frames(3);
                 Scene.Near(new Vector3(2.57f, 0f, 0f), sofa.transform.position);
 
-                Assert.True(s.Until(() => sofa.GetComponent<FloorTrigger>() == null && painting.GetComponent<WallTrigger>() == null));
+                Assert.True(s.Until(() => body.GetComponent<FloorTrigger>() == null && painting.transform.Find("body").GetComponent<WallTrigger>() == null));
                 Scene.Near(1.9f, sofa.transform.position.x, 0.011f);
                 Scene.Near(new Vector3(0f, 1.5f, 2.95f), painting.transform.position, 0.011f);
-                Assert.False(sofa.GetComponent<BoxCollider>().isTrigger);
-                Assert.Null(sofa.GetComponent<Rigidbody>());
-                Assert.Null(painting.GetComponent<Rigidbody>());
+                Assert.False(body.GetComponent<BoxCollider>().isTrigger);
+                Assert.Null(body.GetComponent<Rigidbody>());
+                Assert.Null(painting.transform.Find("body").GetComponent<Rigidbody>());
             }
         }
     

@@ -42,9 +42,9 @@ namespace Tests.Editing
         {
             using (Scene s = new Scene())
             {
-                TbProduct_Rep_Obj lamp = s.Product("110", new Vector3(1f, 2.3f, 0.5f), 0f);
+                TbProduct_Rep_Obj lamp = s.Product("110", new Vector3(1f, 2.8f, 0.5f), 0f);
                 GameObject model = lamp.P_MainAssetObject;
-                UtilToolFunction.ShowExtent(model, model);
+                UtilToolFunction.ShowExtent(model, model.transform.Find("body").gameObject);
                 s.Frames(2);
 
                 GameObject box = GameObject.Find("vex");
@@ -56,13 +56,13 @@ namespace Tests.Editing
                 Assert.Equal("600mm", box.transform.Find("text2").GetComponent<TextMesh>().text);
                 Assert.Equal(12, box.GetComponentsInChildren<LineRenderer>().Length);
                 GameObject line = GameObject.Find("vertical-line");
-                Scene.Near(new Vector3(1f, 2.3f, 0.5f), line.transform.Find("vex0").position);
+                Scene.Near(new Vector3(1f, 2.8f, 0.5f), line.transform.Find("vex0").position);
                 Scene.Near(new Vector3(1f, 0f, 0.5f), line.transform.Find("vex1").position);
 
                 model.transform.position += new Vector3(0.5f, 0f, 0f);
                 s.Frames(1);
                 Scene.Near(new Vector3(1.5f, 2.55f, 0.5f), box.transform.position);
-                Scene.Near(new Vector3(1.5f, 2.3f, 0.5f), line.transform.Find("vex0").position);
+                Scene.Near(new Vector3(1.5f, 2.8f, 0.5f), line.transform.Find("vex0").position);
 
                 UtilToolFunction.CloseExtent();
                 Assert.Null(GameObject.Find("vex"));

@@ -132,7 +132,12 @@ namespace Tests.Other
                 Assert.Empty(Scene3D.Me.SpaceId);
                 Assert.False(Scene3D.Me.IsShare);
                 Assert.Equal(6f, Util.PlayerRoot.transform.position.x); // the bedroom's station
-                Assert.NotEqual("", Scene3D.Me.Share360Url);
+                using (HttpClient http = new HttpClient())
+                {
+                    // each room's six faces, all on the work's one page
+                    string page = http.GetStringAsync(Scene3D.Me.Share360Url).Result;
+                    Assert.Equal(new[] { 6, 6 }, Regex.Matches(page, "<img src=\"[^\"]+_(\\d+)_\\w+\\.jpg\"").GroupBy(m => m.Groups[1].Value).Select(g => g.Count()));
+                }
             }
         }
     }

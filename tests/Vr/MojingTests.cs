@@ -44,7 +44,7 @@ namespace Tests.Vr
             }
         }
     
-        // G2: in the loaded design, the controller's laser on sofa 101 and the K key select it (SelectProductEntity: extent shown,
+        // G2: in the loaded design, the controller's laser on coffee table 104 and the K key select it (SelectProductEntity: extent shown,
         // furniture menu); menu item 0 (move/rotate) then turns it in 15° steps by the controller's x axis (ProductRotation,
         // RotationAngle shown) and carries it to where the laser meets the floor.
         [Fact]
@@ -53,16 +53,16 @@ namespace Tests.Vr
             using (VrScene s = new VrScene())
             {
                 s.EnterVr(true, new Vector3(2.5f, 0, 2f));
-                GameObject sofa = VrScene.HouseProduct("101");
-                VrScene.LookAt(sofa);
+                GameObject table = VrScene.HouseProduct("104");
+                VrScene.LookAt(table);
                 s.Host.Frames(2);
                 Assert.True(VrController.Me.RayDown);
 
                 VrScene.Key(KeyCode.K);
                 s.Host.Frames(2);
-                Assert.Same(sofa, Util.SpecialEntity);
-                Assert.Equal(LayerMask.NameToLayer("SelectedEntity"), sofa.layer);
-                Assert.Equal("101", VrController.Me.ObjID);
+                Assert.Same(table, Util.SpecialEntity);
+                Assert.Equal(LayerMask.NameToLayer("SelectedEntity"), table.layer);
+                Assert.Equal("104", VrController.Me.ObjID);
                 Assert.True(VrScene.Place("UIRoot/VRMenu/Menu/MainMenu").activeSelf);
                 s.Host.Frames(20);
                 Assert.True(VrUiEvent.instance.firstMenuOpen);
@@ -72,15 +72,15 @@ namespace Tests.Vr
                 s.Host.Frames(2);
                 MojingInputManager.Instance.x = 0f;
                 Assert.True(VrController.Me.VrMoveObject);
-                Assert.Equal(165f, sofa.transform.eulerAngles.y, 2);
-                Assert.Equal("165", VrScene.Place(VrScene.Head + "/Canvas/VRMoveAndRotation/Text").GetComponent<Text>().text);
-                Assert.Equal(0f, sofa.transform.position.y, 3);
+                Assert.Equal(345f, table.transform.eulerAngles.y, 2);
+                Assert.Equal("345", VrScene.Place(VrScene.Head + "/Canvas/VRMoveAndRotation/Text").GetComponent<Text>().text);
+                Assert.Equal(0f, table.transform.position.y, 3);
 
                 VrScene.LookAt(new Vector3(1.5f, 0, 0.5f));
                 s.Host.Frames(2);
-                Assert.Equal(1.5f, sofa.transform.position.x, 2);
-                Assert.Equal(0.5f, sofa.transform.position.z, 2);
-                Assert.Equal(0f, sofa.transform.position.y, 3);
+                Assert.Equal(1.5f, table.transform.position.x, 2);
+                Assert.Equal(0.5f, table.transform.position.z, 2);
+                Assert.Equal(0f, table.transform.position.y, 3);
             }
         }
 
