@@ -10,7 +10,8 @@ public static partial class Program
 {
     // `scene3d`: what the 3D scene holds: the world root (the player with the CharacterController and its main camera 1.6 m
     // up with the occlusion and colour effects, the touch root, the move and rotate gizmos with their handles on layer
-    // MoveController, the entity roots), the safety plane that LoadingPanel puts under the house (NewPlaneForPlayer, a
+    // MoveController, the scene entity root, the special layer's follow camera, off), the entity root (a root of its own: the
+    // panorama hides WorldRoot and shows it), the safety plane that LoadingPanel puts under the house (NewPlaneForPlayer, a
     // trigger box with NewPlaneForResetPlayer) and the UI root (the loading panel with the children its Awake finds, the
     // guidance panel, and the 3D HUD of ScHud). The first scene keeps them and the start objects across the house's load
     // (LoadSceneMode.Single). Its UIManagerController takes the place of the start one (whose OnDestroy clears the global
@@ -19,7 +20,7 @@ public static partial class Program
     static void Verb_scene3d(string args)
     {
         Scene3D();
-        Console.WriteLine("[player] scene3d: WorldRoot (Player/Camera, EasyTouch, TranController, RotationController, EntityRoot with the viewer), "
+        Console.WriteLine("[player] scene3d: WorldRoot (Player/Camera, EasyTouch, TranController, RotationController, SpecialCamera), EntityRoot with the viewer, "
             + "UIRoot/UICamera (LoadingPanel, DesignUI, GuidancePanel, AddEntity, Scene3D, ProductDetails, Special3D, EasyTouchControls, TouchPad), "
             + "UIManagerController (showroom)");
     }
@@ -50,8 +51,9 @@ public static partial class Program
         {
             SceneBox("WorldRoot/RotationController/" + handle, new Vector3(0.2f, 0.05f, 0.2f), "MoveController");
         }
-        ScenePlace("WorldRoot/EntityRoot/Product");
+        ScenePlace("EntityRoot/Product");
         ScenePlace("WorldRoot/SceneEntity");
+        SceneAdd<Camera>(ScenePlace("WorldRoot/SpecialCamera")).gameObject.SetActive(false);
         GameObject plane = ScenePlace("NewPlaneForPlayer");
         BoxCollider box = SceneAdd<BoxCollider>(plane);
         box.size = new Vector3(200f, 1f, 200f);
@@ -158,21 +160,10 @@ public static partial class Program
         }
     }
 
+    // (as Place: a root placed before is found while hidden, as WorldRoot hides itself until a scene loads)
     static GameObject ScenePlace(string path)
     {
-        string[] names = path.Split('/');
-        GameObject go = GameObject.Find("/" + names[0]) ?? new GameObject(names[0]);
-        for (int i = 1; i < names.Length; i++)
-        {
-            Transform child = go.transform.Find(names[i]);
-            if (child == null)
-            {
-                child = new GameObject(names[i]).transform;
-                child.SetParent(go.transform, false);
-            }
-            go = child.gameObject;
-        }
-        return go;
+        return Place(path);
     }
 
     static T SceneAdd<T>(GameObject go) where T : Component

@@ -24,7 +24,7 @@ public static partial class Program
             // MainLogic's own panels (its Start) are the goods panel's, not looked up here: it stays disabled.
             new GameObject("MainLogic").AddComponent<MainLogic>().enabled = false;
         }
-        ScenePlace("WorldRoot/EntityRoot/Product");
+        ScenePlace("EntityRoot/Product");
         if (JhShowProInfoManager.Me == null)
         {
             foreach (string view in new[] { "GroupView", "DateView", "EquipView" })

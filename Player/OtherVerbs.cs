@@ -111,8 +111,8 @@ public static partial class Program
         camera.AddComponent<Camera>();
         Place("WorldRoot/EasyTouch");
         Place("WorldRoot/SceneEntity");
-        Place("WorldRoot/EntityRoot/Product");
-        Place("WorldRoot/EntityRoot/EntityCamera").AddComponent<Camera>();
+        Place("EntityRoot/Product");
+        Place("EntityRoot/EntityCamera").AddComponent<Camera>();
         Place("WorldRoot/SpecialCamera");
         Place("WorldRoot/TranController");
         Place("UIRoot/UICamera").AddComponent<Camera>();

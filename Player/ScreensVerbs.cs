@@ -233,6 +233,7 @@ public static partial class Program
         ReplaceUI/Title/Furniture/Text:Text
         ReplaceUI/Scroll View:ScrollRect,RectTransform
         ReplaceUI/Scroll View/Scrollbar Vertical:Scrollbar
+        ReplaceUI/Scroll View/Viewport:RectTransform
         ReplaceUI/Scroll View/Viewport/Content:RectTransform
         ReplaceUI/Scroll View/Viewport/Item:Button
         ReplaceUI/Scroll View/Viewport/Item/Text:Text
@@ -269,17 +270,17 @@ public static partial class Program
     const string ScAddEntity = @"
         Mask
         InstanceGameObject:RectTransform
-        MainButton:RectTransform
-        MainButton/Furniture:Button,Image
-        MainButton/Furniture/icon:Image
-        MainButton/Furniture/Text:Text
-        MainButton/Brand:Button,Image
-        MainButton/Brand/icon:Image
-        MainButton/Brand/Text:Text
-        MainButton/Collect:Button,Image
-        MainButton/Collect/icon:Image
-        MainButton/Collect/Text:Text
         Tree:RectTransform
+        Tree/MainButton:RectTransform,GridLayoutGroup
+        Tree/MainButton/Furniture:Button,Image
+        Tree/MainButton/Furniture/icon:Image
+        Tree/MainButton/Furniture/Text:Text
+        Tree/MainButton/Brand:Button,Image
+        Tree/MainButton/Brand/icon:Image
+        Tree/MainButton/Brand/Text:Text
+        Tree/MainButton/Collect:Button,Image
+        Tree/MainButton/Collect/icon:Image
+        Tree/MainButton/Collect/Text:Text
         Tree/SpaceName/Text:Text
         Tree/SpaceName/Image:Button
         Tree/SpaceName/Image/pic:Image
@@ -438,9 +439,9 @@ public static partial class Program
     // inspector names: Scene3D (HUD bar with its HUDAnimator, view mode, edit toolbar with EditorTool, comment box with its
     // grid and list, save dialog, share choice, help pages, replace list, quick-go list, settlement lists, rotation dial,
     // open-door and wall/curtain cancel buttons), the design panel's load button, the special-layer overlay (Special3D), the
-    // add-furniture panel (AddEntity with its side bar, tree, grids and cells, its drag handler, MainLogic and its button
-    // templates), the product details panel, the touch pad and the joysticks, the city chooser. The Scene3D panel and the
-    // details panel wake in ScHudWake, once the UIManagerController that registers them is made.
+    // add-furniture panel (AddEntity with its tree, the side bar in it, grids and cells, its drag handler, MainLogic and its
+    // button templates, AddEntityManager), the product details panel, the touch pad and the joysticks, the city chooser. The
+    // Scene3D panel and the details panel wake in ScHudWake, once the UIManagerController that registers them is made.
     static void ScHud()
     {
         Transform ui = ScenePlace("UIRoot/UICamera").transform;
@@ -451,7 +452,7 @@ public static partial class Program
         ScGrid<DragInstanceButton, GridAndLoopOnBrandGoods>(add, "Tree/TexturePanel_Brand/TextureBG");
         ScGrid<ShowColorMatButton, GridAndLoopOnAB>(add, "Tree/TexturePanel_AB/TextureBG");
         ScGrid<BrandPic, GridAndLoopOnBrand>(add, "Tree/PicPanel_Brand/Grid");
-        add = ScBuild(add, "", "Tree:TreeAnimator\nTree/TexturePanel_Goods:ScrollViewDrag\nMainButton:SideBarMenuButtonController\n:Canvas\n:AddEntity");
+        add = ScBuild(add, "", "Tree:TreeAnimator\nTree/TexturePanel_Goods:ScrollViewDrag\nTree/MainButton:SideBarMenuButtonController\n:Canvas\n:AddEntity\n:AddEntityManager");
         add.Find("Templates").gameObject.SetActive(false);
         MainLogic logic = ScBuild(add, "", ":MainLogic").GetComponent<MainLogic>();
         logic.enabled = true;
@@ -460,7 +461,7 @@ public static partial class Program
         SideBarMenuButtonController bar = SideBarMenuButtonController.Instance;
         foreach (string tab in new[] { "Furniture", "Brand", "Collect" })
         {
-            add.Find("MainButton/" + tab).GetComponent<Button>().onClick.AddPersistentListener(bar, "ClickButton", add.Find("MainButton/" + tab));
+            add.Find("Tree/MainButton/" + tab).GetComponent<Button>().onClick.AddPersistentListener(bar, "ClickButton", add.Find("Tree/MainButton/" + tab));
         }
 
         // The panels below wake once the UIManagerController that registers them is made (their events outlive its Awake).
@@ -592,7 +593,8 @@ public static partial class Program
         one.cellViewPrefab = goods;
     }
 
-    // The replace list (its item template recycled by UIWarpContent) and the quick-go list (its item template copied per room).
+    // The replace list (its item template recycled by UIWarpContent on the content, which stretches over the viewport as the
+    // viewport over the scroll view) and the quick-go list (its item template copied per room).
     static void ScReplaceAndQuickGo(Transform scene)
     {
         Transform replace = scene.Find("ReplaceUI");
@@ -600,7 +602,13 @@ public static partial class Program
         replace.Find("Scroll View/Viewport/Item").gameObject.SetActive(false);
         UIWarpContent warp = ScBuild(replace, "Scroll View/Viewport/Content", ":UIWarpContent").GetComponent<UIWarpContent>();
         warp.goItemPrefab = replace.Find("Scroll View/Viewport/Item").gameObject;
-        ((RectTransform)warp.transform).sizeDelta = new Vector2(300, 400);
+        ((RectTransform)replace.Find("Scroll View")).sizeDelta = new Vector2(300, 400);
+        foreach (RectTransform stretched in new[] { replace.Find("Scroll View/Viewport"), warp.transform })
+        {
+            stretched.anchorMin = Vector2.zero;
+            stretched.anchorMax = Vector2.one;
+            stretched.sizeDelta = Vector2.zero;
+        }
         ScBuild(replace, "", ":ReplaceUIScrollView");
         Transform quick = scene.Find("QuickGoUI");
         Transform item = quick.Find("Scroll View/Viewport/Item");
@@ -645,12 +653,12 @@ public static partial class Program
         show.gameObject.SetActive(true);
     }
 
-    // The single-product viewer on WorldRoot/EntityRoot: RotateScaleController3D with its MainCamera (EntityCamera),
-    // CameraRoot and Product; WorldRootController on WorldRoot (held disabled: its Start would hide the WorldRoot the 3D scene
-    // plays in); the NGUI root with the viewer's list prefab (Prefabs/NGUI/Horizontal: UIWrapContent, NguiListHelper, items).
+    // The single-product viewer on the EntityRoot: RotateScaleController3D with its MainCamera (EntityCamera), CameraRoot and
+    // Product; WorldRootController on WorldRoot (its Start hides WorldRoot until a scene's load shows it); the NGUI root with
+    // the viewer's list prefab (Prefabs/NGUI/Horizontal: UIWrapContent, NguiListHelper, items).
     static void ScViewer()
     {
-        Transform entity = ScenePlace("WorldRoot/EntityRoot").transform;
+        Transform entity = ScenePlace("EntityRoot").transform;
         ScBuild(entity, "", "Product\nCameraRoot\nEntityCamera:Camera");
         RotateScaleController3D viewer = SceneAdd<RotateScaleController3D>(entity.gameObject);
         viewer.Product = entity.Find("Product");
@@ -658,7 +666,7 @@ public static partial class Program
         viewer.MainCamera = entity.Find("EntityCamera");
         if (WorldRootController.Me == null)
         {
-            SceneAdd<WorldRootController>(ScenePlace("WorldRoot")).enabled = false;
+            SceneAdd<WorldRootController>(ScenePlace("WorldRoot"));
         }
         SceneAdd<UIRoot>(ScenePlace("UIManagerController"));
         Transform list = ((GameObject)Resources.Load("Prefabs/NGUI/Horizontal")).transform;

@@ -51,8 +51,9 @@ public sealed class Host : IDisposable
     }
 
     // The app's static state outlives the engine's reset (in Unity the app lives as long as its world): handlers of
-    // objects that earlier tests left destroyed are dropped, so that one that throws can't keep an event from the rest,
-    // and static lists and plain singletons start empty, as at the app's start.
+    // objects that earlier tests left destroyed, or of their plain objects (a house whose load never ended), are dropped,
+    // so that one that throws can't keep an event from the rest, and static lists and plain singletons start empty, as at
+    // the app's start.
     public static void DropDeadHandlers()
     {
         foreach (Type t in typeof(Oblavel.TbServerBridge).Assembly.GetTypes())
@@ -80,7 +81,7 @@ public sealed class Host : IDisposable
                 }
                 foreach (Delegate h in handlers.GetInvocationList())
                 {
-                    if (h.Target is UnityEngine.Object && (UnityEngine.Object)h.Target == null)
+                    if (h.Target is UnityEngine.Object ? (UnityEngine.Object)h.Target == null : h.Target != null)
                     {
                         handlers = Delegate.Remove(handlers, h);
                     }

@@ -53,7 +53,7 @@ namespace Tests.Other
                 Program.Execute("roots");
                 Program.Execute("sceneobj Road RoadDirection");
                 GameObject world = Program.Place("WorldRoot");
-                GameObject entityRoot = Program.Place("WorldRoot/EntityRoot");
+                GameObject entityRoot = Program.Place("EntityRoot");
                 h.Host.Frames(1);
 
                 Assert.False(world.activeSelf);

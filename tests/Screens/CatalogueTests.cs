@@ -51,12 +51,13 @@ namespace Tests.Screens
                 Assert.True(s.Until(() => grid.childCount == 3));
                 Assert.Equal("Bedroom", Stage.TextOf(grid.GetChild(0), "Name"));
                 Assert.False(grid.Find("21-Beds_0").gameObject.activeSelf);
+                Assert.Equal(new Vector2(75f, 50f), Tree.Find("MainButton").GetComponent<GridLayoutGroup>().cellSize);
 
                 Assert.False(MainLogic.Instance.NamePanelOnCollect.activeSelf);
-                SideBarMenuButtonController.Instance.ClickButton(AddEntity.Me.transform.Find("MainButton/Collect"));
+                SideBarMenuButtonController.Instance.ClickButton(Tree.Find("MainButton/Collect"));
                 Assert.Contains("请登录后在保存", s.Output);
                 s.LogIn();
-                SideBarMenuButtonController.Instance.ClickButton(AddEntity.Me.transform.Find("MainButton/Collect"));
+                SideBarMenuButtonController.Instance.ClickButton(Tree.Find("MainButton/Collect"));
                 Assert.True(MainLogic.Instance.NamePanelOnCollect.activeSelf);
                 Assert.False(MainLogic.Instance.NamePanelOnGoods.activeSelf);
             }
@@ -70,7 +71,7 @@ namespace Tests.Screens
                 StandIn(s, "客厅");
                 MainLogic.Instance.vipId = "1";
                 EditorTool.Me.AddBtn();
-                Transform bar = AddEntity.Me.transform.Find("MainButton");
+                Transform bar = Tree.Find("MainButton");
                 Assert.True(bar.Find("Brand").gameObject.activeSelf);
                 Assert.False(bar.Find("Furniture").gameObject.activeSelf);
                 Assert.False(bar.Find("Collect").gameObject.activeSelf);

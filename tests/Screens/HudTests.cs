@@ -227,7 +227,7 @@ namespace Tests.Screens
 
                 Stage.Click(Ui(""), "ViewMode/quanjing");
                 Assert.False(Util.MainRootObj.activeSelf);
-                Assert.True(Util.EntityRoot.activeSelf);
+                Assert.True(Util.EntityRoot.activeInHierarchy);
                 Assert.NotNull(Util.EntityProductRoot.transform.Find("SceneEntity(Clone)"));
                 Assert.True(RotateScaleController3D.Instance.isStart);
 
@@ -315,8 +315,13 @@ namespace Tests.Screens
                 Assert.True(special.Find("SpecialLayer").gameObject.activeSelf);
                 Assert.True(Ui("EditorTool/Remove").gameObject.activeSelf);
                 Assert.False(Ui("MsgBox").gameObject.activeSelf);
+                Assert.True(Util.SpecialCameraObj.activeSelf);
+                Util.MainCameraObj.transform.position = new Vector3(1f, 2f, 3f);
+                s.Frames(5);
+                Assert.Equal(new Vector3(1f, 2f, 3f), Util.SpecialCameraObj.transform.position);
                 sp.visible = false;
                 Assert.False(Ui("EditorTool/Remove").gameObject.activeSelf);
+                Assert.False(Util.SpecialCameraObj.activeSelf);
             }
         }
 
@@ -335,18 +340,18 @@ namespace Tests.Screens
                 EditorTool.Me.ReplaceBtn();
                 Assert.True(ui.gameObject.activeSelf);
                 Assert.Equal(-716.25f, ((RectTransform)ui).anchoredPosition3D.x);
-                Assert.True(s.Until(() => warp.transform.childCount > 0));
+                Assert.True(s.Until(() => warp.transform.childCount == 3));
                 Transform item = warp.transform.GetChild(0);
                 Assert.NotEqual("", Stage.TextOf(item, "Text"));
                 Assert.StartsWith("S\n", Stage.TextOf(ui, "Title/Furniture/Text"));
                 Assert.True(s.Until(() => item.Find("Image").GetComponent<Image>().sprite != null));
 
-                Transform other = warp.transform.GetChild(0);
+                Transform other = warp.transform.GetChild(1);
                 string name = Stage.TextOf(other, "Text");
                 Vector3 at = sofa.P_MainAssetObject.transform.position;
                 other.GetComponent<Button>().onClick.Invoke();
                 Assert.True(s.Until(() => replaced != null));
-                Assert.Equal("101", ((TbProduct_Rep_Obj)replaced).P_ID);
+                Assert.Equal("102", ((TbProduct_Rep_Obj)replaced).P_ID);
                 Assert.True(s.Until(() => TbAssetsManager.Singleton.designSet_SceneData.All_Products_RepObjs()
                     .Exists(p => p != sofa && p.P_ABData.P_Object_Name == name && p.P_MainAssetObject != null && (p.P_MainAssetObject.transform.position - at).magnitude < 0.01f)));
                 Assert.True(s.Until(() => !TbAssetsManager.Singleton.designSet_SceneData.All_Products_RepObjs().Contains(sofa)));

@@ -35,7 +35,7 @@ namespace Tests.Screens
                 s.Bridge.TbCommand_To_IndieShowProduct(ProductShowOption.FromProductId, null, "101");
                 Assert.True(Show("").gameObject.activeSelf);
                 Assert.False(JhShowProInfoManager.Me.transform.Find("start").gameObject.activeSelf);
-                Assert.True(s.Until(() => GameObject.Find("WorldRoot/EntityRoot/Product").transform.childCount == 1));
+                Assert.True(s.Until(() => GameObject.Find("EntityRoot/Product").transform.childCount == 1));
                 Assert.True(RotateScaleController3D.Instance.isStart);
 
                 Assert.True(s.Until(() => Stage.TextOf(Show("ProductInfoBg"), "ProductNameTe") != ""));
@@ -111,7 +111,7 @@ namespace Tests.Screens
                 Transform first = related.GetChild(0);
                 Assert.NotEqual("", Stage.TextOf(first, "Text"));
                 Assert.True(s.Until(() => first.Find("Image/ShowIma").GetComponent<Image>().sprite != null));
-                Transform shown = GameObject.Find("WorldRoot/EntityRoot/Product").transform;
+                Transform shown = GameObject.Find("EntityRoot/Product").transform;
                 first.GetComponent<Button>().onClick.Invoke();
                 Assert.True(s.Until(() => shown.childCount == 1 && shown.GetChild(0).name.StartsWith("sofa_oak_3")));
             }
@@ -123,7 +123,7 @@ namespace Tests.Screens
             using (Stage s = Open())
             {
                 s.Bridge.TbCommand_To_IndieShowProduct(ProductShowOption.FromProductId, null, "104");
-                Transform shown = GameObject.Find("WorldRoot/EntityRoot/Product").transform;
+                Transform shown = GameObject.Find("EntityRoot/Product").transform;
                 Assert.True(s.Until(() => shown.childCount == 1 && RotateScaleController3D.Instance.isStart));
                 RotateScaleController3D viewer = RotateScaleController3D.Instance;
                 Assert.True(viewer.Dis > 0);

@@ -17,7 +17,7 @@ namespace Tests.Vr
         {
             using (VrScene s = new VrScene())
             {
-                s.EnterVr(true, new Vector3(2.5f, 0, 2f));
+                s.EnterVr(new Vector3(2.5f, 0, 2f));
                 GameObject sofa = VrScene.HouseProduct("101");
                 s.Gaze(sofa, 60);
                 GameObject waiting = FollowCemeraCenterCross.Me.transform.Find("waiting").gameObject;
@@ -41,7 +41,7 @@ namespace Tests.Vr
         {
             using (VrScene s = new VrScene())
             {
-                s.EnterVr(true, new Vector3(2.5f, 0, 2f));
+                s.EnterVr(new Vector3(2.5f, 0, 2f));
                 GameObject button = VrScene.Place("UIRoot/Vr3DUI/gogo/start-stop-walk");
                 s.Gaze(VrScene.HouseProduct("101"), 60);
                 VrScene.Look(0, 180);
@@ -87,7 +87,7 @@ namespace Tests.Vr
         {
             using (VrScene s = new VrScene())
             {
-                s.EnterVr(true, new Vector3(2.5f, 0, 2f));
+                s.EnterVr(new Vector3(2.5f, 0, 2f));
                 GameObject sofa = VrScene.HouseProduct("101");
                 GameObject table = VrScene.HouseProduct("104");
                 string ui = "UIRoot/Vr3DUI/";
@@ -148,7 +148,7 @@ namespace Tests.Vr
         {
             using (VrScene s = new VrScene())
             {
-                s.EnterVr(true, new Vector3(2.5f, 0, 2f));
+                s.EnterVr(new Vector3(2.5f, 0, 2f));
                 GameObject sofa = VrScene.HouseProduct("101");
                 GameObject part = VrScene.Part(sofa);
                 Vr3DUI.Me.OpenVrSelectEntityStatesBtn(part);
@@ -178,7 +178,7 @@ namespace Tests.Vr
         {
             using (VrScene s = new VrScene())
             {
-                s.EnterVr(true, new Vector3(2.5f, 0, 2f));
+                s.EnterVr(new Vector3(2.5f, 0, 2f));
                 s.LogIn();
                 GameObject sofa = VrScene.HouseProduct("101");
                 s.Gaze(sofa, 125);
@@ -233,7 +233,7 @@ namespace Tests.Vr
         {
             using (VrScene s = new VrScene())
             {
-                s.EnterVr(true);
+                s.EnterVr();
                 GameObject button = VrScene.Place("UIRoot/Vr3DUI/gogo/start-stop-walk");
                 Transform player = VrScene.Place("WorldRoot/Player").transform;
                 s.GazeComplete(button);
@@ -265,7 +265,7 @@ namespace Tests.Vr
             using (VrScene s = new VrScene())
             {
                 s.Host.Until(() => Time.realtimeSinceStartup > 2.5f);
-                s.EnterVr(true);
+                s.EnterVr();
                 Transform content = VrScene.Place("UIRoot/Vr3DUI/QuickGoSpace/Content").transform;
                 Assert.Equal(1, content.childCount);
                 Transform label = content.Find("2");
@@ -311,7 +311,7 @@ namespace Tests.Vr
         {
             using (VrScene s = new VrScene())
             {
-                s.EnterVr(true, new Vector3(2.5f, 0, 2f));
+                s.EnterVr(new Vector3(2.5f, 0, 2f));
                 GameObject sofa = VrScene.HouseProduct("101");
                 Vector3 place = sofa.transform.position;
                 s.Gaze(sofa, 125);

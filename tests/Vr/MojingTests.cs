@@ -52,7 +52,7 @@ namespace Tests.Vr
         {
             using (VrScene s = new VrScene())
             {
-                s.EnterVr(true, new Vector3(2.5f, 0, 2f));
+                s.EnterVr(new Vector3(2.5f, 0, 2f));
                 GameObject sofa = VrScene.HouseProduct("101");
                 VrScene.LookAt(sofa);
                 s.Host.Frames(2);
@@ -287,7 +287,7 @@ namespace Tests.Vr
         {
             using (VrScene s = new VrScene())
             {
-                s.EnterVr(true, new Vector3(0, 0, -2));
+                s.EnterVr(new Vector3(0, 0, -2));
                 GameObject wall = GameObject.Find("house_501/Rooms/Living/Wall");
                 VrScene.LookAt(wall);
                 s.Host.Frames(1);

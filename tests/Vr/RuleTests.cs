@@ -80,7 +80,7 @@ namespace Tests.Vr
         {
             using (VrScene s = new VrScene())
             {
-                s.EnterVr(true, new Vector3(-1f, 0, -1f));
+                s.EnterVr(new Vector3(-1f, 0, -1f));
                 GameObject floor = GameObject.Find("house_501/Rooms/Living/Floor");
                 VrScene.Look(60, 0);
                 s.Host.Frames(1);

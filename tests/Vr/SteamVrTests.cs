@@ -17,7 +17,7 @@ namespace Tests.Vr
             using (VrScene s = new VrScene())
             {
                 SteamVRController vive = VrScene.SteamVr();
-                s.EnterVr(true, new Vector3(1, 0, -2));
+                s.EnterVr(new Vector3(1, 0, -2));
                 Assert.NotNull(GameObject.Find("[CameraRig](Clone)"));
                 Assert.NotNull(GameObject.Find("[SteamVR](Clone)"));
                 Assert.False(VrScene.Place("UIRoot/UICamera").activeSelf);
@@ -96,7 +96,7 @@ namespace Tests.Vr
             using (VrScene s = new VrScene())
             {
                 SteamVRController vive = VrScene.SteamVr();
-                s.EnterVr(true, new Vector3(2.5f, 0, 2f));
+                s.EnterVr(new Vector3(2.5f, 0, 2f));
                 GameObject sofa = VrScene.HouseProduct("101");
                 SteamVR_TrackedObject hand = vive.RightTrackObject;
                 GameObject mesh = VrScene.Part(sofa);
@@ -150,7 +150,7 @@ namespace Tests.Vr
             {
                 s.Host.Until(() => Time.realtimeSinceStartup > 2.5f);
                 SteamVRController vive = VrScene.SteamVr();
-                s.EnterVr(true);
+                s.EnterVr();
                 Transform doors = GameObject.Find("SteamVR_UI(Clone)/QuickGoSpace/Content").transform;
                 Assert.Equal(1, doors.childCount);
                 Transform room2 = doors.Find("2");

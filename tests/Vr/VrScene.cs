@@ -67,16 +67,14 @@ namespace Tests.Vr
             Host.Until(() => TbServerBridge.Singleton.P_IsUserLogIn);
         }
 
-        // The 3D scene with its Mojing VR parts (`vrscene mojing`), the design loaded when asked, the player walked to where
-        // the test stands (else the design's check-in point), then VR entered by the 3D scene's VR button.
-        public void EnterVr(bool withDesign = false, Vector3? stand = null)
+        // The 3D scene with its Mojing VR parts (`vrscene mojing`), the design loaded (the world root is hidden until a scene
+        // loads), the player walked to where the test stands (else the design's check-in point), then VR entered by the 3D
+        // scene's VR button.
+        public void EnterVr(Vector3? stand = null)
         {
             Program.VrMojingScene();
             Host.Frames(2);
-            if (withDesign)
-            {
-                Design();
-            }
+            Design();
             if (stand != null)
             {
                 Place("WorldRoot/Player").transform.position = stand.Value;
@@ -98,7 +96,7 @@ namespace Tests.Vr
         // is selected and its furniture menu opens.
         public GameObject SelectSofa()
         {
-            EnterVr(true, new Vector3(2.5f, 0, 2f));
+            EnterVr(new Vector3(2.5f, 0, 2f));
             GameObject sofa = HouseProduct("101");
             LookAt(sofa);
             Host.Frames(2);

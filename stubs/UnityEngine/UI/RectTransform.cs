@@ -3,8 +3,9 @@ namespace UnityEngine
 {
     public sealed class RectTransform : Transform
     {
-        // Anchors stay at the parent's centre: the app never changes them.
-        static readonly Vector2 s_Anchor = new Vector2(0.5f, 0.5f);
+        // Anchors at the parent's centre unless a scene sets them (the app never changes them).
+        Vector2 m_AnchorMin = new Vector2(0.5f, 0.5f);
+        Vector2 m_AnchorMax = new Vector2(0.5f, 0.5f);
         Vector2 m_SizeDelta = new Vector2(100f, 100f);
         Vector2 m_Pivot = new Vector2(0.5f, 0.5f);
 
@@ -14,23 +15,43 @@ namespace UnityEngine
 
         internal void CopyRectFrom(RectTransform other)
         {
+            m_AnchorMin = other.m_AnchorMin;
+            m_AnchorMax = other.m_AnchorMax;
             m_SizeDelta = other.m_SizeDelta;
             m_Pivot = other.m_Pivot;
         }
 
-        // Where anchoredPosition (0,0) sits in the parent's local space.
-        Vector2 AnchorReference
+        // The parent's rectangle (none under a plain Transform).
+        Rect ParentRect
         {
             get
             {
                 RectTransform p = parent as RectTransform;
-                if (p == null)
-                {
-                    return Vector2.zero;
-                }
-                Rect pr = p.rect;
-                return new Vector2(pr.xMin + pr.width * s_Anchor.x, pr.yMin + pr.height * s_Anchor.y);
+                return p == null ? new Rect(0f, 0f, 0f, 0f) : p.rect;
             }
+        }
+
+        // Where anchoredPosition (0,0) sits in the parent's local space: between the anchors, as the pivot divides them.
+        Vector2 AnchorReference
+        {
+            get
+            {
+                Rect pr = ParentRect;
+                return new Vector2(pr.xMin + pr.width * Mathf.Lerp(m_AnchorMin.x, m_AnchorMax.x, m_Pivot.x),
+                    pr.yMin + pr.height * Mathf.Lerp(m_AnchorMin.y, m_AnchorMax.y, m_Pivot.y));
+            }
+        }
+
+        public Vector2 anchorMin
+        {
+            get { return m_AnchorMin; }
+            set { m_AnchorMin = value; }
+        }
+
+        public Vector2 anchorMax
+        {
+            get { return m_AnchorMax; }
+            set { m_AnchorMax = value; }
         }
 
         public Vector2 anchoredPosition
@@ -88,10 +109,15 @@ namespace UnityEngine
             set { m_Pivot = value; }
         }
 
-        // With coinciding anchors the size is sizeDelta; the rectangle is in local space around the pivot.
+        // The size is the parent's between the anchors plus sizeDelta; the rectangle is in local space around the pivot.
         public Rect rect
         {
-            get { return new Rect(-m_Pivot.x * m_SizeDelta.x, -m_Pivot.y * m_SizeDelta.y, m_SizeDelta.x, m_SizeDelta.y); }
+            get
+            {
+                Rect pr = ParentRect;
+                Vector2 size = new Vector2(pr.width * (m_AnchorMax.x - m_AnchorMin.x), pr.height * (m_AnchorMax.y - m_AnchorMin.y)) + m_SizeDelta;
+                return new Rect(-m_Pivot.x * size.x, -m_Pivot.y * size.y, size.x, size.y);
+            }
         }
     }
 

@@ -28,7 +28,7 @@ public static class Util
         {
             // Scene3D.quanjing hides WorldRoot before SceneEntity is first looked up
             int slash = path.IndexOf('/');
-            GameObject root = slash < 0 ? null : path.StartsWith("UIRoot/") ? UIRootObject : MainRootObj;
+            GameObject root = slash < 0 ? null : path.StartsWith("UIRoot/") ? UIRootObject : path.StartsWith("EntityRoot/") ? EntityRoot : MainRootObj;
             Transform t = null == root ? null : root.transform.Find(path.Substring(slash + 1));
             cached = null != t ? t.gameObject : GameObject.Find(path);
         }
@@ -67,17 +67,17 @@ public static class Util
 
     public static GameObject EntityRoot
     {
-        get { return Find(ref ms_entityRoot, "WorldRoot/EntityRoot"); }
+        get { return Find(ref ms_entityRoot, "EntityRoot"); }
     }
 
     public static GameObject EntityProductRoot
     {
-        get { return Find(ref ms_entityProductRoot, "WorldRoot/EntityRoot/Product"); }
+        get { return Find(ref ms_entityProductRoot, "EntityRoot/Product"); }
     }
 
     public static GameObject EntityCameraObject
     {
-        get { return Find(ref ms_entityCameraObject, "WorldRoot/EntityRoot/EntityCamera"); }
+        get { return Find(ref ms_entityCameraObject, "EntityRoot/EntityCamera"); }
     }
 
     public static GameObject SpecialCameraObj
