@@ -86,17 +86,24 @@ namespace BestHTTP
             _headers.Add(new KeyValuePair<string, string>(name, value));
         }
 
-        // Starts the request; its callback is posted to the frame loop when it ends.
+        // Starts the request; its callback is posted to the frame loop when it ends (unless the engine was reset meanwhile).
         public void Send()
         {
             State = HTTPRequestStates.Processing;
             Exception = null;
             HttpClient client = HTTPManager.Client;
             HttpRequestMessage message = BuildMessage();
+            int run = EngineLoop.Run;
             Task.Run(async () =>
             {
                 Outcome outcome = await Perform(client, message);
-                EngineLoop.Post(() => Finish(outcome));
+                EngineLoop.Post(() =>
+                {
+                    if (run == EngineLoop.Run)
+                    {
+                        Finish(outcome);
+                    }
+                });
             });
         }
 

@@ -13,6 +13,9 @@ namespace UnityEngine
         // The thread that runs the frames (the last to Reset or Step): the scene is walked and changed on it only.
         static int s_MainThread = Environment.CurrentManagedThreadId;
 
+        // Counted up by each Reset (a test host's fresh engine): a request still in flight from an earlier run ends in none.
+        public static int Run { get; private set; }
+
         // Set by Application.Quit; the Player stops when it sees it.
         public static bool QuitRequested
         {
@@ -175,6 +178,7 @@ namespace UnityEngine
             {
                 s_Posted.Clear();
             }
+            Run++;
             Coroutines.Clear();
             Time.s_Time = 0f;
             Time.s_DeltaTime = 0f;
