@@ -181,8 +181,18 @@ namespace Tests.Screens
         [Fact]
         public void F3_NetworkLossAndReturnAreShownAsTips()
         {
-            using (Stage s = new Stage())
+            using (Stage s = new Stage(true, false))
             {
+                // The start asks for these two lists; while one is in flight the bridge sends no second one, so the server
+                // stops only once both are answered.
+                int answered = 0;
+                OnGetRoomStyleListReturn rooms = (a, b, c, d) => answered++;
+                OnGetDesignStyleListReturn styles = (a, b, c, d) => answered++;
+                TbServerBridge._onGetRoomStyleListReturn += rooms;
+                TbServerBridge._onGetDesignStyleListReturn += styles;
+                Assert.True(s.Until(() => answered == 2));
+                TbServerBridge._onGetRoomStyleListReturn -= rooms;
+                TbServerBridge._onGetDesignStyleListReturn -= styles;
                 App app = new App(s);
                 s.Host.Server.Stop();
                 s.Bridge.Tb_GetRoomTypeList();
