@@ -103,7 +103,7 @@ public static partial class Program
         return words;
     }
 
-    // roots: the scene roots that Util looks up by path, with their scripts (EntityManager on its own root, WorldRootController on WorldRoot).
+    // roots: the scene roots that Util looks up by path, with their scripts (EntityManager on EntityRoot, WorldRootController on WorldRoot).
     static void Verb_roots(string args)
     {
         GameObject camera = Place("WorldRoot/Player/Camera");
@@ -116,7 +116,7 @@ public static partial class Program
         Place("WorldRoot/SpecialCamera");
         Place("WorldRoot/TranController");
         Place("UIRoot/UICamera").AddComponent<Camera>();
-        Place("EntityManager").AddComponent<EntityManager>();
+        Place("EntityRoot").AddComponent<EntityManager>();
         Place("WorldRoot").AddComponent<WorldRootController>();
         Console.WriteLine("[player] scene roots placed");
     }

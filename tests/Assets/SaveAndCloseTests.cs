@@ -59,7 +59,7 @@ namespace Tests.Assets
                 w.Open("31", Start3DSceneOption.Start_DesignSet, "101", "104");
                 TbProduct_Rep_Obj stray = World.Manager.AskToAdd_NewProduct("105", 9, 0, Vector3.zero, Vector3.zero, true);
                 w.Until(() => stray.Pb_IsMainGameObjectLoaded, "a product left at the origin");
-                World.Product("104").P_MainAssetObject.transform.position = new Vector3(1.5f, 0, 0.5f);
+                World.Product("104").P_MainAssetObject.transform.position = new Vector3(1.5f, 0, 0);
                 List<bool> results = new List<bool>();
                 bool preSave = false;
                 TbAssetsManager._on_AssetsManager_SaveDesignSetData_PreSave += m => preSave = true;
@@ -96,7 +96,7 @@ namespace Tests.Assets
                 w.Open("31", Start3DSceneOption.Start_DesignSet, "101", "104");
                 MeshRenderer wall = GameObject.Find("house_501/Rooms/Living/Wall").GetComponent<MeshRenderer>();
                 w.Until(() => wall.sharedMaterial.name == "mat_cream_paint", "the saved wall paint, reopened");
-                Assert.Equal(new Vector3(1.5f, 0, 0.5f), World.Product("104").P_MainAssetObject.transform.position);
+                Assert.Equal(new Vector3(1.5f, 0, 0), World.Product("104").P_MainAssetObject.transform.position);
             }
         }
 

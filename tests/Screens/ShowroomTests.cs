@@ -60,6 +60,28 @@ namespace Tests.Screens
             }
         }
 
+        // Before any design loads (WorldRoot still hidden) the back button closes a show and the next show opens; a design then
+        // loads with the entity root (and its EntityManager, as `roots` places it) kept.
+        [Fact]
+        public void F24_H7_BackBeforeADesignLoadsClosesTheShowAndTheEntityRootOutlivesTheLoad()
+        {
+            using (Stage s = new Stage(false, true, "roots", "scene3d", "native_scene"))
+            {
+                Transform shown = Util.EntityProductRoot.transform;
+                s.Bridge.TbCommand_To_IndieShowProduct(ProductShowOption.FromProductId, null, "110");
+                Assert.True(s.Until(() => shown.childCount == 1));
+                Stage.Click(Show(""), "SingleViewBackBtn");
+                Assert.False(Show("").gameObject.activeSelf);
+                Assert.True(JhShowProInfoManager.Me.transform.Find("start").gameObject.activeSelf);
+                s.Bridge.TbCommand_To_IndieShowProduct(ProductShowOption.FromProductId, null, "106");
+                Assert.True(s.Until(() => shown.childCount == 1 && shown.GetChild(0).name == "bed_double(Clone)"));
+
+                s.Open("33", Start3DSceneOption.Start_DesignSet, "105");
+                Assert.Same(Util.EntityRoot, EntityManager.Me.gameObject);
+                Assert.Equal(new Vector3(0, 0, 3), GameObject.Find("tv_cabinet(Clone)").transform.position);
+            }
+        }
+
         [Fact]
         public void F25_ShowroomButtonsOpenTheDetailPageAddToCartAndFavourite()
         {

@@ -1,4 +1,4 @@
-// The app's MonoBehaviour singleton base: Instance is the component of type T in the scene (the one that woke first).
+// The app's MonoBehaviour singleton base: Instance is the component of type T in the scene (the one that woke first, an active one, else a hidden one).
 using UnityEngine;
 
 namespace com.welvilin
@@ -14,6 +14,12 @@ namespace com.welvilin
                 if (null == ms_instance)
                 {
                     ms_instance = FindObjectOfType<T>();
+                }
+                if (null == ms_instance)
+                {
+                    // one that woke under a root that has been hidden since
+                    T[] all = Resources.FindObjectsOfTypeAll<T>();
+                    ms_instance = all.Length > 0 ? all[0] : null;
                 }
                 return ms_instance;
             }

@@ -371,14 +371,14 @@ namespace UnityEngine
             return list.ToArray();
         }
 
-        internal static Object[] FindObjects(Type type, bool firstOnly)
+        internal static Object[] FindObjects(Type type, bool firstOnly, bool activeOnly = true)
         {
             List<Object> list = new List<Object>();
             if (!OnMainThread("FindObjectOfType"))
             {
                 return list.ToArray();
             }
-            foreach (Transform t in Walk(true))
+            foreach (Transform t in Walk(activeOnly))
             {
                 if (type.IsInstanceOfType(t.m_GameObject))
                 {

@@ -335,6 +335,15 @@ namespace UnityEngine
             return Load(path, typeof(T)) as T;
         }
 
+        // The scene's objects of that type, inactive ones too (loaded assets are not listed).
+        public static T[] FindObjectsOfTypeAll<T>() where T : Object
+        {
+            Object[] found = EngineLoop.FindObjects(typeof(T), false, false);
+            T[] result = new T[found.Length];
+            Array.Copy(found, result, found.Length);
+            return result;
+        }
+
         internal static void Reset()
         {
             s_Loaded.Clear();

@@ -1668,7 +1668,7 @@ public static class UtilToolFunction
             {
                 if (null != p.P_MainAssetObject)
                 {
-                    if (p.P_MainAssetObject.transform.position.x == 0 || p.P_MainAssetObject.transform.position.z == 0)
+                    if (p.P_MainAssetObject.transform.position.x == 0 && p.P_MainAssetObject.transform.position.z == 0)
                     {
                         if (Quaternion.identity == p.P_MainAssetObject.transform.rotation)
                         {
