@@ -129,6 +129,7 @@ public class WallSelectController : MonoBehaviour
         if (catIdInt <= 0)
         {
             ApplicationUiTool.Singleton.ShowTip("被选中的target没有按正确的命名标准，请检查命名前是否追加类型ID");
+            currentTargetDate = null;
             return;
         }
 
@@ -385,6 +386,8 @@ public class WallSelectController : MonoBehaviour
         }else
         {
             ApplicationUiTool.Singleton.ShowTip("网络异常，稍后再试");
+            abDateWatingRes = false;
+            if (designload == 0) ApplicationUiTool.Singleton.ClossLoadingStatu();
             if (on_complete_callback != null) on_complete_callback();
             return;
         }
@@ -405,6 +408,7 @@ public class WallSelectController : MonoBehaviour
                     {
                         if (need_load_wall_id_list != null) need_load_wall_id_list = null;
                         if (on_complete_callback != null) on_complete_callback();
+                        return;
                     }
                 }
                 else
