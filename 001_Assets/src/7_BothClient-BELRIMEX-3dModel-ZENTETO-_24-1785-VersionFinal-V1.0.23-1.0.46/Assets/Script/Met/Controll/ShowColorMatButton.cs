@@ -37,7 +37,15 @@ public class ShowColorMatButton : MonoBehaviour, IPointerClickHandler
                 }
                 break;
             case Scene3D.OnState.Curtain:
-                CurtainSelectController.Singleton.OnMaterialBtnClick(MainLogic.Instance.Mat_Data[GridAndLoopOnAB.Instance.getRealIndex((Vector2)transform.localPosition)]);
+                int curtainIndex = GridAndLoopOnAB.Instance.getRealIndex((Vector2)transform.localPosition);
+                if (curtainIndex < MainLogic.Instance.Mat_Data.Count)
+                {
+                    CurtainSelectController.Singleton.OnMaterialBtnClick(MainLogic.Instance.Mat_Data[curtainIndex]);
+                }
+                else
+                {
+                    Debug.LogError("数组超出返回，忽略！");
+                }
                 break;
             default:
                 break;
