@@ -266,7 +266,7 @@ namespace Oblavel.HomeBarNative {
 			//Parse First
 			JSONNode rootNode = JSONNode.Parse (callback);
 			string serverIp = rootNode ["server_ip"].Value;
-			Debug.LogError("收到json="+callback);
+			Debug.LogError("收到json");
 			if (!string.IsNullOrEmpty (serverIp)) {
 				TbServerBridge.Singleton.Set_ServerIp (serverIp);
 			} else {
@@ -296,7 +296,7 @@ namespace Oblavel.HomeBarNative {
 			if (tmpId != null) {
 				id = tmpId.Value;
 			}
-			Debug.LogError("FUCK   CallBack:   "+callback);
+			Debug.LogError("FUCK   CallBack:   "+cmd);
 			bool needGuide=paramJson["needGuide"].AsBool;
 			MainLogic.Instance.vipId = paramJson ["vipId"].Value;
 			JhShowProInfoManager.Me.IsVIP = false;
