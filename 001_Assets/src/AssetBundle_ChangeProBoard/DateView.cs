@@ -67,6 +67,7 @@ public class DateView : MonoBehaviour {
         if (whichTarget == null || repObj_Scene == null)
         {
             Debug.Log("物体为空");
+            return;
         }
         TbAssetBundle_Data_Obj_Group datas= TbAssetsManager.Singleton.AskToTry_GetDependBundle_ForTarget_InScene(whichTarget);
         foreach (var data in datas.P_AllBundleDatas)
