@@ -106,6 +106,7 @@ public class CombineInForce : MonoBehaviour
 
     void OnTriggerEnter(Collider coll)
     {
+        if (combine_data == null) { return; }
         if (coll.gameObject.layer == LayerMask.NameToLayer("Wall"))
         {
             if (coll.name == "qiang" || coll.name == "QIANG") { return; }
