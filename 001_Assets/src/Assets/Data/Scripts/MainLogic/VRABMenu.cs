@@ -172,7 +172,7 @@ public class VRABMenu : MonoBehaviour
     //一级按钮的回调
     public void VRABMainButtonClick(GameObject button)
     {
-        int index = int.Parse(button.name.Split('_')[1].ToString());
+        int index = int.Parse(button.name.Substring(button.name.LastIndexOf('_') + 1));
         string rootid=button.name.Split('-')[0];
 
         for (int i = 0; i < SaveData.Button_DataVRAB.Count; i++)
@@ -197,7 +197,7 @@ public class VRABMenu : MonoBehaviour
     //二级按钮的回调
     public void VRABTwoButtonClick(GameObject button)
     {
-        int index = int.Parse(button.name.Split('_')[1].ToString());
+        int index = int.Parse(button.name.Substring(button.name.LastIndexOf('_') + 1));
         string childid = button.name.Split('-')[0];
 
         VRABList.Clear();
