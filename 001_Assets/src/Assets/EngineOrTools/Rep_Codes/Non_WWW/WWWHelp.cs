@@ -60,8 +60,10 @@ public class WWWHelp : SingletonSpawningMonoBehaviour<WWWHelp>
 			HttpWebRequest webRequest = (HttpWebRequest)WebRequest.CreateDefault(new Uri(webResourceAddress));   
 			webRequest.Method = "HEAD";   
 			webRequest.Timeout = 1000;
-			HttpWebResponse response = (HttpWebResponse)webRequest.GetResponse();
-			return response.StatusCode == HttpStatusCode.OK;
+			using (HttpWebResponse response = (HttpWebResponse)webRequest.GetResponse())
+			{
+				return response.StatusCode == HttpStatusCode.OK;
+			}
 		}
 		catch (WebException)
 		{
@@ -377,7 +379,7 @@ public class WWWHelp : SingletonSpawningMonoBehaviour<WWWHelp>
 			{
 				if (www2 != null && www2.loadingType == AssetType.GameObj)
 				{
-					www2.DisposeAll();
+					www2.DisposeAllWWW();
 					temp.Add(www2);
 				}
 			}
@@ -454,6 +456,10 @@ public class WWWHelp : SingletonSpawningMonoBehaviour<WWWHelp>
 	private IEnumerator _DestoryWWW(WWW2 value, Action callBack = null)
 	{
 		float time = Time.realtimeSinceStartup;
+		while (dispoing)
+		{
+			yield return null;
+		}
 		dispoing = true;
 
 		List<WWW2> temp = new List<WWW2>();
