@@ -139,7 +139,7 @@ public class IntelligenceLayout : MonoBehaviour
         }
         if (Vector3.Distance(playerPos, look_at_camera) > 4.5f)
         {
-            Vector3 hight_point = Vector3.MoveTowards(look_at_camera, playerPos - look_at_camera, 2.8f);
+            Vector3 hight_point = Vector3.MoveTowards(look_at_camera, playerPos, 2.8f);
             if (Physics.Raycast(new Ray(hight_point, Vector3.down), out hit, 5.0f, 1 << LayerMask.NameToLayer("Floor")))
             {
                 playerPos = hit.point;
@@ -356,7 +356,7 @@ public class IntelligenceLayout : MonoBehaviour
         for (int i = 0; i < p_marker_list.Count; i++)
         {
             Vector3 dirper = p_marker_list[i].marker_scripts.transform.position - Util.MainCamera.transform.position;
-            float fieldAngle = Vector3.Dot(targetdir, dirper);
+            float fieldAngle = Vector3.Dot(targetdir, dirper.normalized);
             if (fieldAngle >= Mathf.Cos(fovLimit * Mathf.Deg2Rad))
             {
                 visual_list.Add(p_marker_list[i]);
@@ -1278,7 +1278,7 @@ public class IntelligenceLayout : MonoBehaviour
         if (channel == 0 || channel == 1)
         {
             string to_tag = UtilToolFunction.channel_to_tag(channel);
-            string from_tag = UtilToolFunction.channel_to_tag(channel);
+            string from_tag = UtilToolFunction.channel_to_tag(1 - channel);
             foreach (FloorTapMe item in floor_)
             {
                 try
@@ -1317,7 +1317,7 @@ public class IntelligenceLayout : MonoBehaviour
         if (channel == 0 || channel == 1)
         {
             string to_tag = UtilToolFunction.channel_to_tag(channel);
-            string from_tag = UtilToolFunction.channel_to_tag(channel);
+            string from_tag = UtilToolFunction.channel_to_tag(1 - channel);
             foreach (WallTapMe item in wall_)
             {
                 try
@@ -1411,7 +1411,7 @@ public class IntelligenceLayout : MonoBehaviour
         {
             if (wall_group_list.Count > i)
             {
-                map_material.Add(new KeyValuePair<GameObject, string>(wall_group_list[i].gameObject, in_channel_theme_wall[0].Dep_Bundle_Id));
+                map_material.Add(new KeyValuePair<GameObject, string>(wall_group_list[i].gameObject, in_channel_theme_wall[i].Dep_Bundle_Id));
             }
         }
         WallSelectController.Singleton.ChangeMaterialList(map_material, callback);
@@ -1593,7 +1593,7 @@ public class IntelligenceLayout : MonoBehaviour
             List<OneKeyLayoutSaveData> list_result = marker_list[space_id];
             List<SaveOneKeyLayout.SaveMainProduct> unspacename = SearchWhichSpaceIDThemeProduct(arr_theme_products, space_id);
             string output = string.Empty;
-            for (int i = 0; i < unspacename.Count; i++)
+            for (int i = 0; unspacename != null && i < unspacename.Count; i++)
             {
                 if (unspacename[i].cat_id == 0)
                 {
