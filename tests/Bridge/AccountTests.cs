@@ -29,7 +29,7 @@ namespace Tests.Bridge
                     bridge.Set_SessionId("0000");
                     host.Frames(900);
                     Assert.True(host.Until(() => expired != null));
-                    Assert.EndsWith("0000", expired);
+                    Assert.Equal("session 过期！", expired);
                 }
                 finally
                 {

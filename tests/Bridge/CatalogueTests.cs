@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using Oblavel;
 using SimpleJSON;
 using UnityEngine;
@@ -201,6 +202,18 @@ namespace Tests.Bridge
                 Assert.Equal(new[] { "2", "2999.00", "Pudong" }, new[] { info.OrderStatus, info.OrderMoneyAmount, info.City });
                 TbGoodsToList[] related = (TbGoodsToList[])Kit.Call(host, "_onGetGoodsToList", () => bridge.Tb_GetGoodsToList("101"))[3];
                 Assert.Equal(new[] { "Oak & Co", "Nordic Home" }, Array.ConvertAll(related, r => r.P_GoodsSuppliersName));
+
+                // A second order while the first is on its way is not sent.
+                List<string> acts = new List<string>();
+                host.Server.Log = line => { lock (acts) acts.Add(line); };
+                using (Catch order = new Catch("_onAddToOrder"))
+                {
+                    bridge.Tb_AddToOrder(true, "102");
+                    bridge.Tb_AddToOrder(true, "102");
+                    Assert.True(host.Until(() => order.Count > 0));
+                    Kit.Call(host, "_onGetUserOrderList", () => bridge.Tb_GetUserOrderList(OrderStatus.PendingPayment));
+                    lock (acts) Assert.Single(acts, a => a.Contains(" add_order "));
+                }
             }
         }
     }

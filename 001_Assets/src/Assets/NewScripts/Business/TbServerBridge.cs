@@ -160,6 +160,7 @@ namespace Oblavel
             new HTTPRequest(new Uri(url), HTTPMethods.Get,
                     (HTTPRequest req, HTTPResponse res) =>
                     {
+                        _AddToOrder_InP = false;
                         if (res != null && res.IsSuccess)
                         {
                             string result = res.DataAsText;
@@ -211,7 +212,7 @@ namespace Oblavel
                         }
                         else
                         {
-                            string failStr = "add_order : " + req.Exception.Message;
+                            string failStr = "add_order : " + (req.Exception != null ? req.Exception.Message : (res != null ? res.StatusCode.ToString() : req.State.ToString()));
                             _onAddToOrder(
                                 RequestState.WebRequestError, TbAbsoluteData.ErrType.Ignored,
                                 failStr,
@@ -220,8 +221,6 @@ namespace Oblavel
 
                     })
                 .Send();
-
-            _AddToOrder_InP = false;
         }
 
         /// <param name="orderNameOrNum">订单号或单子名</param>
@@ -250,6 +249,7 @@ namespace Oblavel
             byte[] bytes = Encoding.UTF8.GetBytes(post_body.ToString().ToCharArray());
             var request = new HTTPRequest(new Uri(url), HTTPMethods.Post, (req, res) =>
                 {
+                    _ConfirmOrder_InP = false;
                     if (res != null && res.IsSuccess)
                     {
                         string json = res.DataAsText;
@@ -292,7 +292,7 @@ namespace Oblavel
                     }
                     else
                     {
-                        string jsonStr = "Confirm_order : " + req.Exception.Message;
+                        string jsonStr = "Confirm_order : " + (req.Exception != null ? req.Exception.Message : (res != null ? res.StatusCode.ToString() : req.State.ToString()));
                         _onConfirmOrderCompleted(
                             RequestState.WebRequestError, TbAbsoluteData.ErrType.Ignored
                             , jsonStr
@@ -303,8 +303,6 @@ namespace Oblavel
                 request.SetHeader(header.Key, header.Value);
             request.RawData = bytes;
             request.Send();
-
-            _ConfirmOrder_InP = false;
         }
 
         private void IGetUserOrderInfo(string orderSerialNumber)
@@ -323,6 +321,7 @@ namespace Oblavel
 
             new HTTPRequest(new Uri(url), HTTPMethods.Get, (req, res) =>
                     {
+                        _GetUserOrderInfo_InP = false;
                         if (res != null && res.IsSuccess)
                         {
                             string result = res.DataAsText;
@@ -425,7 +424,7 @@ namespace Oblavel
                         }
                         else
                         {
-                            string failStr = "order_info : " + req.Exception.Message;
+                            string failStr = "order_info : " + (req.Exception != null ? req.Exception.Message : (res != null ? res.StatusCode.ToString() : req.State.ToString()));
                             _onGetUserOrderInfo(
                                     RequestState.WebRequestError, TbAbsoluteData.ErrType.Ignored,
                                     failStr,
@@ -433,9 +432,6 @@ namespace Oblavel
                         }
                     })
                     .Send();
-
-
-            _GetUserOrderInfo_InP = false;
         }
 
         private void IAccountInfo()
@@ -454,6 +450,7 @@ namespace Oblavel
             new HTTPRequest(new Uri(url), HTTPMethods.Get,
                 (req, res) =>
                 {
+                    _AccountInfo_InP = false;
                     if (res != null && res.IsSuccess)
                     {
                         string json = res.DataAsText;
@@ -499,7 +496,7 @@ namespace Oblavel
                     }
                     else
                     {
-                        string jsonStr = "account : " + req.Exception.Message;
+                        string jsonStr = "account : " + (req.Exception != null ? req.Exception.Message : (res != null ? res.StatusCode.ToString() : req.State.ToString()));
                         _onAccountInfoReturn(
                             RequestState.WebRequestError, TbAbsoluteData.ErrType.Ignored
                             , jsonStr
@@ -507,8 +504,6 @@ namespace Oblavel
                     }
                 })
                 .Send();
-
-            _AccountInfo_InP = false;
         }
 
         private void IPayLog()
@@ -526,6 +521,7 @@ namespace Oblavel
             new HTTPRequest(new Uri(url), HTTPMethods.Get,
                 (req, res) =>
                 {
+                    _PayLog_InP = false;
                     if (res != null && res.IsSuccess)
                     {
                         string json = res.DataAsText;
@@ -565,7 +561,7 @@ namespace Oblavel
                     }
                     else
                     {
-                        string jsonStr = "pay_log : " + req.Exception.Message;
+                        string jsonStr = "pay_log : " + (req.Exception != null ? req.Exception.Message : (res != null ? res.StatusCode.ToString() : req.State.ToString()));
                         _onPayLogReturn(
                             RequestState.WebRequestError, TbAbsoluteData.ErrType.Ignored
                             , jsonStr
@@ -573,8 +569,6 @@ namespace Oblavel
                     }
                 })
                 .Send();
-
-            _PayLog_InP = false;
         }
 
         private void IGetDesignWorks(
@@ -660,12 +654,11 @@ namespace Oblavel
             Debug.Log(url);
             new HTTPRequest(new Uri(url), HTTPMethods.Get, (req, res) =>
             {
+                _GetDesignWorks_InP = false;
                 Handle_GetDesignWorks_WWWreturn(res, "works_list");
 
             })
             .Send();
-
-            _GetDesignWorks_InP = false;
         }
 
         private void IGetDesignWorks_WantNext(bool isWantNext)
@@ -687,11 +680,10 @@ namespace Oblavel
 
             new HTTPRequest(new Uri(url), HTTPMethods.Get, (req, res) =>
                 {
+                    _GetDesignWorks_InP = false;
                     Handle_GetDesignWorks_WWWreturn(res, "works_list");
                 })
                 .Send();
-
-            _GetDesignWorks_InP = false;
         }
         public void relogin(Action callback)
         {
@@ -869,11 +861,10 @@ namespace Oblavel
             new HTTPRequest(new Uri(url), HTTPMethods.Get,
                 (req, res) =>
                 {
+                    _MyDesignWorks_InP = false;
                     Handle_GetMyDesignWorks_WWWreturn(res, "my_works_list", option, identifier);
                 })
                     .Send();
-
-            _MyDesignWorks_InP = false;
         }
 
         private void IGetMyDesignWorks_WantNext(bool isWantNext, ShowMyWorkOption option, string identifier = null)
@@ -896,11 +887,10 @@ namespace Oblavel
             new HTTPRequest(new Uri(url), HTTPMethods.Get,
                 (req, res) =>
                 {
+                    _MyDesignWorks_InP = false;
                     Handle_GetMyDesignWorks_WWWreturn(res, "my_works_list", option, identifier);
                 })
                 .Send();
-
-            _MyDesignWorks_InP = false;
         }
 
         private void Handle_GetMyDesignWorks_WWWreturn(HTTPResponse res, string apiStr, ShowMyWorkOption option, string identifier = null)
