@@ -144,7 +144,7 @@ public class PlayerAutoControl : MonoBehaviour {
 		}
 		//overmove
 		if (TSingleton<FingerManager>.Me.IsShouldRemoveFingerId("JoystickRight") ||
-		    Vector3.Distance(Util.PlayerRoot.transform.position, _Dest) < 0.1f)
+		    Vector3.ProjectOnPlane(_Dest - Util.PlayerRoot.transform.position, Vector3.up).magnitude < 0.1f)
 		{
 			StopAutoPlayerAutoMove();
 			DeleteQuadForDirection();
