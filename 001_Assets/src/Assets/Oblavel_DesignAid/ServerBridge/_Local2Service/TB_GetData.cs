@@ -74,7 +74,7 @@ namespace Oblavel
                 }
                 else
                 {
-                    string message = "room_types_list : " + req.Exception.Message;
+                    string message = "room_types_list : " + (req.Exception != null ? req.Exception.Message : req.State.ToString());
                     _onGetRoomStyleListReturn.Invoke(RequestState.WebRequestError, TbAbsoluteData.ErrType.Ignored, message, null);
                 }
             });
@@ -560,7 +560,7 @@ namespace Oblavel
                 }
                 else
                 {
-                    string message = "add_collected_work : " + req.Exception.Message;
+                    string message = "add_collected_work : " + (req.Exception != null ? req.Exception.Message : req.State.ToString());
                     _onAddFavourDesign.Invoke(RequestState.WebRequestError, TbAbsoluteData.ErrType.Ignored, message, AddFavourResult.Unknown);
                 }
             });
