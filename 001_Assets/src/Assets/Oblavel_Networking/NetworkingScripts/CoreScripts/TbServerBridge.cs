@@ -375,6 +375,12 @@ namespace Oblavel
                     }
 
                 }
+                else
+                {
+                    Debug.LogError("get_new_goods : " + (req.Exception != null ? req.Exception.Message : "request failed"));
+                    if (callback != null)
+                        callback(null, tbpb);
+                }
             }
             );
             request.Send();
