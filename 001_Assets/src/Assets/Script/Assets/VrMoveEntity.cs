@@ -129,12 +129,13 @@ public class VrMoveEntity : MonoBehaviour
                     dirList.Add(-rayObject.transform.up);
                 }
 
+                RaycastHit testHit;
                 for (int i = 0; i < dirList.Count; i++)
                 {
                     ray.origin = rayTestHitPoint;
                     ray.direction = -dirList[i];
-                    if (Physics.Raycast(ray, out hit, 0.1f,
-                        (1 << rayObject.layer)) && hit.collider.gameObject == rayObject)
+                    if (Physics.Raycast(ray, out testHit, 0.1f,
+                        (1 << rayObject.layer)) && testHit.collider.gameObject == rayObject)
                     {
                         rayObjectForward = dirList[i];
                         return dirList[i];
