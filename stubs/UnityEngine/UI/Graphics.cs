@@ -28,6 +28,12 @@ namespace UnityEngine.UI
     public class Text : MaskableGraphic
     {
         public string text { get; set; } = "";
+
+        // No glyphs are laid out here, so the text asks for no width.
+        public float preferredWidth
+        {
+            get { return 0f; }
+        }
     }
 
     public class Image : MaskableGraphic

@@ -68,7 +68,7 @@ public class OnTextContentChangeEvent : MonoBehaviour {
             textRe.sizeDelta=new Vector2(widthLimit,textRe.sizeDelta.y);
             textRe.GetComponent<ContentSizeFitter>().horizontalFit=ContentSizeFitter.FitMode.Unconstrained;
         }
-        else
+        else if (text.preferredWidth <= widthLimit)
         { 
            textRe.GetComponent<ContentSizeFitter>().horizontalFit=ContentSizeFitter.FitMode.PreferredSize;
         }
