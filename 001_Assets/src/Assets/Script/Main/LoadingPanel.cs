@@ -59,6 +59,7 @@ public class LoadingPanel : PanelBase
     public bool DownloadAndLoad_Products_InChannel=false;
 
     private int count=0, sum=0, timeout_count=0;
+    private int imgIndex = 0;
     private GameObject download;
     private float loadingProgress;
     private Vector3 newPosition;
@@ -366,6 +367,7 @@ public class LoadingPanel : PanelBase
         }
         visible = true;
         count = 0;
+        imgIndex = 0;
         this.gameObject.transform.SetAsLastSibling();
         TSingletonX<UtilGlobalTimer>.Me.AddTimer(_timeDamp, ChangeSprite);
     }
@@ -398,12 +400,12 @@ public class LoadingPanel : PanelBase
     /// </summary>
     private void ChangeSprite()
     {
-        if (imgs[count].activeSelf)
+        if (imgs[imgIndex].activeSelf)
         {
-            imgs[count].SetActive(false);
-            count++;
-            count %= 12;
-            imgs[count].SetActive(true);
+            imgs[imgIndex].SetActive(false);
+            imgIndex++;
+            imgIndex %= 12;
+            imgs[imgIndex].SetActive(true);
         }
     }
 
@@ -1223,7 +1225,7 @@ public class LoadingPanel : PanelBase
                 if (default_list.Count==0)
                 {
                     TbTransInfo_InChannel transInfo = TbAssetsManager.Singleton.AskToGet_PlayerTransInfo(UtilParam.Me.channel);
-                    Debug.LogErrorFormat("AskToGet_PlayerTransInfo,{0}", transInfo.Pos.ToString());
+                    Debug.LogErrorFormat("AskToGet_PlayerTransInfo,{0}", transInfo != null ? transInfo.Pos.ToString() : "null");
                     if (transInfo != null)
                     {
                         CharacterController controller = Util.PlayerRoot.GetComponent<CharacterController>();
@@ -1292,7 +1294,7 @@ public class LoadingPanel : PanelBase
             {
                 //从交换大厅内读取check-in到坐标点
                 TbTransInfo_InChannel transInfo = TbAssetsManager.Singleton.AskToGet_PlayerTransInfo(UtilParam.Me.channel);
-                Debug.LogErrorFormat("not men :{0}", transInfo.Pos.ToString());
+                Debug.LogErrorFormat("not men :{0}", transInfo != null ? transInfo.Pos.ToString() : "null");
                 if (transInfo != null)
                 {
                     CharacterController controller = Util.PlayerRoot.GetComponent<CharacterController>();
@@ -2353,6 +2355,10 @@ public class LoadingPanel : PanelBase
                                     find_position = true;
                                     break;
                                 }
+                            }
+                            else
+                            {
+                                break;
                             }
                         }
 
