@@ -180,6 +180,7 @@ public class EditPublishCenterItemUI : MonoBehaviour
                 if (designTypeIdList[i] == itemInfo.DesignType)
                 {
                     styleDropdown.value = i;
+                    OnStyleValueChange(i);
                 }
             }
 
