@@ -403,7 +403,7 @@ static int sigh = 1;
     }
     public float Design_send_process()
     {
-        return loadmodelname.Count / modeli;
+        return loadmodelname.Count > 0 ? (float)modeli / loadmodelname.Count : 0f;
     }
     public void  Design_Display(float times)
     {
@@ -586,6 +586,10 @@ static int sigh = 1;
     public Point_door[] find_doors_point()
     {
         GameObject men = GameObject.Find("men");
+        if (men == null)
+        {
+            return new Point_door[0];
+        }
         if (men.transform.parent != null && men.transform.parent.name.ToString() == "men")
         {
             men = men.transform.parent.gameObject;
@@ -618,6 +622,7 @@ static int sigh = 1;
         GameObject[] objcubes = new GameObject[100];
         GameObject mycubes = new GameObject();
         mycubes.name = "mycubes";
+        houseobjcubei = 0;
 
         string posstr = string.Empty;
         Ray rays = new Ray(Util.PlayerRoot.transform.position + new Vector3(0, 1, 0), new Vector3(0, -1, 0));
@@ -841,7 +846,7 @@ static int sigh = 1;
             float lasty = -100;
             for (int i = 0; i <= cubesi; i++)//合成cube
             {
-                if (cubes[i].x != -9999 && cubes[i].y != -9999 && Mathf.Abs(transformscale[i].x) > 0.3f && Mathf.Abs(transformscale[i].z) > 0.3f)
+                if (cubes[i].x != -9999 && cubes[i].y != -9999 && Mathf.Abs(transformscale[i].x) > 0.3f && Mathf.Abs(transformscale[i].z) > 0.3f && houseobjcubei < objcubes.Length)
                 {
                     objcubes[houseobjcubei] = Instantiate(Resources.Load("Cube")) as GameObject;
                     objcubes[houseobjcubei].name = ss.ToString() + "cube" + i.ToString();
@@ -984,7 +989,7 @@ static int sigh = 1;
     float low = 1;
     float high = 1;
     LayerMask mask = 1 << 10;
-    LayerMask maskfloor = 1 << 10;
+    LayerMask maskfloor = 1 << 11;
     LayerMask maskwindow = 1 << 10;
     LayerMask maskdoor = 1 << 10;
     LayerMask maskwindowandwall = 1 << 10;
