@@ -388,9 +388,11 @@ public class CombineUtil : TSingleton<CombineUtil> {
         baseTag = queue.Dequeue();
         if (baseTag.gameObject != mainObject) {
           rep_obj = TSingleton<CombineUtil>.Me.Object_to_Rep(baseTag.gameObject);
-          cpd = TSingleton<CombineUtil>.Me.Object_to_Data(rep_obj);
-          cpd.origin_param(baseTag.gameObject);
-          t_combine_data.AddProductToCombine(rep_obj, false);
+          cpd = rep_obj != null ? TSingleton<CombineUtil>.Me.Object_to_Data(rep_obj) : null;
+          if (cpd != null) {
+            cpd.origin_param(baseTag.gameObject);
+            t_combine_data.AddProductToCombine(rep_obj, false);
+          }
         }
         foreach (var item in baseTag.attached) {
           BaseTag tag = item.GetComponent<BaseTag>();
