@@ -216,6 +216,7 @@ public class EditorTool : MonoBehaviour
             if (GetCommentList)
             {
                 msgBoxGrid.GetComponent<GridAndLoopOnMsgBox>().maxIndex = CommentList.Count;
+                msgBoxGrid.GetComponent<GridAndLoopOnMsgBox>().onInitializeItem -= OnInitializeItem;
                 msgBoxGrid.GetComponent<GridAndLoopOnMsgBox>().onInitializeItem += OnInitializeItem;
                 msgBoxGrid.GetComponent<GridAndLoopOnMsgBox>().enabled = true;
             }
@@ -251,6 +252,11 @@ public class EditorTool : MonoBehaviour
         {
             string s = CoreUtility.findGameObjectComponentX<InputField>(Scene3D.Me.gameObject, "MsgBox/DownInputField/InputField").text;
             string time = System.DateTime.Now.ToString("yyyy-MM-dd");
+            if (null == EditorTool.Me.MyInfo)
+            {
+                TbServerBridge.Singleton.Tb_GetUserInfo();
+                return;
+            }
             string head = EditorTool.Me.MyInfo.ThumbUrl;
             string name = EditorTool.Me.MyInfo.Name;
             Vector2 vt = new Vector2(200, 200);
@@ -260,6 +266,7 @@ public class EditorTool : MonoBehaviour
             msgBoxGrid.SetActive(CommentList.Count > 0);
             msgBoxGrid.GetComponent<GridAndLoopOnMsgBox>().maxIndex = CommentList.Count;
             msgBoxGrid.GetComponent<GridAndLoopOnMsgBox>().enabled = true;
+            msgBoxGrid.GetComponent<GridAndLoopOnMsgBox>().onInitializeItem -= OnInitializeItem;
             msgBoxGrid.GetComponent<GridAndLoopOnMsgBox>().onInitializeItem += OnInitializeItem;
             msgBoxGrid.GetComponent<RectTransform>().anchoredPosition = new Vector2(-325, 444);
             msgBoxGrid.GetComponent<RectTransform>().sizeDelta = new Vector2(650, 0);
