@@ -319,8 +319,8 @@ public class TbDesignSet_SceneData_Obj
         yield return null;
 
         SingletonSpawningMonoBehaviour<TbAssetsManager>.Singleton.AskTo_ShutDown_AllProducts();
-        DoGeneralClosing();
         DesignSet_ShutDown_Current_EmptyScene();
+        DoGeneralClosing();
         DesignSet_Clear_AllData_InProg = _isInit = false;
     }
 
@@ -955,6 +955,7 @@ public class TbDesignSet_SceneData_Obj
             {
                 Debug.LogWarning("Design Set Scene Data Parsing Data Error:" + e.Message);
                 _isSceneDataReady = false;
+                _Prepare_SceneData_InProg = false;
                 if (_on_DesignSet_PrepareData_Failed != null)
                 {
                     _on_DesignSet_PrepareData_Failed(this);
@@ -971,11 +972,17 @@ public class TbDesignSet_SceneData_Obj
         //添加大厅公用
 	    if(TSingleton<UtilParam>.Me.isHall && _channelToAllProds.Keys.Count > 0)
 	    {
+		    if (!_channelToAllProds.ContainsKey(0))
+			    _channelToAllProds.Add(0, new List<TbProduct_Rep_Obj>());
 		    foreach (int channel in _channelToAllProds.Keys)
 		    {
 			    if(channel == 0)
 				    continue;
-			    _channelToAllProds[0].AddRange(_channelToAllProds[channel]);
+			    foreach (TbProduct_Rep_Obj hallProd in _channelToAllProds[channel])
+			    {
+				    if (!_channelToAllProds[0].Contains(hallProd))
+					    _channelToAllProds[0].Add(hallProd);
+			    }
 		    }
 	    }
     }
@@ -1006,6 +1013,31 @@ public class TbDesignSet_SceneData_Obj
             }
             _playerStartPosDic.Add(channel, new TbTransInfo_InChannel(transNode, channel));
         }
+
+        /****empty scene data****/
+        JSONNode sceneStaticArr = designSetResult["empty_scene"];
+        string sceneId = sceneStaticArr["AB_id"].Value;
+        JSONNode defChannelNode = sceneStaticArr["def_chal"];
+        if (defChannelNode != null)
+        {
+            _designSet_DefaultChannel = defChannelNode.AsInt;
+        }
+
+        string[] bundIds = null;
+        JSONNode bundIdArrNode = sceneStaticArr["default_bunds_id"];
+        if (bundIdArrNode != null && bundIdArrNode.Count > 0)
+        {
+            bundIds = new string[bundIdArrNode.Count];
+            for (int k = 0; k < bundIds.Length; k++)
+            {
+                bundIds[k] = bundIdArrNode[k].Value;
+            }
+        }
+        TbEmptyScene_UseBund_Depend_Obj[] usedBundDepObjs = TbUtils.Get_UseBund_DepObj(sceneStaticArr["used_bunds"]);
+        string[] sceneTransInfoStrArr = TbUtils.Get_TransformInfo_StringArray(sceneStaticArr["AB_trans"]);
+        ResetDefaultReset_EmptyScene();
+        _emptySceneObj = new TbEmptyScene_Rep_Obj(sceneId, loadSceneOnceReady, usedBundDepObjs, bundIds,
+            sceneTransInfoStrArr, PreferedLoadSceneMode);
 
         /****include products 	below****/
         JSONNode incProdsArrNode = designSetResult["included_prod"];
@@ -1078,6 +1110,7 @@ public class TbDesignSet_SceneData_Obj
         _Load_AllProducts_InChannel_InProg = true;
         List<TbProduct_Rep_Obj> tmpProdList = null;
         _prodRep_LoadPool.ProdLoadJob_ClearPool();
+        TbProduct_Rep_Obj._on_TbProduct_Rep_Obj_LoadAssetBundle_Completed -= OnTbProductRepObjLoadAssetCompleted;
         TbProduct_Rep_Obj._on_TbProduct_Rep_Obj_LoadAssetBundle_Completed += OnTbProductRepObjLoadAssetCompleted;
         _curLoadedChannel = channel;
         tmpProdList = _channelToAllProds[_curLoadedChannel];
@@ -1178,6 +1211,7 @@ public class TbDesignSet_SceneData_Obj
         _Load_AllProducts_InChannel_InProg = true;
         List<TbProduct_Rep_Obj> tmpProdList = null;
         _prodRep_LoadPool.ProdLoadJob_ClearPool();
+        TbProduct_Rep_Obj._on_TbProduct_Rep_Obj_LoadAssetBundle_Completed -= OnTbProductRepObjLoadAssetCompleted;
         TbProduct_Rep_Obj._on_TbProduct_Rep_Obj_LoadAssetBundle_Completed += OnTbProductRepObjLoadAssetCompleted;
         _curLoadedChannel = channel;
         tmpProdList = _channelToAllProds[_curLoadedChannel];
