@@ -104,6 +104,7 @@ public class SteamVRController : MonoBehaviour
             parentUI.transform.rotation = Quaternion.identity;
 
             HTCVRUI = parentUI;
+            m_InstVRGameObject.Add(parentUI);
         }
 
         intera = new SteamVRInteface();
@@ -302,6 +303,13 @@ public class SteamVRController : MonoBehaviour
             {
                 intera.FixedUpdate();
             }
+        }
+    }
+
+    void Update()
+    {
+        if (m_htc_running)
+        {
 
             if (null != leftTrackObject)
             {
