@@ -199,7 +199,7 @@ public class MessagePanelManager : MonoBehaviour
     void UpdateMsgMainPanelShow(ChatViewPItemDate chatDate)
     {
         Debug.Log(chatDate.MsgList.Count);
-        if (chatDate == null || chatDate.MsgList.Count == 1)
+        if (chatDate == null || chatDate.MsgList.Count == 1 || chatDate.DesignerDate == null)
             return;
 
         MessageItemUI messageUi;
@@ -279,7 +279,8 @@ public class MessagePanelManager : MonoBehaviour
         else
         {
             ChatViewPItemDate chatDate;
-            if (!this.ChatViewItemDateDic.TryGetValue(messageData.From, out chatDate))
+            chatDate = this.ChatViewItemDateDic.Values.FirstOrDefault(d => d.DesignerDate != null && d.DesignerDate.Name == messageData.From);
+            if (chatDate == null && !this.ChatViewItemDateDic.TryGetValue(messageData.From, out chatDate))
             {
                 chatDate = new ChatViewPItemDate(null, messageData.MessageBody);
                 this.ChatViewItemDateDic.Add(messageData.From, chatDate);
