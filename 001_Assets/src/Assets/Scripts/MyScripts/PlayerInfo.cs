@@ -127,6 +127,14 @@ public class PlayerInfo : MonoBehaviour
         if (TbServerBridge.Singleton.P_UsingUIType == AppUIType.NativeUI)
             return;
         OnPlayerInfoChanged -= OnPlayerInfoChange;
+        TbServerBridge._onGetUserInfoReturn -= TbServerBridge__onGetUserInfoReturn;
+        TbServerBridge._onAccountInfoReturn -= TbServerBridge__onAccountInfoReturn;
+        TbServerBridge._onLogOutCompleted -= TbServerBridge__onLogOutCompleted;
+        TbServerBridge._onEditUserCompleted -= TbServerBridge__onEditUserCompleted;
+    }
+    void OnDestroy()
+    {
+        Destroy();
     }
     private void OnPlayerInfoChange(InfoChangeType infoChangeType)
     {
