@@ -174,6 +174,21 @@ public class EntityIllegal
                         break;
                 }
             }
+            else if (UnityEngine.Physics.Raycast(leftray, out lefthit, 5, 1 << UnityEngine.LayerMask.NameToLayer("Default")))
+            {
+                switch (lefthit.collider.gameObject.tag)
+                {
+                    case "客厅":
+                    case "餐厅":
+                    case "InFloor":
+                    case "入户花园":
+                        startTag2 = "客厅";
+                        break;
+                    default:
+                        startTag2 = lefthit.collider.gameObject.tag;
+                        break;
+                }
+            }
 
             if (startTag2 != startTag)
             {
@@ -202,7 +217,7 @@ public class EntityIllegal
                         if (p != btb)
                         {
                             p.gameObject.transform.localPosition += grot;
-                            p.gameObject.transform.eulerAngles += rot;
+                            p.gameObject.transform.eulerAngles += drot;
                         }
 
                         for(int i = 0; i < p.attached.Count;i++)
@@ -279,7 +294,7 @@ public class EntityIllegal
                                 if (p != btb)
                                 {
                                     p.gameObject.transform.localPosition += grot;
-                                    p.gameObject.transform.eulerAngles += rot;
+                                    p.gameObject.transform.eulerAngles += drot;
                                 }
 
                                 for (int i = 0; i < p.attached.Count; i++)
