@@ -110,6 +110,11 @@ namespace Tests.Screens
                 IndentItemUI pending = wait.GetChild(0).GetComponent<IndentItemUI>();
                 Assert.Equal("104", pending.goodID);
                 Assert.Equal("待付款", Stage.TextOf(pending.transform, "State/Text"));
+                // A look at the paid orders first: checkout takes the selected pending order and passes over the rest.
+                P(app, "PersonalIndentSuperPanel/TopMenuBg/YetButSuperTog").GetComponent<Toggle>().isOn = true;
+                Transform paid = P(app, "PersonalIndentSuperPanel/YetBuySV/Grid");
+                Assert.True(s.Until(() => paid.childCount == 2));
+                P(app, "PersonalIndentSuperPanel/TopMenuBg/WaitBuySuperTog").GetComponent<Toggle>().isOn = true;
                 pending.transform.Find("SelectTog").GetComponent<Toggle>().isOn = true;
 
                 Stage.Click(app.Personal, "PersonalIndentSuperPanel/WaitBuySV/NowBuyBtn");
@@ -123,7 +128,6 @@ namespace Tests.Screens
                 Assert.True(s.Until(() => s.Saw("下单成功")));
 
                 P(app, "PersonalIndentSuperPanel/TopMenuBg/YetButSuperTog").GetComponent<Toggle>().isOn = true;
-                Transform paid = P(app, "PersonalIndentSuperPanel/YetBuySV/Grid");
                 Assert.True(s.Until(() => paid.childCount == 2));
                 Assert.Equal("已付款", Stage.TextOf(paid.GetChild(0), "State/Text"));
                 TbServerBridge._onAddToOrder -= done;

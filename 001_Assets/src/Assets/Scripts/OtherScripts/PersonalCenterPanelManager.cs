@@ -193,6 +193,8 @@ public class PersonalCenterPanelManager : MonoBehaviour
 		TbServerBridge._onGetPriceListReturn -= TbServerBridge__onGetPriceListReturn;
 		TbServerBridge._onGetMyDesignWorks -= TbServerBridge__onGetMyDesignWorks;
 
+		TbUCamObj._onSavePhotoCompleted -= OnSavePhoto;
+		Choose_City.OnGetRegionFinished -= Choose_City_OnGetRegionFinished;
 	}
 
 	#endregion
@@ -858,9 +860,7 @@ public class PersonalCenterPanelManager : MonoBehaviour
 			{
 				if (indent.orderStatus != OrderStatus.PendingPayment || !indent.isSelect)
 				{
-					tbObj.ShowAlertView("未选中需付款的订单");
-					Debug.Log("未选中需付款的订单");
-					return string.Empty;
+					continue;
 				}
 				else
 				{
@@ -869,7 +869,11 @@ public class PersonalCenterPanelManager : MonoBehaviour
 			}
 		}
 
-
+		if (str == string.Empty)
+		{
+			tbObj.ShowAlertView("未选中需付款的订单");
+			Debug.Log("未选中需付款的订单");
+		}
 		return str;
 	}
 	//选择地址 按钮事件
@@ -1364,6 +1368,7 @@ public class PersonalCenterPanelManager : MonoBehaviour
 			}
 			//保存在字典里面
 			indentArrayDic[currentOrderStatus] = productList;
+			IndentItemUIList.RemoveAll(item => item == null || item.orderStatus == currentOrderStatus);
 
 			switch (currentOrderStatus)
 			{
@@ -1417,7 +1422,7 @@ public class PersonalCenterPanelManager : MonoBehaviour
 						{
 							GameObject go = ut.AddChild(refundGridTran.gameObject, indentItemPrefab);
 							IndentItemUI indentItemUI = go.GetComponent<IndentItemUI>();
-							indentItemUI.SetItem(productList[i], OrderStatus.Paid);
+							indentItemUI.SetItem(productList[i], OrderStatus.Refunded);
 							IndentItemUIList.Add(indentItemUI);
 						}
 					}
