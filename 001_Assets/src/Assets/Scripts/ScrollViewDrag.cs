@@ -150,7 +150,7 @@ public class ScrollViewDrag : MonoBehaviour, IDragHandler, IEndDragHandler, IBeg
                   
                     if (TSingleton<UtilParam>.Me.opeAddEntity == AddEntityPattern.IntelligenceOpe)
                     {
-                        string childId = MainLogic.Instance.getChildId(copyImg.transform);
+                        string childId = null != copyImg ? MainLogic.Instance.getChildId(copyImg.transform) : null;
                         int intParse;
                         if (Int32.TryParse(childId, out intParse))
                         {
