@@ -261,6 +261,7 @@ public class ReplaceUIScrollView : com.welvilin.SingletonMonoBehaviour<ReplaceUI
         }
         if (null != WWWHelp.Instance && WWWHelp.Instance.isLoading)
         {
+            if (!force) can_load = true;
             return;
         }
         if(null != TSingletonX<UtilGlobalTimer>.Me)
@@ -722,7 +723,10 @@ public class ReplaceUIScrollView : com.welvilin.SingletonMonoBehaviour<ReplaceUI
                 var thumb_image = CoreUtility.findGameObjectComponent<UnityEngine.UI.Image>(source_image, "Image");
                 thumb_image.sprite = null;
                 thumb_image.sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.zero);
-                sprites[index_item] = thumb_image.sprite;
+                if (index_item < sprites.Length)
+                {
+                    sprites[index_item] = thumb_image.sprite;
+                }
                 listSprit[index_item] = thumb_image.sprite;
                 int range = 50;
                 if (listSprit.ContainsKey(index_item + range))
