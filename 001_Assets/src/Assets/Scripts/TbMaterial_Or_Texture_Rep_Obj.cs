@@ -145,6 +145,7 @@ public class TbMaterial_Or_Texture_Rep_Obj : Tb_Rep_Base
     }
     protected override void SingleLoad()
     {
+        _loadAssetInProg = true;
         base.SingleLoad();
     }
 
@@ -224,15 +225,19 @@ public class TbMaterial_Or_Texture_Rep_Obj : Tb_Rep_Base
 
     public override void onDone(WWW2 www)
     {
+        WWW2 wLoad = _wLoad;
         SetTextureOrMaterial();
+        _loadAssetInProg = false;
         if (_on_TbMat_Or_Tex_Rep_Obj_LoadAsset_Completed != null)
-            _on_TbMat_Or_Tex_Rep_Obj_LoadAsset_Completed(this, false, true);
-        _wLoad._OnStart -= onStart;
-        _wLoad._OnProgress -= onProgress;
-        _wLoad._OnError -= onError;
-        _wLoad._OnRetry -= onRetry;
-        _wLoad._OnTimeout -= onTimeout;
-        _wLoad._OnDone -= onDone;
+            _on_TbMat_Or_Tex_Rep_Obj_LoadAsset_Completed(this, false, _isAssetLoaded);
+        if (null == wLoad)
+            return;
+        wLoad._OnStart -= onStart;
+        wLoad._OnProgress -= onProgress;
+        wLoad._OnError -= onError;
+        wLoad._OnRetry -= onRetry;
+        wLoad._OnTimeout -= onTimeout;
+        wLoad._OnDone -= onDone;
         
     }
 
@@ -291,6 +296,7 @@ public class TbMaterial_Or_Texture_Rep_Obj : Tb_Rep_Base
 
     public override void onError(WWW2 www, string error)
     {
+        _loadAssetInProg = false;
         if (_on_TbMat_Or_Tex_Rep_Obj_Download_Failed != null)
             _on_TbMat_Or_Tex_Rep_Obj_Download_Failed(this, _abDataObj, false);
     }
