@@ -193,7 +193,7 @@ public class SwitchSpaceThroughDoor : MonoBehaviour
                         nameString = tempDoor[i].name.Substring(lastIndexofUnder + 1, tempDoor[i].name.Length - lastIndexofUnder - 1);
                     }
                     int tempIndex = -1;
-                    int.TryParse(nameString, out tempIndex);
+                    if (!int.TryParse(nameString, out tempIndex)) tempIndex = -1;
                     if (tempIndex != -1 && TSingleton<UtilParam>.Me.channel != tempIndex)
                     {
                         BaseTag.channelTag channeltag = (BaseTag.channelTag)tempIndex;
