@@ -26,6 +26,7 @@ namespace Oblavel
             string url = FormRequiredBaseUrl("goods_material") + MakeParamsString(bodyDataPairs);
             new HTTPRequest(new System.Uri(url), HTTPMethods.Get, (req, res) =>
             {
+                _GetGoodsMaterial_InP = false;
                 if (res != null && res.IsSuccess)
                 {
                     string ret = res.DataAsText;
@@ -73,8 +74,6 @@ namespace Oblavel
                     _onGetGoodMaterial(RequestState.WebRequestError, TbAbsoluteData.ErrType.Ignored, hintStr, null);
                 }
             }).Send();
-
-            _GetGoodsMaterial_InP = false;
         }
     #endregion
 
@@ -98,6 +97,7 @@ namespace Oblavel
 
             new HTTPRequest(new System.Uri(url), HTTPMethods.Get, (req, res) =>
             {
+                _GetMattTexABCat_InP = false;
                 if (res != null && res.IsSuccess)
                 {
                     string ret = res.DataAsText;
@@ -132,8 +132,6 @@ namespace Oblavel
                     _onGetMattTexABCat(RequestState.WebRequestError, TbAbsoluteData.ErrType.Ignored, hintStr, null);
                 }
             }).Send();
-
-            _GetMattTexABCat_InP = false;
         }
     #endregion
 
@@ -156,6 +154,7 @@ namespace Oblavel
 
             new HTTPRequest(new System.Uri(url), HTTPMethods.Get, (req, res) =>
             {
+                _GetABRelation_InP = false;
                 if (res != null && res.IsSuccess)
                 {
                     string ret = res.DataAsText;
@@ -189,8 +188,6 @@ namespace Oblavel
                     _onGetRelationToABCategory(RequestState.WebRequestError, TbAbsoluteData.ErrType.Ignored, hintStr, null);
                 }
             }).Send();
-
-            _GetABRelation_InP = false;
         }
     #endregion
 
@@ -212,6 +209,7 @@ namespace Oblavel
 
             new HTTPRequest(new System.Uri(url), HTTPMethods.Get, (req, res) =>
             {
+                _GetABRelation_InP = false;
                 if (res != null && res.IsSuccess)
                 {
                     string ret = res.DataAsText;
@@ -245,8 +243,6 @@ namespace Oblavel
                     _onGetABRelation(RequestState.WebRequestError, TbAbsoluteData.ErrType.Ignored, hintStr, null);
                 }
             }).Send();
-
-            _GetABRelation_InP = false;
         }
     #endregion
 
@@ -280,10 +276,9 @@ namespace Oblavel
 
             new HTTPRequest(new System.Uri(url), HTTPMethods.Get, (req, res) =>
             {
+                _GetABListFromCatId_InP = false;
                 Handle_GetABListFromCatId_WWWreturn(res, "ab_list");
             }).Send();
-
-            _GetABListFromCatId_InP = false;
         }
 
         public void Tb_GetABListFromCatId_WantNext(bool isWantNext)
@@ -309,10 +304,9 @@ namespace Oblavel
 
             new HTTPRequest(new System.Uri(url), HTTPMethods.Get, (req, res) =>
             {
+                _GetABListFromCatId_InP = false;
                 Handle_GetABListFromCatId_WWWreturn(res, "ab_list");
             }).Send();
-
-            _GetABListFromCatId_InP = false;
         }
 
         void Handle_GetABListFromCatId_WWWreturn(HTTPResponse res, string apiStr)
@@ -485,6 +479,14 @@ namespace Oblavel
                             }
                         }
                     }
+                    else if (callback != null)
+                    {
+                        callback(null);
+                    }
+                }
+                else if (callback != null)
+                {
+                    callback(null);
                 }
             }).Send();
         }
@@ -585,10 +587,9 @@ namespace Oblavel
 
             new HTTPRequest(new System.Uri(url), HTTPMethods.Get, (req, res) =>
             {
+                _GetSupplierList_InP = false;
                 Handle_GetSupplierList_WWWreturn(res, "suppliers_list");
             }).Send();
-
-            _GetSupplierList_InP = false;
         }
 
         public void Tb_GetSupplierList_WantNext(bool isWantNext)
@@ -614,10 +615,9 @@ namespace Oblavel
 
             new HTTPRequest(new System.Uri(url), HTTPMethods.Get, (req, res) =>
             {
+                _GetSupplierList_InP = false;
                 Handle_GetSupplierList_WWWreturn(res, "suppliers_list");
             }).Send();
-
-            _GetSupplierList_InP = false;
         }
 
         void Handle_GetSupplierList_WWWreturn(HTTPResponse res, string apiStr)
@@ -698,6 +698,7 @@ namespace Oblavel
 
             new HTTPRequest(new System.Uri(url), HTTPMethods.Get, (req, res) =>
             {
+                _GetSupplierDetail_InP = false;
                 if (res != null && res.IsSuccess)
                 {
                     string ret = res.DataAsText;
@@ -744,8 +745,6 @@ namespace Oblavel
                     _onGetSuppliersDetail(RequestState.WebRequestError, TbAbsoluteData.ErrType.Ignored, hintStr, null);
                 }
             }).Send();
-
-            _GetSupplierDetail_InP = false;
         }
     #endregion
 
