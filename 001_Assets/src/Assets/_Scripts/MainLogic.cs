@@ -350,7 +350,7 @@ public class MainLogic : MonoBehaviour
     //按钮触发
     public void CollectRButtonClick(Button button)
     {
-        int Index = int.Parse(button.name.Split('_')[1].ToString());
+        int Index = int.Parse(button.name.Substring(button.name.LastIndexOf('_') + 1));
         string CID = button.name.Split('-')[0];
 
         if (SaveData.Button_DataCollect[Index].ChildButton.Count != 0)
@@ -381,7 +381,7 @@ public class MainLogic : MonoBehaviour
                         100 * SaveData.Button_DataCollect[Index].ChildButton.Count);
 
 
-                if (CID.Contains(CollectId))
+                if (CID == CollectId)
                 {
                     IsShowOnCollect = false;
                     TexturePanelOnCollect.SetActive(false);
@@ -467,6 +467,10 @@ public class MainLogic : MonoBehaviour
             IsGetCollectListFromSupplier = true;
             SetCollectValue();
         }
+        else
+        {
+            CoreUtility.findGameObject(AddEntity.Me.gameObject, "Mask").SetActive(false);
+        }
     }
 
     void SetCollectValue()
@@ -498,6 +502,10 @@ public class MainLogic : MonoBehaviour
                 IsCNButtonDrag = false;
                 IsGetCollectListFromSupplier = false;
             }
+        }
+        else
+        {
+            CoreUtility.findGameObject(AddEntity.Me.gameObject, "Mask").SetActive(false);
         }
     }
     public void Set_GeColldectListFromSupplier_Value(Transform mChild, WhetherVisible Whether_Visible, int Index, int realIndex, List<FBXData> info)
@@ -618,7 +626,7 @@ public class MainLogic : MonoBehaviour
     //按钮触发
     public void ABRButtonClick(Button button)
     {
-        int Index = int.Parse(button.name.Split('_')[1].ToString());
+        int Index = int.Parse(button.name.Substring(button.name.LastIndexOf('_') + 1));
         string CID = button.name.Split('-')[0];
 
         if (SaveData.Button_DataAB[Index].ChildButton.Count != 0)
@@ -649,7 +657,7 @@ public class MainLogic : MonoBehaviour
                     100 * SaveData.Button_DataAB[Index].ChildButton.Count);
 
 
-                if (CID.Contains(ABId))
+                if (CID == ABId)
                 {
                     TexturePanelOnAB.SetActive(false);
                     NamePanelOnAB.transform.FindChild("Finish").GetComponent<RectTransform>().anchoredPosition3D = new Vector3(350, 199, 0);
@@ -739,6 +747,10 @@ public class MainLogic : MonoBehaviour
             IsGetAbListFromCatId = true;
             SetABValue();
         }
+        else
+        {
+            CoreUtility.findGameObject(AddEntity.Me.gameObject, "Mask").SetActive(false);
+        }
     }
 
     void SetABValue()
@@ -770,6 +782,10 @@ public class MainLogic : MonoBehaviour
                 IsCNButtonDrag = false;
                 IsGetAbListFromCatId = false;
             }
+        }
+        else
+        {
+            CoreUtility.findGameObject(AddEntity.Me.gameObject, "Mask").SetActive(false);
         }
     }
     public void Set_GetAbListFromCatId_Value(Transform mChild, WhetherVisible Whether_Visible, int Index, int realIndex, List<MatData> info)
@@ -904,7 +920,7 @@ public class MainLogic : MonoBehaviour
     //按钮触发
     public void GoodsRButtonClick(Button button)
     {
-        int Index = int.Parse(button.name.Split('_')[1].ToString());
+        int Index = int.Parse(button.name.Substring(button.name.LastIndexOf('_') + 1));
         string CID = button.name.Split('-')[0];
 
         if (SaveData.Button_DataGoods != null && SaveData.Button_DataGoods.Count > Index && SaveData.Button_DataGoods[Index].ChildButton.Count != 0)
@@ -936,7 +952,7 @@ public class MainLogic : MonoBehaviour
                     NamePanelOnGoods.transform.FindChild("BG").GetComponent<RectTransform>().sizeDelta.y -
                     100 * SaveData.Button_DataGoods[Index].ChildButton.Count);
 
-                if (!string.IsNullOrEmpty(CID) && CID.Contains(GoodsId))
+                if (!string.IsNullOrEmpty(CID) && CID == GoodsId)
                 {
                     ShowGoodsPanel();
                 }
@@ -1032,6 +1048,10 @@ public class MainLogic : MonoBehaviour
             IsGetGoodListFromSupplier = true;
             SetGoodsValue();
         }
+        else
+        {
+            CoreUtility.findGameObject(AddEntity.Me.gameObject, "Mask").SetActive(false);
+        }
     }
 
     void SetGoodsValue()
@@ -1063,6 +1083,10 @@ public class MainLogic : MonoBehaviour
                 IsCNButtonDrag = false;
                 IsGetGoodListFromSupplier = false;
             }
+        }
+        else
+        {
+            CoreUtility.findGameObject(AddEntity.Me.gameObject, "Mask").SetActive(false);
         }
     }
     public void Set_GetGoodListFromSupplier_Value(Transform mChild, int Index, int realIndex, List<FBXData> info)
@@ -1328,7 +1352,7 @@ public class MainLogic : MonoBehaviour
     //按钮触发
     public void BrandRButtonClick(Button button)
     {
-        int Index = int.Parse(button.name.Split('_')[1].ToString());
+        int Index = int.Parse(button.name.Substring(button.name.LastIndexOf('_') + 1));
         string CID = button.name.Split('-')[0];
 
         if (SaveData.Button_DataBrand[Index].ChildButton.Count != 0)
@@ -1359,7 +1383,7 @@ public class MainLogic : MonoBehaviour
                         100 * SaveData.Button_DataBrand[Index].ChildButton.Count);
 
 
-                if (CID.Contains(BrandId))
+                if (CID == BrandId)
                 {
                     IsShowOnBrand = false;
                     TexturePanelOnBrand.SetActive(false);
@@ -1445,6 +1469,10 @@ public class MainLogic : MonoBehaviour
             IsGetBrandListFromSupplier = true;
             SetBrandValue();
         }
+        else
+        {
+            CoreUtility.findGameObject(AddEntity.Me.gameObject, "Mask").SetActive(false);
+        }
     }
 
     void SetBrandValue()
@@ -1476,6 +1504,10 @@ public class MainLogic : MonoBehaviour
                 IsCNButtonDrag = false;
                 IsGetBrandListFromSupplier = false;
             }
+        }
+        else
+        {
+            CoreUtility.findGameObject(AddEntity.Me.gameObject, "Mask").SetActive(false);
         }
     }
     public void Set_GetBrandListFromSupplier_Value(Transform mChild, int Index, int realIndex, List<FBXData> info)
