@@ -494,7 +494,7 @@ public class RotateScaleController3D : MonoBehaviour, IPointerDownHandler
                     if (String.IsNullOrEmpty(www2P.error))
                     {
                         var texture2D = (Texture2D)SingletonSpawningMonoBehaviour<WWWHelp>.Instance.GetMainAssetsFromBundle(www2P.assetBundle);
-                        if (texture2D != null)
+                        if (texture2D != null && lastRender != null)
                         {
                             lastRender.material.SetTexture("_MainTex", texture2D);
                             lastRender.material.SetTexture("_DetailAlbedoMap", texture2D);
@@ -629,7 +629,7 @@ public class RotateScaleController3D : MonoBehaviour, IPointerDownHandler
 
     void OnUpdateMaterial(GameObject go, int wrapindex, int realindex)
     {
-        if (currentList.Count > 0 && realindex < currentList.Count)
+        if (abinfo != null && realindex < abinfo.Length)
         {
             var abName = abinfo[realindex].P_AB_Name;
             go.GetComponentInChildren<UILabel>().text = abName.Length > 10 ? abName.Substring(0, 10) + "..." : abName;
