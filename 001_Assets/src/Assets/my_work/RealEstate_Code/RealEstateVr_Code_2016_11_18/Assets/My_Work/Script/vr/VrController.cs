@@ -1092,7 +1092,7 @@ public class VrController : MonoBehaviour {
         float actualLength = pointerLength;
         //射中物体
        
-        if (!selected_states)
+        if (!selected_states && collidedWith.transform != null && collidedWith.transform.parent != null)
         {
             //获取射中的物体
             vrHitObject = collidedWith.transform.gameObject;
