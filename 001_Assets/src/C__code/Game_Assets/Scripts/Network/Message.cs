@@ -47,7 +47,7 @@ namespace Network {
             {
                 HTTPRequest request = new HTTPRequest(new Uri(url), HTTPMethods.Post, (req, res) =>
                 {
-                    if (res != null)
+                    if (res != null && res.IsSuccess)
                     {
                         if (res.IsSuccess)
                         {
@@ -83,6 +83,10 @@ namespace Network {
                             }
                         }
                     }
+                    else if (handler != null)
+                    {
+                        handler(TbAbsoluteData.ErrType.RetJsonNullOrEmpty);
+                    }
                 });
                 request.Send();
             }
@@ -95,10 +99,15 @@ namespace Network {
                     if (string.IsNullOrEmpty(hPost.error))
                     {
                         Debug.LogErrorFormat("hpost:{0}     {1}", hPost.text, url);
+                        DispatchRetText(app_id, hPost.text, handler);
                     }
                     else
                     {
                         Debug.LogErrorFormat("require error");
+                        if (handler != null)
+                        {
+                            handler(TbAbsoluteData.ErrType.RetJsonNullOrEmpty);
+                        }
                     }
                 }
             }
@@ -174,6 +183,32 @@ namespace Network {
                     {
                         Debug.LogErrorFormat("require error");
                     }
+                }
+            }
+        }
+
+        private void DispatchRetText(string app_id, string text, RetUnserializeMessageHandler handler)
+        {
+            try
+            {
+                JSONNode jNode = JSONNode.Parse(text);
+                string err = jNode["error"].Value;
+                TbAbsoluteData.ErrType errCode = TbAbsoluteData.GetTbServerError(err);
+                if (errCode == TbAbsoluteData.ErrType.NoError)
+                {
+                    NetWorkMessageEvent msgEvent = (NetWorkMessageEvent)Enum.Parse(typeof(NetWorkMessageEvent), app_id);
+                    MessageReceive.Me.select_receive_message(msgEvent, jNode["result"], handler);
+                }
+                else if (handler != null)
+                {
+                    handler(errCode);
+                }
+            }
+            catch (Exception)
+            {
+                if (handler != null)
+                {
+                    handler(TbAbsoluteData.ErrType.RetJsonParseException);
                 }
             }
         }
