@@ -24,6 +24,7 @@ namespace MideNex
         private string _addressString;
         private bool _isFinished = false;
         private bool Is_Inst = false;
+        private int _communityIndex = 0;
         #endregion
         #region 类定义
         public class onGetRegion
@@ -315,6 +316,7 @@ namespace MideNex
                         break;
 
                     case State.Community:
+                        _communityIndex = int.Parse(Name);
                         switch (Data_onGetCommunity[int.Parse(Name)].P_HasChildren)
                         {
                             case "1":
@@ -325,20 +327,10 @@ namespace MideNex
                                 print(3);
                                 break;
                             case "2":
-                                if (Data_onGetBlocks[int.Parse(Name)].P_BlockId != string.Empty)
-                                {
-                                    str_parameter = "Tb_GetAptBuildingInBlock-" + Data_onGetBlocks[int.Parse(Name)].P_BlockId;
-                                    _tsb.Tb_GetAptBuildingInBlock((Data_onGetBlocks[int.Parse(Name)].P_BlockId), null);
-                                    Debug.LogError("请求楼栋 传入楼区ID");
-                                    stackCityName.Enqueue(Data_onGetBlocks[int.Parse(Name)].P_BlockName);
-                                }
-                                else
-                                {
-                                    str_parameter = "Tb_GetAptBuildingInBlock-" + Data_onGetCommunity[int.Parse(Name)].P_CommunityId;
-                                    _tsb.Tb_GetAptBuildingInBlock((Data_onGetCommunity[int.Parse(Name)].P_CommunityId), null);
-                                    Debug.LogError("请求楼栋 传入楼盘ID");
-                                    stackCityName.Enqueue(Data_onGetCommunity[int.Parse(Name)].P_CommunityName);
-                                }
+                                str_parameter = "Tb_GetAptBuildingInBlock-" + Data_onGetCommunity[int.Parse(Name)].P_CommunityId;
+                                _tsb.Tb_GetAptBuildingInBlock(null, (Data_onGetCommunity[int.Parse(Name)].P_CommunityId));
+                                Debug.LogError("请求楼栋 传入楼盘ID");
+                                stackCityName.Enqueue(Data_onGetCommunity[int.Parse(Name)].P_CommunityName);
                                 break;
                             case "0":
                                 str_parameter = "Tb_GetBlocks-" + Data_onGetCommunity[int.Parse(Name)].P_CommunityId;
@@ -363,10 +355,10 @@ namespace MideNex
                             }
                             else
                             {
-                                str_parameter = "Tb_GetAptBuildingInBlock-" + Data_onGetCommunity[int.Parse(Name)].P_CommunityId;
-                                _tsb.Tb_GetAptBuildingInBlock((Data_onGetCommunity[int.Parse(Name)].P_CommunityId), null);
+                                str_parameter = "Tb_GetAptBuildingInBlock-" + Data_onGetCommunity[_communityIndex].P_CommunityId;
+                                _tsb.Tb_GetAptBuildingInBlock(null, (Data_onGetCommunity[_communityIndex].P_CommunityId));
                                 Debug.LogError("请求楼栋 传入楼盘ID too");
-                                stackCityName.Enqueue(Data_onGetCommunity[int.Parse(Name)].P_CommunityName);
+                                stackCityName.Enqueue(Data_onGetBlocks[int.Parse(Name)].P_BlockName);
                             }
                         }
                         else if (!Data_onGetBlocks[int.Parse(Name)].P_HasChildren)
@@ -380,10 +372,10 @@ namespace MideNex
                             }
                             else
                             {
-                                str_parameter = "Tb_GetAptBuildingInBlock-" + Data_onGetCommunity[int.Parse(Name)].P_CommunityId;
-                                _tsb.Tb_GetAptBuildingInBlock((Data_onGetCommunity[int.Parse(Name)].P_CommunityId), null);
+                                str_parameter = "Tb_GetAptBuildingInBlock-" + Data_onGetCommunity[_communityIndex].P_CommunityId;
+                                _tsb.Tb_GetAptBuildingInBlock(null, (Data_onGetCommunity[_communityIndex].P_CommunityId));
                                 Debug.LogError("请求楼栋 传入楼盘ID too");
-                                stackCityName.Enqueue(Data_onGetCommunity[int.Parse(Name)].P_CommunityName);
+                                stackCityName.Enqueue(Data_onGetBlocks[int.Parse(Name)].P_BlockName);
                             }
                         }
                         break;
