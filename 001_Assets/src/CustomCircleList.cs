@@ -409,7 +409,7 @@ public class CustomCircleList : MonoBehaviour
                 ho = m_list_item[i].gameObject.AddComponent<HighlightableObject>();
             }
 
-            if (i == m_selectedPosIndex - 1)
+            if (i == m_selectedPosIndex - 1 - offsetIndex)
             {
                 Vector4 color = new Vector4(78f / 255, 221f / 255, 0f / 255, 1f);
                 ho.FlashingOn(new Color(78f / 255, 221f / 255, 253f / 255, 1), new Color(78f / 255, 221f / 255, 253f / 255, 0.5f), 1);
