@@ -67,8 +67,10 @@ public class ExternForceLimitEditorProducts : MonoBehaviour
 				break;
 			}
 		}
-		oriInfo.pos = parentBaseTag.transform.position;
-		oriInfo.rot = parentBaseTag.transform.eulerAngles;
+		if (null != parentBaseTag) {
+			oriInfo.pos = parentBaseTag.transform.position;
+			oriInfo.rot = parentBaseTag.transform.eulerAngles;
+		}
 
 		//#2对于壁挂物的情况，再判断背面是否有墙体碰撞，没有碰撞就不做位置恢复
 		if (null != parentBaseTag && parentBaseTag.tag == "OnWall") {
