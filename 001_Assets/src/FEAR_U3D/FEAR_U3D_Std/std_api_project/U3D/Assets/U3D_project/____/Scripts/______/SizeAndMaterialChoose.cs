@@ -151,6 +151,9 @@ public class SizeAndMaterialChoose : SingletonMonoBehaviour<SizeAndMaterialChoos
             ItemPrice.text = data.P_Shop_Price;
         });
         GetMaterialData(id, t => {
+            if (t == null) {
+                return;
+            }
             RefreshData();
             RefreshItemName(t);
         });
@@ -198,6 +201,7 @@ public class SizeAndMaterialChoose : SingletonMonoBehaviour<SizeAndMaterialChoos
         if (MaterialData != null)
             MaterialData.Reset();
         EventDelegate.Remove(ItemSizes.onChange, OnSizeSelectionChange);
+        lastSizeIndex = 0;
     }
 
     public void GetMaterialData(string id, Action<MaterialAndSizeVo> callback) {
@@ -270,17 +274,19 @@ public class SizeAndMaterialChoose : SingletonMonoBehaviour<SizeAndMaterialChoos
         }
         EventDelegate.Remove(ItemSizes.onChange, OnSizeSelectionChange);
         EventDelegate.Add(ItemSizes.onChange, OnSizeSelectionChange);
-        currentSizeData = (ItemSize)ItemSizes.itemData[0];
+        if (ItemSizes.itemData.Count > 0) {
+            currentSizeData = (ItemSize)ItemSizes.itemData[0];
+        }
     }
 
     //设置尺寸
     private bool FillSize() {
         List<ItemSize> sizes = MaterialData.size;
+        ItemSizes.items.Clear();
+        ItemSizes.itemData.Clear();
         if (sizes == null) {
             return false;
         }
-        ItemSizes.items.Clear();
-        ItemSizes.itemData.Clear();
         if (sizes.Count > 5) {
             ItemSizes.DropHeight = 30;
         }
