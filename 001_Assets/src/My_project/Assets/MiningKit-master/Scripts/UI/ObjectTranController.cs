@@ -443,7 +443,7 @@ public class ObjectTranController : MonoBehaviour {
                         curProjectScreenPoint = (Vector2)Input.mousePosition;
                         Vector2 projectMove = curProjectScreenPoint-preProjectScreenPoint;
                         float projectAngle = Vector2.Angle(projectNormal,projectMove);
-                        projectMove *= Mathf.Cos(projectAngle);
+                        projectMove *= Mathf.Cos(projectAngle*Mathf.Deg2Rad);
                         currentSpeed = Mathf.Clamp(projectMove.magnitude,-5f,5f);
                         if(projectAngle<45) {
                             direction = -1;
@@ -481,7 +481,9 @@ public class ObjectTranController : MonoBehaviour {
                                 BTQ.Enqueue(go);
                                 while(BTQ.Count!=0) {
                                     go = BTQ.Dequeue();
-                                    go.gameObject.transform.localPosition += offsetToOriginal;
+                                    if(go.gameObject!=TheSelectedParent) {
+                                        go.gameObject.transform.localPosition += offsetToOriginal;
+                                    }
                                     foreach(GameObject g in go.attached) {
                                         BaseTag item = g.GetComponent<BaseTag>();
                                         if(item!=null) {
@@ -687,9 +689,10 @@ public class ObjectTranController : MonoBehaviour {
                                 BaseTag go = tagEntity;
                                 Queue<BaseTag> BTQ = new Queue<BaseTag>();
                                 BTQ.Enqueue(go);
+                                Vector3 deskOffset = hit.point-TheSelectedParent.transform.position;
                                 while(BTQ.Count!=0) {
                                     go = BTQ.Dequeue();
-                                    go.gameObject.transform.position = hit.point;
+                                    go.gameObject.transform.position += deskOffset;
                                     foreach(GameObject g in go.attached) {
                                         BaseTag item = g.GetComponent<BaseTag>();
                                         if(item!=null) {
@@ -713,9 +716,10 @@ public class ObjectTranController : MonoBehaviour {
                                 BaseTag go = tagEntity;
                                 Queue<BaseTag> BTQ = new Queue<BaseTag>();
                                 BTQ.Enqueue(go);
+                                Vector3 deskOffset = hit.point-TheSelectedParent.transform.position;
                                 while(BTQ.Count!=0) {
                                     go = BTQ.Dequeue();
-                                    go.gameObject.transform.position = hit.point;
+                                    go.gameObject.transform.position += deskOffset;
                                     foreach(GameObject g in go.attached) {
                                         BaseTag item = g.GetComponent<BaseTag>();
                                         if(item!=null) {
@@ -842,7 +846,7 @@ public class ObjectTranController : MonoBehaviour {
                     curProjectScreenPoint = (Vector2)Input.mousePosition;
                     Vector2 projectMove = curProjectScreenPoint-preProjectScreenPoint;
                     float projectAngle = Vector2.Angle(projectNormal,projectMove);
-                    Vector2 touchv2 = projectMove*Mathf.Cos(projectAngle);
+                    Vector2 touchv2 = projectMove*Mathf.Cos(projectAngle*Mathf.Deg2Rad);
                     if(projectAngle<45) {
                         direction = -1;
                     }else if(projectAngle>135) {
