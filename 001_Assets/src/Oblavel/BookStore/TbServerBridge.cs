@@ -50,7 +50,7 @@ namespace Oblavel
 				}
 				else
 				{
-					string msg = "collect_to_cat : " + req.Exception.Message;
+					string msg = "collect_to_cat : " + (req.Exception != null ? req.Exception.Message : (res != null ? res.StatusCode.ToString() : req.State.ToString()));
 					_onGetCollectCategories(RequestState.WebRequestError, TbAbsoluteData.ErrType.Ignored, msg, null);
 				}
 			}).Send();
@@ -129,7 +129,7 @@ namespace Oblavel
 				}
 				else
 				{
-					string msg = apiStr + " : " + req.Exception.Message;
+					string msg = apiStr + " : " + (req.Exception != null ? req.Exception.Message : (res != null ? res.StatusCode.ToString() : req.State.ToString()));
 					_onCollectAddAndDelete(RequestState.WebRequestError, TbAbsoluteData.ErrType.Ignored, msg, CollectOption.Failure);
 				}
 			}).Send();
@@ -293,9 +293,9 @@ namespace Oblavel
                 else
                 {
                     string result = WWWReturnData(hPost);
-                    JSONNode jNode = JSONNode.Parse(result);
                     try
                     {
+                        JSONNode jNode = JSONNode.Parse(result);
                         string err = jNode["error"].Value;
                         TbAbsoluteData.ErrType errCode = TbAbsoluteData.GetTbServerError(err);
                         if (errCode == TbAbsoluteData.ErrType.Succeed)
@@ -388,7 +388,7 @@ namespace Oblavel
 				}
 				else
 				{
-					string msg = "is_collected : " + req.Exception.Message;
+					string msg = "is_collected : " + (req.Exception != null ? req.Exception.Message : (res != null ? res.StatusCode.ToString() : req.State.ToString()));
 					_onGetCollectState(RequestState.WebRequestError, TbAbsoluteData.ErrType.Ignored, msg, CollectStateOption.unknown);
 				}
 			}).Send();
@@ -468,7 +468,7 @@ namespace Oblavel
 				}
 				else
 				{
-					string msg = "goods_to_list : " + req.Exception.Message;
+					string msg = "goods_to_list : " + (req.Exception != null ? req.Exception.Message : (res != null ? res.StatusCode.ToString() : req.State.ToString()));
 					_onGetGoodsToList(RequestState.WebRequestError, TbAbsoluteData.ErrType.Ignored, msg, null);
 				}
 			}).Send();
@@ -663,7 +663,7 @@ namespace Oblavel
 				}
 				else
 				{
-					string msg = "goods_comment : " + req.Exception.Message;
+					string msg = "goods_comment : " + (req.Exception != null ? req.Exception.Message : (res != null ? res.StatusCode.ToString() : req.State.ToString()));
 					_onAddGoodsComment(RequestState.WebRequestError, TbAbsoluteData.ErrType.Ignored, msg, null);
 				}
 			}).Send();
@@ -729,7 +729,7 @@ namespace Oblavel
 				}
 				else
 				{
-					string msg = "supplier_to_cat : " + req.Exception.Message;
+					string msg = "supplier_to_cat : " + (req.Exception != null ? req.Exception.Message : (res != null ? res.StatusCode.ToString() : req.State.ToString()));
 					_onGetSupplierCategories(RequestState.WebRequestError, TbAbsoluteData.ErrType.Ignored, msg, null);
 				}
 			}).Send();
