@@ -69,7 +69,7 @@ namespace Oblavel
                 }
                 else
                 {
-                    string returnMsg = "user_addresses_list : " + req.Exception.Message;
+                    string returnMsg = "user_addresses_list : " + (req.Exception != null ? req.Exception.Message : req.State.ToString());
                     _onGetUserAddressList(RequestState.WebRequestError, TbAbsoluteData.ErrType.Ignored, returnMsg, null);
                 }
             }, false);
@@ -151,7 +151,7 @@ namespace Oblavel
                 }
                 else
                 {
-                    string returnMsg = "user_address_detail : " + req.Exception.Message;
+                    string returnMsg = "user_address_detail : " + (req.Exception != null ? req.Exception.Message : req.State.ToString());
                     _onGetUserAddressDetail(RequestState.WebRequestError, TbAbsoluteData.ErrType.Ignored, returnMsg, null);
                 }
             }, false);
@@ -213,6 +213,7 @@ namespace Oblavel
 
             BestHTTP.HTTPRequest request = new BestHTTP.HTTPRequest(new Uri(url), BestHTTP.HTTPMethods.Post, (req, res) =>
             {
+                _AddNewAddress_InP = false;
                 if (res != null && res.IsSuccess)
                 {
                     string getText = res.DataAsText;
@@ -248,7 +249,7 @@ namespace Oblavel
                 }
                 else
                 {
-                    string returnMsg = "add_user_address : " + req.Exception.Message;
+                    string returnMsg = "add_user_address : " + (req.Exception != null ? req.Exception.Message : req.State.ToString());
                     _onAddNewAddressComplete(RequestState.WebRequestError, TbAbsoluteData.ErrType.Ignored, returnMsg,
                         false, String.Empty);
                 }
@@ -257,8 +258,6 @@ namespace Oblavel
                 request.AddHeader(header.Key, header.Value);
             request.RawData = postData;
             request.Send();
-
-            _AddNewAddress_InP = false;
         }
 
         public void Tb_EditUserAddress(string addressId, string addressName, string userId, string regionId,
@@ -358,7 +357,7 @@ namespace Oblavel
                 }
                 else
                 {
-                    string returnMsg = "edit_user_address : " + req.Exception.Message;
+                    string returnMsg = "edit_user_address : " + (req.Exception != null ? req.Exception.Message : req.State.ToString());
                     _onEditAddressComplete(RequestState.WebRequestError, TbAbsoluteData.ErrType.Ignored, returnMsg,
                         false, string.Empty);
                 }
@@ -431,7 +430,7 @@ namespace Oblavel
                 }
                 else
                 {
-                    string returnMsg = "delete_user_address : " + req.Exception.Message;
+                    string returnMsg = "delete_user_address : " + (req.Exception != null ? req.Exception.Message : req.State.ToString());
                     _onDeleteUserAddress(RequestState.WebRequestError, TbAbsoluteData.ErrType.Ignored, returnMsg, false);
                 }
             }, false);
@@ -507,7 +506,7 @@ namespace Oblavel
                 }
                 else
                 {
-                    string returnMsg = "article_cats_list : " + req.Exception.Message;
+                    string returnMsg = "article_cats_list : " + (req.Exception != null ? req.Exception.Message : req.State.ToString());
                     _onGetArticleCategoryList(RequestState.WebRequestError, TbAbsoluteData.ErrType.Ignored, returnMsg, null);
                 }
             }, false);
@@ -596,7 +595,7 @@ namespace Oblavel
                 }
                 else
                 {
-                    string returnMsg = "articles_list : " + req.Exception.Message;
+                    string returnMsg = "articles_list : " + (req.Exception != null ? req.Exception.Message : req.State.ToString());
                     _onGetArticle(RequestState.WebRequestError, TbAbsoluteData.ErrType.Ignored, returnMsg, null);
                 }
             }, false);
