@@ -282,6 +282,7 @@ public class JhShowProInfoManager : PanelBase
                     lastSelectionGameobj.transform.parent = null;
                     lastSelectionGameobj.transform.position = lastPositon;    
                     lastSelectionGameobj.transform.rotation = lastRotation;
+                    lastSelectionGameobj = null;
                     _currentSelected = null;
                 }
 
@@ -376,6 +377,7 @@ public class JhShowProInfoManager : PanelBase
         }
 
         tbProduct_Rep_ObjDic.Clear();
+        _isSingleView = false;
         transform.Find("start").gameObject.SetActive(true);
 		HidePanel();
     }
@@ -562,6 +564,7 @@ public class JhShowProInfoManager : PanelBase
 
         tbProduct_Rep_ObjDic.Add(prodId, tbProduct_Rep_Obj);
         _currentSelected = tbProduct_Rep_Obj;
+        singleShowProTempObj = tbProduct_Rep_Obj;
 
         currentProId = prodId;
     }
