@@ -130,7 +130,7 @@ namespace Oblavel {
                         _OnDeleteMyDesignWork(RequestState.RetValParseError, TbAbsoluteData.ErrType.Ignored, msg, DeleteDesignWorkResult.Ignored);
                     }
                 } else {
-                    var msg = "delete_work : " + req.Exception.Message;
+                    var msg = "delete_work : " + (req.Exception != null ? req.Exception.Message : (res != null ? res.StatusCode.ToString() : "null"));
                     _OnDeleteMyDesignWork(RequestState.WebRequestError, TbAbsoluteData.ErrType.Ignored, msg, DeleteDesignWorkResult.Ignored);
                 }
             });
@@ -511,8 +511,8 @@ namespace Oblavel {
                     TbHomeBarNativeObj.Singleton.TbHomeBarNative_Toast_Short("保存失败！" + msg);
                 } else {
                     var result = WWWReturnData(hPost);
-                    var jNode = JSONNode.Parse(result);
                     try {
+                        var jNode = JSONNode.Parse(result);
                         var err = jNode["error"].Value;
                         var errCode = TbAbsoluteData.GetTbServerError(err);
                         if (errCode == TbAbsoluteData.ErrType.None) {
