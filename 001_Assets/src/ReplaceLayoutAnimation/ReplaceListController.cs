@@ -403,6 +403,7 @@ public class ReplaceListController : MonoBehaviour
         {
             return;
         }
+        network_lock = true;
         Dictionary<string, string> work_id_param = new Dictionary<string, string>();
         work_id_param.Add("cat_id", cur_cat_id.ToString());
         work_id_param.Add("supplier_id", MainLogic.Instance.vipId);
@@ -705,11 +706,10 @@ public class ReplaceListController : MonoBehaviour
                     if (base_tag.gameObject != Util.SpecialEntity)
                     {
                         GameObject obj = UtilToolFunction.FindSubGameObject(new_add_rep_object.P_MainAssetObject);
-                        if (null == obj)
+                        if (null != obj)
                         {
-                            return;
+                            UtilToolFunction.ShowExtent(base_tag.gameObject, obj);
                         }
-                        UtilToolFunction.ShowExtent(base_tag.gameObject, obj);
                     }
 
                     foreach (var item in base_tag.attached)
