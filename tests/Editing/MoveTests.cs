@@ -66,6 +66,8 @@ namespace Tests.Editing
                 dial.OnDrag(Scene.Pointer(new Vector2(100f, 3f)));
                 Scene.Near(0f, table.transform.eulerAngles.y);
                 dial.OnDrag(Scene.Pointer(new Vector2(100f, 20f)));
+                Scene.Near(0f, table.transform.eulerAngles.y);
+                dial.OnDrag(Scene.Pointer(new Vector2(100f, 30f)));
                 Scene.Near(345f, table.transform.eulerAngles.y);
                 dial.OnDrag(Scene.Pointer(new Vector2(90f, 60f)));
                 Scene.Near(330f, table.transform.eulerAngles.y);
@@ -245,12 +247,12 @@ namespace Tests.Editing
                 dial.OnPointerDown(Scene.Pointer(new Vector2(100f, 0f)));
                 s.Frames(1);
                 Assert.NotNull(group.combineObject.GetComponent<CombineInForce>());
-                dial.OnDrag(Scene.Pointer(new Vector2(100f, 20f)));
+                dial.OnDrag(Scene.Pointer(new Vector2(100f, 30f)));
                 Vector3 expected = pivot + Quaternion.Euler(0f, -15f, 0f) * (new Vector3(0f, 0f, 0.4f) - pivot);
                 Scene.Near(new Vector3(expected.x, 0f, expected.z), table.P_MainAssetObject.transform.position);
                 Scene.Near(345f, sofa.P_MainAssetObject.transform.eulerAngles.y);
                 Scene.Near(345f, table.P_MainAssetObject.transform.eulerAngles.y);
-                dial.OnPointerUp(Scene.Pointer(new Vector2(100f, 20f)));
+                dial.OnPointerUp(Scene.Pointer(new Vector2(100f, 30f)));
                 Assert.Null(group.combineObject.GetComponent<CombineInForce>());
             }
         }

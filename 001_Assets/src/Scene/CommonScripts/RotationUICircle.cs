@@ -156,7 +156,7 @@ public class RotationUICircle : MonoBehaviour, IPointerDownHandler, IDragHandler
         }
         else
         {
-            dragAngle += Vector2.Angle(v1, v2) * dir;
+            dragAngle = Vector2.Angle(v1, v2) * dir;
             if (Mathf.Abs(dragAngle) < angleOnce)
             {
                 return;
