@@ -467,7 +467,7 @@ namespace Oblavel
                                     string colorName = colorInfoListObj[i]["name"].Value ?? string.Empty;
                                     string colorImgUrl = null;
                                     string colorCode = null;
-                                    if (colorInfoListObj[i]["img"].Value != null)
+                                    if (!string.IsNullOrEmpty(colorInfoListObj[i]["img"].Value))
                                     {
                                         colorImgUrl = colorInfoListObj[i]["img"].Value ?? string.Empty;
                                     }
@@ -722,7 +722,7 @@ namespace Oblavel
                                     string colorName = resultObj[i]["name"].Value;
                                     string colorImgUrl = null;
                                     string colorCode = null;
-                                    if (resultObj[i]["img"].Value != null)
+                                    if (!string.IsNullOrEmpty(resultObj[i]["img"].Value))
                                     {
                                         colorImgUrl = resultObj[i]["img"].Value;
                                     }
