@@ -59,6 +59,7 @@ public class SteamVRSpaceController
                 else
                 {
                     m_active_type = 1;
+                    m_CurrentContackTargetParentIfEntity = null;
                     PointerInTexture();
                 }
             }
