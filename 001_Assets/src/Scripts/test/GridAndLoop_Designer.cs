@@ -184,10 +184,14 @@ public class GridAndLoop_Designer : MonoBehaviour
             conners[i].y = trans.y;
         }
         mRTrans.pivot = new Vector2(0, 1);
-        mScroll.onValueChanged.AddListener(delegate(Vector2 value) {
-            WrapContent();
-        });
+        mScroll.onValueChanged.RemoveListener(OnScrollValueChanged);
+        mScroll.onValueChanged.AddListener(OnScrollValueChanged);
         startPos = (Vector2)transform.parent.localPosition;
+    }
+
+    private void OnScrollValueChanged(Vector2 value)
+    {
+        WrapContent();
     }
 
     /// <summary>
@@ -273,7 +277,7 @@ public class GridAndLoop_Designer : MonoBehaviour
 
     public void ResetPosition()
     {
-        mTrans.localPosition = startPos;
+        mRTrans.localPosition = startPos;
     }
     void UpdateRectsize(Vector2 pos)
     {
