@@ -251,7 +251,7 @@ public class GridAndLoop_DiscoverSub : MonoBehaviour
             {
                 cullContent = false;
                 t.gameObject.SetActive(false);
-                if (DataSave.Data_DesignWeeklyNew.Count != 0)
+                if (DataSave.Data_DesignWork.Count != 0)
                 {
                     cullContent = true;
                     t.gameObject.SetActive(true);
