@@ -529,6 +529,15 @@ public static class TbAmConstantData  {
         return false;
     }
 
+    static bool HasMeshOver4Verts(MeshRenderer[] mrs)
+    {
+        for (int i = 0; i < mrs.Length; i++)
+        {
+            if (mrs[i].transform.GetComponent<MeshFilter>().mesh.vertexCount > 4) { return true; }
+        }
+        return false;
+    }
+
 
     static Vector3[] GetBoundingBoxExtremities(Bounds bound)
     {
@@ -567,7 +576,7 @@ public static class TbAmConstantData  {
         bool useBoundingCenter = true)
     {
         MeshRenderer[] allMrs = frameUpObj.GetComponentsInChildren<MeshRenderer>();
-        if (allMrs == null || allMrs.Length < 1)
+        if (allMrs == null || allMrs.Length < 1 || (skipMeshWif4VertsOrLess && !HasMeshOver4Verts(allMrs)))
         {
             return new TbCameraFrameUpData(new Bounds(frameUpObj.position, Vector3.one), frameUpObj.position);
         }
@@ -637,7 +646,7 @@ public static class TbAmConstantData  {
     {
         MeshRenderer[] allMrs = frameUpObj.GetComponentsInChildren<MeshRenderer>();
 
-        if (allMrs == null || allMrs.Length < 1)
+        if (allMrs == null || allMrs.Length < 1 || (skipMeshWif4VertsOrLess && !HasMeshOver4Verts(allMrs)))
         {
             return frameUpObj.position;
 
@@ -697,7 +706,7 @@ public static class TbAmConstantData  {
     {
         //1. get all mesh renderers on this object
         MeshRenderer[] allMrs = frameUpObj.GetComponentsInChildren<MeshRenderer>();
-        if (allMrs == null || allMrs.Length < 1)
+        if (allMrs == null || allMrs.Length < 1 || (skipMeshWif4VertsOrLess && !HasMeshOver4Verts(allMrs)))
         {
             if (needHori)
             {
@@ -1001,6 +1010,10 @@ public static class TbAmConstantData  {
     {
         //1. get all mesh renderers on this object
         MeshRenderer[] allMrs = frameUpObj.GetComponentsInChildren<MeshRenderer>();
+        if (allMrs == null || allMrs.Length < 1 || (skipMeshWif4VertsOrLess && !HasMeshOver4Verts(allMrs)))
+        {
+            return 2f;
+        }
 
 
         //prepare    
@@ -1132,18 +1145,19 @@ public static class TbAmConstantData  {
 
         Vector3 allObjCenter = useBoundingCenter ? newUnionBounds.center : objCenAfterAll ;
 
+        Vector3 camPos = cam.transform.position;
         if (needHori)
         {
             //3. turn cam rotation to 'horizontal plane': if need horizontal restriction (no up/down look at rotation)
-            cam.transform.position = new Vector3(cam.transform.position.x, allObjCenter.y, cam.transform.position.z);
+            camPos = new Vector3(camPos.x, allObjCenter.y, camPos.z);
         }
 
-        Vector3 lookDir = (allObjCenter - cam.transform.position).normalized;
-        cam.transform.rotation = Quaternion.LookRotation(lookDir, Vector3.up);
+        Vector3 lookDir = (allObjCenter - camPos).normalized;
+        Quaternion camRot = Quaternion.LookRotation(lookDir, Vector3.up);
 
         //4. move cam to a fixed radius ref to 'lookAtPos'  actually with respect to 'camPos'------
-        Vector3 camLookAtPosDir = (cam.transform.position - allObjCenter).normalized;
-        Vector3 projUpVerAxis = needHori ? Vector3.up : cam.transform.up;
+        Vector3 camLookAtPosDir = (camPos - allObjCenter).normalized;
+        Vector3 projUpVerAxis = needHori ? Vector3.up : camRot * Vector3.up;
         Vector3 reUpProjCamLookDir = Vector3.ProjectOnPlane(camLookAtPosDir, projUpVerAxis).normalized;
         //camera's equator plane normal = cross(up, camLookAt )
 
@@ -1262,7 +1276,7 @@ public static class TbAmConstantData  {
     {
         //1. get all mesh renderers on this object
         MeshRenderer[] allMrs = frameUpObj.GetComponentsInChildren<MeshRenderer>();
-        if (allMrs == null || allMrs.Length < 1)
+        if (allMrs == null || allMrs.Length < 1 || (skipMeshWif4VertsOrLess && !HasMeshOver4Verts(allMrs)))
         {
             return new Bounds(frameUpObj.position, Vector3.one);
         }
