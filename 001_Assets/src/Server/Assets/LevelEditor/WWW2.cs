@@ -287,7 +287,13 @@ public class WWW2 : IDisposable
                     {
                         if (localPath != null && !File.Exists(localPath))
                         {
-                            File.WriteAllBytes(localPath, res.Data);
+                            try
+                            {
+                                File.WriteAllBytes(localPath, res.Data);
+                            }
+                            catch (Exception)
+                            {
+                            }
                         }
                         _texture = new Texture2D(0, 0);
                         _texture.LoadImage(res.Data);
