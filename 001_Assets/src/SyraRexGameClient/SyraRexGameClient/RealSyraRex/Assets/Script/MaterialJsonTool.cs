@@ -2,6 +2,7 @@ using BestHTTP;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Threading;
@@ -88,7 +89,7 @@ public class MaterialJsonTool
                 case MShaderPropertyType.Color:
                     Regex reg_Color = new Regex(@"[0-9]*\.?[0-9]+");
                     var v_c = reg_Color.Matches((string)pv.value);
-                    Color color = new Color(float.Parse(v_c[0].Value), float.Parse(v_c[1].Value), float.Parse(v_c[2].Value), float.Parse(v_c[3].Value));
+                    Color color = new Color(float.Parse(v_c[0].Value, CultureInfo.InvariantCulture), float.Parse(v_c[1].Value, CultureInfo.InvariantCulture), float.Parse(v_c[2].Value, CultureInfo.InvariantCulture), float.Parse(v_c[3].Value, CultureInfo.InvariantCulture));
 
                     mat.SetColor(pv.name, color);
                     break;
@@ -107,9 +108,9 @@ public class MaterialJsonTool
                     LoadAndSetMaterial(pv, mat, needDestroy, pv.name);
                     break;
                 case MShaderPropertyType.Vector:
-                    Regex reg_Vector = new Regex(@"[0-9]*\.?[0-9]+");
+                    Regex reg_Vector = new Regex(@"-?[0-9]*\.?[0-9]+");
                     var v = reg_Vector.Matches((string)pv.value);
-                    Vector4 v4 = new Vector4(float.Parse(v[0].Value), float.Parse(v[1].Value), float.Parse(v[2].Value), float.Parse(v[3].Value));
+                    Vector4 v4 = new Vector4(float.Parse(v[0].Value, CultureInfo.InvariantCulture), float.Parse(v[1].Value, CultureInfo.InvariantCulture), float.Parse(v[2].Value, CultureInfo.InvariantCulture), float.Parse(v[3].Value, CultureInfo.InvariantCulture));
                     mat.SetVector(pv.name, v4);
                     break;
             }
@@ -136,7 +137,10 @@ public class MaterialJsonTool
             switch (mjson.name)
             {
                 case "_MainTex":
-                    tt = dicAltasTexture[maintexture];
+                    if (dicAltasTexture.ContainsKey(maintexture))
+                    {
+                        tt = dicAltasTexture[maintexture];
+                    }
                     break;
                 case "_BumpMap":
                 case "_OcclusionMap":
@@ -148,14 +152,20 @@ public class MaterialJsonTool
                 case "_DetailAlbedoMap":
                     if (mat.shader.name.Contains("Transparent"))
                     {
-                        tt = dicAltasTexture[shadow];
+                        if (dicAltasTexture.ContainsKey(shadow))
+                        {
+                            tt = dicAltasTexture[shadow];
+                        }
                     }
-                    else {
+                    else if (dicAltasTexture.ContainsKey(maintexture)) {
                         tt = dicAltasTexture[maintexture];
                     }
                     break;
                 default:
-                    tt = dicAltasTexture[texture];
+                    if (dicAltasTexture.ContainsKey(texture))
+                    {
+                        tt = dicAltasTexture[texture];
+                    }
                     break;
             }
 
@@ -185,8 +195,10 @@ public class MaterialJsonTool
             HttpWebRequest webRequest = (HttpWebRequest)HttpWebRequest.CreateDefault(new System.Uri(webResourceAddress));
             webRequest.Method = "HEAD";      // 使用HEAD,只请求HTTP头。
             webRequest.Timeout = 1000;
-            HttpWebResponse webResponse = (HttpWebResponse)webRequest.GetResponse();
-            return webResponse.StatusCode == HttpStatusCode.OK;
+            using (HttpWebResponse webResponse = (HttpWebResponse)webRequest.GetResponse())
+            {
+                return webResponse.StatusCode == HttpStatusCode.OK;
+            }
         }
         catch (WebException)
         {
@@ -232,7 +244,7 @@ public class MaterialJsonTool
             }
             if (dispose)
             {
-                UnityEngine.Object.DestroyImmediate(mt.GetTexture(mjson.name));
+                DestroyOwnedTexture(mt.GetTexture(mjson.name));
             }
             mt.SetTexture(mjson.name, null);
             mt.SetTexture(mjson.name, _t);
@@ -248,7 +260,13 @@ public class MaterialJsonTool
                 }
                 if (res != null && res.IsSuccess && res.Data!=null)
                 {
-                    System.IO.File.WriteAllBytes(Application.persistentDataPath + "/" + url.GetHashCode() + ".jpg", res.Data);
+                    try
+                    {
+                        System.IO.File.WriteAllBytes(Application.persistentDataPath + "/" + url.GetHashCode() + ".jpg", res.Data);
+                    }
+                    catch (Exception)
+                    {
+                    }
                     byte[] b = res.Data;
                     SetTexture(mjson, mt, b);
                 }
@@ -269,7 +287,6 @@ public class MaterialJsonTool
         if (mjson.name == "_MainTex")
         {
             TextureFormat ff = TextureFormat.RGB24;
-            ff  = TextureFormat.ETC_RGB4;
             Texture2D _newTexture = new Texture2D(_t.width, _t.height, ff, true);
             _newTexture.SetPixels(_t.GetPixels());
             _newTexture.Apply(true);
@@ -282,6 +299,13 @@ public class MaterialJsonTool
         mt.SetTexture(mjson.name, _t);
         mt.SetTextureOffset(mjson.name, new Vector2(mjson.Offset.x, mjson.Offset.y));
         mt.SetTextureScale(mjson.name, new Vector2(mjson.Scale.x, mjson.Scale.y));
+    }
+    private static void DestroyOwnedTexture(Texture tex)
+    {
+        if (tex != null && (dicAltasTexture == null || !dicAltasTexture.ContainsValue(tex as Texture2D)))
+        {
+            UnityEngine.Object.DestroyImmediate(tex);
+        }
     }
     public static List<HttpHelper> LoadList { get; set; }
     private void onWWWProgress(WWW2 www,float progress)
@@ -316,7 +340,7 @@ public class MaterialJsonTool
                 {
                     if (callBack != null)
                     {
-                        AllAtlasWasLoad = true;
+                        AllAtlasWasLoad = dicAltasTexture.Count == atlasList.Count;
                         callBack();
                     }
                 }
@@ -379,6 +403,9 @@ public class MaterialJsonTool
                 }
                 else {
                     Debug.LogError("load error" + altasPath);
+                    if (callBack != null) {
+                        callBack();
+                    }
                 }
             }, false);
 
