@@ -307,7 +307,7 @@ public class GridAndLoopOnGoods : MonoBehaviour {
                     
 					int realIndex = getRealIndex(pos);
 
-                    if (minIndex <= realIndex && realIndex <= maxIndex)
+                    if (minIndex == maxIndex || (realIndex >= minIndex && realIndex < maxIndex))
                     {
                         t.localPosition = (Vector3)pos;
                         UpdateItem(t, i, realIndex);
