@@ -120,6 +120,7 @@ namespace Tests.Screens
                 Assert.True(s.Until(() => !app.Login.gameObject.activeSelf));
                 Assert.True(s.Bridge.P_IsUserLogIn);
                 Assert.Equal("abc123", PlayerPrefs.GetString("PassWord"));
+                Assert.Contains("LogIn(\"h0_13900000009\", \"abc123\")", s.Output);
             }
         }
 

@@ -60,6 +60,8 @@ public class LoginPanelContoller : MonoBehaviour
 
     bool codeIsByRgsUser = false;
 
+    string logInPassword = string.Empty;
+
     #region Unity
 
     void Awake()
@@ -310,6 +312,7 @@ public class LoginPanelContoller : MonoBehaviour
         else
         {
             tsb.Tb_UserLogin_UsingMobile(phoneInput.text, authCodeInput.text, string.Empty);
+            logInPassword = string.Empty;
             isLoginPanelWatingRes = true;
         }
 
@@ -320,6 +323,7 @@ public class LoginPanelContoller : MonoBehaviour
     void OnLoginBtnClick()
     {
         tsb.Tb_UserLogIn(phoneInput.text, loginPwInput.text);
+        logInPassword = loginPwInput.text;
         isLoginPanelWatingRes = true;
         PlayerPrefs.SetString("UserName", phoneInput.text);
         PlayerPrefs.SetString("PassWord", loginPwInput.text);
@@ -432,6 +436,7 @@ public class LoginPanelContoller : MonoBehaviour
                     else
                     {
                         tsb.Tb_UserLogIn(phoneInput.text, registerPwInput.text);
+                        logInPassword = registerPwInput.text;
                     }
                     isLoginPanelWatingRes = true;
                     break;
@@ -492,7 +497,7 @@ public class LoginPanelContoller : MonoBehaviour
                 ut.InitPanel(pcPanel, 0, 1);
                 ut.panelList.Add(pcPanel.GetChild(0));
 
-                tbObj.LogIn("h0_" + phoneInput.text, loginPwInput.text);
+                tbObj.LogIn("h0_" + phoneInput.text, logInPassword);
 
                 phoneInput.text = string.Empty;
                 loginPwInput.text = string.Empty;
@@ -576,6 +581,7 @@ public class LoginPanelContoller : MonoBehaviour
                 case (IdCardAuthResult.Succeed):
                     ut.ShowTip("验证通过，正在登录", AlertViewDuration.Long);
                     tsb.Tb_UserLogIn(phoneInput.text, registerPwInput.text);
+                    logInPassword = registerPwInput.text;
                     isLoginPanelWatingRes = true;
                     ut.ShowLoadingStatu(true);
                     break;
