@@ -150,9 +150,9 @@ namespace Oblavel
         /// <returns></returns>
         public static string ColorToHex(Color color)
         {
-            float red = color.r * 255;
-            float green = color.g * 255;
-            float blue = color.b * 255;
+            float red = Mathf.Round(color.r * 255);
+            float green = Mathf.Round(color.g * 255);
+            float blue = Mathf.Round(color.b * 255);
             string _1 = GetHex((int)Mathf.Floor(red / 16));
             string _2 = GetHex((int)Mathf.Round(red % 16));
             string _3 = GetHex((int)Mathf.Floor(green / 16));
