@@ -511,6 +511,10 @@ public class TbEmptyScene_Rep_Obj : Tb_3D_Rep_Base, IWWWCallBack
 
 	IEnumerator finishLoad(){
 
+		if (CheckIfStop ()) {
+			yield break;
+		}
+
 		if (_on_TbEmptyScene_Rep_Obj_SceneBundle_DownLoaded != null) {
 			_on_TbEmptyScene_Rep_Obj_SceneBundle_DownLoaded(this);
 		}
