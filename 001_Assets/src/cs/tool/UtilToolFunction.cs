@@ -546,6 +546,10 @@ public static class UtilToolFunction
         if (null != parentObject)
         {
             GameObject subObject = FindSubGameObject(parentObject);
+            if (null == subObject)
+            {
+                return;
+            }
             if (null != subObject)
             {
                 // old parent object collider component destroy
@@ -785,7 +789,7 @@ public static class UtilToolFunction
         }
         else
         {
-            var meshCenter = parentObject.transform.position + subObject.transform.localPosition
+            var meshCenter = parentObject.transform.TransformPoint(subObject.transform.localPosition)
                        + subObject.transform.forward * subCenter.z * subObject.transform.localScale.z
                        + subObject.transform.right * subCenter.x * subObject.transform.localScale.x
                        + subObject.transform.up * subCenter.y * subObject.transform.localScale.y;
@@ -934,9 +938,9 @@ public static class UtilToolFunction
             return Vector3.zero;
         }
         Vector3 meshSize = renderTransform.GetComponent<MeshRenderer>().bounds.size;
-        float sizeX = meshSize.x * renderTransform.localScale.x;
-        float sizeY = meshSize.y * renderTransform.localScale.y;
-        float sizeZ = meshSize.z * renderTransform.localScale.z;
+        float sizeX = meshSize.x;
+        float sizeY = meshSize.y;
+        float sizeZ = meshSize.z;
         float angle = 0;
         Vector3 finalSize = Vector3.zero;
 
