@@ -334,7 +334,7 @@ namespace Oblavel
             string[] userList = null;
             try
             {
-                var parsedResult = JSON.Parse(callBack);
+                var parsedResult = JSON.Parse(strCallBacks[1]);
                      var users   = parsedResult["UserNames"].AsArray;
                      userList = new string[users.Count];
                     for (int i = 0; i < users.Count; i++)
@@ -348,6 +348,7 @@ namespace Oblavel
                 {
                     _testDebugResult("Parse User list Error: " + ex.Message);
                 }
+                userList = new string[0];
             }
 
             if (_onUserContactsUpdated != null)
