@@ -74,6 +74,7 @@ namespace Oblavel {
 			_screenShotInProg = true;
 			
 			yield return new WaitForEndOfFrame();
+			try {
 			int sW = Screen.width;
 			int sH = Screen.height;
 			string fileExtension = "jpg";
@@ -94,6 +95,7 @@ namespace Oblavel {
 					texData = tmpCapTex.EncodeToJPG(90);
 					break;
 			}
+			Destroy(tmpCapTex);
 			
 			System.DateTime timeNow = System.DateTime.Now;
 			string fileName = string.Format("Tbs_{0:0000}-{1:00}-{2:00}-{3:00}{4:00}{5:00}.{6}", 
@@ -120,7 +122,9 @@ namespace Oblavel {
 			
 			ForceMediaScan(GetPhotoGalleryPath());
 			
+			} finally {
 			_screenShotInProg = false;
+			}
 			
 			if (_onTbScreenShotCompleted != null) {
 				_onTbScreenShotCompleted(callFromWhom);
