@@ -22,7 +22,7 @@ public class DoorLogic : MonoBehaviour
             temp = channelObject.name.Substring(channel_index + 1, channelObject.name.Length - channel_index - 1);
         }
         int channel = -1;
-        int.TryParse(temp, out channel);
+        if (!int.TryParse(temp, out channel)) channel = -1;
 
         if (channel != -1)
         {
