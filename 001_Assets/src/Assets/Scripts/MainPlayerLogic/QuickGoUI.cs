@@ -46,7 +46,7 @@ public class QuickGoUI : MonoBehaviour {
                         numStr = channelList[index].name.Substring(channelIndex + 1, channelList[index].name.Length - channelIndex - 1);
                     }                    
                     int channelNum = -1;
-                    int.TryParse(numStr, out channelNum);
+                    if (!int.TryParse(numStr, out channelNum)) channelNum = -1;
                     if(channelNum != -1 && TSingleton<UtilParam>.Me.channel != channelNum)
                     {
                         BaseTag.channelTag channel = (BaseTag.channelTag)channelNum;
