@@ -263,7 +263,7 @@ public class QuickGoSpaceController : MonoBehaviour
                         triggerNum = trigger_door[i].name.Substring(index + 1, trigger_door[i].name.Length - index - 1);
                     }
                     int triggerInt = -1;
-                    int.TryParse(triggerNum, out triggerInt);
+                    if (!int.TryParse(triggerNum, out triggerInt)) triggerInt = -1;
                     if (triggerInt != -1)
                     {
                         if (TSingleton<UtilParam>.Me.channel != triggerInt)
@@ -320,7 +320,7 @@ public class QuickGoSpaceController : MonoBehaviour
                                     jumpNum = selectObject.name.Substring(jndex + 1, selectObject.name.Length - jndex - 1);
                                 }
                                 int jump = -1;
-                                int.TryParse(jumpNum, out jump);
+                                if (!int.TryParse(jumpNum, out jump)) jump = -1;
                                 if (jump == -1)
                                 {
                                     continue;
@@ -348,7 +348,7 @@ public class QuickGoSpaceController : MonoBehaviour
                                             jumpNum = selectObject.name.Substring(jndex + 1, selectObject.name.Length - jndex - 1);
                                         }
                                         jump = -1;
-                                        int.TryParse(jumpNum, out jump);
+                                        if (!int.TryParse(jumpNum, out jump)) jump = -1;
                                         if (jump == -1)
                                         {
                                             continue;
@@ -417,7 +417,7 @@ public class QuickGoSpaceController : MonoBehaviour
                                     jumpNum = selectObject.name.Substring(jndex + 1, selectObject.name.Length - jndex - 1);
                                 }
                                 int jump = -1;
-                                int.TryParse(jumpNum, out jump);
+                                if (!int.TryParse(jumpNum, out jump)) jump = -1;
                                 if (jump == -1)
                                 {
                                     continue;
