@@ -238,7 +238,7 @@ public class JhShowProInfoManager : PanelBase
         }
 
         int channel = -1;
-        int.TryParse(towards, out channel);
+        if (!int.TryParse(towards, out channel)) channel = -1;
         if (channel != -1)
         {
             UtilToolFunction.CloseExtent(false);
