@@ -379,7 +379,7 @@ public class IntelligenceLayout : MonoBehaviour
         {
             if (null == rep_obj_list[i].P_MainAssetObject) { continue; }
             Vector3 dirper = rep_obj_list[i].P_MainAssetObject.transform.position - Util.MainCamera.transform.position;
-            float fieldAngle = Vector3.Dot(targetdir, dirper);
+            float fieldAngle = Vector3.Dot(targetdir, dirper.normalized);
             if (fieldAngle >= Mathf.Cos(fovLimit * Mathf.Deg2Rad))
             {
                 filter_temp.Add(rep_obj_list[i]);
@@ -1450,7 +1450,7 @@ public class IntelligenceLayout : MonoBehaviour
             if (in_channel_theme_floor.Count > i)
                 map_material.Add(new KeyValuePair<GameObject, string>(floor_render_list[i].gameObject, in_channel_theme_floor[i].Dep_Bundle_Id));
             else
-                map_material.Add(new KeyValuePair<GameObject, string>(floor_render_list[0].gameObject, in_channel_theme_floor[0].Dep_Bundle_Id));
+                map_material.Add(new KeyValuePair<GameObject, string>(floor_render_list[i].gameObject, in_channel_theme_floor[0].Dep_Bundle_Id));
         }
         WallSelectController.Singleton.ChangeMaterialList(map_material, callback);
     }
