@@ -362,7 +362,10 @@ public class CombineUtil : TSingleton<CombineUtil> {
       }
     }
     var rep_obj = TSingleton<CombineUtil>.Me.Object_to_Rep(mainObject);
-    CombineProductData cpd = TSingleton<CombineUtil>.Me.Object_to_Data(rep_obj);
+    CombineProductData cpd = rep_obj != null ? TSingleton<CombineUtil>.Me.Object_to_Data(rep_obj) : null;
+    if (cpd == null) {
+      return null;
+    }
     bool _ret = cpd.origin_param(mainObject);
     CombineData t_combine_data = null;
     for (int i = 0; i < all_combine_list.Count; i++) {
