@@ -742,7 +742,7 @@ static int sigh = 1;
                                 if (!(Mathf.Abs(high - low) > 10) && !(Mathf.Abs(right - left) > 10))
                                     if ((Mathf.Abs(high - low) * Mathf.Abs(right - left) > 0.5f)
                                         && (highs.x < right) && (highs.x > left)
-                                        && (right - left > 0.0f) && (high - low > 0.0f) && cubesi < 1000)
+                                        && (right - left > 0.0f) && (high - low > 0.0f) && cubesi < 999)
                                     {
                                         cubesi++;
                                         transformscale[cubesi] = new Vector3(right - left, 1.0f, high - low);
@@ -780,7 +780,7 @@ static int sigh = 1;
                                 if (!(Mathf.Abs(high - low) > 10) && !(Mathf.Abs(right - left) > 10))
                                     if ((Mathf.Abs(high - low) * Mathf.Abs(right - left) > 0.5f)
                                         && (lefts.z < high) && (lefts.z > low)
-                                        && (right - left > 0.0f) && (high - low > 0.0f) && cubesi < 1000)
+                                        && (right - left > 0.0f) && (high - low > 0.0f) && cubesi < 999)
                                     {
                                         cubesi++;
                                         transformscale[cubesi] = new Vector3(right - left, 1.0f, high - low);
