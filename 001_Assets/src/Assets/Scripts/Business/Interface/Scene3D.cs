@@ -1679,7 +1679,7 @@ public class Scene3D : PanelBase
                 {
                     foreach (ret_get_work_ab_data.included_prod workProduct in pair.Value)
                     {
-                        TbProduct_Rep_Obj added = TbAssetsManager.Singleton.AskToAdd_NewProduct(workProduct.AB_id, TSingleton<UtilParam>.Me.spaceName, pair.Key,
+                        TbProduct_Rep_Obj added = TbAssetsManager.Singleton.AskToAdd_NewProduct(workProduct.AB_id, workProduct.space_name, pair.Key,
                             new Vector3(workProduct.AB_trans.posX, workProduct.AB_trans.posY, workProduct.AB_trans.posZ),
                             new Vector3(workProduct.AB_trans.rotX, workProduct.AB_trans.rotY, workProduct.AB_trans.rotZ), false);
                         added.P_LayoutType = workProduct.cat_id;
