@@ -183,10 +183,14 @@ public class GridAndLoop_DiscoverSub : MonoBehaviour
             conners[i].y = trans.y;
         }
         mRTrans.pivot = new Vector2(0, 1);
-        mScroll.onValueChanged.AddListener(delegate (Vector2 value) {
-            WrapContent();
-        });
+        mScroll.onValueChanged.RemoveListener(OnScrollValueChanged);
+        mScroll.onValueChanged.AddListener(OnScrollValueChanged);
         startPos = (Vector2)transform.localPosition;
+    }
+
+    private void OnScrollValueChanged(Vector2 value)
+    {
+        WrapContent();
     }
 
     /// <summary>
