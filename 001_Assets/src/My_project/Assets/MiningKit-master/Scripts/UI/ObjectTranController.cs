@@ -517,7 +517,7 @@ public class ObjectTranController : MonoBehaviour {
                         curProjectScreenPoint = (Vector2)Input.mousePosition;
                         Vector2 projectMove = curProjectScreenPoint-preProjectScreenPoint;
                         float projectAngle = Vector2.Angle(projectNormal,projectMove);
-                        projectMove *= Mathf.Cos(projectAngle);
+                        projectMove *= Mathf.Cos(projectAngle*Mathf.Deg2Rad);
                         currentSpeed = Mathf.Clamp(projectMove.magnitude,-5f,5f);
                         if(projectAngle<45) {
                             direction = -1;
