@@ -25,7 +25,9 @@ public class ExternForceLimitEditorProducts : MonoBehaviour
 			if (null == parentBaseTag) {
 				parentBaseTag = CoreUtility.FindInParents<BaseTag> (this.gameObject);
 			}
-			extents_size = UtilToolFunction.MeshBoundExtentsSize (this.gameObject, parentBaseTag.gameObject);
+			if (null != parentBaseTag) {
+				extents_size = UtilToolFunction.MeshBoundExtentsSize (this.gameObject, parentBaseTag.gameObject);
+			}
 		}
 		Vector3 temp_pos = Vector3.zero;
 		if (null != parentBaseTag) {
