@@ -522,12 +522,16 @@ public class WWWHelp : SingletonSpawningMonoBehaviour<WWWHelp>
 
 	public void Dispose(WWW2 www)
 	{
-		dispoing = true;
 		StartCoroutine(_Dispose(www));
 	}
 
 	private IEnumerator _Dispose(WWW2 www)
 	{
+		while (dispoing)
+		{
+			yield return null;
+		}
+		dispoing = true;
 		yield return null;
 		if (listWWW != null && listWWW.Contains(www))
 		{
