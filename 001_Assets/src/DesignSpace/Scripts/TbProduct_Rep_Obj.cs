@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Text.RegularExpressions;
 using com.welvilin;
 using Oblavel;
@@ -1176,7 +1177,7 @@ public class TbProduct_Rep_Obj : Tb_3D_Rep_Base, IWWWCallBack
 						 case MShaderPropertyType.Color:
 							 Regex regexC = new Regex("[0-9]*\\.?[0-9]+");
 							 MatchCollection mc = regexC.Matches(mjson.value);
-							 Color c = new Color(float.Parse(mc[0].Value), float.Parse(mc[1].Value), float.Parse(mc[2].Value), float.Parse(mc[3].Value));
+							 Color c = new Color(float.Parse(mc[0].Value, CultureInfo.InvariantCulture), float.Parse(mc[1].Value, CultureInfo.InvariantCulture), float.Parse(mc[2].Value, CultureInfo.InvariantCulture), float.Parse(mc[3].Value, CultureInfo.InvariantCulture));
 							 Debug.LogError("color=" + c);
 							 newMt.SetColor(mjson.name, c);
 							 break;
@@ -1191,9 +1192,9 @@ public class TbProduct_Rep_Obj : Tb_3D_Rep_Base, IWWWCallBack
 							 }
 							 break;
 						 case MShaderPropertyType.Vector:
-							 Regex regexV = new Regex("[0-9]*\\.?[0-9]+");
+							 Regex regexV = new Regex("-?[0-9]*\\.?[0-9]+");
 							 MatchCollection mcv = regexV.Matches(mjson.value);
-							 Vector4 v = new Vector4(float.Parse(mcv[0].Value), float.Parse(mcv[1].Value), float.Parse(mcv[2].Value), float.Parse(mcv[3].Value));
+							 Vector4 v = new Vector4(float.Parse(mcv[0].Value, CultureInfo.InvariantCulture), float.Parse(mcv[1].Value, CultureInfo.InvariantCulture), float.Parse(mcv[2].Value, CultureInfo.InvariantCulture), float.Parse(mcv[3].Value, CultureInfo.InvariantCulture));
 							 newMt.SetVector(mjson.name, v);
 							 break;
 					 }
@@ -1301,7 +1302,13 @@ public class TbProduct_Rep_Obj : Tb_3D_Rep_Base, IWWWCallBack
                 if (!cache)
                 {
                     byte[] bt = obj.texture.EncodeToJPG();
-                    File.WriteAllBytes(Application.persistentDataPath + "/" + url.GetHashCode(), bt);
+                    try
+                    {
+                        File.WriteAllBytes(Application.persistentDataPath + "/" + url.GetHashCode(), bt);
+                    }
+                    catch (System.Exception)
+                    {
+                    }
                     bt = null;
                 }
                 SingletonSpawningMonoBehaviour<WWWHelp>.Instance.Dispose(obj);
