@@ -26,6 +26,7 @@ namespace Oblavel
             string url = FormRequiredBaseUrl("room_types_list");
 
             HTTPRequest roomStyleReq = new HTTPRequest(new Uri(url), HTTPMethods.Get, (req, res) => {
+                _GetRoomType_InP = false;
                 if (res != null)
                 {
                     if (res.IsSuccess)
@@ -79,8 +80,6 @@ namespace Oblavel
                 }
             });
             roomStyleReq.Send();
-
-            _GetRoomType_InP = false;
         }
 
 
@@ -109,6 +108,7 @@ namespace Oblavel
             string url = FormRequiredBaseUrl("room_img_types_list");
 
             HTTPRequest roomStyleImageReq = new HTTPRequest(new Uri(url), HTTPMethods.Get, (req, res) => {
+                _GetRoomImageTypes_InP = false;
                 if (res != null)
                 {
                     if (res.IsSuccess)
@@ -157,13 +157,11 @@ namespace Oblavel
                 }
                 else
                 {
-                    string message = "room_img_types_list : " + req.Exception.Message;
+                    string message = "room_img_types_list : " + (req.Exception != null ? req.Exception.Message : req.State.ToString());
                     _onGetRoomImageTypeListReturn.Invoke(RequestState.WebRequestError, TbAbsoluteData.ErrType.Ignored, message, null);
                 }
             });
             roomStyleImageReq.Send();
-
-            _GetRoomImageTypes_InP = false;
         }
 
 
@@ -194,6 +192,7 @@ namespace Oblavel
             string url = FormRequiredBaseUrl("areas_list");
 
             HTTPRequest designWorkAreaReq = new HTTPRequest(new Uri(url), HTTPMethods.Get, (req, res) => {
+                _Tb_GetAreaList_InP = false;
                 if (res != null)
                 {
                     if (res.IsSuccess)
@@ -241,13 +240,11 @@ namespace Oblavel
                 }
                 else
                 {
-                    string message = "areas_list : " + req.Exception.Message;
+                    string message = "areas_list : " + (req.Exception != null ? req.Exception.Message : req.State.ToString());
                     _onGetAreaListReturn.Invoke(RequestState.WebRequestError, TbAbsoluteData.ErrType.Ignored, message, null);
                 }
             });
             designWorkAreaReq.Send();
-
-            _Tb_GetAreaList_InP = false;
         }
 
 
@@ -272,6 +269,7 @@ namespace Oblavel
             string url = FormRequiredBaseUrl("prices_list");
 
             HTTPRequest designWorkPriceReq = new HTTPRequest(new Uri(url), HTTPMethods.Get, (req, res) => {
+                _GetDesignWorkPriceList_InP = false;
                 if (res != null)
                 {
                     if (res.IsSuccess)
@@ -319,13 +317,11 @@ namespace Oblavel
                 }
                 else
                 {
-                    string message = "prices_list : " + req.Exception.Message;
+                    string message = "prices_list : " + (req.Exception != null ? req.Exception.Message : req.State.ToString());
                     _onGetPriceListReturn.Invoke(RequestState.WebRequestError, TbAbsoluteData.ErrType.Ignored, message, null);
                 }
             });
             designWorkPriceReq.Send();
-
-            _GetDesignWorkPriceList_InP = false;
         }
 
         public void Tb_GetDesignWorkQueryList()
@@ -349,6 +345,7 @@ namespace Oblavel
             string url = FormRequiredBaseUrl("query_list");
 
             HTTPRequest designWorkTagReq = new HTTPRequest(new Uri(url), HTTPMethods.Get, (req, res) => {
+                _GetDesignWorkQueryList_InP = false;
                 if (res != null)
                 {
                     if (res.IsSuccess)
@@ -397,13 +394,11 @@ namespace Oblavel
                 }
                 else
                 {
-                    string message = "query_list : " + req.Exception.Message;
+                    string message = "query_list : " + (req.Exception != null ? req.Exception.Message : req.State.ToString());
                     _onGetQueryListReturn.Invoke(RequestState.WebRequestError, TbAbsoluteData.ErrType.Ignored, message, null);
                 }
             });
             designWorkTagReq.Send();
-
-            _GetDesignWorkQueryList_InP = false;
         }
 
 
@@ -436,6 +431,7 @@ namespace Oblavel
             string url = FormRequiredBaseUrl("goods_list") + MakeParamsString(urlParm);
 
             HTTPRequest designWorkAssociatedGoodsReq = new HTTPRequest(new Uri(url), HTTPMethods.Get, (req, res) => {
+                _GetDesignAssociatedGoodsList_InP = false;
                 if (res != null)
                 {
                     if (res.IsSuccess)
@@ -485,13 +481,11 @@ namespace Oblavel
                 }
                 else
                 {
-                    string message = "goods_list : " + req.Exception.Message;
+                    string message = "goods_list : " + (req.Exception != null ? req.Exception.Message : req.State.ToString());
                     _onGetGoodsListReturn.Invoke(RequestState.WebRequestError, TbAbsoluteData.ErrType.Ignored, message, null);
                 }
             });
             designWorkAssociatedGoodsReq.Send();
-
-            _GetDesignAssociatedGoodsList_InP = false;
         }
 
 
@@ -523,6 +517,7 @@ namespace Oblavel
             string url = FormRequiredBaseUrl("add_collected_work") + MakeParamsString(favourDesignParam);
 
             HTTPRequest favourDesignReq = new HTTPRequest(new Uri(url), HTTPMethods.Get, (req, res) => {
+                _AddFavourDesign_InP = false;
                 if (res != null)
                 {
                     if (res.IsSuccess)
@@ -565,8 +560,6 @@ namespace Oblavel
                 }
             });
             favourDesignReq.Send();
-
-            _AddFavourDesign_InP = false;
         }
 
         public void Tb_GetFavoriteDesignWorks()
@@ -594,6 +587,7 @@ namespace Oblavel
             string url = FormRequiredBaseUrl("collected_works");
 
             HTTPRequest favourDesignListReq = new HTTPRequest(new Uri(url), HTTPMethods.Get, (req, res) => {
+                _FavoriteDesignWorks_InP = false;
                 if (res != null)
                 {
                     if (res.IsSuccess)
@@ -648,13 +642,11 @@ namespace Oblavel
                 }
                 else
                 {
-                    string message = "collected_works : " + req.Exception.Message;
+                    string message = "collected_works : " + (req.Exception != null ? req.Exception.Message : req.State.ToString());
                     _onGetFavourDesignWorksReturn.Invoke(RequestState.WebRequestError, TbAbsoluteData.ErrType.Ignored, message, null);
                 }
             });
             favourDesignListReq.Send();
-
-            _FavoriteDesignWorks_InP = false;
         }
 
         public void Tb_RemovefavourDesign(string designWorkId) {
@@ -684,6 +676,7 @@ namespace Oblavel
             string url = FormRequiredBaseUrl("delete_collected_work") + MakeParamsString(removeFavourDesignParam);
 
             HTTPRequest removeFavourDesignReq = new HTTPRequest(new Uri(url), HTTPMethods.Get, (req, res) => {
+                _RemovefavourDesign_InP = false;
                 if (res != null)
                 {
                     if (res.IsSuccess)
@@ -721,13 +714,11 @@ namespace Oblavel
                 }
                 else
                 {
-                    string message = "delete_collected_work : " + req.Exception.Message;
+                    string message = "delete_collected_work : " + (req.Exception != null ? req.Exception.Message : req.State.ToString());
                     _onDeleteFavourDesign.Invoke(RequestState.WebRequestError, TbAbsoluteData.ErrType.Ignored, message, false);
                 }
             });
             removeFavourDesignReq.Send();
-
-            _RemovefavourDesign_InP = false;
         }
 
         public void Tb_AddFavourDesigner(string designerId)
@@ -758,6 +749,7 @@ namespace Oblavel
             string url = FormRequiredBaseUrl("add_collected_designer") + MakeParamsString(favourDesignerParam);
 
             HTTPRequest favourDesignerReq = new HTTPRequest(new Uri(url), HTTPMethods.Get, (req, res) => {
+                _AddFavourDesigner_InP = false;
                 if (res != null)
                 {
                     if (res.IsSuccess)
@@ -795,13 +787,11 @@ namespace Oblavel
                 }
                 else
                 {
-                    string message = "add_collected_designer : " + req.Exception.Message;
+                    string message = "add_collected_designer : " + (req.Exception != null ? req.Exception.Message : req.State.ToString());
                     _onAddFavourDesigner.Invoke(RequestState.WebRequestError, TbAbsoluteData.ErrType.Ignored, message, AddFavourResult.Unknown);
                 }
             });
             favourDesignerReq.Send();
-
-            _AddFavourDesigner_InP = false;
         }
 
         public void Tb_GetFavoriteDesigners()
@@ -829,6 +819,7 @@ namespace Oblavel
             string url = FormRequiredBaseUrl("collected_designers");
 
             HTTPRequest favourDesignerListReq = new HTTPRequest(new Uri(url), HTTPMethods.Get, (req, res) => {
+                _FavoriteDesigners_InP = false;
                 if (res != null)
                 {
                     if (res.IsSuccess)
@@ -878,13 +869,11 @@ namespace Oblavel
                 }
                 else
                 {
-                    string message = "collected_designers : " + req.Exception.Message;
+                    string message = "collected_designers : " + (req.Exception != null ? req.Exception.Message : req.State.ToString());
                     _onGetFavourDesignersReturn.Invoke(RequestState.WebRequestError, TbAbsoluteData.ErrType.Ignored, message, null);
                 }
             });
             favourDesignerListReq.Send();
-
-            _FavoriteDesigners_InP = false;
         }
 
         public void Tb_DeletefavourDesigner(string designerId)
@@ -915,6 +904,7 @@ namespace Oblavel
             string url = FormRequiredBaseUrl("delete_collected_designer") + MakeParamsString(removeFavourDesignerParam);
 
             HTTPRequest removeFavourDesignerReq = new HTTPRequest(new Uri(url), HTTPMethods.Get, (req, res) => {
+                _RemovefavourDesigner_InP = false;
                 if (res != null)
                 {
                     if (res.IsSuccess)
@@ -952,13 +942,11 @@ namespace Oblavel
                 }
                 else
                 {
-                    string message = "delete_collected_designer : " + req.Exception.Message;
+                    string message = "delete_collected_designer : " + (req.Exception != null ? req.Exception.Message : req.State.ToString());
                     _onDeleteFavourDesigner.Invoke(RequestState.WebRequestError, TbAbsoluteData.ErrType.Ignored, message, false);
                 }
             });
             removeFavourDesignerReq.Send();
-
-            _RemovefavourDesigner_InP = false;
         }
 
 
