@@ -68,10 +68,9 @@ namespace Oblavel
 
             new BestHTTP.HTTPRequest(new Uri(reqFullUrl), HTTPMethods.Get, (req, res) =>
             {
+                _GetGoodsListFromSupplier_InP = false;
                 this.Handle_GetGoodsListFromSupplier_WWWreturn(res, "goods_list");
             }).Send();
-
-            _GetGoodsListFromSupplier_InP = false;
         }
 
         // 获取产品目录中的下一个 或者 上一个
@@ -118,10 +117,9 @@ namespace Oblavel
 
             new BestHTTP.HTTPRequest(new Uri(reqFullUrl), HTTPMethods.Get, (req, res) =>
             {
+                _GetGoodsListFromSupplier_InP = false;
                 this.Handle_GetGoodsListFromSupplier_WWWreturn(res, "goods_list");
             }).Send();
-
-            _GetGoodsListFromSupplier_InP = false;
 
 
         }
@@ -239,6 +237,7 @@ namespace Oblavel
             Debug.LogError("ffff"+Time.time);
             new BestHTTP.HTTPRequest(new Uri(reqFullUrl), HTTPMethods.Get, (req, res) =>
             {
+                _GetSpaceToGdCat_InP = false;
                 if (res != null && res.IsSuccess)
                 {
                     //
@@ -279,7 +278,6 @@ namespace Oblavel
                     _onGetSpaceToGdCat(RequestState.WebRequestError, TbAbsoluteData.ErrType.Ignored, errMsg, null);
                 }
             }).Send();
-            _GetSpaceToGdCat_InP = false;
         }
 
         public void Tb_GetGoodsCategories()
@@ -315,6 +313,7 @@ namespace Oblavel
 
             new BestHTTP.HTTPRequest(new Uri(reqFullUrl), HTTPMethods.Get, (req, res) =>
             {
+                _GetGoodsCategories_InP = false;
                 if (res != null && res.IsSuccess)
                 {
                     //
@@ -356,7 +355,6 @@ namespace Oblavel
                     _onGetGoodCategories(RequestState.WebRequestError, TbAbsoluteData.ErrType.Ignored, errMsg, null);
                 }
             }).Send();
-            _GetGoodsCategories_InP = false;
         }
 
         public void Tb_GetGoodsDetail(string goodId, Action<TbProductInfoDetail_NewA> callBack = null)
@@ -401,6 +399,7 @@ namespace Oblavel
 
             new BestHTTP.HTTPRequest(serverUri, HTTPMethods.Get, (req, res) =>
             {
+                _GetGoodsDetail_InP = false;
                 if (res != null && res.IsSuccess)
                 {
                     //
@@ -542,8 +541,6 @@ namespace Oblavel
                     callBack?.Invoke(null);
                 }
             }).Send();
-
-            _GetGoodsDetail_InP = false;
         }
 
         private void Tb_GetGoodDetail_New(string goodId)
@@ -583,6 +580,7 @@ namespace Oblavel
 
             new BestHTTP.HTTPRequest(serverUri, HTTPMethods.Get, (req, res) =>
             {
+                _GetGoodDetail_New_InP = false;
                 if (res != null && res.IsSuccess)
                 {
                     //
@@ -614,7 +612,7 @@ namespace Oblavel
                                     string colorName = colorInfoListObj[i]["name"].Value;
                                     string colorImgUrl = null;
                                     string colorCode = null;
-                                    if (colorInfoListObj[i]["img"].Value != null)
+                                    if (!string.IsNullOrEmpty(colorInfoListObj[i]["img"].Value))
                                     {
                                         colorImgUrl = colorInfoListObj[i]["img"].Value;
                                     }
@@ -650,8 +648,6 @@ namespace Oblavel
                     _onGetGoodColor(RequestState.WebRequestError, TbAbsoluteData.ErrType.Ignored, errMsg, null);
                 }
             }).Send();
-
-            _GetGoodDetail_New_InP = false;
         }
 
         //配置 - 获取产品颜色
@@ -692,6 +688,7 @@ namespace Oblavel
 
             new BestHTTP.HTTPRequest(serverUri, HTTPMethods.Get, (req,res) =>
             {
+                _GetGoodsColor_InP = false;
                 if (res != null && res.IsSuccess)
                 {
                     //
@@ -758,8 +755,6 @@ namespace Oblavel
                     _onGetGoodColor(RequestState.WebRequestError, TbAbsoluteData.ErrType.Ignored, errMsg, null);
                 }
             }).Send();
-
-            _GetGoodsColor_InP = false;
         }
      
 
