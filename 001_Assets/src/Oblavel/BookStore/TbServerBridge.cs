@@ -22,6 +22,7 @@ namespace Oblavel
 
 			new BestHTTP.HTTPRequest(new Uri(url), BestHTTP.HTTPMethods.Get, (req, res) =>
 			{
+				_GetCollectCategories_InP = false;
 				if (res != null && res.IsSuccess)
 				{
 					string result = res.DataAsText;
@@ -54,8 +55,6 @@ namespace Oblavel
 					_onGetCollectCategories(RequestState.WebRequestError, TbAbsoluteData.ErrType.Ignored, msg, null);
 				}
 			}).Send();
-
-            _GetCollectCategories_InP = false;
         }
 
         /// <summary>
@@ -100,6 +99,7 @@ namespace Oblavel
 			//把forms里的数据发送到addr上
 			new BestHTTP.HTTPRequest(new Uri(url), BestHTTP.HTTPMethods.Get, (req, res) =>
 			{
+				_CollectAddAndDelete_InP = false;
 				if (res != null && res.IsSuccess)
 				{
 					string result = res.DataAsText;
@@ -133,8 +133,6 @@ namespace Oblavel
 					_onCollectAddAndDelete(RequestState.WebRequestError, TbAbsoluteData.ErrType.Ignored, msg, CollectOption.Failure);
 				}
 			}).Send();
-
-            _CollectAddAndDelete_InP = false;
         }
 
         public void Tb_GetCollectListFromSupplier( string categoryId )
@@ -160,12 +158,9 @@ namespace Oblavel
 
 			new BestHTTP.HTTPRequest(new Uri(url), BestHTTP.HTTPMethods.Get, (req, res) =>
 			{
+				_GetCollectListFromSupplier_InP = false;
 				Handle_GetCollectListFromSupplier_WWWreturn(res, "collect_goods_list");
 			}).Send();
-
-
-
-            _GetCollectListFromSupplier_InP = false;
         }
 
         public void Tb_GetCollectListFromSupplier_WantNext(bool isWantNext)
@@ -195,10 +190,9 @@ namespace Oblavel
 
 			new BestHTTP.HTTPRequest(new Uri(url), BestHTTP.HTTPMethods.Get, (req, res) =>
 			{
+				_GetCollectListFromSupplier_InP = false;
 				Handle_GetCollectListFromSupplier_WWWreturn(res, "collect_goods_list");
 			}).Send();
-
-            _GetCollectListFromSupplier_InP = false;
         }
 
 		void Handle_GetCollectListFromSupplier_WWWreturn(BestHTTP.HTTPResponse res, string apiStr)
@@ -359,6 +353,7 @@ namespace Oblavel
 			//把forms里的数据发送到addr上
 			new BestHTTP.HTTPRequest(new Uri(url), BestHTTP.HTTPMethods.Get, (req, res) =>
 			{
+				_GetCollectState_InP = false;
 				if (res != null && res.IsSuccess)
 				{
 					string result = res.DataAsText;
@@ -392,8 +387,6 @@ namespace Oblavel
 					_onGetCollectState(RequestState.WebRequestError, TbAbsoluteData.ErrType.Ignored, msg, CollectStateOption.unknown);
 				}
 			}).Send();
-
-			_GetCollectState_InP = false;
 		}
 
 
@@ -426,6 +419,7 @@ namespace Oblavel
 			//把forms里的数据发送到addr上
 			new BestHTTP.HTTPRequest(new Uri(url), BestHTTP.HTTPMethods.Get, (req, res) =>
 			{
+				_GetGoodsToList_InP = false;
 				if (res != null && res.IsSuccess)
 				{
 					string result = res.DataAsText;
@@ -472,8 +466,6 @@ namespace Oblavel
 					_onGetGoodsToList(RequestState.WebRequestError, TbAbsoluteData.ErrType.Ignored, msg, null);
 				}
 			}).Send();
-
-			_GetGoodsToList_InP = false;
 		}
 
 
@@ -504,10 +496,9 @@ namespace Oblavel
 
 			new BestHTTP.HTTPRequest(new Uri(url), BestHTTP.HTTPMethods.Get, (req, res) =>
 			{
+				_GetCommentListFromSupplier_InP = false;
 				Handle_GetCommentListFromSupplier_WWWreturn(res, "goods_comment_list");
 			}).Send();
-
-            _GetCommentListFromSupplier_InP = false;
         }
 
         public void Tb_GetCommentListFromSupplier_WantNext(bool isWantNext)
@@ -538,10 +529,9 @@ namespace Oblavel
 			Debug.LogError(url);
 			new BestHTTP.HTTPRequest(new Uri(url), BestHTTP.HTTPMethods.Get, (req, res) =>
 			{
+				_GetCommentListFromSupplier_InP = false;
 				Handle_GetCommentListFromSupplier_WWWreturn(res, "goods_comment_list");
 			}).Send();
-
-            _GetCommentListFromSupplier_InP = false;
         }
         
 		void Handle_GetCommentListFromSupplier_WWWreturn(BestHTTP.HTTPResponse res, string apiStr)
@@ -634,6 +624,7 @@ namespace Oblavel
 
 			new BestHTTP.HTTPRequest(new Uri(url), BestHTTP.HTTPMethods.Get, (req, res) =>
 			{
+				_AddGoodsComment_InP = false;
 				if (res != null && res.IsSuccess)
 				{
 					string result = res.DataAsText;
@@ -667,8 +658,6 @@ namespace Oblavel
 					_onAddGoodsComment(RequestState.WebRequestError, TbAbsoluteData.ErrType.Ignored, msg, null);
 				}
 			}).Send();
-
-            _AddGoodsComment_InP = false;
         }
 
 
@@ -701,6 +690,7 @@ namespace Oblavel
 
 			new BestHTTP.HTTPRequest(new Uri(url), BestHTTP.HTTPMethods.Get, (req, res) =>
 			{
+				_GetSupplierCategories_InP = false;
 				if (res != null && res.IsSuccess)
 				{
 					string result = res.DataAsText;
@@ -733,8 +723,6 @@ namespace Oblavel
 					_onGetSupplierCategories(RequestState.WebRequestError, TbAbsoluteData.ErrType.Ignored, msg, null);
 				}
 			}).Send();
-
-            _GetSupplierCategories_InP = false;
         }
 
         /// <summary>
@@ -768,10 +756,9 @@ namespace Oblavel
 
 			new BestHTTP.HTTPRequest(new Uri(url), BestHTTP.HTTPMethods.Get, (req, res) =>
 			{
+				_GetBrandListFromSupplier_InP = false;
 				Handle_GetBrandListFromSupplier_WWWreturn(res, "supplier_goods_list");
 			}).Send();
-
-            _GetBrandListFromSupplier_InP = false;
         }
 
 
@@ -806,10 +793,9 @@ namespace Oblavel
 
 			new BestHTTP.HTTPRequest(new Uri(url), BestHTTP.HTTPMethods.Get, (req, res) =>
 			{
+				_GetBrandListFromSupplier_InP = false;
 				Handle_GetBrandListFromSupplier_WWWreturn(res, "supplier_goods_list");
 			}).Send();
-
-			_GetBrandListFromSupplier_InP = false;
 		}
     }
 }
