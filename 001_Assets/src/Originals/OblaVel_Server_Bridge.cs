@@ -23,6 +23,7 @@ namespace Oblavel
             
             BestHTTP.HTTPRequest request = new BestHTTP.HTTPRequest(new Uri(path), BestHTTP.HTTPMethods.Get, (req, res) =>
             {
+                _GetUserAddressList_InP = false;
                 if (res != null && res.IsSuccess)
                 {
                     string getText = res.DataAsText;
@@ -74,8 +75,6 @@ namespace Oblavel
                 }
             }, false);
             request.Send();
-
-            _GetUserAddressList_InP = false;
         }
 
         public void Tb_GetUserAddressDetail(string addressId)
@@ -106,6 +105,7 @@ namespace Oblavel
             
             BestHTTP.HTTPRequest request = new BestHTTP.HTTPRequest(new Uri(path), BestHTTP.HTTPMethods.Get, (req, res) =>
             {
+                _GetUserAddressDetail_InP = false;
                 if (res != null && res.IsSuccess)
                 {
                     string getText = res.DataAsText;
@@ -156,8 +156,6 @@ namespace Oblavel
                 }
             }, false);
             request.Send();
-
-            _GetUserAddressDetail_InP = false;
         }
 
         public void Tb_AddNewAddress(string addressName, string userId, string regionId, string detailAddress,
@@ -322,6 +320,7 @@ namespace Oblavel
             
             BestHTTP.HTTPRequest request = new BestHTTP.HTTPRequest(new Uri(url), BestHTTP.HTTPMethods.Post, (req, res) =>
             {
+                _EditUserAddress_InP = false;
                 if (res != null && res.IsSuccess)
                 {
                     string getText = res.DataAsText;
@@ -366,8 +365,6 @@ namespace Oblavel
                 request.AddHeader(header.Key, header.Value);
             request.RawData = postData;
             request.Send();
-
-            _EditUserAddress_InP = false;
         }
 
         public void Tb_DeleteUserAddress(string addressId)
@@ -398,6 +395,7 @@ namespace Oblavel
             
             BestHTTP.HTTPRequest request = new BestHTTP.HTTPRequest(new Uri(path), BestHTTP.HTTPMethods.Get, (req, res) =>
             {
+                _DeleteUserAddress_InP = false;
                 if (res != null && res.IsSuccess)
                 {
                     string getText = res.DataAsText;
@@ -435,8 +433,6 @@ namespace Oblavel
                 }
             }, false);
             request.Send();
-
-            _DeleteUserAddress_InP = false;
         }
 
         public void Tb_GetArticleCategoryList()
@@ -468,6 +464,7 @@ namespace Oblavel
             
             BestHTTP.HTTPRequest request = new BestHTTP.HTTPRequest(new Uri(path), BestHTTP.HTTPMethods.Get, (req, res) =>
             {
+                _GetArticleCategoryList_InP = false;
                 if (res != null && res.IsSuccess)
                 {
                     string getText = res.DataAsText;
@@ -511,8 +508,6 @@ namespace Oblavel
                 }
             }, false);
             request.Send();
-
-            _GetArticleCategoryList_InP = false;
         }
 
         public void Tb_GetArticle(string categoryId)
@@ -549,6 +544,7 @@ namespace Oblavel
             
             BestHTTP.HTTPRequest request = new BestHTTP.HTTPRequest(new Uri(path), BestHTTP.HTTPMethods.Get, (req, res) =>
             {
+                _GetArticle_InP = false;
                 if (res != null && res.IsSuccess)
                 {
                     string getText = res.DataAsText;
@@ -600,8 +596,6 @@ namespace Oblavel
                 }
             }, false);
             request.Send();
-
-            _GetArticle_InP = false;
         }
 
         public void Tb_GetArticleDetail(string articleId)
@@ -638,6 +632,7 @@ namespace Oblavel
             
             BestHTTP.HTTPRequest request = new BestHTTP.HTTPRequest(new Uri(path), BestHTTP.HTTPMethods.Get, (req, res) =>
             {
+                _GetArticleDetail_InP = false;
                 if (res != null && res.IsSuccess)
                 {
                     string getText = res.DataAsText;
@@ -683,13 +678,11 @@ namespace Oblavel
                 }
                 else
                 {
-                    string returnMsg = "article_detail : " + req.Exception.Message;
+                    string returnMsg = "article_detail : " + (req.Exception != null ? req.Exception.Message : req.State.ToString());
                     _onGetArticleDetail(RequestState.WebRequestError, TbAbsoluteData.ErrType.Ignored, returnMsg, null);
                 }
             }, false);
             request.Send();
-
-            _GetArticleDetail_InP = false;
         }
 
         public void CeShiGet(string CeShiID, string Num = null, string str = null)
