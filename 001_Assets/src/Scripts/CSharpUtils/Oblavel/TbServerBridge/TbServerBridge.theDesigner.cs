@@ -44,6 +44,7 @@ namespace Oblavel
             Uri serverUri = new Uri(serverAddr);
             new BestHTTP.HTTPRequest(serverUri, HTTPMethods.Get, (req, res) =>
             {
+                _DesignerDetail_InP = false;
                 if (res != null && res.IsSuccess)
                 {
                     //
@@ -94,8 +95,6 @@ namespace Oblavel
                     _onGetDesignerDetail(RequestState.WebRequestError, TbAbsoluteData.ErrType.Ignored, errMsg, null);
                 }
             }).Send();
-
-            _DesignerDetail_InP = false;
         }
 
         [Obsolete("方法已经被弃用")]
@@ -148,6 +147,7 @@ namespace Oblavel
 
             BestHTTP.HTTPRequest request = new BestHTTP.HTTPRequest(new Uri(serverAddr), HTTPMethods.Post, (req, res) =>
             {
+                _GetDesignerAssociatedWorks_InP = false;
                 if (res != null && res.IsSuccess)
                 {
                     //
@@ -209,8 +209,6 @@ namespace Oblavel
                 request.SetHeader(header.Key, header.Value);
             request.RawData = postForm.data;
             request.Send();
-
-            _GetDesignerAssociatedWorks_InP = false;
 
         }
     }
