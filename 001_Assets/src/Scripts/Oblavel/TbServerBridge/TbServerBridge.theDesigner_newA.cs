@@ -64,6 +64,7 @@ namespace Oblavel
             Uri serverUri = new Uri(serverAddr);
             new HTTPRequest(serverUri, HTTPMethods.Get, (req, res) =>
             {
+                _DesignerDetail_NewA_InP = false;
                 if (res != null && res.IsSuccess)
                 {
                     //
@@ -141,8 +142,6 @@ namespace Oblavel
                     _onGetDesignerDetail_NewA(RequestState.WebRequestError, TbAbsoluteData.ErrType.Ignored, errMsg, null);
                 }
             }).Send();
-
-            _DesignerDetail_NewA_InP = false;
         }
     }
 }
