@@ -36,12 +36,10 @@ namespace Oblavel {
                 + MakeParamsString(args);
 
             var hRequest = new HTTPRequest(new Uri(url), HTTPMethods.Get, (reqs, ress) => {
+                _GetMyWorkNames_InP = false;
                 Handle_GetMyWorkNames_WWWreturn(ress, "my_work_names", option, identifier);
             });
             hRequest.Send();
-
-            // 请求结束。
-            _GetMyWorkNames_InP = false;
         }
 
         /// <summary>
@@ -111,6 +109,7 @@ namespace Oblavel {
                 + MakeParamsString(args);
                 
             var hRequest = new HTTPRequest(new Uri(url), HTTPMethods.Get, (req, res) => {
+                _DeleteMyDesignWork_InP = false;
                 if (res != null && res.IsSuccess) {
                     var result = (string)res.DataAsText;
                     var jNode = JSONNode.Parse(result);
@@ -136,9 +135,6 @@ namespace Oblavel {
             });
 
             hRequest.Send();
-
-            // 请求结束。
-            _DeleteMyDesignWork_InP = false;
         }
 
         #endregion
@@ -178,12 +174,10 @@ namespace Oblavel {
                 + MakeParamsString(args);
 
             var hRequest = new HTTPRequest(new Uri(url), HTTPMethods.Get, (req, res) => {
+                _GetDesignWeeklyNew_InP = false;
                 Handle_GetDesignWeeklyNew_WWWreturn(res, "works_list");
             });
             hRequest.Send();
-
-            // 请求结束。
-            _GetDesignWeeklyNew_InP = false;
         }
 
         /// <summary>
@@ -227,12 +221,10 @@ namespace Oblavel {
                 + RequiredParams;
 
             var hRequest = new HTTPRequest(new Uri(url), HTTPMethods.Get, (req, res) => {
+                _GetDesignWeeklyNew_InP = false;
                 Handle_GetDesignWeeklyNew_WWWreturn(res, "works_list");
             });
             hRequest.Send();
-
-            // 请求结束。
-            _GetDesignWeeklyNew_InP = false;
         }
 
         private void Handle_GetDesignWeeklyNew_WWWreturn(HTTPResponse res, string apiStr) {
@@ -340,12 +332,10 @@ namespace Oblavel {
                 + MakeParamsString(args);
 
             var hRequest = new HTTPRequest(new Uri(url), HTTPMethods.Get, (req, res) => {
+                _GetDesignHot_InP = false;
                 Handle_GetDesignHot_WWWreturn(res, "works_list");
             });
             hRequest.Send();
-
-            // 请求结束。
-            _GetDesignHot_InP = false;
         }
 
         /// <summary>
@@ -388,12 +378,10 @@ namespace Oblavel {
                 + RequiredParams;
 
             var hRequest = new HTTPRequest(new Uri(url), HTTPMethods.Get, (req, res) => {
+                _GetDesignHot_InP = false;
                 Handle_GetDesignHot_WWWreturn(res, "works_list");
             });
             hRequest.Send();
-
-            // 请求结束。
-            _GetDesignHot_InP = false;
         }
 
         private void Handle_GetDesignHot_WWWreturn(HTTPResponse res, string apiStr) {
@@ -704,6 +692,7 @@ namespace Oblavel {
             var form = new WWWForm();
             form.AddBinaryData("zip", zipBytes, filePath);
             var hRequest = new HTTPRequest(new Uri(url), HTTPMethods.Post, (req, res) => {
+                _Update_DesignWork_Info_InP = false;
                 if (res != null && res.IsSuccess)
                 {
                     var result = (string)res.DataAsText;
@@ -738,9 +727,6 @@ namespace Oblavel {
             });
             hRequest.AddBinaryData("zip", zipBytes, filePath);
             hRequest.Send();
-            
-
-            _Update_DesignWork_Info_InP = false;
             yield break;
         }
 
@@ -778,8 +764,8 @@ namespace Oblavel {
                     _onUpdateDesignWorkInfo(RequestState.WebRequestError, TbAbsoluteData.ErrType.Ignored, msg, false);
                 } else {
                     var result = WWWReturnData(hPost);
-                    var jNode = JSONNode.Parse(result);
                     try {
+                        var jNode = JSONNode.Parse(result);
                         var err = jNode["error"].Value;
                         var errCode = TbAbsoluteData.GetTbServerError(err);
                         if (errCode == TbAbsoluteData.ErrType.None) {
