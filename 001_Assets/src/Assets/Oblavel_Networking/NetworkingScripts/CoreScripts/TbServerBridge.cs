@@ -85,6 +85,7 @@ namespace Oblavel
             string _ = FormRequiredBaseUrl("get_house_rand");
             var request = new HTTPRequest(new System.Uri(_), HTTPMethods.Get, delegate (HTTPRequest req, HTTPResponse res)
             {
+                _GetHouseRand_InP = false;
                 if (res != null && res.IsSuccess)
                 {
                     string retVal = res.DataAsText;
@@ -118,7 +119,6 @@ namespace Oblavel
                 }
             });
             request.Send();
-            _GetHouseRand_InP = false;
         }
 
 
