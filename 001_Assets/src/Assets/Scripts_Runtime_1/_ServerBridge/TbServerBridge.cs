@@ -55,6 +55,7 @@ namespace Oblavel
 			new HTTPRequest(new System.Uri(getUrl), HTTPMethods.Get,
 				(req, res) =>
 				{
+					_VerifyUserPersonalId_InP = false;
 					if(res!=null && res.IsSuccess)
 					{
 						string txt = res.DataAsText;
@@ -81,8 +82,6 @@ namespace Oblavel
 					}
 				}
 			).Send();
-
-			_VerifyUserPersonalId_InP = false;
 		} 
 
 		#endregion
