@@ -63,6 +63,7 @@ namespace Oblavel {
             var url = this.FormRequiredBaseUrl("get_building") + this.MakeParamsString(paramsSet);
 
             new BestHTTP.HTTPRequest(new Uri(url), BestHTTP.HTTPMethods.Get, (req, res) => {
+                _GetAptBuildingInBlock_InP = false;
                 if (res != null && res.IsSuccess) {
                     var result = res.DataAsText;
 
@@ -112,8 +113,6 @@ namespace Oblavel {
                                                             null);
                 }
             }).Send();
-
-            _GetAptBuildingInBlock_InP = false;
         }
 
         /// <summary>
@@ -149,6 +148,7 @@ namespace Oblavel {
             var url = this.FormRequiredBaseUrl("get_house_number") + this.MakeParamsString(paramsSet);
 
             new BestHTTP.HTTPRequest(new Uri(url), BestHTTP.HTTPMethods.Get, (req, res) => {
+                _GetHouseNumber_InP = false;
                 if (res != null && res.IsSuccess) {
                     var result = res.DataAsText;
 
@@ -198,8 +198,6 @@ namespace Oblavel {
                                                 null);
                 }
             }).Send();
-
-            _GetHouseNumber_InP = false;
         }
 
         /// <summary>
@@ -228,6 +226,7 @@ namespace Oblavel {
             var url = this.FormRequiredBaseUrl("get_community_list");
 
             new BestHTTP.HTTPRequest(new Uri(url), BestHTTP.HTTPMethods.Get, (req, res) => {
+                _GetCommunityList_InP = false;
                 if (res != null && res.IsSuccess) {
                     var result = res.DataAsText;
 
@@ -276,8 +275,6 @@ namespace Oblavel {
                                                 null);
                 }
             }).Send();
-
-            _GetCommunityList_InP = false;
         }
 
         /// <summary>
@@ -324,6 +321,7 @@ namespace Oblavel {
             Debug.Log(url);
 
             new BestHTTP.HTTPRequest(new Uri(url), BestHTTP.HTTPMethods.Get, (req, res) => {
+                _GetHouseNumberList_InP = false;
                 if (res != null && res.IsSuccess) {
                     var result = res.DataAsText;
 
@@ -378,8 +376,6 @@ namespace Oblavel {
                                                 null);
                 }
             }).Send();
-
-            _GetHouseNumberList_InP = false;
         }
 
         /// <summary>
@@ -414,6 +410,7 @@ namespace Oblavel {
             var url = this.FormRequiredBaseUrl("show_friends");
 
             new BestHTTP.HTTPRequest(new Uri(url), BestHTTP.HTTPMethods.Get, (req, res) => {
+                _ShowFriends_InP = false;
                 if (res != null && res.IsSuccess) {
                     var result = res.DataAsText;
 
@@ -467,8 +464,6 @@ namespace Oblavel {
                                                 null);
                 }
             }).Send();
-
-            _ShowFriends_InP = false;
         }
 
         /// <summary>
@@ -547,6 +542,7 @@ namespace Oblavel {
             var pData = Encoding.UTF8.GetBytes(packJNode.ToString().ToCharArray());
 
             new BestHTTP.HTTPRequest(new Uri(url), BestHTTP.HTTPMethods.Post, (req, res) => {
+                _EditUser_InP = false;
                 if (res != null && res.IsSuccess) {
                     var result = res.DataAsText;
 
@@ -589,8 +585,6 @@ namespace Oblavel {
                                                 false);
                 }
             }) { RawData = pData }.Send();
-
-            _EditUser_InP = false;
         }
 
         /// <summary>
@@ -739,6 +733,7 @@ namespace Oblavel {
             var url = this.FormRequiredBaseUrl("logout");
 
             new BestHTTP.HTTPRequest(new Uri(url), BestHTTP.HTTPMethods.Get, (req, res) => {
+                _UserLogOut_InP = false;
                 if (res != null && res.IsSuccess) {
                     var result = res.DataAsText;
                     TbUtils.TurboLog("IUserLogOut WWW return: " + result);
@@ -784,8 +779,6 @@ namespace Oblavel {
                                                 false);
                 }
             }).Send();
-
-            _UserLogOut_InP = false;
         }
 
         /// <summary>
@@ -814,6 +807,7 @@ namespace Oblavel {
             var url = this.FormRequiredBaseUrl("get_captcha");
 
             new BestHTTP.HTTPRequest(new Uri(url), BestHTTP.HTTPMethods.Get, (req, res) => {
+                _GetCaptCha_InP = false;
                 if (res != null && res.IsSuccess) {
                     string msg = "get_captcha : WWW returned Capcha Bytes";
                     _onGetCaptCha.Invoke(RequestState.Succeed,
@@ -825,8 +819,6 @@ namespace Oblavel {
                                                 null);
                 }
             }).Send();
-
-            _GetCaptCha_InP = false;
         }
 
         /// <summary>
@@ -863,6 +855,7 @@ namespace Oblavel {
             var url = this.FormRequiredBaseUrl("order_list") + this.MakeParamsString(new[] { param });
 
             new BestHTTP.HTTPRequest(new Uri(url), BestHTTP.HTTPMethods.Get, (req, res) => {
+                _GetUserOrderList_InP = false;
                 if (res != null && res.IsSuccess) {
                     var result = res.DataAsText;
 
@@ -922,8 +915,6 @@ namespace Oblavel {
                                                 null);
                 }
             }).Send();
-
-            _GetUserOrderList_InP = false;
         }
 
         public void Tb_AddToCart(params string[] goodIds) {
@@ -959,6 +950,7 @@ namespace Oblavel {
             var url = this.FormRequiredBaseUrl("add_cart") + this.MakeParamsString(new KeyValuePair<string, string>[] { param });
 
             new BestHTTP.HTTPRequest(new Uri(url), BestHTTP.HTTPMethods.Get, (req, res) => {
+                _AddToCart_InP = false;
                 if (res != null && res.IsSuccess) {
                     var result = res.DataAsText;
 
@@ -1005,8 +997,6 @@ namespace Oblavel {
                                             null);
                 }
             }).Send();
-
-            _AddToCart_InP = false;
         }
 
         public void Tb_AddToOrder(bool isForce, params string[] goodIds) {
