@@ -682,6 +682,12 @@ namespace Oblavel
                                                                 callBack(reqt);
                                                                 
                                                             }
+                                                            else
+                                                            {
+                                                                Debug.LogError("find_group_goods : " + (req.Exception != null ? req.Exception.Message : "request failed"));
+                                                                if (callBack != null)
+                                                                    callBack(null);
+                                                            }
                                                         });
 
             httpRequest.Send();
