@@ -260,7 +260,7 @@ namespace Oblavel
 						string isConnected = jsonVer["result"].Value;
 						if (isConnected != "1")
 						{
-							Debug.LogError("session 过期！" + Get_SessionId());
+							Debug.LogError("session 过期！");
 						}
 					}
 				});
