@@ -515,7 +515,7 @@ public class MainLogic : MonoBehaviour
         if (FBX_DataCollect.Count != 0)
         {
             mChild.GetComponent<DragInstanceButton>().childText.text = info[realIndex].info.Name;
-            StartCoroutine(LoadImage(info[realIndex].info.ThumbUrl, mChild.GetComponent<DragInstanceButton>().childImage, realIndex, GridAndLoopOnCollect.Instance.LoadFuck));
+            StartCoroutine(LoadImage(info[realIndex].info.ThumbUrl, mChild.GetComponent<DragInstanceButton>().childImage, realIndex, GridAndLoopOnCollect.Instance.LoadItem));
         }
     }
 
@@ -795,7 +795,7 @@ public class MainLogic : MonoBehaviour
         if (Mat_Data.Count != 0)
         {
             mChild.GetComponent<ShowColorMatButton>().childText.text = info[realIndex].info.P_AB_Name;
-            StartCoroutine(LoadImage(info[realIndex].info.P_AB_ThumbURL, mChild.GetComponent<ShowColorMatButton>().childImage, realIndex, GridAndLoopOnAB.Instance.LoadFuck));
+            StartCoroutine(LoadImage(info[realIndex].info.P_AB_ThumbURL, mChild.GetComponent<ShowColorMatButton>().childImage, realIndex, GridAndLoopOnAB.Instance.LoadItem));
         }
     }
 
@@ -1096,7 +1096,7 @@ public class MainLogic : MonoBehaviour
         if (FBX_DataGoods.Count != 0)
         {
             mChild.GetComponent<DragInstanceButton>().childText.text = info[realIndex].info.Name;
-            StartCoroutine(LoadImage(info[realIndex].info.ThumbUrl, mChild.GetComponent<DragInstanceButton>().childImage, realIndex, GridAndLoopOnGoods.Instance.LoadFuck));
+            StartCoroutine(LoadImage(info[realIndex].info.ThumbUrl, mChild.GetComponent<DragInstanceButton>().childImage, realIndex, GridAndLoopOnGoods.Instance.LoadItem));
         }
     }
 
@@ -1161,7 +1161,7 @@ public class MainLogic : MonoBehaviour
         mChild.GetComponent<BrandPic>().childImage.sprite = null;
         if (BrandList.Count != 0)
         {
-            StartCoroutine(LoadImage(info[realIndex].info.ThumbUrl, mChild.GetComponent<BrandPic>().childImage, realIndex, GridAndLoopOnBrand.Instance.LoadFuck));
+            StartCoroutine(LoadImage(info[realIndex].info.ThumbUrl, mChild.GetComponent<BrandPic>().childImage, realIndex, GridAndLoopOnBrand.Instance.LoadItem));
         }
     }
 
@@ -1517,7 +1517,7 @@ public class MainLogic : MonoBehaviour
         if (FBX_DataBrand.Count != 0)
         {
             mChild.GetComponent<DragInstanceButton>().childText.text = info[realIndex].info.Name;
-            StartCoroutine(LoadImage(info[realIndex].info.ThumbUrl, mChild.GetComponent<DragInstanceButton>().childImage, realIndex, GridAndLoopOnBrandGoods.Instance.LoadFuck));
+            StartCoroutine(LoadImage(info[realIndex].info.ThumbUrl, mChild.GetComponent<DragInstanceButton>().childImage, realIndex, GridAndLoopOnBrandGoods.Instance.LoadItem));
         }
     }
 

@@ -328,7 +328,7 @@ public class VRABMenu : MonoBehaviour
                     {
                         IsLoadDone = true;
 
-                        GridAndLoopOnABVR.Instance.LoadFuck(index + 1);
+                        GridAndLoopOnABVR.Instance.LoadItem(index + 1);
                         picture.sprite = Sprite.Create(www.texture, new Rect(0, 0, www.texture.width, www.texture.height), new Vector2(0, 0));
 
                         yield break;
@@ -345,7 +345,7 @@ public class VRABMenu : MonoBehaviour
 
             IsLoadDone = true;
 
-            GridAndLoopOnABVR.Instance.LoadFuck(index + 1);
+            GridAndLoopOnABVR.Instance.LoadItem(index + 1);
 
             yield break;
         }
@@ -353,7 +353,7 @@ public class VRABMenu : MonoBehaviour
         {
             IsLoadDone = true;
 
-            GridAndLoopOnABVR.Instance.LoadFuck(index + 1);
+            GridAndLoopOnABVR.Instance.LoadItem(index + 1);
             yield break;
         }
     }

@@ -268,7 +268,7 @@ public class VRMainMenu : MonoBehaviour
                     {
                         IsLoadDone = true;
 
-                        GridAndLoopOnVR.Instance.LoadFuck(index + 1);
+                        GridAndLoopOnVR.Instance.LoadItem(index + 1);
 
                         picture.sprite = Sprite.Create(www.texture, new Rect(0, 0, www.texture.width, www.texture.height), new Vector2(0, 0));
                         yield break;
@@ -285,14 +285,14 @@ public class VRMainMenu : MonoBehaviour
 
             IsLoadDone = true;
 
-            GridAndLoopOnVR.Instance.LoadFuck(index + 1);
+            GridAndLoopOnVR.Instance.LoadItem(index + 1);
             yield break;
         }
         else
         {
             IsLoadDone = true;
 
-            GridAndLoopOnVR.Instance.LoadFuck(index + 1);
+            GridAndLoopOnVR.Instance.LoadItem(index + 1);
             yield break;
         }
     }

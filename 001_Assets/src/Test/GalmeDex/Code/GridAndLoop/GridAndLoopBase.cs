@@ -47,7 +47,7 @@ public abstract class GridAndLoopBase : MonoBehaviour
                 }
             }
         }
-        LoadFuck(0);
+        LoadItem(0);
     }
 
     public void UpdateRectsize(Vector2 pos)
@@ -67,7 +67,7 @@ public abstract class GridAndLoopBase : MonoBehaviour
     }
 
     // Fills item i from the list's data; the item's picture, once loaded, asks for item i + 1.
-    public void LoadFuck(int i)
+    public void LoadItem(int i)
     {
         if (i < mChild.Count && i < maxIndex && i < DataCount)
         {

@@ -191,10 +191,10 @@ public class GridAndLoopOnGoods : MonoBehaviour {
         }
 
         if ( ! MainLogic.Instance.IsLoadDone )
-        LoadFuck(0);
+        LoadItem(0);
     }
 
-    public void LoadFuck(int i)
+    public void LoadItem(int i)
     {
         if (i >= mChild.Count)
             return;

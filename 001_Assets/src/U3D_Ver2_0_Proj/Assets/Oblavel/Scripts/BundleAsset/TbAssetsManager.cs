@@ -667,7 +667,7 @@ namespace Oblavel.AssetBundleManager {
 			return GetDependTargetGroup_For_SceneElement( sceneElementGameObj );
 		}
 
-		public void AskTo_XXX(GameObject obj)
+		public void AskTo_Log_IfSceneElementUsesBund(GameObject obj)
 		{
 			TbEmptyScene_Rep_Obj _obj = AskToTry_GetCurrent_EmptyScene_Rep_Obj();
 

@@ -272,7 +272,7 @@ public class VRNewMainMenu : MonoBehaviour
                     if (www.error == null)
                     {
                         IsLoadDone = true;
-                        GridAndLoopOnVR.Instance.LoadFuck(index + 1);
+                        GridAndLoopOnVR.Instance.LoadItem(index + 1);
                         picture.sprite = UnityEngine.Sprite.Create(www.texture, new Rect(0, 0, www.texture.width, www.texture.height),
                        new Vector2());
                         yield break;
@@ -289,12 +289,12 @@ public class VRNewMainMenu : MonoBehaviour
                 break;
             }
             IsLoadDone = true;
-            GridAndLoopOnVR.Instance.LoadFuck(index + 1);
+            GridAndLoopOnVR.Instance.LoadItem(index + 1);
         }
         else
         {
             IsLoadDone = true;
-            GridAndLoopOnVR.Instance.LoadFuck(index + 1);
+            GridAndLoopOnVR.Instance.LoadItem(index + 1);
             yield break;
         }
     }
