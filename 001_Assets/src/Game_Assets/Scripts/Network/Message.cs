@@ -49,39 +49,7 @@ namespace Network {
                 {
                     if (res != null && res.IsSuccess)
                     {
-                        if (res.IsSuccess)
-                        {
-                            JSONNode jNode = JSONNode.Parse(res.DataAsText);
-                            try
-                            {
-                                string err = jNode["error"].Value;
-
-                                TbAbsoluteData.ErrType errCode = TbAbsoluteData.GetTbServerError(err);
-
-                                if (errCode == TbAbsoluteData.ErrType.NoError)
-                                {
-                                    JSONNode inNode = jNode["result"];
-                                    NetWorkMessageEvent msgEvent = (NetWorkMessageEvent)Enum.Parse(typeof(NetWorkMessageEvent), app_id);
-                                    MessageReceive.Me.select_receive_message(msgEvent, inNode, handler);
-                                }
-                                else
-                                {
-                                    if (handler != null)
-                                    {
-                                        handler(errCode);
-                                    }
-                                }
-                            }
-                            catch (Exception e)
-                            {
-                                if (handler != null)
-                                {
-                                    handler(TbAbsoluteData.ErrType.RetJsonParseException);
-                                }
-
-                                string msg = app_id + " parse return json error: " + e.Message;
-                            }
-                        }
+                        DispatchRetText(app_id, res.DataAsText, handler);
                     }
                     else if (handler != null)
                     {
