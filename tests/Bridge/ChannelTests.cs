@@ -1,7 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
 using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
 using Network;
 using Oblavel;
 using SimpleJSON;
@@ -90,11 +94,72 @@ namespace Tests.Bridge
                 HTTPResponse2 first = Download(host, url);
                 Assert.True(first.IsSuccess);
                 Assert.Equal(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' }, first.Data[..4]);
-                Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "goods_101.png".GetHashCode() + ".jpg")));
+                Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, url.GetHashCode() + ".jpg")));
                 HTTPResponse2 cached = Download(host, url);
-                Assert.Equal(new object[] { false, first.Data }, new object[] { cached.IsSuccess, cached.Data });
+                Assert.Equal(new object[] { true, first.Data }, new object[] { cached.IsSuccess, cached.Data });
                 HTTPResponse2 none = Download(host, "http://" + host.Address + "/files/missing.png");
                 Assert.Equal(new object[] { false, null }, new object[] { none.IsSuccess, none.Data });
+            }
+        }
+
+        // The image cache's rules, against a file server of the test's own: one file name in two folders is two files; a GET
+        // that fails after the HEAD answered, and a body cut off midway, answer a failure and leave nothing cached, so the
+        // next request downloads the file whole.
+        [Fact]
+        public void B30_Rules_SameNameInTwoFoldersFailedGetCutOffBody()
+        {
+            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            string at = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/";
+            probe.Stop();
+            using (Host host = new Host())
+            using (HttpListener files = new HttpListener())
+            {
+                files.Prefixes.Add(at);
+                files.Start();
+                int cuts = 1;
+                Task.Run(() =>
+                {
+                    while (files.IsListening)
+                    {
+                        HttpListenerResponse res;
+                        try
+                        {
+                            HttpListenerContext ctx = files.GetContext();
+                            res = ctx.Response;
+                            string path = ctx.Request.Url.AbsolutePath;
+                            byte[] body = path.StartsWith("/b/") ? new byte[] { 4, 5, 6 } : new byte[] { 1, 2, 3 };
+                            bool get = ctx.Request.HttpMethod == "GET";
+                            res.StatusCode = get && path.StartsWith("/fail/") ? 500 : 200;
+                            res.ContentLength64 = path.StartsWith("/cut/") ? 6 : body.Length;
+                            if (get && res.StatusCode == 200)
+                            {
+                                res.OutputStream.Write(body, 0, body.Length);
+                                if (path.StartsWith("/cut/") && cuts-- > 0)
+                                {
+                                    res.OutputStream.Flush();
+                                    Thread.Sleep(100);
+                                    res.Abort();
+                                    continue;
+                                }
+                                res.OutputStream.Write(body, 0, (int)res.ContentLength64 - body.Length);
+                            }
+                            res.Close();
+                        }
+                        catch (Exception)
+                        {
+                        }
+                    }
+                });
+
+                Assert.Equal(new byte[] { 1, 2, 3 }, Download(host, at + "a/pic.png").Data);
+                Assert.Equal(new byte[] { 4, 5, 6 }, Download(host, at + "b/pic.png").Data);
+                HTTPResponse2 failed = Download(host, at + "fail/pic.png");
+                Assert.Equal(new object[] { false, null }, new object[] { failed.IsSuccess, failed.Data });
+                HTTPResponse2 cut = Download(host, at + "cut/pic.png");
+                Assert.Equal(new object[] { false, null }, new object[] { cut.IsSuccess, cut.Data });
+                HTTPResponse2 whole = Download(host, at + "cut/pic.png");
+                Assert.Equal(new object[] { true, new byte[] { 1, 2, 3, 1, 2, 3 } }, new object[] { whole.IsSuccess, whole.Data });
             }
         }
 

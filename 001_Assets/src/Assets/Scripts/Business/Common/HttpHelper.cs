@@ -48,69 +48,75 @@ public class HttpHelper
             return;
         }
         assetName = System.IO.Path.GetFileName(url);
-        bool itee = File.Exists(path + "/" + assetName.GetHashCode() + ".jpg");
-        if (itee)
+        bool itee = File.Exists(path + "/" + url.GetHashCode() + ".jpg");
+        lock (DicLoad)
         {
-            byte[] dataIn = File.ReadAllBytes(path + "/" + assetName.GetHashCode() + ".jpg");
-            HTTPResponse2 httpresponse = new HTTPResponse2();
-            httpresponse.Data = dataIn;
-            httpresponse.IsSuccess = false;
-
-            if (callBack != null)
+            if (itee)
             {
-                callBack(this, httpresponse);
+                byte[] dataIn = File.ReadAllBytes(path + "/" + url.GetHashCode() + ".jpg");
+                HTTPResponse2 httpresponse = new HTTPResponse2();
+                httpresponse.Data = dataIn;
+                httpresponse.IsSuccess = true;
+
+                if (callBack != null)
+                {
+                    callBack(this, httpresponse);
+                }
+                if (DicLoad.ContainsKey(url))
+                    DicLoad.Remove(url);
+                return;
             }
-            if (DicLoad.ContainsKey(url))
-                DicLoad.Remove(url);
-            return;
-        }
-        else if (DicLoad.ContainsKey(url))
-        {
-            if (listCallBback == null)
+            else if (DicLoad.ContainsKey(url))
             {
-                listCallBback = new List<HttpHelperChild>();
+                if (listCallBback == null)
+                {
+                    listCallBback = new List<HttpHelperChild>();
+                }
+
+                HttpHelperChild child = new HttpHelperChild();
+                child.url = url;
+                child.callBack = callBack;
+                listCallBback.Add(child);
+                return;
+
+
             }
-
-            HttpHelperChild child = new HttpHelperChild();
-            child.url = url;
-            child.callBack = callBack;
-            listCallBback.Add(child);
-            return;
-
-
-        }
-        else
-        {
-            DicLoad.Add(url, callBack);
+            else
+            {
+                DicLoad.Add(url, callBack);
+            }
         }
         AsyDownLoad(url, delegate (byte[] data)
         {
             HTTPResponse2 httpresponse = new HTTPResponse2();
             httpresponse.Data = data;
-            httpresponse.IsSuccess = true;
+            httpresponse.IsSuccess = data != null;
             if (callBack != null)
             {
                 callBack(this, httpresponse);
             }
 
-            if( DicLoad !=null &&   DicLoad.ContainsKey(url))
+            lock (DicLoad)
             {
-
-                List<HttpHelperChild> removeList = new List<HttpHelperChild>();
-                for (int i = 0; listCallBback != null && i < listCallBback.Count; i++)
+                if( DicLoad !=null &&   DicLoad.ContainsKey(url))
                 {
-                    if (listCallBback[i].url == url)
+
+                    List<HttpHelperChild> removeList = new List<HttpHelperChild>();
+                    for (int i = 0; listCallBback != null && i < listCallBback.Count; i++)
                     {
-                        listCallBback[i].callBack(this, httpresponse);
+                        if (listCallBback[i].url == url)
+                        {
+                            listCallBback[i].callBack(this, httpresponse);
 
-                        removeList.Add(listCallBback[i]);
+                            removeList.Add(listCallBback[i]);
+                        }
                     }
+                    for (int i = 0; i < removeList.Count; i++)
+                    {
+                        listCallBback.Remove(removeList[i]);
+                    }
+                    DicLoad.Remove(url);
                 }
-                for (int i = 0; i < removeList.Count; i++)
-                {
-                    listCallBback.Remove(removeList[i]);
-                }
-                DicLoad.Remove(url);
             }
 
         });
@@ -167,7 +173,16 @@ public class HttpHelper
         {
             return;
         }
-        HttpWebResponse res = req.EndGetResponse(ar) as HttpWebResponse;
+        HttpWebResponse res;
+        try
+        {
+            res = req.EndGetResponse(ar) as HttpWebResponse;
+        }
+        catch (WebException)
+        {
+            onLoadFinish(null);//无数据
+            return;
+        }
         if (res.StatusCode != HttpStatusCode.OK)
         {
             res.Close();
@@ -176,7 +191,7 @@ public class HttpHelper
         }
         Debug.Log(path + "/" + assetName);
 
-        WebReqState state = new WebReqState(path + "/" + assetName.GetHashCode() + ".jpg");
+        WebReqState state = new WebReqState(path + "/" + url.GetHashCode() + ".jpg.part");
         state.WebResponse = res;
         System.IO.Stream s = res.GetResponseStream();
         state.OrginalStream = s;
@@ -190,7 +205,19 @@ public class HttpHelper
     private void ReadDataCallback(IAsyncResult ar)
     {
         WebReqState state = ar.AsyncState as WebReqState;
-        int c = state.OrginalStream.EndRead(ar);
+        int c;
+        try
+        {
+            c = state.OrginalStream.EndRead(ar);
+        }
+        catch (IOException)
+        {
+            state.fs.Close();
+            state.WebResponse.Close();
+            File.Delete(state.fs.Name);//不留下不完整的文件
+            onLoadFinish(null);
+            return;
+        }
         if (c > 0)
         {
             state.fs.Write(state.Buffer, 0, c); state.fs.Flush();
@@ -203,7 +230,8 @@ public class HttpHelper
             state.fs.Close();
             state.OrginalStream.Close();
             state.WebResponse.Close();
-            byte[] dataOut = File.ReadAllBytes(path + "/" + assetName.GetHashCode() + ".jpg");
+            File.Move(state.fs.Name, path + "/" + url.GetHashCode() + ".jpg", true);
+            byte[] dataOut = File.ReadAllBytes(path + "/" + url.GetHashCode() + ".jpg");
 
             onLoadFinish(dataOut);
             Debug.Log(assetName + ":::: success");
