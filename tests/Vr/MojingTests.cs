@@ -155,7 +155,7 @@ namespace Tests.Vr
                 Transform head = VrController.Me.CenterCamera.transform.parent;
                 Assert.Equal(head.TransformPoint(new Vector3(0.36f, 0, 1.2f)), plane.position);
                 Text collect = VrScene.Place("UIRoot/VRMenu/Menu/MainMenu/FurnitureCollect/Text").GetComponent<Text>();
-                Assert.True(s.Host.Until(() => collect.text == "收藏"));
+                Assert.True(s.Host.Until(() => collect.text == "已收藏"));
 
                 VrScene.Key(KeyCode.UpArrow);
                 s.Host.Frames(1);
@@ -176,7 +176,7 @@ namespace Tests.Vr
                 s.Host.Frames(1);
                 Assert.False(VrScene.Place(info + "VrProductInfoBg").activeSelf);
                 VrScene.Key(KeyCode.I);
-                Assert.True(s.Host.Until(() => collect.text == "已收藏"));
+                Assert.True(s.Host.Until(() => collect.text == "收藏"));
 
                 VrScene.Key(KeyCode.DownArrow);
                 s.Host.Frames(1);
@@ -257,17 +257,17 @@ namespace Tests.Vr
                 s.LogIn();
                 s.SelectSofa();
                 Assert.Equal("101", VRNewMainMenu.Instance.Obj_ID);
-                Assert.True(s.Host.Until(() => notCollect.activeSelf && !hasCollect.activeSelf));
+                Assert.True(s.Host.Until(() => hasCollect.activeSelf && !notCollect.activeSelf));
 
                 GameObject collect = VrScene.Place(menu + "/Panel/Collection/Loading");
                 Program.Execute("vrdwell Collection");
                 s.Host.Frames(2);
                 Assert.True(collect.transform.GetChild(0).gameObject.activeSelf);
-                Assert.True(s.Host.Until(() => hasCollect.activeSelf && !notCollect.activeSelf));
+                Assert.True(s.Host.Until(() => notCollect.activeSelf && !hasCollect.activeSelf));
                 Assert.True(collect.transform.GetChild(2).gameObject.activeSelf);
                 Program.Execute("vrdwell Collection off");
                 Program.Execute("vrdwell Collection");
-                Assert.True(s.Host.Until(() => notCollect.activeSelf && !hasCollect.activeSelf));
+                Assert.True(s.Host.Until(() => hasCollect.activeSelf && !notCollect.activeSelf));
 
                 Program.Execute("vrdwell XuanZhuan");
                 Assert.True(s.Host.Until(() => VrScene.Place(VrScene.Head + "/Canvas/VRMoveAndRotation").activeSelf));

@@ -116,10 +116,10 @@ public class VRMainMenu : MonoBehaviour
                 case CollectStateOption.unknown:
                     break;
                 case CollectStateOption.HasCollection:
-                    text.text = "收藏";
+                    text.text = "已收藏";
                     break;
                 case CollectStateOption.NoCollection:
-                    text.text = "已收藏";
+                    text.text = "收藏";
                     break;
                 case CollectStateOption.NoId:
                     break;

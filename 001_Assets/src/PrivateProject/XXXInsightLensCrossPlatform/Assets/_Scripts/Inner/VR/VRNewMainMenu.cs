@@ -117,12 +117,12 @@ public class VRNewMainMenu : MonoBehaviour
                 case CollectStateOption.unknown:
                     break;
                 case CollectStateOption.HasCollection:
-                    NotCollect.SetActive(true);
-                    HasCollect.SetActive(false);
-                    break;
-                case CollectStateOption.NoCollection:
                     NotCollect.SetActive(false);
                     HasCollect.SetActive(true);
+                    break;
+                case CollectStateOption.NoCollection:
+                    NotCollect.SetActive(true);
+                    HasCollect.SetActive(false);
                     break;
                 case CollectStateOption.NoId:
                     break;
