@@ -119,7 +119,7 @@ namespace Tests.Screens
                 Stage.Click(bg, "RegisterP/RegisterBtn");
                 Assert.True(s.Until(() => !app.Login.gameObject.activeSelf));
                 Assert.True(s.Bridge.P_IsUserLogIn);
-                Assert.Equal("abc123", PlayerPrefs.GetString("PassWord"));
+                Assert.Equal("", PlayerPrefs.GetString("PassWord"));
                 Assert.Contains("LogIn(\"h0_13900000009\", \"abc123\")", s.Output);
             }
         }

@@ -46,6 +46,17 @@ namespace UnityEngine
         public static void SetString(string key, string value)
         {
             Values[key] = value;
+            Save();
+        }
+
+        public static void DeleteKey(string key)
+        {
+            Values.Remove(key);
+            Save();
+        }
+
+        static void Save()
+        {
             // Written whole and then renamed, so that another process of the app never reads a half-written file.
             string temp = FilePath + "." + System.Guid.NewGuid().ToString("N");
             File.WriteAllText(temp, JsonSerializer.Serialize(s_Values));

@@ -307,7 +307,7 @@ public class LoginPanelContoller : MonoBehaviour
         {
             tsb.Tb_RegisterUser(phoneInput.text, authCodeInput.text, registerPwInput.text);
             PlayerPrefs.SetString("UserName", phoneInput.text);
-            PlayerPrefs.SetString("PassWord", registerPwInput.text);
+            PlayerPrefs.DeleteKey("PassWord");
         }
         else
         {
@@ -326,7 +326,7 @@ public class LoginPanelContoller : MonoBehaviour
         logInPassword = loginPwInput.text;
         isLoginPanelWatingRes = true;
         PlayerPrefs.SetString("UserName", phoneInput.text);
-        PlayerPrefs.SetString("PassWord", loginPwInput.text);
+        PlayerPrefs.DeleteKey("PassWord");
         ut.ShowLoadingStatu(true);
     }
 
@@ -336,7 +336,7 @@ public class LoginPanelContoller : MonoBehaviour
         isCheckIdWatingRes = true;
         ut.ShowLoadingStatu(true);
         PlayerPrefs.SetString("UserName", phoneInput.text);
-        PlayerPrefs.SetString("PassWord", loginPwInput.text);
+        PlayerPrefs.DeleteKey("PassWord");
     }
 
     void TbServerBridge__onIsUserRegisterReturn(RequestState reqState, TbAbsoluteData.ErrType err, string msg, bool isRegister, UserType type)
