@@ -208,6 +208,15 @@ public class EditPublishCenterItemUI : MonoBehaviour
                 areaTypeIdList.Add(item.Key);
             }
             areaDropdown.AddOptions(areaTypeIdList);
+
+            for (int i = 0; i < areaTypeIdList.Count; i++)
+            {
+                if (areaTypeIdList[i] == itemInfo.RoomSpace)
+                {
+                    areaDropdown.value = i;
+                    OnAreaTypeValueChange(i);
+                }
+            }
         }
         imaKey =PersonalCenterPanelManager.instance.GetPublishImaPathKey();
 
