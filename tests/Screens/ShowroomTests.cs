@@ -42,6 +42,7 @@ namespace Tests.Screens
                 Assert.Equal("Oak sofa, two seats", Stage.TextOf(Show("ProductInfoBg"), "ProductNameTe"));
                 Assert.StartsWith("品牌：", Stage.TextOf(Show("ProductInfoBg"), "BrandTe"));
                 Assert.Equal("大小：2000x900x850", Stage.TextOf(Show("ProductInfoBg"), "SizeTe"));
+                Assert.Equal("颜色：Natural Walnut", Stage.TextOf(Show("ProductInfoBg"), "ColorTe"));
 
                 Transform groups = Show("GroupView/Grid");
                 Assert.True(s.Until(() => groups.childCount > 0));

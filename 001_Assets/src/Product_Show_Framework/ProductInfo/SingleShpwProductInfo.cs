@@ -76,7 +76,10 @@ public class SingleShpwProductInfo : MonoBehaviour
             weightTe.text += goodsDetail.P_Good_Weight;
             sizeTe.text += goodsDetail.P_Good_Size;
             styleTe.text += goodsDetail.P_Paint;
-            colorTe.text += goodsDetail.P_Supplier_Name;
+            if (goodColors != null)
+            {
+                colorTe.text += string.Join(" ", System.Array.ConvertAll(goodColors, c => c.Color_Name));
+            }
             userByTe.text += goodsDetail.P_Structure;
 
 
