@@ -103,6 +103,15 @@ namespace Tests.Assets
                 w.Until(() => WWWHelp.Instance.dicMesh.Count == 2, "both meshes cached");
                 Assert.Same(WWWHelp.Instance.dicMesh[WWWHelp.ResourceIP + "/GameObject/sofa_oak_2/sofa_oak_2_body.child.unity3d.json.data"], body.GetComponent<MeshFilter>().sharedMesh);
                 Assert.Empty(w.Errors);
+
+                // A part with two materials, the second cached already and the first still to download: each takes its own slot.
+                string cached = new List<string>(WWWHelp.Instance.dicMaterial.Keys).Find(k => k.Contains("/sofa_oak_2_body="));
+                Renderer two = new GameObject("two").AddComponent<MeshRenderer>();
+                two.sharedMaterials = new[] { WWW3.unVisibleMat, WWW3.unVisibleMat };
+                model.LoadAndParseMaterial(new List<string> { "sofa_linen_body", "sofa_oak_2_body" }, new List<string> { "h2", cached.Split('=')[1].Replace("_Mat.json", "") }, two.transform);
+                Assert.Same(m, two.sharedMaterials[1]);
+                w.Until(() => two.sharedMaterials[0] != WWW3.unVisibleMat, "the first slot's material");
+                Assert.NotSame(m, two.sharedMaterials[0]);
             }
         }
     }

@@ -947,7 +947,7 @@ public class WWW3 : WWW2
     /// <summary>
     /// 材质解析(组合模型)
     /// </summary>
-    public void LoadAndParseMaterial(string name, string msHa, Transform t, bool combine = false)
+    public void LoadAndParseMaterial(string name, string msHa, Transform t, bool combine = false, int index = 0)
     {
         if (name.Contains("Null"))
         {
@@ -956,7 +956,7 @@ public class WWW3 : WWW2
         string path = WWWHelp.ResourceIP + "/Materials/material/" + name + "=" + msHa + "_Mat.json";
         if (WWWHelp.Instance.dicMaterial.ContainsKey(path))
         {
-            onLoad(WWWHelp.Instance.dicMaterial[path], t, path);
+            onLoad(WWWHelp.Instance.dicMaterial[path], t, path, index);
             return;
         }
         var www2 = new BestHTTP.HTTPRequest(new Uri(path), (req, res) =>
@@ -969,7 +969,7 @@ public class WWW3 : WWW2
                     {
                         Debug.LogError("调试这个家具"+t.name);
                     }
-                    m.Parse(json, t, req.Uri.ToString(), onLoad, 0);
+                    m.Parse(json, t, req.Uri.ToString(), (obj, tr, u) => onLoad(obj, tr, u, index), 0);
                 }
                 else
                 {
@@ -985,7 +985,7 @@ public class WWW3 : WWW2
     {
         for (int i = 0; i < name.Count; i++)
         {
-            LoadAndParseMaterial(name[i], msHa[i], t, true);
+            LoadAndParseMaterial(name[i], msHa[i], t, true, i);
         }
     }
 
@@ -996,7 +996,7 @@ public class WWW3 : WWW2
         return base.DisposeAll();
     }
 
-    void onLoad(MatOrTexture obj, Transform tr, string url)
+    void onLoad(MatOrTexture obj, Transform tr, string url, int index)
     {
         if (tr == null)
         {
@@ -1031,7 +1031,7 @@ public class WWW3 : WWW2
                 }
                 for (int k = 0; k < lis.Count; k++)
                 {
-                    if (lis[k].shader == unVisibleMat.shader && !b)
+                    if (k == index && lis[k].shader == unVisibleMat.shader && !b)
                     {
                         lis[k] = (Material)obj.data;
                         b = true;
