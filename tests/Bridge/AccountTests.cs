@@ -199,7 +199,7 @@ namespace Tests.Bridge
                 Assert.Equal(2, ((TbRegionNode[])Kit.Call(host, "_onGetRegion", () => bridge.Tb_GetRegion("2"))[3]).Length);
                 Assert.Equal("Green Garden", ((TbCommunityNode[])Kit.Call(host, "_onGetCommunity", () => bridge.Tb_GetCommunity("3"))[3])[0].P_CommunityName);
                 TbBlockNode[] blocks = (TbBlockNode[])Kit.Call(host, "_onGetBlocks", () => bridge.Tb_GetBlocks("1"))[3];
-                Assert.Equal(new[] { true, false }, System.Array.ConvertAll(blocks, b => b.P_HasChildren));
+                Assert.Equal(new[] { true, false, true }, System.Array.ConvertAll(blocks, b => b.P_HasChildren));
                 Assert.Equal(2, ((TbBuildingNode[])Kit.Call(host, "_onGetAptBuildingInBlock", () => bridge.Tb_GetAptBuildingInBlock("1"))[3]).Length);
                 Assert.Equal("3", ((TbBuildingNode[])Kit.Call(host, "_onGetAptBuildingInBlock", () => bridge.Tb_GetAptBuildingInBlock(null, "2"))[3])[0].P_BuildingId);
                 TbHouseNode[] houses = (TbHouseNode[])Kit.Call(host, "_onGetHouseNumber", () => bridge.Tb_GetHouseNumber("1"))[3];

@@ -1,3 +1,4 @@
+using System.Collections;
 using System.Collections.Generic;
 using Assets.Scripts.UI.Btn;
 using Assets.Scripts.UI.Manager;
@@ -67,6 +68,18 @@ namespace Tests.Screens
                 Assert.Equal("502", PersonalCenterPanelManager.instance.PersonCityID);
                 s.Frames(1);
                 Assert.Null(app.Personal.Find("PersonalDatePanel/ChangeCityPanelNew(Clone)"));
+
+                // A building with no houses below it lists its own block's buildings again.
+                Stage.Click(app.Personal, "PersonalDatePanel/Bg/CityBtn");
+                rows = app.Personal.Find("PersonalDatePanel/ChangeCityPanelNew(Clone)/ScrollView/Grid");
+                foreach (string name in new[] { "Shanghai", "Pudong", "Green Garden", "Block C", "Building 3" })
+                {
+                    Assert.True(s.Until(() => Row(rows, name) != null), name);
+                    Row(rows, name).GetComponent<Toggle>().isOn = true;
+                }
+                Stack lists = Choose_City.GetInstance().stack;
+                Assert.True(s.Until(() => lists.Count == 6));
+                Assert.Equal(new object[] { "Tb_GetAptBuildingInBlock-4", "Tb_GetAptBuildingInBlock-4" }, new[] { lists.Pop(), lists.Peek() });
             }
         }
 

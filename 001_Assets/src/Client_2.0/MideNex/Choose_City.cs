@@ -25,6 +25,7 @@ namespace MideNex
         private bool _isFinished = false;
         private bool Is_Inst = false;
         private int _communityIndex = 0;
+        private int _blockIndex = 0;
         #endregion
         #region 类定义
         public class onGetRegion
@@ -344,6 +345,7 @@ namespace MideNex
                         break;
 
                     case State.Blocks:
+                        _blockIndex = int.Parse(Name);
                         if (Data_onGetBlocks[int.Parse(Name)].P_HasChildren)
                         {
                             if (Data_onGetBlocks[int.Parse(Name)].P_BlockId != string.Empty)
@@ -390,19 +392,19 @@ namespace MideNex
                         }
                         else if (!Data_onGetAptBuildingInBlock[int.Parse(Name)].P_HasChildren)
                         {
-                            if (Data_onGetBlocks[int.Parse(Name)].P_BlockId != string.Empty)
+                            if (Data_onGetBlocks[_blockIndex].P_BlockId != string.Empty)
                             {
-                                str_parameter = "Tb_GetAptBuildingInBlock-" + Data_onGetBlocks[int.Parse(Name)].P_BlockId;
-                                _tsb.Tb_GetAptBuildingInBlock((Data_onGetBlocks[int.Parse(Name)].P_BlockId), null);
+                                str_parameter = "Tb_GetAptBuildingInBlock-" + Data_onGetBlocks[_blockIndex].P_BlockId;
+                                _tsb.Tb_GetAptBuildingInBlock((Data_onGetBlocks[_blockIndex].P_BlockId), null);
                                 Debug.LogError("请求楼栋 传入楼区ID toos");
-                                stackCityName.Enqueue(Data_onGetBlocks[int.Parse(Name)].P_BlockName);
+                                stackCityName.Enqueue(Data_onGetBlocks[_blockIndex].P_BlockName);
                             }
                             else
                             {
-                                str_parameter = "Tb_GetAptBuildingInBlock-" + Data_onGetCommunity[int.Parse(Name)].P_CommunityId;
-                                _tsb.Tb_GetAptBuildingInBlock((Data_onGetCommunity[int.Parse(Name)].P_CommunityId), null);
+                                str_parameter = "Tb_GetAptBuildingInBlock-" + Data_onGetCommunity[_communityIndex].P_CommunityId;
+                                _tsb.Tb_GetAptBuildingInBlock(null, (Data_onGetCommunity[_communityIndex].P_CommunityId));
                                 Debug.LogError("请求楼栋 传入楼盘ID toos");
-                                stackCityName.Enqueue(Data_onGetCommunity[int.Parse(Name)].P_CommunityName);
+                                stackCityName.Enqueue(Data_onGetCommunity[_communityIndex].P_CommunityName);
                             }
                         }
                         break;
