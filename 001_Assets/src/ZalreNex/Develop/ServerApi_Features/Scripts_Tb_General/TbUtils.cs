@@ -430,6 +430,7 @@ namespace Oblavel
             WWW2 abWWW = new WWW2(dataObj.P_File_URL, dataObj.P_AB_Hash, dataObj.P_Obj_Type, null, null);
 
             TbUtils.listWWW.Add(abWWW);
+            abWWW._OnDone += (www) => TbUtils.listWWW.Remove(www);
             return abWWW;
         }
 
