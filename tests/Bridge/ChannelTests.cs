@@ -122,11 +122,10 @@ namespace Tests.Bridge
                 {
                     while (files.IsListening)
                     {
-                        HttpListenerResponse res;
                         try
                         {
                             HttpListenerContext ctx = files.GetContext();
-                            res = ctx.Response;
+                            HttpListenerResponse res = ctx.Response;
                             string path = ctx.Request.Url.AbsolutePath;
                             byte[] body = path.StartsWith("/b/") ? new byte[] { 4, 5, 6 } : new byte[] { 1, 2, 3 };
                             bool get = ctx.Request.HttpMethod == "GET";

@@ -250,7 +250,8 @@ namespace Tests.Screens
                 Assert.Equal("31", item.WorkId);
                 Dropdown style = edit.Find("StyleDropdown").GetComponent<Dropdown>();
                 Assert.Equal(pcm.DesignStyleInfosDic.Count, style.options.Count);
-                Assert.Equal("60 to 90 m2", edit.Find("AreaDropdown").GetComponent<Dropdown>().options[edit.Find("AreaDropdown").GetComponent<Dropdown>().value].text);
+                Dropdown area = edit.Find("AreaDropdown").GetComponent<Dropdown>();
+                Assert.Equal("60 to 90 m2", area.options[area.value].text);
                 Assert.Equal("Living room", grid.GetChild(1).Find("ChildNameInput").GetComponent<InputField>().text);
 
                 Stage.Enter(edit, "DesInput", "Sunny and warm");
